@@ -1,0 +1,23 @@
+using CyteNo.TrendX.Framework.ComponentModel;
+
+namespace CyteNo.TrendX.Collections.Extended {
+
+    public class ObservableValueMap<T> : ObservableValueDictionary<uint, T> {
+
+        readonly HandleGenerator<T> mMap;
+
+        public ObservableValueMap() {
+            mMap = new HandleGenerator<T>(this);
+        }
+
+        /// <summary>
+        /// The key comes from a generator bound to this map, and Add throws if that key is already
+        /// present.
+        /// </summary>
+        public uint Add(T value) {
+            var key = mMap.GenerateHandle();
+            Add(key, value);
+            return key;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using CyteNo.TrendX.Framework.ComponentModel;
+
+namespace CyteNo.TrendX.Collections.Extended {
+    public class UndoableValueMap<T> : UndoableValueDictionary<uint, T> where T : new() {
+
+        readonly HandleGenerator<T> mMap;
+
+        public UndoableValueMap() {
+            mMap = new HandleGenerator<T>(this);
+        }
+
+        /// <summary>
+        /// Returns the generated key. With an engine attached, the insert is recorded under that
+        /// key.
+        /// </summary>
+        public uint Add(T value) {
+            var key = mMap.GenerateHandle();
+            Add(key, value);
+            return key;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+
+namespace CyteNo.TrendX.VisualModel.Base3D
+{
+  public sealed class DepthBoundsChangedEventArgs
+      : EventArgs
+  {
+    private readonly UpdateRenderContent ureContent;
+
+    /// <summary>
+    /// Only this assembly raises the event.
+    /// </summary>
+    internal
+    DepthBoundsChangedEventArgs( UpdateRenderContent content = null )
+    {
+      // A null content means all render content needs updating.
+      ureContent = content ?? UpdateRenderContent.All;
+    }
+
+    public UpdateRenderContent
+    Content
+    {
+      get
+      {
+        return ureContent;
+      }
+    }
+  }
+}

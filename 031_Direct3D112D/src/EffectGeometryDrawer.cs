@@ -1,0 +1,380 @@
+using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
+using System.Linq;
+using CyteNo.TrendX.Graphics.Direct3D11;
+using CyteNo.TrendX.Graphics.Direct3D;
+using CyteNo.TrendX.Math.Geometry2D;
+using CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
+using Microsoft.WindowsAPICodePack.DirectX.Graphics;
+
+internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawer3, GeometryDrawerBase
+{
+    private InputLayout _inputLayout;
+    private InputLayout _instanceInputLayout;
+    private Effect _effect;
+    private EffectPass _passLine;
+    private EffectPass _passDash;
+    private EffectPass _passLines;
+
+    public EffectGeometryDrawer(GeometryDrawers A_0)
+        : base(A_0)
+    {
+    }
+
+    private void _LoadEffect()
+    {
+        if (_effect != null)
+        {
+            return;
+        }
+
+        var dc = n_;
+        var device = m_.D3d11Device;
+
+        _effect = ShaderUtility.CreateEffect(device,
+            this.GetType(), "GeometryDrawerSolidLine.fx", EffectFlags.None);
+
+        _passLine = _effect.Techniques[0].Passes[0];
+        _passDash = _effect.Techniques[0].Passes[1];
+        _passLines = _effect.Techniques[0].Passes[2];
+
+        // コンスタント バッファ
+        var cb0 = _effect.ConstantBuffers["cbPerModel"];
+
+        // テクスチャ
+        var texDash =
+            _effect.Variables["txDash"].AsShaderResource;
+
+        cb0.ConstantBuffer = o_;
+        texDash.Resource = dc.DashStyleTexture;
+
+        _effect.Optimize();
+    }
+
+    private void _LoadInputLayout()
+    {
+        if (_inputLayout != null)
+        {
+            return;
+        }
+
+        InputElementDescription[] desc;
+
+        _LoadEffect();
+
+        var device = m_.D3d11Device;
+
+        desc = new InputElementDescription[5];
+
+        desc[0] = new InputElementDescription
+        {
+            SemanticName = "POSITION",
+            SemanticIndex = 0,
+            Format = Format.R32G32B32A32Float,
+            AlignedByteOffset = Direct3DConstants.AppendAlignedElement
+        };
+
+        desc[1] = new InputElementDescription
+        {
+            SemanticName = "POSITION",
+            SemanticIndex = 1,
+            Format = Format.R32Float,
+            AlignedByteOffset = Direct3DConstants.AppendAlignedElement
+        };
+
+        desc[2] = new InputElementDescription
+        {
+            SemanticName = "POSITION",
+            Format = Format.R32G32Float,
+            AlignedByteOffset = Direct3DConstants.AppendAlignedElement
+        };
+
+        desc[3] = new InputElementDescription
+        {
+            SemanticName = "COLOR",
+            SemanticIndex = 0,
+            Format = Format.B8G8R8A8UNorm,
+            AlignedByteOffset = Direct3DConstants.AppendAlignedElement
+        };
+
+        desc[4] = new InputElementDescription
+        {
+            SemanticName = "COLOR",
+            SemanticIndex = 1,
+            Format = Format.B8G8R8A8UNorm,
+            AlignedByteOffset = Direct3DConstants.AppendAlignedElement
+        };
+
+        var passDesc = _passLine.Description;
+
+        _inputLayout = device.CreateInputLayout(
+            desc,
+            passDesc.IAInputSignature,
+            passDesc.IAInputSignatureSize
+        );
+    }
+
+    private void _LoadInputLayoutInstance()
+    {
+        if (_instanceInputLayout != null)
+        {
+            return;
+        }
+
+        InputElementDescription[] desc;
+
+        _LoadEffect();
+
+        var device = m_.D3d11Device;
+
+        desc = new InputElementDescription[3];
+
+        desc[0] = new InputElementDescription
+        {
+            SemanticName = "POSITION",
+            SemanticIndex = 0,
+            Format = Format.R32G32B32A32Float,
+            AlignedByteOffset = Direct3DConstants.AppendAlignedElement
+        };
+
+        desc[1] = new InputElementDescription
+        {
+            SemanticName = "POSITION",
+            SemanticIndex = 1,
+            Format = Format.R32Float,
+            AlignedByteOffset = Direct3DConstants.AppendAlignedElement
+        };
+
+        desc[2] = new InputElementDescription
+        {
+            SemanticName = "COLOR",
+            Format = Format.B8G8R8A8UNorm,
+            AlignedByteOffset = Direct3DConstants.AppendAlignedElement
+        };
+
+        var passDesc = _passDash.Description;
+
+        _instanceInputLayout = device.CreateInputLayout(
+            desc,
+            passDesc.IAInputSignature,
+            passDesc.IAInputSignatureSize
+        );
+    }
+
+    public override void ReleaseDeviceResources()
+    {
+        if (_effect != null)
+        {
+            _effect.Dispose();
+            _effect = null;
+        }
+        if (_inputLayout != null)
+        {
+            _inputLayout.Dispose();
+            _inputLayout = null;
+        }
+        if (_instanceInputLayout != null)
+        {
+            _instanceInputLayout.Dispose();
+            _instanceInputLayout = null;
+        }
+    }
+
+#pragma warning disable 0169
+
+    private struct PenVertex
+    {
+        public Vector2 Origin;
+        public Vector2 Size;
+        public float StrokeWidth;
+        public Vector2 Offset;
+        public uint BackgroundColor;
+        public uint ForegroundColor;
+    }
+    private struct BrushVertex
+    {
+        public Vector2 Origin;
+        public Vector2 Size;
+        public float Width;
+        public uint Color;
+        private float _padding0;
+        private float _padding1;
+        private float _padding2;
+    }
+
+#pragma warning restore 0169
+
+    private unsafe void _DrawPolyline(
+        ElementPenDirect3D112D A_0,
+        Rect2D A_1, double A_2)
+    {
+        _LoadInputLayout();
+
+        var dc = m_.D3d11Context;
+
+        ᜀ(A_0);
+
+        if (ᜀ(RenderStage.ᜂ, true, null))
+        {
+            // IA
+            dc.IA.InputLayout = _inputLayout;
+            dc.IA.PrimitiveTopology = PrimitiveTopology.PointList;
+
+            // パス
+            _passLine.Apply(0, dc);
+        }
+
+        var style = A_0.GetCachedStrokeStyle(m_);
+        var uv = style != null
+            ? new Vector2(style.OriginX, style.OriginY)
+            : Vector2.Zero;
+
+        uint count = 1;
+        PenVertex* vp;
+        var pvp = ᜀ<PenVertex>(count);
+        vp = (PenVertex*)pvp.ToPointer();
+
+        vp->Origin = GeometryConverter.ToDirect3D(A_1.Origin);
+        vp->Size = GeometryConverter.ToDirect3D(A_1.Size);
+        vp->StrokeWidth = (float)A_2;
+        vp->Offset = uv;
+        vp->BackgroundColor = A_0.BackgroundColor;
+        vp->ForegroundColor = A_0.ForegroundColor;
+
+        uint start = ᜊ();
+        dc.Draw(count, start);
+    }
+
+    private unsafe void _DrawPolylines(
+        Rect2D A_0, double A_1)
+    {
+        _LoadInputLayoutInstance();
+
+        var dc = m_.D3d11Context;
+
+        if (ᜀ(RenderStage.ᜄ, true, null))
+        {
+            // IA
+            dc.IA.InputLayout = _instanceInputLayout;
+            dc.IA.PrimitiveTopology = PrimitiveTopology.PointList;
+
+            // パス
+            _passLines.Apply(0, dc);
+        }
+
+        uint count = 1;
+        BrushVertex* vp;
+        var pvp = ᜀ<BrushVertex>(count);
+        vp = (BrushVertex*)pvp.ToPointer();
+
+        vp->Origin = GeometryConverter.ToDirect3D(A_0.Origin);
+        vp->Size = GeometryConverter.ToDirect3D(A_0.Size);
+        vp->Width = (float)A_1;
+        vp->Color = 0;
+
+        uint start = ᜊ();
+        dc.Draw(count, start);
+    }
+
+    private unsafe void _DrawDot(
+        ElementBrushDirect3D112D A_0,
+        Rect2D A_1, double A_2)
+    {
+        _LoadInputLayoutInstance();
+
+        var dc = m_.D3d11Context;
+
+        ᜀ(true);
+
+        if (ᜀ(RenderStage.ᜃ, true, null))
+        {
+            // IA
+            dc.IA.InputLayout = _instanceInputLayout;
+            dc.IA.PrimitiveTopology = PrimitiveTopology.PointList;
+
+            // パス
+            _passDash.Apply(0, dc);
+        }
+
+        var origin = GeometryConverter.ToDirect3D(A_1.Origin);
+        var size = GeometryConverter.ToDirect3D(A_1.Size);
+        var width = (float)A_2;
+        var colors = A_0.SolidColors.ToArray();
+        var count = (uint)colors.Length;
+
+        BrushVertex* vp;
+        var pvp = ᜀ<BrushVertex>(count);
+        vp = (BrushVertex*)pvp.ToPointer();
+
+        foreach (var color in colors)
+        {
+            vp->Origin = origin;
+            vp->Size = size;
+            vp->Width = width;
+            vp->Color = color;
+            vp++;
+        }
+
+        uint start = ᜊ();
+        dc.Draw(count, start);
+    }
+
+    private void _DrawPrimitive(
+        ElementPenDirect3D112D A_0,
+        Rect2D A_1, double A_2)
+    {
+        _DrawPolyline(A_0, A_1, A_2);
+    }
+
+    private void _DrawPrimitive(
+        ElementBrushDirect3D112D A_0, Rect2D A_1, double A_2)
+    {
+        if (A_0.CanDrawWithSolid)
+        {
+            _DrawDot(A_0, A_1, A_2);
+            return;
+        }
+
+        ᜀ(() => _DrawPolylines(A_1, A_2), false);
+        try
+        {
+            var rt = new RotatedRect2D(A_1, A_2);
+            var br = rt.Bounds;
+            ᜂ(A_0, br);
+        }
+        finally
+        {
+            ᜍ();
+        }
+    }
+
+    void IGeometryDrawer3.ᜀ(
+        ElementBrushDirect3D112D A_0, Rect2D A_1)
+    {
+        _DrawDot(A_0, A_1, 0);
+    }
+
+    void IGeometryDrawer3.ᜀ(
+        ElementPenDirect3D112D A_0, Rect2D A_1, double A_2)
+    {
+        _DrawPrimitive(A_0, A_1, A_2);
+    }
+
+    void IGeometryDrawer3.ᜀ(
+        ElementBrushDirect3D112D A_0, Rect2D A_1, double A_2)
+    {
+        _DrawPrimitive(A_0, A_1, A_2);
+    }
+
+    void IGeometryDrawer3.ᜀ(ElementBrushAndPenDirect3D112D A_0, Rect2D A_1, double A_2)
+    {
+        if (A_0.Brush != null)
+        {
+            _DrawPrimitive(A_0.Brush, A_1, A_2);
+        }
+        if (A_0.Pen != null)
+        {
+            _DrawPrimitive(A_0.Pen, A_1, A_2);
+        }
+    }
+
+}

@@ -1,0 +1,548 @@
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
+using CyteNo.TrendX.Framework;
+using CyteNo.TrendX.Graphics.Direct2D1;
+using CyteNo.TrendX.Math.Geometry;
+using CyteNo.TrendX.Math.Geometry2D;
+using CyteNo.TrendX.VisualModel.Devices.Direct2D1;
+using CyteNo.TrendX.VisualModel.Elements.Materials;
+using CyteNo.TrendX.VisualModel.Material;
+
+sealed class PatternBrush : ElementBrushFragmentDirect2D1
+{
+    readonly DrawingPattern2DMaterialType m_dpme;
+    readonly double m_th0;
+    readonly double m_th1;
+    readonly double[] m_dot_sp0;
+    readonly double[] m_dot_sp1;
+    readonly uint m_col0;
+    readonly uint m_col1;
+    readonly double m_px;
+    readonly double m_py;
+    readonly double m_ox;
+    readonly double m_oy;
+    readonly double m_phi;
+    readonly Vector2 m_axis_x;
+    readonly Vector2 m_axis_y;
+    readonly double m_rot;
+
+    internal PatternBrush(uint A_0, DrawingPattern2DMaterialType A_1, double A_2,
+        double[] A_3, System.Windows.Media.Color A_4, double A_5, double[] A_6,
+        System.Windows.Media.Color A_7, double A_8, double A_9, double A_10, double A_11, double A_12,
+        Vector2 A_13, Vector2 A_14, double A_15)
+        : base(A_0)
+    {
+        m_dpme = A_1;
+        m_th0 = A_2;
+        m_th1 = A_5;
+        m_dot_sp0 = A_3;
+        m_dot_sp1 = A_6;
+        m_col0 = ColorType.ToArgb(A_4);
+        m_col1 = ColorType.ToArgb(A_7);
+        m_px = A_8;
+        m_py = A_9;
+        m_ox = A_10;
+        m_oy = A_11;
+        m_phi = A_12;
+        m_axis_x = A_13;
+        m_axis_y = A_14;
+        m_rot = A_15;
+        // The dash arrays are copied so later changes by the caller do not change this brush.
+        if (m_dot_sp0 != null && m_dot_sp0.Length > 0)
+            m_dot_sp0 = (double[])m_dot_sp0.Clone();
+        if (m_dot_sp1 != null && m_dot_sp1.Length > 0)
+            m_dot_sp1 = (double[])m_dot_sp1.Clone();
+    }
+    #region DrawMask
+    /// <summary>
+    /// Every segment is drawn once for each origin, using the cell axes.
+    /// </summary>
+    static void DrawMask
+        (ElementDrawFragmentContextDirect2D1 A_0, SolidColorBrush A_1, float A_2, StrokeStyle A_3,
+        IEnumerable<object> A_4, Vector2[] A_5, Vector2 A_6, Vector2 A_7)
+    {
+        D2DFactory factory = A_0.D2dFactory;
+        RenderTarget renderTarget = A_0.D2dRenderTarget;
+        Vector2[] origins = A_5;
+        for (int origin_no = 0; origin_no < origins.Length; origin_no++)
+        {
+            Vector2 origin = origins[origin_no];
+            IEnumerator<object> e = A_4.GetEnumerator();
+            try
+            {
+                while (e.MoveNext())
+                {
+                    object f = e.Current;
+                    ShowPrimitiveXY_Design_Stroke_Fill
+                        (factory, renderTarget, A_1, A_2, A_3,
+                        f, origin, A_6, A_7);
+                }
+            }
+            finally
+            {
+                // The enumerator is disposed even when drawing throws.
+                if (e != null) e.Dispose();
+            }
+        }
+    }
+    static void DrawMask
+        (ElementDrawFragmentContextDirect2D1 A_0, SolidColorBrush A_1, float A_2, StrokeStyle A_3,
+        SolidColorBrush A_4, float A_5, StrokeStyle A_6, DrawingPattern2DMaterialType.BrushSource A_7,
+        Vector2[] A_8, Vector2 A_9, Vector2 A_10, Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry A_11)
+    {
+        // ジオメトリをマスクとしたレイヤー上に各タイルを描画する。
+        RenderTarget renderTarget = A_0.D2dRenderTarget;
+        Layer renderTargetLayer = null;
+        try
+        {
+            renderTargetLayer = renderTarget.CreateLayer();
+            // The layer bounds are unbounded; the geometry mask alone limits the drawing to the
+            // shape.
+            RectF box = new RectF(float.MinValue, float.MinValue, float.MaxValue, float.MaxValue);
+            LayerParameters renderTargetLayerParam = new LayerParameters
+                (box, A_11, AntiAliasMode.Aliased, Matrix3x2F.Identity, 1f, null, LayerOptions.None);
+            renderTarget.PushLayer(renderTargetLayerParam, renderTargetLayer);
+            // With false, the segments are drawn once per origin and each origin is passed in
+            // directly; the bitmap path asks with true.
+            IEnumerable<object> first = A_7.GetFirstSegments(false);
+            IEnumerable<object> second = A_7.GetSecondSegments(false);
+            if (first != null)
+            {
+                DrawMask
+                    (A_0, A_1, A_2, A_3, first, A_8, A_9, A_10);
+            }
+            if (second != null)
+            {
+                DrawMask
+                    (A_0, A_4, A_5, A_6, second, A_8, A_9, A_10);
+            }
+        }
+        finally
+        {
+            // PopLayer is called only when a layer was created.
+            if (renderTargetLayer != null)
+            {
+                renderTarget.PopLayer();
+                renderTargetLayer.Dispose();
+            }
+        }
+    }
+    static void DrawMask
+        (ElementDrawFragmentContextDirect2D1 A_0,
+        SolidColorBrush A_1, float A_2, StrokeStyle A_3,
+        Vector2 A_4, IEnumerable<object> A_5,
+        SizeU A_6, BitmapRenderTarget A_7, BitmapBrush A_8,
+        Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry A_9)
+    {
+        D2DFactory factory = A_0.D2dFactory;
+        RenderTarget deviceRenderTarget = A_0.D2dRenderTarget;
+        Vector2 origin = Vector2.Zero;
+        // These axes map segment coordinates, given in pattern offset units, onto the pixels of
+        // the bitmap.
+        Vector2 axisX = new Vector2(A_6.Width / A_4.X, 0);
+        Vector2 axisY = new Vector2(0, A_6.Height / A_4.Y);
+        try
+        {
+            A_7.BeginDraw();
+            // The bitmap is cleared on each call, so the first and the second segment sets are
+            // each drawn and filled in a pass of their own.
+            A_7.Clear();
+            {
+                IEnumerator<object> ie = A_5.GetEnumerator();
+                try
+                {
+                    while (ie.MoveNext())
+                    {
+                        object item = ie.Current;
+                        ShowPrimitiveXY_Design_Stroke_Fill
+                            (factory, A_7, A_1, A_2, A_3,
+                            item, origin, axisX, axisY);
+                    }
+                }
+                finally
+                {
+                    if (ie != null) ie.Dispose();
+                }
+            }
+        }
+        finally
+        {
+            A_7.EndDraw();
+        }
+        // The fill has to come after EndDraw, because the brush reads the finished bitmap; the
+        // geometry limits the fill to the shape.
+        deviceRenderTarget.FillGeometry(A_9, A_8);
+        deviceRenderTarget.Flush();
+    }
+    static void DrawMask
+        (ElementDrawFragmentContextDirect2D1 A_0,
+        SolidColorBrush A_1, float A_2, StrokeStyle A_3,
+        SolidColorBrush A_4, float A_5, StrokeStyle A_6, DrawingPattern2DMaterialType.BrushSource A_7,
+        Vector2 A_8, Vector2 A_9, Vector2 A_10, Vector2 A_11, Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry A_12)
+    {
+        // 1タイル分をビットマップに描画し、繰り返しのBitmapBrushで塗りつぶす。
+        RenderTarget deviceRenderTarget = A_0.D2dRenderTarget;
+        BitmapRenderTarget bitmap = null;
+        D2DBitmap bitmap1 = null;
+        BitmapBrush brush = null;
+        try
+        {
+            RenderQualityDirect2D1 qual = A_0.Quality;
+            // The tile size is the pattern offset times the scale, in section units; it is then
+            // scaled to device pixels.
+            Vector2 s = new Vector2(A_7.FirstOffset.X * A_8.X, A_7.FirstOffset.Y * A_8.Y);
+            Vector2 scaled = s * A_0.SectionToDeviceScaling;
+            // Example: offset 10 with scale 3 gives 30 units; at device scaling 2 that is 60, so
+            // the bitmap is 60 pixels wide. Each side is clamped to 1..1024 pixels.
+            SizeU size = new SizeU((uint)System.Math.Ceiling(scaled.X), (uint)System.Math.Ceiling(scaled.Y));
+            if (size.Width < 1) size.Width = 1;
+            if (size.Width > 1024u) size.Width = 1024u;
+            if (size.Height < 1) size.Height = 1;
+            if (size.Height > 1024u) size.Height = 1024u;
+            bitmap = deviceRenderTarget.CreateCompatibleRenderTarget(CompatibleRenderTargetOptions.None, size);
+            // Bitmapのアンチエイリアスモード設定。
+            qual.ApplyTo(bitmap);
+            bitmap1 = bitmap.Bitmap;
+            // The bitmap's pixel space is first scaled to the unit square, then mapped onto the
+            // tile origin and axes, so one bitmap repeat covers one tile.
+            Matrix2D xf = Matrix2D.Scaling(1 / (double)size.Width, 1 / (double)size.Height) *
+                Matrix2D.FromOriginAxes(A_9, A_10, A_11);
+            Matrix3x2F matrix = GeometryConverter.ToDirect2D(xf);
+            BrushProperties properties = new BrushProperties(1.0f, matrix);
+            brush = deviceRenderTarget.CreateBitmapBrush(bitmap1, properties);
+            // Wrap in both directions repeats the single tile across the whole filled geometry.
+            brush.ExtendModeX = brush.ExtendModeY = ExtendMode.Wrap;
+            brush.InterpolationMode = qual.BitmapInterpolationMode;
+            // Line widths are converted from pattern units to bitmap pixels, e.g. a 60-pixel
+            // bitmap for 30 units doubles them. The width ratio is used for both widths.
+            A_2 = (float)(A_2 * (float)size.Width / s.X);
+            A_5 = (float)(A_5 * (float)size.Width / s.X);
+            {
+                IEnumerable<object> first = A_7.GetFirstSegments(true);
+                IEnumerable<object> second = A_7.GetSecondSegments(true);
+                if (first != null)
+                {
+                    DrawMask
+                        (A_0, A_1, A_2, A_3, A_7.FirstOffset, first,
+                        size, bitmap, brush, A_12);
+                }
+                if (second != null)
+                {
+                    DrawMask
+                        (A_0, A_4, A_5, A_6, A_7.FirstOffset, second,
+                        size, bitmap, brush, A_12);
+                }
+            }
+        }
+        finally
+        {
+            if (brush != null) brush.Dispose();
+            if (bitmap1 != null) bitmap1.Dispose();
+            if (bitmap != null) bitmap.Dispose();
+        }
+    }
+    #endregion
+    #region DrawPattern
+    void DrawPattern
+        (ElementDrawFragmentContextDirect2D1 A_0,
+        Vector2 A_1, Vector2? A_2, Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry A_3)
+    {
+        double th0 = m_th0;
+        double th1 = m_th1;
+        double[] dotSp0 = m_dot_sp0;
+        double[] dotSp1 = m_dot_sp1;
+        uint col0 = m_col0;
+        uint col1 = m_col1;
+
+        // Pen width and dash list are adjusted for the context before the visibility test, so that
+        // test uses the adjusted width.
+        A_0.AdjustPen(ref th0, ref dotSp0);
+        A_0.AdjustPen(ref th1, ref dotSp1);
+
+        // 線幅が0か完全透明であれば描画しない。
+        bool visible0 = th0 != 0 && (col0 & 0xFF000000u) != 0;
+        bool visible1 = th1 != 0 && (col1 & 0xFF000000u) != 0;
+        if (!visible0 && !visible1)
+            return;
+
+        DrawingPattern2DMaterialType.BrushSource m = m_dpme.CreateBrushSource(m_px, m_py, m_ox, m_oy, m_phi);
+        if (m == null)
+            return;
+        // Both scale components must be above the tiny value, because they multiply the periods
+        // used in the modulo and in the tile size.
+        if (m_axis_y.X <= RealType.TinyValue)
+            return;
+        if (m_axis_y.Y <= RealType.TinyValue)
+            return;
+
+        Vector2 p = m_axis_x;
+        if (A_2.HasValue)
+            p += A_2.Value;
+        double deg = AngleType.Regulate(m_rot);
+        Vector2 p0 = A_1;
+        Vector2 p1 = p;
+        if (A_2.HasValue)
+            p0 += A_2.Value;
+        Vector2 delta = p1 - p0;
+        // 基点が遠い場合は、描画位置の近くへ周期単位で寄せる。
+        if (System.Math.Abs(delta.X) >= 10000 || System.Math.Abs(delta.Y) >= 10000)
+        {
+            // The offset is first rotated into the pattern frame, so the periods run along X and Y
+            // and the remainder can be taken per axis.
+            if (deg != 0)
+            {
+                Matrix2D mtrx0 = Matrix2D.Rotation(-deg);
+                p0.TransformPoint(mtrx0);
+                delta.TransformVector(mtrx0);
+            }
+            // The remainder keeps the pattern phase, e.g. delta.X = 25000 with a period of 300
+            // gives 25000 % 300 = 100, so p.X = p0.X + 100.
+            p.X = p0.X + delta.X % (m.FirstOffset.X * m_axis_y.X);
+            p.Y = p0.Y + delta.Y % (m.FirstOffset.Y * m_axis_y.Y);
+            // The shifted point is rotated back into the drawing frame.
+            if (deg != 0)
+            {
+                Matrix2D mtrx1 = Matrix2D.Rotation(deg);
+                p.TransformPoint(mtrx1);
+            }
+        }
+
+        GetElementBounds2D boundsM2Manage = matrix =>
+            {
+                RectF r = matrix.HasValue
+                    ? A_3.GetBounds(GeometryConverter.ToDirect2D(matrix.Value))
+                    : A_3.GetBounds();
+                return new Rect2D(r.Left, r.Top, r.Width, r.Height);
+            };
+        Vector2 tileOrigin;
+        IEnumerable<Vector2> orig;
+        Vector2 tileAxisX;
+        Vector2 tileAxisY;
+        Vector2 cellAxisX;
+        Vector2 cellAxisY;
+        PatternTiling.ComputeTiling(m, p, deg, m_axis_y, boundsM2Manage, null,
+            out tileOrigin, out orig, out tileAxisX, out tileAxisY, out cellAxisX, out cellAxisY);
+
+        // The box covers all four corners of the tile parallelogram spanned by the two axes,
+        // including the origin corner.
+        Rect2D bounds = new Rect2D(Vector2.Zero, tileAxisX + tileAxisY);
+        bounds.Unite(tileAxisX);
+        bounds.Unite(tileAxisY);
+        Rect2D? boundsViewport = A_0.GetViewportClipRect(System.Math.Max(th0, th1));
+        if (boundsViewport.HasValue)
+        {
+            Rect2D clip = boundsViewport.Value;
+            // The viewport is grown by half a tile on each side so that tiles that are only partly
+            // visible are kept.
+            clip.Inflate(bounds.Size / 2d);
+            // The viewport rectangle is shifted by the same offset that was applied to the origin
+            // points.
+            if (A_2.HasValue)
+                clip.Origin = clip.Origin + A_2.Value;
+            boundsViewport = clip;
+        }
+        if (boundsViewport.HasValue)
+        {
+            // 表示範囲と交差するタイルだけを残す。
+            orig = orig
+                .Select(r => new Rect2D(r + bounds.Origin, bounds.Size))
+                .Where(r => r.IntersectsWith(boundsViewport.Value))
+                .Select(r => r.Origin - bounds.Origin);
+        }
+        // Taking 1001 items finds out whether there are more than 1000 tiles without enumerating
+        // them all; a count of 1001 means "too many".
+        Vector2[] lineTops = orig.Take(1001).ToArray();
+        if (lineTops.Length == 0)
+            return;
+        // Up to 1000 tiles are stroked one by one; above that, one tile is drawn into a bitmap and
+        // repeated with a wrapping brush.
+        bool drawEachTile = lineTops.Length <= 1000;
+
+        DeviceRenderContext deviceContext = A_0.RenderContext;
+        DeviceRenderTargetContext deviceRenderTarget = A_0.RenderTargetContext;
+        SolidColorBrushValue strokeColorBrush = null;
+        SolidColorBrushValue fillColorBrush = null;
+        StrokeStyleValue strokeStyle = null;
+        StrokeStyleValue fillStyle = null;
+        try
+        {
+            strokeColorBrush = deviceRenderTarget.CreateSolidColorBrush(col0);
+            fillColorBrush = deviceRenderTarget.CreateSolidColorBrush(col1);
+            CapStyle d2dCapStyle = d2dCap(m.LineCap);
+            float[] dashes0 = d2dDashes(dotSp0);
+            float[] dashes1 = d2dDashes(dotSp1);
+            strokeStyle = deviceContext.CreateStrokeStyle(d2dCapStyle, dashes0);
+            fillStyle = deviceContext.CreateStrokeStyle(d2dCapStyle, dashes1);
+
+            SolidColorBrush strcolBrush = strokeColorBrush != null ? strokeColorBrush.Value : null;
+            SolidColorBrush fillBrush = fillColorBrush != null ? fillColorBrush.Value : null;
+            float totalStrokeSize = (float)th0;
+            float totalFillSize = (float)th1;
+            StrokeStyle strokeStyle0 = strokeStyle != null ? strokeStyle.Value : null;
+            StrokeStyle fillStyle0 = fillStyle != null ? fillStyle.Value : null;
+            if (drawEachTile)
+            {
+                DrawMask
+                    (A_0, strcolBrush, totalStrokeSize, strokeStyle0, fillBrush, totalFillSize, fillStyle0,
+                    m, lineTops, cellAxisX, cellAxisY, A_3);
+            }
+            else
+            {
+                DrawMask
+                    (A_0, strcolBrush, totalStrokeSize, strokeStyle0, fillBrush, totalFillSize, fillStyle0,
+                    m, m_axis_y, tileOrigin, tileAxisX, tileAxisY, A_3);
+            }
+        }
+        finally
+        {
+            if (strokeColorBrush != null) strokeColorBrush.Dispose();
+            if (fillColorBrush != null) fillColorBrush.Dispose();
+            if (strokeStyle != null) strokeStyle.Dispose();
+            if (fillStyle != null) fillStyle.Dispose();
+        }
+    }
+    #endregion
+    public override ElementBrushDirect2D1 CreateBrush
+        (ElementDrawFragmentContextDirect2D1 A_0, Vector2 A_1, Vector2? A_2)
+    {
+        // Drawing is deferred: the callback receives the geometry to fill and draws the pattern
+        // only then.
+        ElementBrushDirect2D1.DrawContentCallback callback =
+            A_3 => DrawPattern(A_0, A_1, A_2, A_3);
+        return new ElementBrushDirect2D1(this, callback);
+    }
+    static CapStyle d2dCap(System.Windows.Media.PenLineCap A_0)
+    {
+        switch (A_0)
+        {
+            case System.Windows.Media.PenLineCap.Flat:
+                return CapStyle.Flat;
+            case System.Windows.Media.PenLineCap.Square:
+                return CapStyle.Flat;
+            case System.Windows.Media.PenLineCap.Round:
+                return CapStyle.Round;
+        }
+        return CapStyle.Flat;
+    }
+    static float[] d2dDashes(double[] source)
+    {
+        if (source == null)
+            return null;
+        if (source.Length == 0)
+            return null;
+        IEnumerable<float> result = source.Select(r => (float)r);
+        // An odd-length dash list is written out twice so that on and off keep alternating, e.g.
+        // [4,2,1] becomes [4,2,1,4,2,1]; an even-length list is passed as it is.
+        if (source.Length % 2 != 0)
+            result = result.Concat(result);
+        return result.ToArray();
+    }
+    static void ShowVertex
+                        (D2DFactory A_0, RenderTarget A_1, SolidColorBrush A_2, float A_3, StrokeStyle A_4, Line2D A_5, Vector2 A_6, Vector2 A_7, Vector2 A_8)
+    {
+        // Segment coordinates are in cell units; origin plus the axes maps them to target
+        // coordinates.
+        A_5.Origin = A_6 + A_7 * A_5.Origin.X + A_8 * A_5.Origin.Y;
+        A_5.Vector = A_7 * A_5.Vector.X + A_8 * A_5.Vector.Y;
+        Point2F pd2d0 = GeometryConverter.ToDirect2D(A_5.Start);
+        Point2F pd2d1 = GeometryConverter.ToDirect2D(A_5.End);
+        A_1.DrawLine(pd2d0, pd2d1, A_2, A_3, A_4);
+    }
+    static void ShowGeometry
+                        (D2DFactory A_0, RenderTarget A_1, SolidColorBrush A_2, float A_3, StrokeStyle A_4, EllipticalArc2D A_5, Vector2 A_6, Vector2 A_7, Vector2 A_8)
+    {
+        A_5.Center = A_6 + A_7 * A_5.Center.X + A_8 * A_5.Center.Y;
+        // Radii are scaled by the lengths of the axes, and the rotation is turned by the angle of
+        // the X axis.
+        A_5.Radius.X *= A_7.Length;
+        A_5.Radius.Y *= A_8.Length;
+        A_5.Angle = A_5.Angle + A_7.Angle;
+        Point2F brsh_pd2d_0 = GeometryConverter.ToDirect2D(A_5.Start);
+        Point2F brsh_pd2d_1 = GeometryConverter.ToDirect2D(A_5.End);
+        SizeF sz = GeometryConverter.ToDirect2DSize(A_5.Radius);
+        float angle = (float)AngleType.ToDegree(A_5.Angle);
+        bool isClosed = false;
+        SweepDirection sweepDirecrion = SweepDirection.CounterClockwise;
+        // A non-negative trim sweeps clockwise; a negative one sweeps counter-clockwise.
+        if (A_5.Trim.Size >= 0)
+            sweepDirecrion = SweepDirection.Clockwise;
+        double trim = System.Math.Abs(A_5.Trim.Size);
+        // A sweep of pi or more needs the large-arc flag, because Direct2D picks one of two arcs
+        // by their end points.
+        if (!(trim < AngleType.Pi))
+            isClosed = true;
+        ArcSegment segment = new ArcSegment(brsh_pd2d_1, sz, angle, sweepDirecrion, isClosed ? ArcSize.Large : ArcSize.Small);
+        using (PathGeometry pdgi = A_0.CreatePathGeometry())
+        {
+            // ジオメトリを編集して登録。
+            using (GeometrySink sink = pdgi.Open())
+            {
+                // The arc is an open, hollow figure, so it is only stroked and never filled.
+                sink.BeginFigure(brsh_pd2d_0, FigureBegin.Hollow);
+                sink.AddArc(segment);
+                sink.EndFigure(FigureEnd.Open);
+                sink.Close();
+            }
+            A_1.DrawGeometry(pdgi, A_2, A_3, A_4);
+        }
+    }
+
+
+    static void ShowGeometry
+                        (D2DFactory A_0, RenderTarget A_1, SolidColorBrush A_2, float A_3, StrokeStyle A_4, Ellipse2D A_5, Vector2 A_6, Vector2 A_7, Vector2 A_8)
+    {
+        A_5.Center = A_6 + A_7 * A_5.Center.X + A_8 * A_5.Center.Y;
+        A_5.Radius.X *= A_7.Length;
+        A_5.Radius.Y *= A_8.Length;
+        A_5.Angle = A_5.Angle + A_7.Angle;
+        Point2F brsh_pd2d_0 = GeometryConverter.ToDirect2D(A_5.Center);
+        Point2F sz = GeometryConverter.ToDirect2D(A_5.Radius);
+        float angle = (float)AngleType.ToDegree(A_5.Angle);
+        Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Ellipse ellipse = new
+            Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Ellipse(brsh_pd2d_0, sz.X, sz.Y);
+        // Direct2D ellipses are axis aligned, so the rotation is applied through a transformed
+        // geometry around the centre.
+        Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Matrix3x2F mat = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Matrix3x2F.Rotation(angle, brsh_pd2d_0);
+        EllipseGeometry gi = null;
+        TransformedGeometry gi2 = null;
+        try
+        {
+            gi = A_0.CreateEllipseGeometry(ellipse);
+            gi2 = A_0.CreateTransformedGeometry(gi, mat);
+            A_1.DrawGeometry(gi2, A_2, A_3, A_4);
+        }
+        finally
+        {
+            if (gi != null)
+                gi.Dispose();
+            if (gi2 != null)
+                gi2.Dispose();
+        }
+    }
+
+    static void ShowPrimitiveXY_Design_Stroke_Fill
+        (D2DFactory A_0, RenderTarget A_1, SolidColorBrush A_2, float A_3, StrokeStyle A_4,
+        object A_5, Vector2 A_6, Vector2 A_7, Vector2 A_8)
+    {
+        // Segment types other than line, elliptical arc and ellipse are not drawn.
+        if (A_5 is Line2D)
+        {
+            Line2D e2d = (Line2D)A_5;
+            ShowVertex(A_0, A_1, A_2, A_3, A_4, e2d, A_6, A_7, A_8);
+            return;
+        }
+        if (A_5 is EllipticalArc2D)
+        {
+            EllipticalArc2D e2d = (EllipticalArc2D)A_5;
+            ShowGeometry(A_0, A_1, A_2, A_3, A_4, e2d, A_6, A_7, A_8);
+            return;
+        }
+        if (A_5 is Ellipse2D)
+        {
+            Ellipse2D e2d = (Ellipse2D)A_5;
+            ShowGeometry(A_0, A_1, A_2, A_3, A_4, e2d, A_6, A_7, A_8);
+            return;
+        }
+    }
+}

@@ -1,0 +1,50 @@
+namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
+{
+    /// <summary>
+    /// 弧長寸法要素の生成します。
+    /// </summary>
+    public class ArcEditDimension2DElementFactory : EditDimension2DElementFactory 
+    {
+        #region プロパティ
+
+        /// <summary>
+        /// このクラスの唯一インスタンスを取得します。
+        /// </summary>
+        public static EditDimension2DElementFactory Instance
+        {
+            // Typed as EditDimension2DElementFactory, so callers that need this subclass must cast
+            // the result.
+            get
+            {
+                return instance;
+            }
+        }
+        #endregion
+        #region メソッド
+
+        /// <summary>
+        /// オブジェクトを生成します。
+        /// </summary>
+        /// <returns>生成されたeElementオブジェクトです。</returns>
+        public override Element CreateElement()
+        {
+            return new ArcEditDimension2DElement();
+        }
+
+        #endregion
+        #region 内部変数
+        /// <summary>
+        /// Holds the single instance handed out by Instance.
+        /// </summary>
+        private static ArcEditDimension2DElementFactory instance;
+        #endregion
+
+        /// <summary>
+        /// Runs once before first use, so Instance never returns null.
+        /// </summary>
+        static ArcEditDimension2DElementFactory()
+        {
+            instance = new ArcEditDimension2DElementFactory();
+        }
+    }
+}

@@ -1,0 +1,299 @@
+using System;
+using System.Linq;
+using System.Threading;
+
+using Vector2 = CyteNo.TrendX.Graphics.Direct3D.Vector2;
+using MarkerType = CyteNo.TrendX.VisualModel.Base2D.MarkerType;
+
+/// <summary>
+/// Formes prédéfinies des marqueurs, décrites par des segments de ligne.
+/// </summary>
+internal static class MarkerShapes
+{
+    /// <summary>
+    /// Precomputed constants; the mesh builders below use literal values that are half of these.
+    /// </summary>
+    private const float Sqrt2 = 1.4142135f;
+
+    private const float Sqrt3 = 1.7320508f;
+
+    private const float Pi = 3.1415927f;
+
+    private const float Half = 0.5f;
+
+    private const float HalfSqrt2 = 0.70710677f;
+
+    private const float HalfSqrt3 = 0.8660254f;
+
+    /// <summary>
+    /// Shape table indexed by the MarkerType value; built once on first access, never reassigned
+    /// afterwards.
+    /// </summary>
+    private static LazyMarkerShape[] _rgShapes;
+
+    internal static int ShapeCount
+    {
+        get
+        {
+            EnsureTriangleInitializer();
+            return _rgShapes.Length;
+        }
+    }
+
+    /// <summary>
+    /// Returns null when the marker value is past the end of the table; negative values are not
+    /// checked and would throw.
+    /// </summary>
+    internal static LazyMarkerShape GetShape(MarkerType A_0)
+    {
+        EnsureTriangleInitializer();
+        int index = (int)A_0;
+        if (index >= _rgShapes.Length)
+        {
+            return null;
+        }
+        return _rgShapes[index];
+    }
+
+    internal static MarkerMesh[] GetAllMeshes()
+    {
+        EnsureTriangleInitializer();
+        LazyMarkerShape[] source = _rgShapes;
+        System.Collections.Generic.IEnumerable<MarkerMesh> values = from p in source
+                                                                   select p.Mesh;
+        return values.ToArray();
+    }
+
+    /// <summary>
+    /// Maps a segment list position to a circle vertex so consecutive segments share endpoints:
+    /// positions 0..63 give 0,1,1,2,2,3,...,31,32.
+    /// </summary>
+    private static ushort MarkerIndexFromTriangleIndex(int idx)
+    {
+        return (ushort)((idx + 1) / 2);
+    }
+
+    /// <summary>
+    /// The order must follow the MarkerType numbering, since GetShape indexes by the enum value;
+    /// entry 6 reuses the square builder.
+    /// </summary>
+    static LazyMarkerShape[] TriangleInitializer()
+    {
+        LazyMarkerShape[] array = new LazyMarkerShape[7];
+        array[0] = new LazyMarkerShape(CreateSquare);
+        array[1] = new LazyMarkerShape(CreatePlus);
+        array[2] = new LazyMarkerShape(CreateCross);
+        array[3] = new LazyMarkerShape(CreateAsterisk);
+        array[4] = new LazyMarkerShape(CreateCircle);
+        array[5] = new LazyMarkerShape(CreateTriangle);
+        array[6] = new LazyMarkerShape(CreateSquare);
+        return array;
+    }
+
+    /// <summary>
+    /// Two separate segments, horizontal and vertical, each one unit long and centred on the
+    /// origin.
+    /// </summary>
+    private static MarkerMesh CreatePlus()
+    {
+        Vector2 a2 = new Vector2(0.5f, 0f);
+        Vector2 a3 = new Vector2(0f, 0.5f);
+        Vector2[] array;
+        ushort[] rgIndices;
+        Vector2[] array2 = new Vector2[4];
+        array2[0] = -a2;
+        array2[1] = a2;
+        array2[2] = -a3;
+        array2[3] = a3;
+        array = array2;
+        rgIndices = new ushort[4]
+        {
+             0,
+             1,
+             2,
+             3
+         };
+        return new MarkerMesh(array, rgIndices);
+    }
+
+    private static MarkerMesh CreateCross()
+    {
+        // 0.35355338 is half of HalfSqrt2, so each diagonal is one unit long, matching the plus.
+        Vector2 a2 = new Vector2(0.35355338f, 0.35355338f);
+        Vector2 a3 = new Vector2(-0.35355338f, 0.35355338f);
+        Vector2[] array;
+        ushort[] rgIndices;
+        Vector2[] array2 = new Vector2[4];
+        array2[0] = -a2;
+        array2[1] = a2;
+        array2[2] = -a3;
+        array2[3] = a3;
+        array = array2;
+        rgIndices = new ushort[4]
+        {
+             0,
+             1,
+             2,
+             3
+         };
+        return new MarkerMesh(array, rgIndices);
+    }
+
+    private static MarkerMesh CreateAsterisk()
+    {
+        // Three unit-length segments 60 degrees apart: 0.4330127 is HalfSqrt3/2 and 0.25 is
+        // Half/2.
+        Vector2 a2 = new Vector2(0f, 0.5f);
+        Vector2 a3 = new Vector2(-0.4330127f, 0.25f);
+        Vector2 a4 = new Vector2(0.4330127f, 0.25f);
+        Vector2[] array;
+        ushort[] rgIndices;
+        Vector2[] array2 = new Vector2[6];
+        array2[0] = -a2;
+        array2[1] = a2;
+        array2[2] = -a3;
+        array2[3] = a3;
+        array2[4] = -a4;
+        array2[5] = a4;
+        array = array2;
+        rgIndices = new ushort[6]
+        {
+             0,
+             1,
+             2,
+             3,
+             4,
+             5
+         };
+        return new MarkerMesh(array, rgIndices);
+    }
+
+    /// <summary>
+    /// 32 points on a circle of radius 0.5, with each step a rotation by pi/16 (0.19634954 rad).
+    /// </summary>
+    private static MarkerMesh CreateCircle()
+    {
+        Vector2[] array = new Vector2[32];
+        Vector2 vector2 = new Vector2((float)Math.Cos(0.19634954631328583), (float)Math.Sin(0.19634954631328583));
+        Vector2 a3 = new Vector2(0.5f, 0f);
+        // Vertex 0 is (-0.5, 0) and vertex 16 is its opposite; each loop pass fills point k and
+        // point k+16 as a mirrored pair.
+        array[0] = -a3;
+        array[16] = a3;
+        for (int num3 = 1; num3 < 16; num3++)
+        {
+            // Complex multiplication by (cos, sin) rotates a3 a further pi/16; rounding error
+            // builds up over 15 steps.
+            a3 = new Vector2(a3.X * vector2.X - a3.Y * vector2.Y, a3.Y * vector2.X + a3.X * vector2.Y);
+            array[num3] = -a3;
+            array[num3 + 16] = a3;
+        }
+        ushort[] array2 = Enumerable.Range(0, 64).Select(idx => MarkerIndexFromTriangleIndex(idx)).ToArray();
+        // The last index would be 32, past the end of the 32 vertex array, so it is set back to 0
+        // to close the ring.
+        array2[array2.Length - 1] = array2[0];
+        return new MarkerMesh(array, array2);
+    }
+
+    private static MarkerMesh CreateTriangle()
+    {
+        // Equilateral triangle with its centroid at the origin and side length 2*0.57735026, about
+        // 1.1547.
+        Vector2 a2 = new Vector2(0f, 0.6666667f);
+        Vector2 a3 = new Vector2(-0.57735026f, -0.33333334f);
+        Vector2 a4 = new Vector2(0.57735026f, -0.33333334f);
+        Vector2[] array = new Vector2[3]
+        {
+             a2,
+             a3,
+             a4
+         };
+        // Segment pairs 0-1, 1-2, 2-0 close the outline.
+        ushort[] rgIndices = new ushort[6]
+        {
+             0,
+             1,
+             1,
+             2,
+             2,
+             0
+         };
+        return new MarkerMesh(array, rgIndices);
+    }
+
+    private static MarkerMesh CreateSquare()
+    {
+        // Unit square centred on the origin; vertices run counter-clockwise from (-0.5,-0.5).
+        Vector2 a5 = new Vector2(0.5f, 0.5f);
+        Vector2 a6 = new Vector2(-0.5f, 0.5f);
+        Vector2[] array;
+        ushort[] rgIndices;
+        Vector2[] array2 = new Vector2[4];
+        array2[0] = -a5;
+        array2[1] = -a6;
+        array2[2] = a5;
+        array2[3] = a6;
+        array = array2;
+        rgIndices = new ushort[8]
+        {
+             0,
+             1,
+             1,
+             2,
+             2,
+             3,
+             3,
+             0
+         };
+        return new MarkerMesh(array, rgIndices);
+    }
+
+    /// <summary>
+    /// LazyInitializer makes the table visible once to all threads; a race may run
+    /// TriangleInitializer more than once, but only one result is kept.
+    /// </summary>
+    static void EnsureTriangleInitializer()
+    {
+        System.Func<LazyMarkerShape[]> func = TriangleInitializer;
+        System.Threading.LazyInitializer.EnsureInitialized(ref _rgShapes, func);
+    }
+
+    /// <summary>
+    /// Indices are read in pairs, each pair being one line segment from Vertices[i] to
+    /// Vertices[i+1], so Indices.Length must be even.
+    /// </summary>
+    internal sealed class MarkerMesh
+    {
+        public readonly Vector2[] Vertices;
+
+        public readonly ushort[] Indices;
+
+        internal MarkerMesh(Vector2[] A_0, ushort[] A_1)
+        {
+            Vertices = A_0;
+            Indices = A_1;
+        }
+    }
+
+    internal sealed class LazyMarkerShape
+    {
+        private readonly Func<MarkerMesh> m_Factory;
+
+        private MarkerMesh m_Mesh;
+
+        public LazyMarkerShape(Func<MarkerMesh> A_0)
+        {
+            m_Factory = A_0;
+        }
+
+        public MarkerMesh Mesh
+        {
+            get
+            {
+                // The factory runs at most once per published mesh; a racing thread may build one
+                // that is then thrown away.
+                return LazyInitializer.EnsureInitialized(ref m_Mesh, m_Factory);
+            }
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using CyteNo.TrendX.Controls;
+
+namespace CyteNo.TrendX.VisualModel.UI
+{
+	sealed partial class PartPropertyDialog : ReferencePropertyDialog
+	{
+	//--------
+	// Fields
+
+		private readonly PartItem item;
+
+	//--------
+	// ReferencePropertyDialog
+
+		protected override void SetValues()
+		{
+			this.Name = item.Name;
+		}
+
+		protected override void GetValues()
+		{
+			item.Name = this.Name;
+		}
+	}
+}

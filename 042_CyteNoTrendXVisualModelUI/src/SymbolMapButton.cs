@@ -1,0 +1,18 @@
+namespace CyteNo.TrendX.VisualModel.UI {
+    using CyteNo.TrendX.Framework;
+    using CyteNo.TrendX.VisualModel;
+    using System.Windows;
+    
+    
+    public sealed class SymbolMapButton : ReferenceMapButton {
+        
+        private void this_Click(object sender, RoutedEventArgs e) {
+            SymbolMapDialog symbolMapDialog = new SymbolMapDialog(this.Model, false);
+            symbolMapDialog.Owner = WindowUtility.GetWindowFromVisual(this.ViewControl);
+            bool? result = symbolMapDialog.ShowDialog();
+            if ((result.HasValue && result.GetValueOrDefault())) {
+                this.Model.RefreshCommand();
+            }
+        }
+    }
+}

@@ -1,0 +1,267 @@
+namespace CyteNo.TrendX.VisualModel.UI2D
+{
+    using System.Windows;
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// 方向付き寸法リボンバーを表すクラスです。
+    /// </summary>
+    public abstract class DirectionalDimensionRibbonBar
+        : CyteNo.TrendX.VisualModel.UI.CommandRibbonBar, System.Windows.Markup.IComponentConnector
+    {
+        /// <summary>
+        /// <see cref="DirectionalDimensionRibbonBar.IsNullEnabled"/>の依存プロパティを表します。
+        /// </summary>
+        public static readonly DependencyProperty IsNullEnabledProperty;
+        /// <summary>
+        /// <see cref="DirectionalDimensionRibbonBar.UseReferenceVisible"/>の依存プロパティを表します。
+        /// </summary>
+        public static readonly DependencyProperty UseReferenceVisibleProperty;
+        /// <summary>
+        /// <see cref="DirectionalDimensionRibbonBar.UseReferenceFlag"/>の依存プロパティを表します。
+        /// </summary>
+        public static readonly DependencyProperty UseReferenceFlagProperty;
+        /// <summary>
+        /// <see cref="DirectionalDimensionRibbonBar.OrderReferenceDirectionVisible"/>の依存プロパティを表します。
+        /// </summary>
+        public static readonly DependencyProperty OrderReferenceDirectionVisibleProperty;
+        /// <summary>
+        /// <see cref="DirectionalDimensionRibbonBar.OrderReferenceDirectionFlag"/>の依存プロパティを表します。
+        /// </summary>
+        public static readonly DependencyProperty OrderReferenceDirectionFlagProperty;
+        /// <summary>
+        /// <see cref="DirectionalDimensionRibbonBar.IsEnabledOrderReferenceDirectionFlag"/>の依存プロパティを表します。
+        /// </summary>
+        public static readonly DependencyProperty IsEnabledOrderReferenceDirectionFlagProperty;          
+        
+
+        /// <summary>
+        /// 静的フィールドの初期化を行います。
+        /// </summary>
+        static DirectionalDimensionRibbonBar()
+        {
+            #region IsNullEnabledProperty
+
+            IsNullEnabledProperty = DependencyProperty.Register(
+                "IsNullEnabled",
+                typeof(bool),
+                typeof(DirectionalDimensionRibbonBar),
+                new UIPropertyMetadata(true));
+            
+            #endregion
+            
+            UseReferenceVisibleProperty = DimensionDetailRibbonBar.UseReferenceVisibleProperty.AddOwner(typeof(DirectionalDimensionRibbonBar));
+            UseReferenceFlagProperty = DimensionDetailRibbonBar.UseReferenceFlagProperty.AddOwner(typeof(DirectionalDimensionRibbonBar), new FrameworkPropertyMetadata(
+                false,
+                FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+            OrderReferenceDirectionVisibleProperty = DimensionDetailRibbonBar.OrderReferenceDirectionVisibleProperty.AddOwner(typeof(DirectionalDimensionRibbonBar));
+            OrderReferenceDirectionFlagProperty = DimensionDetailRibbonBar.OrderReferenceDirectionFlagProperty.AddOwner(typeof(DirectionalDimensionRibbonBar), new FrameworkPropertyMetadata(
+                false,
+                FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            IsEnabledOrderReferenceDirectionFlagProperty = DimensionDetailRibbonBar.IsEnabledOrderReferenceDirectionFlagProperty.AddOwner(typeof(DirectionalDimensionRibbonBar), 
+                new FrameworkPropertyMetadata(false));
+        }
+
+        /// <summary>
+        /// クラスの初期化を行います。
+        /// </summary>
+        public DirectionalDimensionRibbonBar()
+        {
+            this.InitializeComponent();
+        }
+
+        #region パブリック プロパティ
+
+        #region IsNullEnabled
+
+        /// <summary>
+        /// Null値の有効性を取得または設定する論理値。
+        /// </summary>
+        public bool IsNullEnabled
+        {
+            get
+            {
+                return (bool)this.GetValue(IsNullEnabledProperty);
+            }
+
+            set
+            {
+                this.SetValue(IsNullEnabledProperty, value);
+            }
+        }
+
+        #endregion
+
+        /// <summary>
+        /// 寸法補助線の可視性を取得または設定する論理値。
+        /// </summary>
+        public bool UseReferenceVisible
+        {
+            get
+            {
+                return (bool)this.GetValue(UseReferenceVisibleProperty);
+            }
+
+            set
+            {
+                this.SetValue(UseReferenceVisibleProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// 寸法補助線の有無を取得または設定する論理値。
+        /// </summary>
+        public bool UseReferenceFlag
+        {
+            get
+            {
+                return (bool)this.GetValue(UseReferenceFlagProperty);
+            }
+
+            set
+            {
+                this.SetValue(UseReferenceFlagProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// データ順の可向性を取得または設定する論理値。
+        /// </summary>
+        public bool OrderReferenceDirectionVisible
+        {
+            get
+            {
+                return (bool)this.GetValue(OrderReferenceDirectionVisibleProperty);
+            }
+
+            set
+            {
+                this.SetValue(OrderReferenceDirectionVisibleProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// データ順の向きの有無を取得または設定する論理値。
+        /// </summary>
+        public bool OrderReferenceDirectionFlag
+        {
+            get
+            {
+                return (bool)this.GetValue(OrderReferenceDirectionFlagProperty);
+            }
+
+            set
+            {
+                this.SetValue(OrderReferenceDirectionFlagProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// データ順の向きの有効性を取得または設定する論理値。
+        /// </summary>
+        public bool IsEnabledOrderReferenceDirectionFlag
+        {
+            get
+            {
+                return (bool)this.GetValue(IsEnabledOrderReferenceDirectionFlagProperty);
+            }
+
+            set
+            {
+                this.SetValue(IsEnabledOrderReferenceDirectionFlagProperty, value);
+            }
+        }
+        
+        #endregion
+        
+        #region その他のメソッド
+
+        /// <summary>
+        /// XAML で定義された部分クラスのインスタンスを初期化します。
+        /// このオブジェクトは、XAML で定義された部分クラスのインスタンス ツリー内の要素にアクセスできるコードに対するハンドルを提供します。
+        /// </summary>
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent()
+        {
+            if (_contentLoaded)
+            {
+                return;
+            }
+
+            _contentLoaded = true;
+            System.Uri resourceLocater = new System.Uri("/CyteNo.TrendX.VisualModel.UI2D;component/directionaldimensionribbonbar.xaml", System.UriKind.Relative);
+
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+        }
+
+        #endregion
+
+        #region ≺プライベート メソッド≻
+
+#pragma warning disable 1591
+
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler)
+        {
+            return System.Delegate.CreateDelegate(delegateType, this, handler);
+        }
+
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+            case 1:
+                this._this = ((DirectionalDimensionRibbonBar)(target));
+                return;
+            case 2:
+                this.TerminalStateComboBox = ((TerminalTypeComboBox)(target));
+                return;
+            case 3:
+                this.LineLengthTextBox = ((CyteNo.TrendX.Data.NotationManager.UI.NullableNotationValueTextBox)(target));
+                return;
+            case 4:
+                this.PitchTextBox = ((CyteNo.TrendX.Data.NotationManager.UI.NotationValueTextBox)(target));
+                return;
+            case 5:
+                this.UseReferenceCheckBox = ((System.Windows.Controls.CheckBox)(target));
+                return;
+            case 6:
+                this.IncludeDirectionCheckBox = ((System.Windows.Controls.CheckBox)(target));
+                return;
+            }
+
+            this._contentLoaded = true;
+        }
+
+        #endregion
+
+        #region ≺プライベート フィールド≻
+
+        internal DirectionalDimensionRibbonBar _this;
+
+        internal TerminalTypeComboBox TerminalStateComboBox;
+
+        internal CyteNo.TrendX.Data.NotationManager.UI.NullableNotationValueTextBox LineLengthTextBox;
+
+        internal CyteNo.TrendX.Data.NotationManager.UI.NotationValueTextBox PitchTextBox;
+
+        internal System.Windows.Controls.CheckBox UseReferenceCheckBox;
+
+        internal System.Windows.Controls.CheckBox IncludeDirectionCheckBox;
+
+        /// <summary>
+        /// 初期化済みかどうかを示す論理値。
+        /// </summary>
+        private bool _contentLoaded;
+
+#pragma warning restore 1591
+
+        #endregion
+    }
+}

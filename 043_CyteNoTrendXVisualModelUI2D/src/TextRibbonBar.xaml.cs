@@ -1,0 +1,41 @@
+namespace CyteNo.TrendX.VisualModel.UI2D
+{
+    public abstract partial class TextRibbonBar : Command2DRibbonBar
+    {
+        private bool _IsMultiline;
+
+        protected TextRibbonBar()
+        {
+            InitializeComponent();
+        }
+
+
+        public bool IsMultiline
+        {
+            get
+            {
+                return _IsMultiline;
+            }
+            set
+            {
+                _IsMultiline = value;
+            }
+        }
+
+        protected override void OnCreated()
+        {
+            base.OnCreated();
+            TextBox.Visibility = IsMultiline == true ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+            var ownerUi = CommandManager.UIOwner;
+            switch (ownerUi.Orientation)
+            {
+                case System.Windows.Controls.Orientation.Horizontal:
+                    Panel.Orientation = IsMultiline == true ? System.Windows.Controls.Orientation.Vertical : System.Windows.Controls.Orientation.Horizontal;
+                    break;
+                case System.Windows.Controls.Orientation.Vertical:
+                    Panel.Orientation = System.Windows.Controls.Orientation.Horizontal;
+                    break;
+            }
+        }
+    }
+}
