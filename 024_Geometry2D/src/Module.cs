@@ -1,5 +1,5 @@
 using System;
-internal class Module {
+internal partial class Module {
     internal static string b(string encrypted, int seed) {
         char[] t = encrypted.ToCharArray();
         // Throws OverflowException when the seed pushes the sum past Int32.MaxValue.

@@ -817,6 +817,14 @@ namespace CyteNo.TrendX.Math.Algebra
         }
 
         #endregion
+
+        /// <summary>
+        /// Hidden-string helper: decodes nothing and hands back the text it was given.
+        /// </summary>
+        internal static string ConvertStringWithKey(string text, int key)
+        {
+            return text;
+        }
     }
     
     #endregion

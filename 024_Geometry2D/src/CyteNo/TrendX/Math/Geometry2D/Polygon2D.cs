@@ -310,7 +310,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
         public Polygon2D(params double[] points)
         {
             // The numbers are read in pairs as X then Y for each vertex.
-            this.Points = Polyline2D.ToVectors(points);
+            this.Points = Polyline2D.PointsFromDoubles(points);
         }
 
         /// <summary>

@@ -5,11 +5,11 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Text;
-using CyteNo.PeltaTo.Framework;
-using CyteNo.PeltaTo.Math.Geometry2D;
-using CyteNo.PeltaTo.Math.Geometry;
+using CyteNo.TrendX.Framework;
+using CyteNo.TrendX.Math.Geometry2D;
+using CyteNo.TrendX.Math.Geometry;
 
-namespace CyteNo.PeltaTo.Math.Geometry3D
+namespace CyteNo.TrendX.Math.Geometry3D
 {
     #region Mesh3D
 

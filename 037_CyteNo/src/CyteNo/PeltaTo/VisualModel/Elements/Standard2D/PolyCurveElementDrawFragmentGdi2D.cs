@@ -6,8 +6,8 @@ namespace CyteNo.PeltaTo.VisualModel.Elements.Standard2D
 
 	using System.Linq;
 
-	using CyteNo.PeltaTo.Math.Geometry2D;
-	using CyteNo.PeltaTo.Math.Geometry;
+	using CyteNo.TrendX.Math.Geometry2D;
+	using CyteNo.TrendX.Math.Geometry;
 
 	using System.Drawing.Drawing2D;
 	using System.Drawing;

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using CyteNo.PeltaTo.VisualModel.Base2D;
 using CyteNo.PeltaTo.VisualModel.Elements.Materials;
-using CyteNo.PeltaTo.Math.Geometry;
-using CyteNo.PeltaTo.Math.Geometry2D;
+using CyteNo.TrendX.Math.Geometry;
+using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.PeltaTo.VisualModel.Elements.Standard2D;
 
 namespace CyteNo.PeltaTo.VisualModel.FileConverters.ArenaX2D

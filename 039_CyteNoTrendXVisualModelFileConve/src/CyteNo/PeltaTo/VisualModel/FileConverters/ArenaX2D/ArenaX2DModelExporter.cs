@@ -1,10 +1,10 @@
 using System.Linq;
 using System.Collections.Generic;
-using CyteNo.PeltaTo.Math.Geometry2D;
+using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.PeltaTo.VisualModel.Elements.Standard2D;
 
-using CyteNo.PeltaTo.Math.Geometry;
-using CyteNo.PeltaTo.Framework;
+using CyteNo.TrendX.Math.Geometry;
+using CyteNo.TrendX.Framework;
 using CyteNo.PeltaTo.VisualModel.Base2D;
 using CyteNo.PeltaTo.VisualModel.Elements.Materials;
 

@@ -1,0 +1,6 @@
+namespace CyteNo.TrendX.Math.Geometry
+{
+	public struct Point3
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace CyteNo.TrendX.Math.Geometry2D
+{
+	public struct MatrixPair2D
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace CyteNo.TrendX.Math.Geometry3D
+{
+	public struct Lines3D
+	{
+	}
+}
