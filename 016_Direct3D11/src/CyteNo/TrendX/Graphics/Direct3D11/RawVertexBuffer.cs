@@ -122,7 +122,7 @@ namespace CyteNo.TrendX.Graphics.Direct3D11
                 pinnedData.Free();
             }
         }
-        public void SetData<T>(DeviceContext context, uint bufferIndex, T data, bool keeps)
+        public void SetData<T>(DeviceContext context, uint bufferIndex, T data, bool keeps) where T : struct
         {
             if (_optimises4cpu)
             {
@@ -146,12 +146,12 @@ namespace CyteNo.TrendX.Graphics.Direct3D11
                     bufferIndex, data, 0, 1);
             }
         }
-        public void SetData<T>(DeviceContext context, T data, bool keeps)
+        public void SetData<T>(DeviceContext context, T data, bool keeps) where T : struct
         {
             SetData<T>(context, 0, data, keeps);
         }
         public void SetData<T>(DeviceContext context, uint bufferIndex, T[] data,
-            uint dataIndex, uint count, bool keeps)
+            uint dataIndex, uint count, bool keeps) where T : struct
         {
             if (_optimises4cpu)
             {
@@ -175,16 +175,16 @@ namespace CyteNo.TrendX.Graphics.Direct3D11
                     bufferIndex, data, dataIndex, count);
             }
         }
-        public void SetData<T>(DeviceContext context, uint bufferIndex, T[] data, bool keeps)
+        public void SetData<T>(DeviceContext context, uint bufferIndex, T[] data, bool keeps) where T : struct
         {
             SetData<T>(context, bufferIndex, data, 0, (uint)data.Length, keeps);
         }
         public void SetData<T>(DeviceContext context, T[] data, uint dataIndex,
-            uint count, bool keeps)
+            uint count, bool keeps) where T : struct
         {
             SetData<T>(context, 0, data, dataIndex, count, keeps);
         }
-        public void SetData<T>(DeviceContext context, T[] data, bool keeps)
+        public void SetData<T>(DeviceContext context, T[] data, bool keeps) where T : struct
         {
             SetData<T>(context, 0, data, 0, (uint)data.Length, keeps);
         }

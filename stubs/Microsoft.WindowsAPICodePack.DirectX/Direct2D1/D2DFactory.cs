@@ -1,0 +1,73 @@
+// A stand-in for the Windows API Code Pack DirectX library (the Direct2D factory): it creates the
+// geometries, stroke styles and render targets, each keeping what it was given.
+namespace Microsoft.WindowsAPICodePack.DirectX.Direct2D1
+{
+	using System.Collections.Generic;
+	using System.Linq;
+	using Microsoft.WindowsAPICodePack.DirectX.Graphics;
+
+	public sealed class D2DFactory : DirectObject
+	{
+		D2DFactory() { }
+
+		public D2DFactoryType FactoryType { get; private set; }
+
+		public static D2DFactory CreateFactory(D2DFactoryType factoryType, FactoryOptions factoryOptions)
+		{
+			return new D2DFactory { FactoryType = factoryType };
+		}
+
+		public PathGeometry CreatePathGeometry() { return new PathGeometry(); }
+
+		public RectangleGeometry CreateRectangleGeometry(RectF rectangle) { return new RectangleGeometry(rectangle); }
+
+		public EllipseGeometry CreateEllipseGeometry(Ellipse ellipse) { return new EllipseGeometry(ellipse); }
+
+		public GeometryGroup CreateGeometryGroup(FillMode fillMode, IEnumerable<Geometry> geometries)
+		{
+			return new GeometryGroup(fillMode, geometries.ToArray());
+		}
+
+		public TransformedGeometry CreateTransformedGeometry(Geometry sourceGeometry, Matrix3x2F transform)
+		{
+			return new TransformedGeometry(sourceGeometry, transform);
+		}
+
+		public StrokeStyle CreateStrokeStyle(StrokeStyleProperties strokeStyleProperties)
+		{
+			return new StrokeStyle(strokeStyleProperties, null);
+		}
+
+		public StrokeStyle CreateStrokeStyle(StrokeStyleProperties strokeStyleProperties, float[] dashes)
+		{
+			return new StrokeStyle(strokeStyleProperties, dashes);
+		}
+
+		/// <summary>A render target that draws onto a DXGI surface; its pixel size is the surface's.</summary>
+		public RenderTarget CreateGraphicsSurfaceRenderTarget(Surface surface, RenderTargetProperties renderTargetProperties)
+		{
+			var size = surface.PixelSize;
+			return new RenderTarget(new SizeU(size.Width, size.Height), renderTargetProperties.PixelFormat);
+		}
+	}
+
+	/// <summary>How the ends, joins and dashes of a stroke look.</summary>
+	public sealed class StrokeStyle : DirectObject
+	{
+		readonly StrokeStyleProperties properties;
+		readonly float[] dashes;
+
+		internal StrokeStyle(StrokeStyleProperties properties, float[] dashes)
+		{
+			this.properties = properties;
+			this.dashes = dashes == null ? new float[0] : (float[])dashes.Clone();
+		}
+
+		public CapStyle StartCap { get { return this.properties.StartCap; } }
+		public CapStyle EndCap { get { return this.properties.EndCap; } }
+		public CapStyle DashCap { get { return this.properties.DashCap; } }
+		public LineJoin LineJoin { get { return this.properties.LineJoin; } }
+		public float MiterLimit { get { return this.properties.MiterLimit; } }
+		public DashStyle DashStyle { get { return this.properties.DashStyle; } }
+	}
+}

@@ -1,0 +1,199 @@
+// A stand-in for the Windows API Code Pack DirectX library (the Direct3D 11 device and its
+// context): creating resources, views, shaders and states works and keeps what it was given;
+// drawing and state-setting do nothing; mapping and updating reach a resource's kept bytes.
+namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
+{
+	using System;
+	using System.Collections.Generic;
+	using System.IO;
+	using System.Linq;
+	using Microsoft.WindowsAPICodePack.DirectX.Direct3D;
+	using Microsoft.WindowsAPICodePack.DirectX.Graphics;
+
+	public sealed class D3DDevice : DirectObject
+	{
+		DeviceContext immediateContext;
+
+		D3DDevice() { }
+
+		/// <summary>A device on adapter at the first of featureLevels, which the stand-in supports all of.</summary>
+		public static D3DDevice CreateDevice(Adapter adapter, DriverType driverType, string softwareRasterizerLibrary, CreateDeviceOptions options, FeatureLevel[] featureLevels)
+		{
+			return new D3DDevice { DeviceFeatureLevel = featureLevels != null && featureLevels.Length != 0 ? featureLevels[0] : FeatureLevel.Eleven };
+		}
+
+		public FeatureLevel DeviceFeatureLevel { get; private set; }
+
+		public DeviceContext ImmediateContext
+		{
+			get { return this.immediateContext ?? (this.immediateContext = new DeviceContext()); }
+		}
+
+		public D3DBuffer CreateBuffer(BufferDescription description) { return new D3DBuffer(description, null); }
+
+		public D3DBuffer CreateBuffer(BufferDescription description, SubresourceData[] initialData)
+		{
+			return new D3DBuffer(description, initialData != null && initialData.Length != 0 ? initialData[0] : (SubresourceData?)null);
+		}
+
+		public Texture2D CreateTexture2D(Texture2DDescription description) { return new Texture2D(description, null); }
+
+		public Texture2D CreateTexture2D(Texture2DDescription description, SubresourceData[] initialData) { return new Texture2D(description, initialData); }
+
+		public ShaderResourceView CreateShaderResourceView(D3DResource resource) { return new ShaderResourceView(resource); }
+
+		public SamplerState CreateSamplerState(SamplerDescription description) { return new SamplerState(description); }
+
+		public BlendState CreateBlendState(BlendDescription description) { return new BlendState(description); }
+
+		public D3DQuery CreateQuery(QueryDescription description) { return new D3DQuery(description); }
+
+		/// <summary>An input layout of the elements, for a shader whose input signature is given.</summary>
+		public InputLayout CreateInputLayout(IEnumerable<InputElementDescription> inputElementDescriptions, IntPtr shaderBytecodeWithInputSignature, uint shaderBytecodeSize)
+		{
+			return new InputLayout(inputElementDescriptions.ToArray());
+		}
+
+		public VertexShader CreateVertexShader(Stream compiledShader) { return new VertexShader(ReadAll(compiledShader)); }
+
+		public PixelShader CreatePixelShader(Stream compiledShader) { return new PixelShader(ReadAll(compiledShader)); }
+
+		public GeometryShader CreateGeometryShader(Stream compiledShader) { return new GeometryShader(ReadAll(compiledShader)); }
+
+		static byte[] ReadAll(Stream stream)
+		{
+			var memory = new MemoryStream();
+			stream.CopyTo(memory);
+			return memory.ToArray();
+		}
+	}
+
+	/// <summary>The device context: mapping and updating reach the resources' bytes; the rest does nothing.</summary>
+	public sealed class DeviceContext : DirectObject
+	{
+		internal DeviceContext()
+		{
+			this.IA = new InputAssemblerStage();
+			this.OM = new OutputMergerStage();
+		}
+
+		public InputAssemblerStage IA { get; private set; }
+
+		public OutputMergerStage OM { get; private set; }
+
+		public void Draw(uint vertexCount, uint startVertexLocation) { }
+
+		public void DrawIndexed(uint indexCount, uint startIndexLocation, int baseVertexLocation) { }
+
+		public void ClearState()
+		{
+			this.IA = new InputAssemblerStage();
+			this.OM = new OutputMergerStage();
+		}
+
+		public void Flush() { }
+
+		public void ClearRenderTargetView(RenderTargetView renderTargetView, ColorRgba colorRgba) { }
+
+		/// <summary>The subresource's bytes in place: what is written stays, whichever way it is mapped.</summary>
+		public MappedSubresource Map(D3DResource resource, uint subresource, Map mapType, MapOptions mapFlags)
+		{
+			var memory = resource.Memory;
+			return new MappedSubresource { Data = memory.Address(subresource), RowPitch = memory.RowPitch, DepthPitch = memory.RowPitch * memory.RowCount };
+		}
+
+		public void Unmap(D3DResource resource, uint subresource) { }
+
+		public void UpdateSubresource(D3DResource destinationResource, uint destinationSubresource, IntPtr sourceData, uint sourceRowPitch, uint sourceDepthPitch)
+		{
+			destinationResource.Memory.WriteWhole(destinationSubresource, sourceData, sourceRowPitch);
+		}
+
+		public void UpdateSubresource(D3DResource destinationResource, uint destinationSubresource, IntPtr sourceData, uint sourceRowPitch, uint sourceDepthPitch, Box destinationBox)
+		{
+			var b = destinationBox;
+			destinationResource.Memory.Write(destinationSubresource, sourceData, sourceRowPitch, b.Left, b.Top, b.Right, b.Bottom);
+		}
+
+		/// <summary>Copies the source box of a subresource to (destinationX, destinationY) of another.</summary>
+		public void CopySubresourceRegion(D3DResource destinationResource, uint destinationSubresource, uint destinationX, uint destinationY, uint destinationZ, D3DResource sourceResource, uint sourceSubresource, Box sourceBox)
+		{
+			var b = sourceBox;
+			destinationResource.Memory.CopyFrom(sourceResource.Memory, sourceSubresource, b.Left, b.Top, b.Right, b.Bottom, destinationSubresource, destinationX, destinationY);
+		}
+	}
+
+	/// <summary>The input assembler's bindings, kept as set.</summary>
+	public sealed class InputAssemblerStage
+	{
+		readonly Dictionary<uint, VertexBuffer> vertexBuffers = new Dictionary<uint, VertexBuffer>();
+
+		internal InputAssemblerStage() { }
+
+		public InputLayout InputLayout { get; set; }
+
+		public PrimitiveTopology PrimitiveTopology { get; set; }
+
+		public IndexBuffer IndexBuffer { get; set; }
+
+		public void SetVertexBuffers(uint startSlot, IEnumerable<VertexBuffer> vertexBuffers)
+		{
+			uint slot = startSlot;
+			foreach (var buffer in vertexBuffers) this.vertexBuffers[slot++] = buffer;
+		}
+	}
+
+	/// <summary>The output merger's bindings, kept as set.</summary>
+	public sealed class OutputMergerStage
+	{
+		internal OutputMergerStage() { }
+
+		public OutputMergerRenderTargets RenderTargets { get; set; }
+	}
+
+	public sealed class InputLayout : DirectObject
+	{
+		internal InputLayout(InputElementDescription[] elements) { this.Elements = elements; }
+
+		internal InputElementDescription[] Elements { get; private set; }
+	}
+
+	public sealed class SamplerState : DirectObject
+	{
+		internal SamplerState(SamplerDescription description) { this.Description = description; }
+
+		public SamplerDescription Description { get; private set; }
+	}
+
+	public sealed class BlendState : DirectObject
+	{
+		internal BlendState(BlendDescription description)
+		{
+			description.RenderTarget = (RenderTargetBlendDescription[])description.RenderTarget.Clone();
+			this.Description = description;
+		}
+
+		internal BlendDescription Description { get; private set; }
+	}
+
+	/// <summary>A query; with no device work pending, an event has always happened.</summary>
+	public sealed class D3DQuery : DirectObject
+	{
+		internal D3DQuery(QueryDescription description) { this.Description = description; }
+
+		internal QueryDescription Description { get; private set; }
+	}
+
+	public abstract class Shader : DirectObject
+	{
+		internal Shader(byte[] bytecode) { this.Bytecode = bytecode; }
+
+		internal byte[] Bytecode { get; private set; }
+	}
+
+	public sealed class VertexShader : Shader { internal VertexShader(byte[] bytecode) : base(bytecode) { } }
+
+	public sealed class PixelShader : Shader { internal PixelShader(byte[] bytecode) : base(bytecode) { } }
+
+	public sealed class GeometryShader : Shader { internal GeometryShader(byte[] bytecode) : base(bytecode) { } }
+}
