@@ -60,7 +60,7 @@ namespace CyteNo.TrendX.Collections.Extended
 				// Terminate the function.
 				return;
 			// Call the collection's method to raise the event.
-			this.Collection.OnChanged((T)this, id);
+			this.Collection.Record((T)this, id);
 		}
 
 		/// <summary>
@@ -73,7 +73,7 @@ namespace CyteNo.TrendX.Collections.Extended
 				// Terminate the function.
 				return;
 			// Call the collection's method to raise the event.
-			this.Collection.OnChanged();
+			this.Collection.NotifyChanged();
 		}
 
 		/// <summary>

@@ -13,7 +13,7 @@ namespace CyteNo.TrendX.Collections.Extended
 		/// <summary>
 		/// The object identifier allocator.
 		/// </summary>
-		private readonly IdentifierAllocator<T> idAllocator;
+		private readonly ObservableDictionaryIdProvider<T> idAllocator;
 		#endregion 字段
 		#region 类型
 		/// <summary>
@@ -22,7 +22,7 @@ namespace CyteNo.TrendX.Collections.Extended
 		public ObservableObjectMap()
 		{
 			// The allocator is handed this map so it can choose ids that no current key uses.
-			this.idAllocator = new IdentifierAllocator<T>(this);
+			this.idAllocator = new ObservableDictionaryIdProvider<T>(this);
 		}
 		#endregion 类型
 
@@ -35,7 +35,7 @@ namespace CyteNo.TrendX.Collections.Extended
 		public uint Add(T value)
 		{
 			// Get an identifier.
-			var id = this.idAllocator.Allocate();
+			var id = this.idAllocator.GetNextId();
 			// Insert the item.
 			this.Add(id, value);
 			// Return the identifier.

@@ -1,13 +1,12 @@
-using CyteNo.TrendX.Framework.ComponentModel;
 
 namespace CyteNo.TrendX.Collections.Extended {
 
     public class ObservableValueMap<T> : ObservableValueDictionary<uint, T> {
 
-        readonly HandleGenerator<T> mMap;
+        readonly ObservableDictionaryIdProvider<T> mMap;
 
         public ObservableValueMap() {
-            mMap = new HandleGenerator<T>(this);
+            mMap = new ObservableDictionaryIdProvider<T>(this);
         }
 
         /// <summary>
@@ -15,7 +14,7 @@ namespace CyteNo.TrendX.Collections.Extended {
         /// present.
         /// </summary>
         public uint Add(T value) {
-            var key = mMap.GenerateHandle();
+            var key = mMap.GetNextId();
             Add(key, value);
             return key;
         }

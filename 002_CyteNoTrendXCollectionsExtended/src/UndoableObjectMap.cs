@@ -17,7 +17,7 @@ namespace CyteNo.TrendX.Collections.Extended
 		/// <summary>
 		/// The object identifier allocator.
 		/// </summary>
-		private readonly IdentifierAllocator<T> idAllocator;
+		private readonly ObservableDictionaryIdProvider<T> idAllocator;
 		#endregion 字段
 
 		#region 类型
@@ -28,7 +28,7 @@ namespace CyteNo.TrendX.Collections.Extended
 		{
 			// The allocator is given this map so newly allocated ids avoid keys already present,
 			// including keys re-added by undo.
-			this.idAllocator = new IdentifierAllocator<T>(this);
+			this.idAllocator = new ObservableDictionaryIdProvider<T>(this);
 		}
 		#endregion 类型
 
@@ -41,7 +41,7 @@ namespace CyteNo.TrendX.Collections.Extended
 		public uint Add(T value)
 		{
 			// Get an identifier.
-			var id = this.idAllocator.Allocate();
+			var id = this.idAllocator.GetNextId();
 			// Insert the item.
 			this.Add(id, value);
 			// Return the identifier.

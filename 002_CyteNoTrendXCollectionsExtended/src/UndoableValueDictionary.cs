@@ -1,4 +1,3 @@
-using CyteNo.TrendX.Framework.ComponentModel;
 
 namespace CyteNo.TrendX.Collections.Extended {
     using System;
@@ -6,7 +5,7 @@ namespace CyteNo.TrendX.Collections.Extended {
     using CyteNo.TrendX.Data.UndoManager;
 
     public class UndoableValueDictionary<TKey, TValue> : ObservableValueDictionary<TKey, TValue>,
-                                                         ISimpleUndoItemNode {
+                                                         ISimpleUndoItemNode, ISimpleUndoContainerItem {
         SimpleUndoEngine mUndoEngine;
         ISimpleUndoItemNode mUndoItemParent;
 

@@ -1,12 +1,11 @@
-using CyteNo.TrendX.Framework.ComponentModel;
 
 namespace CyteNo.TrendX.Collections.Extended {
     public class UndoableValueMap<T> : UndoableValueDictionary<uint, T> where T : new() {
 
-        readonly HandleGenerator<T> mMap;
+        readonly ObservableDictionaryIdProvider<T> mMap;
 
         public UndoableValueMap() {
-            mMap = new HandleGenerator<T>(this);
+            mMap = new ObservableDictionaryIdProvider<T>(this);
         }
 
         /// <summary>
@@ -14,7 +13,7 @@ namespace CyteNo.TrendX.Collections.Extended {
         /// key.
         /// </summary>
         public uint Add(T value) {
-            var key = mMap.GenerateHandle();
+            var key = mMap.GetNextId();
             Add(key, value);
             return key;
         }
