@@ -19,6 +19,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Graphics
 		R32Float = 41,
 		R32UInt = 42,
 		R16UniformNormalized = 56,
+		R16UInt = 57,
 		R8UniformNormalized = 61, R8UNorm = R8UniformNormalized,
 		B8G8R8A8UniformNormalized = 87, B8G8R8A8UNorm = B8G8R8A8UniformNormalized, B8G8R8A8_UNORM = B8G8R8A8UniformNormalized,
 		B8G8R8X8UniformNormalized = 88,

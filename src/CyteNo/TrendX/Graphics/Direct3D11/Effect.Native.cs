@@ -29,6 +29,11 @@ namespace CyteNo.TrendX.Graphics.Direct3D11
 			return new Effect((NativeEffectHandle*)memory) { BytecodeSize = (uint)data.Length };
 		}
 
+		/// <summary>Drops the effect's reflection data once its variables are fetched; the stand-in keeps none to drop.</summary>
+		public void Optimize()
+		{
+		}
+
 		unsafe void Dispose(bool disposing)
 		{
 			if (this.nativeEffect == null) return;
