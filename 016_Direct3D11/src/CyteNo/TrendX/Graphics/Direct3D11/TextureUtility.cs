@@ -87,7 +87,7 @@ namespace CyteNo.TrendX.Graphics.Direct3D11
             loadInfo.MipLevels = mipLevels;
 
             var maxSize = GetMaxTextureSize(device);
-            var maxDimension = Math.Max(imageInfo.Width, imageInfo.Height);
+            var maxDimension = System.Math.Max(imageInfo.Width, imageInfo.Height);
 
             if (maxDimension > maxSize)
             {
@@ -201,7 +201,7 @@ namespace CyteNo.TrendX.Graphics.Direct3D11
             }
 
             var maxSize = GetMaxTextureSize(device);
-            var maxDimension = Math.Max(bitmap.PixelWidth, bitmap.PixelHeight);
+            var maxDimension = System.Math.Max(bitmap.PixelWidth, bitmap.PixelHeight);
 
             if (maxDimension > maxSize)
             {

@@ -1,6 +1,0 @@
-namespace CyteNo.TrendX.Math.Geometry
-{
-	public struct Homogeneous3
-	{
-	}
-}

@@ -1,6 +1,0 @@
-namespace CyteNo.TrendX.Math.Geometry2D
-{
-	public struct CoordinateSystem2D
-	{
-	}
-}

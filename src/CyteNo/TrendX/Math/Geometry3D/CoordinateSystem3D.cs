@@ -1,6 +1,0 @@
-namespace CyteNo.TrendX.Math.Geometry3D
-{
-	public struct CoordinateSystem3D
-	{
-	}
-}
