@@ -86,7 +86,7 @@ namespace CyteNo.TrendX.Collections.Tree
                 // Created lazily, so the ring exists before the first insert or iteration.
                 if (root == null)
                 {
-                    root = TreeItemNode<T>.ᜀ();
+                    root = TreeItemNode<T>.CreateRoot();
                 }
                 return root;
             }
@@ -140,12 +140,12 @@ namespace CyteNo.TrendX.Collections.Tree
         /// Handles all availabe tree items to set removed.
         /// </summary>
         /// <param name="undo">State passed to each node.</param>
-        internal void SetAllRemoved(វ undo)
+        internal void SetAllRemoved(TreeItemStates undo)
         {
             for (TreeItemIterator<T> iterator = new TreeItemIterator<T>(this); iterator.SeekNext(); )
             {
                 // Every node the iterator yields gets the same state, with false for removed.
-                iterator.Node!.ᜀ(undo, false);
+                iterator.Node!.SetStates(undo, false);
             }
         }
 
@@ -153,10 +153,19 @@ namespace CyteNo.TrendX.Collections.Tree
         /// Handles all availabe tree items to set available.
         /// </summary>
         /// <param name="undo">State passed to each node.</param>
-        internal void SetAllAvailable(វ undo)
+        internal void SetAllAvailable(TreeItemStates undo)
         {
             for (TreeItemIterator<T> iterator = new TreeItemIterator<T>(this);
-              iterator.SeekNext(); ) iterator.Node!.ᜀ(undo, true);
+              iterator.SeekNext(); ) iterator.Node!.SetStates(undo, true);
+        }
+
+        /// <summary>
+        /// Clears the undo marks of all items, so that only the nodes of the edit being undone
+        /// carry them afterwards.
+        /// </summary>
+        internal void PrepareUndo()
+        {
+            SetAllRemoved(TreeItemStates.Undoing);
         }
 
         /// <summary>
@@ -281,7 +290,7 @@ namespace CyteNo.TrendX.Collections.Tree
         /// </summary>
         IEnumerable<TreeItemNode<T>> GetNodes(TreeItemsRange range)
         {
-            return new b<T>(this, range);
+            return new TreeItemEnumerable<T>(this, range);
         }
 
         /// <summary>
@@ -466,16 +475,16 @@ namespace CyteNo.TrendX.Collections.Tree
         /// <summary>
         /// Records the operation on the node.
         /// </summary>
-        internal void RecordOperation(ឱ operation, TreeItemNode<T> node)
+        internal void RecordOperation(TreeUndoEvent operation, TreeItemNode<T> node)
         {
             if (UndoEngine == null) { return; }
-            UndoEngine.ᜀ(operation, node);
+            UndoEngine.RecordEdit(operation, node);
         }
 
         void RecordNode(TreeItemNode<T> node)
         {
             if (UndoEngine == null) return;
-            UndoEngine.ᜀ(node);
+            UndoEngine.BackupIfChanged(node);
         }
         
         /// <summary>
@@ -489,7 +498,7 @@ namespace CyteNo.TrendX.Collections.Tree
             // count is 1, so InsertNodes never returns null here.
             TreeItemNode<T> newNode = Tree<T>.InsertNodes(previous, depth, 0x01)!;
             ++ItemsCount; newNode.Item = item;
-            this.RecordOperation(ឱ.ᜀ, newNode);
+            this.RecordOperation(TreeUndoEvent.Inserted, newNode);
             return newNode;
         }
 
@@ -517,7 +526,7 @@ namespace CyteNo.TrendX.Collections.Tree
             ptr = added;
             for (int i = 0x0; i < array.Length; i++)
             {
-                this.RecordOperation(ឱ.ᜀ, ptr!);
+                this.RecordOperation(TreeUndoEvent.Inserted, ptr!);
                 ptr = ptr!.Next;
             }
             return added;
@@ -562,7 +571,7 @@ namespace CyteNo.TrendX.Collections.Tree
                 for (TreeItemNode<T> ptr = range1; ptr != range2.Next; ptr = ptr.Next)
                 {
                     if (ptr.IsRemoved) continue;
-                    this.RecordOperation(ឱ.ᜁ, ptr); --ItemsCount;
+                    this.RecordOperation(TreeUndoEvent.Removed, ptr); --ItemsCount;
                 }
             }
             return previous;
@@ -627,7 +636,7 @@ namespace CyteNo.TrendX.Collections.Tree
             {
                 for (TreeItemNode<T> ptr = range1; ; ptr = ptr.Next)
                 {
-                    if (!ptr.IsRemoved) destination.RecordOperation(ឱ.ᜀ, ptr);
+                    if (!ptr.IsRemoved) destination.RecordOperation(TreeUndoEvent.Inserted, ptr);
                     if (ptr == range2) break;
                 }
             }
@@ -697,7 +706,7 @@ namespace CyteNo.TrendX.Collections.Tree
             {
                 for (TreeItemNode<T> ptr = head; ; ptr = ptr.Next)
                 {
-                    if (!ptr.IsRemoved) destination.RecordOperation(ឱ.ᜀ, ptr);
+                    if (!ptr.IsRemoved) destination.RecordOperation(TreeUndoEvent.Inserted, ptr);
                     if (ptr == tail) break;
                 }
             }
@@ -742,7 +751,7 @@ namespace CyteNo.TrendX.Collections.Tree
             if (this.GetOuterNodes(out var first, out var last) == false) return;
             // Resolves the destination position: the node to insert after and the depth for the
             // top of the moved branch.
-            destination.ᜀ(relationship, out TreeItemNode<T> endRelBegin, out int endRelDep);
+            destination.GetInsertPosition(relationship, out TreeItemNode<T> endRelBegin, out int endRelDep);
             this.MoveNodes(first, last, endRelBegin, endRelDep, destination.Tree);
         }
 
@@ -752,7 +761,7 @@ namespace CyteNo.TrendX.Collections.Tree
         public void CopyAll(TreeItemIterator<T> destination, TreeItemRelationship relationship)
         {
             if (this.GetOuterNodes(out var first, out var last) == false) return;
-            destination.ᜀ(relationship, out TreeItemNode<T> endRelBegin, out int endRelDep);
+            destination.GetInsertPosition(relationship, out TreeItemNode<T> endRelBegin, out int endRelDep);
             this.CopyNodes(first, last, endRelBegin, endRelDep, destination.Tree);
         }
 

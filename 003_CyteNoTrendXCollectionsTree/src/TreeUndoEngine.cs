@@ -135,7 +135,7 @@ namespace CyteNo.TrendX.Collections.Tree {
 		/// <summary>
 		///  変更を記録するために、準備を行います。
 		/// </summary>
-		protected override void PrepareEditRecord( ) {
+		protected internal override void PrepareEditRecord( ) {
 			var editingIterator = this.GetEditRecordIterator( );
 			// Each scope is a ScopeRecord child of the root; the node records of that scope are
 			// inserted as its children.
@@ -148,10 +148,10 @@ namespace CyteNo.TrendX.Collections.Tree {
 			}
 		}
 
-		protected override void FixEditRecord( ) {
+		protected internal override void FixEditRecord( ) {
 		}
 
-		protected override void RemoveEditRecords( int index, int count ) {
+		protected internal override void RemoveEditRecords( int index, int count ) {
 			var scanningIterator = GetEditRecordIterator( );
 			var editingIterator = scanningIterator.Clone( );
 			// Scopes are dropped from the last one in the range back to the first, so with index 2
@@ -217,7 +217,7 @@ namespace CyteNo.TrendX.Collections.Tree {
 			}
 		}
 
-		protected override void Mark( int index, bool redoes ) {
+		protected internal override void Mark( int index, bool redoes ) {
 			var iterator = GetEditRecordIterator( );
 			this.SeekScope( iterator, index );
 			iterator.SetScope( );
@@ -227,11 +227,11 @@ namespace CyteNo.TrendX.Collections.Tree {
 			}
 		}
 
-		protected override void OnMarking( int offset ) {
-			this.target.SetItemsState( TreeItemStates.InvalidItemCountCache );
+		protected internal override void OnMarking( int offset ) {
+			this.target.SetAllAvailable( TreeItemStates.InvalidItemCountCache );
 		}
 
-		protected override void Undo( int index, bool redoes ) {
+		protected internal override void Undo( int index, bool redoes ) {
 			this.target.PrepareUndo( );
 
 			var iterator = GetEditRecordIterator( );
@@ -302,15 +302,15 @@ namespace CyteNo.TrendX.Collections.Tree {
 			}
 		}
 
-		protected override void OnUndoing( int offset ) {
+		protected internal override void OnUndoing( int offset ) {
 			if( this.undoing != null )
 				this.undoing( this, new UndoEventArgs( offset ) );
 			// Undo can change which items exist, so cached item counts are invalidated after
 			// handlers run.
-			this.target.SetItemsState( TreeItemStates.InvalidItemCountCache );
+			this.target.SetAllAvailable( TreeItemStates.InvalidItemCountCache );
 		}
 
-		protected override void OnUndone( int offset ) {
+		protected internal override void OnUndone( int offset ) {
 			if( this.undone != null )
 				this.undone( this, new UndoEventArgs( offset ) );
 		}
