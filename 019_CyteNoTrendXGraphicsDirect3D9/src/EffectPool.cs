@@ -5,13 +5,13 @@ namespace CyteNo.TrendX.Graphics.Direct3D9
     using System.Runtime.ConstrainedExecution;
     public sealed partial class EffectPool : IDisposable
     {
-        private unsafe ᝣ* nativePool;
+        private unsafe ID3DXEffectPool* nativePool;
 
         /// <summary>
         /// Stores the pointer without a null check; ComPointer returns this same value.
         /// </summary>
-        internal unsafe EffectPool(ᝣ* pointer) { this.nativePool = pointer; }
-        internal unsafe ᝣ* ComPointer { get { return this.nativePool; } }
+        internal unsafe EffectPool(ID3DXEffectPool* pointer) { this.nativePool = pointer; }
+        internal unsafe ID3DXEffectPool* ComPointer { get { return this.nativePool; } }
 
         public void Dispose()
         {

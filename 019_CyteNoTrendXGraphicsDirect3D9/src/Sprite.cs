@@ -6,12 +6,12 @@ namespace CyteNo.TrendX.Graphics.Direct3D9
 
   public partial class Sprite : IDisposable
   {
-    private unsafe ឬ* nativeSprite;
+    private unsafe ID3DXSprite* nativeSprite;
     /// <summary>
     /// Initializes a new instance of the <see cref="Sprite"/> class.
     /// </summary>
     /// <param name="pointer">Pointer to the native sprite implementation.</param>
-    internal unsafe Sprite(ឬ* pointer)
+    internal unsafe Sprite(ID3DXSprite* pointer)
     {
       nativeSprite = pointer; return;
     }
@@ -19,7 +19,7 @@ namespace CyteNo.TrendX.Graphics.Direct3D9
     /// <summary>
     /// Returns the native pointer to the COM object.
     /// </summary>
-    internal unsafe ឬ* ComPointer
+    internal unsafe ID3DXSprite* ComPointer
     {
       // Returns the pointer exactly as the constructor received it, which includes null if null
       // was passed.

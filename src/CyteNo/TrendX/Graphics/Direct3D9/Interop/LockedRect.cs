@@ -1,0 +1,21 @@
+using System;
+
+namespace CyteNo.TrendX.Graphics.Direct3D9.Interop
+{
+    /// <summary>
+    /// The pixels of a locked surface or texture level (D3DLOCKED_RECT), valid until it is
+    /// unlocked.
+    /// </summary>
+    public struct LockedRect
+    {
+        internal LockedRect(IntPtr bits)
+        {
+            this.Bits = bits;
+        }
+
+        /// <summary>
+        /// The first byte of the locked pixels.
+        /// </summary>
+        public IntPtr Bits { get; private set; }
+    }
+}
