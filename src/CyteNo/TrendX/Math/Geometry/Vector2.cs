@@ -239,6 +239,14 @@ namespace CyteNo.TrendX.Math.Geometry
 			return new Vector2(vector.X / scale, vector.Y / scale);
 		}
 
+		/// <summary>
+		/// 値を各成分で割ったベクトル (逆数の倍) を返します。
+		/// </summary>
+		public static Vector2 operator /(double scale, Vector2 vector)
+		{
+			return new Vector2(scale / vector.X, scale / vector.Y);
+		}
+
 		public static bool operator ==(Vector2 vector0, Vector2 vector1)
 		{
 			return vector0.X == vector1.X && vector0.Y == vector1.Y;

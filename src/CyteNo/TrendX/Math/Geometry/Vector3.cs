@@ -98,6 +98,33 @@ namespace CyteNo.TrendX.Math.Geometry
 		}
 
 		/// <summary>
+		/// 長さと、Z軸を上とした方位角 (X軸から反時計回り) と仰角を取得します。
+		/// <see cref="Matrix4.Look(Vector3, double, double)"/>と同じ角度の取り方です。
+		/// </summary>
+		public void GetSphericalPolarVector(out double length, out double yaw, out double pitch)
+		{
+			length = this.Length;
+			yaw = Math.Atan2(this.Y, this.X);
+			pitch = Math.Atan2(this.Z, Math.Sqrt(this.X * this.X + this.Y * this.Y));
+		}
+
+		/// <summary>
+		/// 各成分を指定された倍率で拡大縮小します。
+		/// </summary>
+		public void Scale(double factor)
+		{
+			this *= factor;
+		}
+
+		/// <summary>
+		/// 指定された点を中心に、座標として拡大縮小します。
+		/// </summary>
+		public void ScaleAt(double factor, Vector3 center)
+		{
+			this = center + (this - center) * factor;
+		}
+
+		/// <summary>
 		/// 二つの値の間を線形補間します。
 		/// </summary>
 		public static Vector3 Lerp(Vector3 from, Vector3 to, double ratio)
