@@ -124,6 +124,18 @@ namespace CyteNo.TrendX.Data.NotationManager
                 return this.Measure.IsCalculatable;
             }
         }
+
+        /// <summary>
+        /// 十進数の文字列を読みます。
+        /// </summary>
+        protected override bool TryParseIndividual(string text, out object individualValue)
+        {
+            individualValue = null;
+            double value;
+            if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) || double.IsInfinity(value)) return false;
+            individualValue = value;
+            return true;
+        }
         #endregion
 
         #region Implemented methods

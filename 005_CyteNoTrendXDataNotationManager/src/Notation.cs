@@ -121,7 +121,7 @@ namespace CyteNo.TrendX.Data.NotationManager {
             writer.WriteStartElement(elementName);
             writer.WriteAttributeString("", purpose.ToString());
             if (OutputNotation != null) OutputNotation.WriteXml(writer, "");
-            if (UINotationLoop != null) UINotationLoop.WriteXml(writer, "");
+            if (UINotationLoop != null) UINotationLoop.Save(writer, "");
             writer.WriteEndElement();
         }
 
@@ -151,7 +151,7 @@ namespace CyteNo.TrendX.Data.NotationManager {
                         OutputNotation = CyteNo.TrendX.Data.NotationManager.OutputNotation.ReadXml(reader);
                     } else if (elementName == uiNotationLoopName) {
                         UINotationLoop = new UINotationLoop();
-                        UINotationLoop.ReadXml(reader);
+                        UINotationLoop.Load(reader);
                     } else {
                         reader.Skip();
                     }

@@ -58,7 +58,7 @@ namespace CyteNo.TrendX.Data.NotationManager
                 value = this.Measure.MinutesAndSecondsToDecimal(value);
             }
             var formatString = "{0:000000.#;+000000.#;000000}";
-            var resultString = ((double)value).ToString(formatString, CultureInfo.InvariantCulture);
+            var resultString = string.Format(CultureInfo.InvariantCulture, formatString, (double)value);
             if (RegulatesAngle) resultString = NotationFormatter.FormatAngle(resultString);
             return NotationFormatter.FormatResult(resultString);
         }
@@ -81,6 +81,24 @@ namespace CyteNo.TrendX.Data.NotationManager
         public override bool IsCalculatable
         {
             get { return false; }
+        }
+
+        /// <summary>
+        /// 度、2 桁の分、2 桁の秒を続けた数を度単位の値として読みます。123015 は 12 度 30 分 15 秒です。分または秒が 60 以上の文字列は受け付けません。
+        /// </summary>
+        protected override bool TryParseIndividual(string text, out object individualValue)
+        {
+            individualValue = null;
+            double packed;
+            if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out packed)) return false;
+            var magnitude = System.Math.Abs(packed);
+            var degrees = System.Math.Floor(magnitude / 10000d);
+            var minutes = System.Math.Floor((magnitude - degrees * 10000d) / 100d);
+            var seconds = magnitude - degrees * 10000d - minutes * 100d;
+            if (minutes >= 60d || seconds >= 60d) return false;
+            var value = degrees + minutes / 60d + seconds / 3600d;
+            individualValue = packed < 0 ? -value : value;
+            return true;
         }
     }
 }
