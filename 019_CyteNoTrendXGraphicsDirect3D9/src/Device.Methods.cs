@@ -81,7 +81,7 @@ namespace CyteNo.TrendX.Graphics.Direct3D9
         public void Clear(Rect[] rects, ClearFlags flags, uint color, float z, uint stencil)
         {
             var count = rects == null ? 0 : rects.Length;
-            var native = stackalloc D3DRECT[Math.Max(count, 1)];
+            var native = stackalloc D3DRECT[System.Math.Max(count, 1)];
             for (var i = 0; i < count; i++)
             {
                 native[i] = rects[i].ToNative();
