@@ -55,6 +55,19 @@ namespace CyteNo.TrendX.Tests.Geometry
 		}
 
 		[Fact]
+		public void MeshTextRoundTrips()
+		{
+			var box = Mesh3D.FromRect(new Rect3D(0, 0, 0, 1, 2, 0.5), true);
+			Mesh3D parsed;
+			Assert.True(Mesh3D.TryParse(box.ToString(), out parsed));
+			Assert.Equal(box.Points, parsed.Points);
+			Assert.Equal(box.Normals, parsed.Normals);
+			Assert.Empty(parsed.TextureCoordinates);
+			Assert.Equal(box.Indices, parsed.Indices);
+			Assert.False(Mesh3D.TryParse("0,0,0 1,1,1 0,1", out parsed));
+		}
+
+		[Fact]
 		public void ProbeFindsTheNearestFaceOfABox()
 		{
 			var box = Mesh3D.FromRect(new Rect3D(0, 0, 0, 2, 2, 2), false);

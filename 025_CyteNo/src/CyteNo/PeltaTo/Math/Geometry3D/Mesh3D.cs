@@ -541,6 +541,9 @@ namespace CyteNo.TrendX.Math.Geometry3D
         {
             /* ~points~ ~normals~ ~textureCoordinates~ ~indices~ */
             const char semipara = ' ';
+            // Items within a section are joined by the number separator, so that each section stays
+            // one space-free part for TryParse.
+            char listSeparator = DoubleCollectionType.Separator(provider);
 
             var buffer = new StringBuilder();
 
@@ -550,7 +553,7 @@ namespace CyteNo.TrendX.Math.Geometry3D
                 for (int i = 0; i < Points.Length; i++)
                 {
                     if (i != 0)
-                        buffer.Append(semipara);
+                        buffer.Append(listSeparator);
                     buffer.Append(Points[i].ToString(format, provider));
                 }
             }
@@ -562,7 +565,7 @@ namespace CyteNo.TrendX.Math.Geometry3D
                 for (int i = 0; i < Normals.Length; i++)
                 {
                     if (i != 0)
-                        buffer.Append(semipara);
+                        buffer.Append(listSeparator);
                     buffer.Append(Normals[i].ToString(format, provider));
                 }
             }
@@ -574,7 +577,7 @@ namespace CyteNo.TrendX.Math.Geometry3D
                 for (int i = 0; i < TextureCoordinates.Length; i++)
                 {
                     if (i != 0)
-                        buffer.Append(semipara);
+                        buffer.Append(listSeparator);
                     buffer.Append(TextureCoordinates[i].ToString(format, provider));
                 }
             }
@@ -586,7 +589,7 @@ namespace CyteNo.TrendX.Math.Geometry3D
                 for (int i = 0; i < Indices.Length; i++)
                 {
                     if (i != 0)
-                        buffer.Append(semipara);
+                        buffer.Append(listSeparator);
                     buffer.Append(Indices[i].ToString(format, provider));
                 }
             }
