@@ -1,0 +1,38 @@
+using System.Windows.Media;
+
+namespace CyteNo.TrendX.VisualModel
+{
+	/// <summary>
+	/// ビューの背景の表示設定を表します。
+	/// </summary>
+	public class Background
+	{
+		/// <summary>白の背景を初期化します。</summary>
+		public Background()
+			: this(Colors.White)
+		{
+		}
+
+		/// <summary>色を指定して背景を初期化します。</summary>
+		/// <param name="color">背景の色。</param>
+		public Background(Color color)
+		{
+			this.Color = color;
+		}
+
+		/// <summary>背景の色を取得します。</summary>
+		public Color Color { get; private set; }
+
+		/// <summary>
+		/// 要素の色を、この背景の上で見える色にして返します。背景と同じ色（不透明度を除く）の要素は、反転した色で描きます。
+		/// </summary>
+		/// <param name="color">要素の色。</param>
+		public Color GetElementDrawColor(Color color)
+		{
+			var background = this.Color;
+			if (color.R == background.R && color.G == background.G && color.B == background.B)
+				return Color.FromArgb(color.A, (byte)(255 - color.R), (byte)(255 - color.G), (byte)(255 - color.B));
+			return color;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace CyteNo.TrendX.VisualModel.Base2D
+{
+	public static class TextUtility
+	{
+	}
+}
