@@ -130,8 +130,12 @@ namespace CyteNo.TrendX.VisualModel
 			return this.OperateCore(operation, point, vector, ratio);
 		}
 
-		/// <summary>派生クラスで、カメラを操作します。</summary>
-		protected abstract bool OperateCore(CameraOperation operation, Point point, Vector vector, double ratio);
+		/// <summary>派生クラスで、カメラを操作します。既定では操作できません。</summary>
+		/// <returns>実際に操作できたなら <see langword="true"/>。</returns>
+		protected virtual bool OperateCore(CameraOperation operation, Point point, Vector vector, double ratio)
+		{
+			return false;
+		}
 
 		/// <summary>ドラッグなどの連続した操作を始めます。</summary>
 		/// <param name="operation">操作内容。</param>

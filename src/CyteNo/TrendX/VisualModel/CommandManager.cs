@@ -58,7 +58,7 @@ namespace CyteNo.TrendX.VisualModel
 		}
 
 		/// <summary>モデルの要素ブロック（コマンドのカーソルを描くブロックを含みます）を取得します。</summary>
-		public ElementBlocks ElementBlocks
+		public ElementBlockCollection ElementBlocks
 		{
 			get { return this.model.ElementBlocks; }
 		}
@@ -311,9 +311,9 @@ namespace CyteNo.TrendX.VisualModel
 			var relationship = ElementRelationship.Children;
 			foreach (var element in elements)
 			{
-				if (figureMatrix.HasValue)
-					element.Operate(new Transform2DElementOperation(figureMatrix.Value.LocalToWorld, true));
 				iterator.Insert(element, relationship);
+				if (figureMatrix.HasValue)
+					iterator.Operate(new Transform2DElementOperation(figureMatrix.Value.LocalToWorld, true));
 				relationship = ElementRelationship.Next;
 			}
 

@@ -15,5 +15,17 @@ namespace CyteNo.TrendX.VisualModel
 		{
 			this.SetupUndo(undoEngine, null);
 		}
+
+		/// <summary>キーの項目を取得または設定します。キーの項目がない場合の取得では <see langword="null"/> を返します。</summary>
+		/// <param name="key">項目のキー。</param>
+		public new T this[uint key]
+		{
+			get
+			{
+				T value;
+				return this.TryGetValue(key, out value) ? value : null;
+			}
+			set { base[key] = value; }
+		}
 	}
 }

@@ -88,6 +88,15 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>派生クラスで、要素ブロックを描画する描画コンテキストを作成または取得します。</summary>
 		protected abstract ElementDrawContext GetElementDrawContextCore(ElementDrawMethod method, ElementBlock referentialBlock);
 
+		/// <summary>派生クラスで、同じ型の新しい描画先を作成します。</summary>
+		public abstract RenderTarget CreateInstance();
+
+		/// <summary>派生クラスで、元の描画先の設定をこの描画先へ写します。既定では写す設定はありません。</summary>
+		/// <param name="source">元の描画先。</param>
+		public virtual void CloneCore(RenderTarget source)
+		{
+		}
+
 		/// <summary>この描画先と同じ方法でビットマップへ描く描画先を作成します。</summary>
 		/// <param name="bitmap">描画するビットマップ。</param>
 		/// <returns>描画先。ビットマップへ描けない場合は <see langword="null"/>。</returns>

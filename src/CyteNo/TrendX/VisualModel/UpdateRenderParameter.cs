@@ -39,7 +39,7 @@ namespace CyteNo.TrendX.VisualModel
 			}
 
 			if (current.HasValue && bounds.HasValue)
-				this.bounds[content] = Rect3D.Union(current.Value, bounds.Value);
+				this.bounds[content] = Rect3D.Unite(current.Value, bounds.Value);
 			else
 				this.bounds[content] = null;
 		}

@@ -41,8 +41,8 @@ namespace CyteNo.TrendX.VisualModel
 		View masterView;
 		readonly List<View> subViews = new List<View>();
 
-		static readonly Background DefaultBackground = new Background();
-		static readonly EditTools DefaultEditTools = new EditTools();
+		static Background defaultBackground;
+		static EditTools defaultEditTools;
 		static readonly Grid DefaultGrid = new Grid();
 
 		#endregion
@@ -299,7 +299,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>有効な背景を取得します。</summary>
 		public Background EnabledBackground
 		{
-			get { return this.background ?? DefaultBackground; }
+			get { return this.background ?? (defaultBackground ?? (defaultBackground = new Background())); }
 		}
 
 		/// <summary>ビューに固有の編集ツールの表示設定を取得または設定します。</summary>
@@ -316,7 +316,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>有効な編集ツールの表示設定を取得します。</summary>
 		public EditTools EnabledEditTools
 		{
-			get { return this.editTools ?? DefaultEditTools; }
+			get { return this.editTools ?? (defaultEditTools ?? (defaultEditTools = new EditTools())); }
 		}
 
 		/// <summary>要素の描画順序を取得または設定します。</summary>
@@ -412,12 +412,6 @@ namespace CyteNo.TrendX.VisualModel
 
 		/// <summary>スナップ機能を取得します。</summary>
 		protected abstract Snapper Snapper { get; }
-
-		/// <summary>スナップ機能を取得します。</summary>
-		public Snapper ViewSnapper
-		{
-			get { return this.Snapper; }
-		}
 
 		#endregion
 
@@ -606,26 +600,32 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>要素ブロックの要素を含む範囲（断面座標系）を取得します。</summary>
 		/// <param name="block">範囲を調べる要素ブロック。</param>
 		/// <param name="visibleOnly">表示される要素だけを調べる場合は <see langword="true"/>。</param>
+		/// <returns>要素を含む範囲。要素がない場合はモデルの有効領域。</returns>
 		public Rect2D GetSnapshotContentBounds(ElementBlock block, bool visibleOnly)
 		{
-			var operation = new GetBoundsElementOperation(this.model, this, ElementBoundsType.DrawBounds);
+			var bounds = this.GetElementBounds(block, visibleOnly, ElementBoundsType.DrawBounds);
+			return bounds.HasValue ? (Rect2D)bounds.Value : (Rect2D)this.model.EffectiveArea;
+		}
+
+		internal Rect3D? GetElementBounds(ElementBlock block, bool visibleOnly, ElementBoundsType type)
+		{
+			var operation = new GetBoundsElementOperation(this.model, this, type);
 			var iterator = new ElementIterator(block);
 			iterator.Section = this.section;
 			if (visibleOnly)
 				iterator.Filter = ElementIteratorFilter.ElementVisible | ElementIteratorFilter.LayerVisible;
 
 			Rect3D? result = null;
-			while (iterator.MoveNext())
+			while (iterator.SeekNext())
 			{
 				if (!iterator.Operate(operation))
 					continue;
 				var bounds = operation.ResultDrawBounds;
 				if (!bounds.HasValue)
 					continue;
-				result = result.HasValue ? Rect3D.Union(result.Value, bounds.Value) : bounds.Value;
+				result = result.HasValue ? Rect3D.Unite(result.Value, bounds.Value) : bounds.Value;
 			}
-
-			return result.HasValue ? (Rect2D)result.Value : (Rect2D)this.model.EffectiveArea;
+			return result;
 		}
 
 		/// <summary>ビューの現在の表示を、指定された大きさのビットマップに描画します。</summary>

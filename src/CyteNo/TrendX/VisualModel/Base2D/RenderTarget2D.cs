@@ -8,7 +8,20 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>既定のデバイス解像度（1 ミリメートルあたりのピクセル数、96 DPI）。</summary>
 		public const double DefaultDeviceResolution = 96.0 / 25.4;
 
-		double deviceResolution = DefaultDeviceResolution;
+		double deviceResolution;
+
+		/// <summary>既定のデバイス解像度で、新しい描画先を初期化します。</summary>
+		protected RenderTarget2D()
+			: this(DefaultDeviceResolution)
+		{
+		}
+
+		/// <summary>デバイス解像度を指定して、新しい描画先を初期化します。</summary>
+		/// <param name="deviceResolution">デバイス解像度（1 ミリメートルあたりのピクセル数）。</param>
+		protected RenderTarget2D(double deviceResolution)
+		{
+			this.deviceResolution = deviceResolution;
+		}
 
 		/// <summary>2D ビューを取得します。</summary>
 		public new View2D View
@@ -29,6 +42,16 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 				if (this.View != null)
 					this.View.UpdateRender(UpdateRenderContent.All);
 			}
+		}
+
+		/// <summary>元の描画先のデバイス解像度を写します。</summary>
+		/// <param name="source">元の描画先。</param>
+		public override void CloneCore(RenderTarget source)
+		{
+			base.CloneCore(source);
+			var source2D = source as RenderTarget2D;
+			if (source2D != null)
+				this.deviceResolution = source2D.deviceResolution;
 		}
 	}
 }
