@@ -67,6 +67,23 @@ namespace CyteNo.TrendX.Tests.Geometry2D
 		}
 
 		[Fact]
+		public void AnEdgeShortOfControlsKeepsTheKindOfItsVertex()
+		{
+			// The renderers cast each edge by its vertex's kind, so missing controls must not
+			// turn an elliptical arc or a Bezier into a line.
+			var halfCircle = Assert.IsType<EllipticalArc2D>(PolyCurve2D.GetEdge(new[]
+			{
+				P(PolyCurvePointType2D.EllipticalArc, 0, 0), P(PolyCurvePointType2D.Line, 2, 0),
+			}, 0));
+			ArcTests.Near(new Vector2(1, -1), halfCircle.GetPoint(halfCircle.Trim.Center), 1e-9);
+			var straight = Assert.IsType<Bezier2D>(PolyCurve2D.GetEdge(new[]
+			{
+				P(PolyCurvePointType2D.Bezier, 0, 0), P(PolyCurvePointType2D.Line, 3, 0),
+			}, 0));
+			ArcTests.Near(new Vector2(1, 0), straight.Control0);
+		}
+
+		[Fact]
 		public void AStretchTurnsArcsIntoEllipticalArcsThatFollowThePoints()
 		{
 			var curve = new PolyCurve2D(Sample());

@@ -71,8 +71,11 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		/// 指定した添字の頂点から始まる辺を取得します。
 		/// </summary>
 		/// <remarks>
-		/// 辺の終わりは次の頂点で、配列の末尾を過ぎると先頭に戻って探します。
-		/// 形に必要な制御点が足りない辺は、線分 (円弧・ベジェ) か円弧 (楕円弧) になります。
+		/// <para>辺の終わりは次の頂点で、配列の末尾を過ぎると先頭に戻って探します。</para>
+		/// <para>辺の型は頂点の種類で決まります (線分は <see cref="Line2D"/>、円弧は <see cref="Arc2D"/>、
+		/// 楕円弧は <see cref="EllipticalArc2D"/>、ベジェは <see cref="Bezier2D"/>)。制御点が足りないときは、
+		/// 中心のない円弧は両端の中点を中心にし、共役点のない楕円弧は円弧の形にし、
+		/// 制御点が 1 つのベジェは 2 次曲線、ないベジェは直線の形にします。</para>
 		/// </remarks>
 		public static object GetEdge(PolyCurvePoint2D[] points, int index)
 		{
@@ -93,52 +96,30 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			var type = points[index].GeometryType;
 			var start = points[index].Position;
 			var end = points[next].Position;
+			var center = controls.Count != 0 ? controls[0] : (start + end) / 2d;
 			switch (type)
 			{
 				case PolyCurvePointType2D.PositiveArc:
 				case PolyCurvePointType2D.NegativeArc:
-					if (controls.Count >= 1)
-					{
-						return GetArc(start, controls[0], end, type == PolyCurvePointType2D.PositiveArc);
-					}
-
-					break;
+					return GetArc(start, center, end, type == PolyCurvePointType2D.PositiveArc);
 
 				case PolyCurvePointType2D.PositiveEllipticalArc:
 				case PolyCurvePointType2D.NegativeEllipticalArc:
 					var positive = type == PolyCurvePointType2D.PositiveEllipticalArc;
-					if (controls.Count >= 2)
-					{
-						var ellipticalArc = GetEllipticalArc(start, controls[0], controls[1], end, positive);
-						if (ellipticalArc != null)
-						{
-							return ellipticalArc.Value;
-						}
-					}
-
-					if (controls.Count >= 1)
-					{
-						return GetArc(start, controls[0], end, positive);
-					}
-
-					break;
+					var ellipticalArc = controls.Count >= 2 ? GetEllipticalArc(start, center, controls[1], end, positive) : null;
+					return ellipticalArc ?? GetArc(start, center, end, positive).ToEllipticalArc();
 
 				case PolyCurvePointType2D.Bezier:
-					if (controls.Count >= 2)
-					{
-						return Bezier2D.FromPoints(start, controls[0], controls[1], end);
-					}
+					// One control makes a quadratic curve, raised to a cubic one; none, a straight one.
+					var control0 = controls.Count >= 1 ? controls[0] : start + (end - start) / 2d;
+					var control1 = controls.Count >= 2 ? controls[1] : control0;
+					return controls.Count >= 2
+						? Bezier2D.FromPoints(start, control0, control1, end)
+						: Bezier2D.FromPoints(start, start + (control0 - start) * (2d / 3d), end + (control1 - end) * (2d / 3d), end);
 
-					if (controls.Count == 1)
-					{
-						// A single control makes a quadratic curve, raised here to a cubic one.
-						return Bezier2D.FromPoints(start, start + (controls[0] - start) * (2d / 3d), end + (controls[0] - end) * (2d / 3d), end);
-					}
-
-					break;
+				default:
+					return Line2D.FromStartEnd(start, end);
 			}
-
-			return Line2D.FromStartEnd(start, end);
 		}
 
 		/// <summary>
