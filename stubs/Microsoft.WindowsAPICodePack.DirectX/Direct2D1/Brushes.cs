@@ -22,14 +22,14 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct2D1
 	{
 		internal SolidColorBrush(ColorF color) : base(new BrushProperties(1f, Matrix3x2F.Identity)) { this.Color = color; }
 
-		public ColorF Color { get; set; }
+		internal ColorF Color { get; private set; }
 	}
 
 	public sealed class BitmapBrush : Brush
 	{
 		internal BitmapBrush(D2DBitmap bitmap, BrushProperties properties) : base(properties) { this.Bitmap = bitmap; }
 
-		public D2DBitmap Bitmap { get; set; }
+		internal D2DBitmap Bitmap { get; private set; }
 
 		public ExtendMode ExtendModeX { get; set; }
 

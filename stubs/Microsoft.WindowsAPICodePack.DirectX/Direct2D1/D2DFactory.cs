@@ -10,11 +10,9 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct2D1
 	{
 		D2DFactory() { }
 
-		public D2DFactoryType FactoryType { get; private set; }
-
 		public static D2DFactory CreateFactory(D2DFactoryType factoryType, FactoryOptions factoryOptions)
 		{
-			return new D2DFactory { FactoryType = factoryType };
+			return new D2DFactory();
 		}
 
 		public PathGeometry CreatePathGeometry() { return new PathGeometry(); }

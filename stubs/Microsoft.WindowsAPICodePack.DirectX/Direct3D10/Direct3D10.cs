@@ -79,7 +79,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D10
 			this.Description = description;
 		}
 
-		public Texture2DDescription Description { get; private set; }
+		internal Texture2DDescription Description { get; private set; }
 	}
 
 	public sealed class RenderTargetView : DirectObject

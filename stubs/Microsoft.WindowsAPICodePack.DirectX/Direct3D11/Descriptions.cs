@@ -5,19 +5,19 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 	using System;
 	using Microsoft.WindowsAPICodePack.DirectX.Graphics;
 
-	public enum Usage { Default = 0, Immutable = 1, Dynamic = 2, Staging = 3 }
+	public enum Usage { Default = 0, Immutable = 1, Dynamic = 2 }
 	[Flags] public enum BindingOptions { None = 0, VertexBuffer = 0x1, IndexBuffer = 0x2, ConstantBuffer = 0x4, ShaderResource = 0x8, RenderTarget = 0x20 }
-	[Flags] public enum CpuAccessOptions { None = 0, Write = 0x10000, Read = 0x20000 }
+	[Flags] public enum CpuAccessOptions { None = 0, Write = 0x10000 }
 	[Flags] public enum MiscellaneousResourceOptions { None = 0, Shared = 0x2, SharedKeyedMutex = 0x100 }
-	public enum Map { Read = 1, Write = 2, ReadWrite = 3, WriteDiscard = 4, WriteNoOverwrite = 5 }
+	public enum Map { WriteDiscard = 4, WriteNoOverwrite = 5 }
 	[Flags] public enum MapOptions { None = 0 }
 	public enum Query { Event = 0 }
 	public enum DriverType { Unknown = 0, Hardware = 1 }
 	[Flags] public enum CreateDeviceOptions { None = 0, PreventInternalThreadingOptimizations = 0x8, SupportBgra = 0x20 }
-	public enum PrimitiveTopology { Undefined = 0, PointList = 1, LineList = 2, LineStrip = 3, TriangleList = 4, TriangleStrip = 5, PatchList1ControlPoint = 33 }
-	public enum Filter { MinMagMipPoint = 0, MinMagLinearMipPoint = 0x14, MinimumMagnificationLinearMipPoint = MinMagLinearMipPoint, MinMagMipLinear = 0x15 }
+	public enum PrimitiveTopology { PointList = 1, LineList = 2, LineStrip = 3, TriangleList = 4, TriangleStrip = 5, PatchList1ControlPoint = 33 }
+	public enum Filter { MinMagLinearMipPoint = 0x14, MinimumMagnificationLinearMipPoint = MinMagLinearMipPoint, MinMagMipLinear = 0x15 }
 	public enum TextureAddressMode { Wrap = 1, Mirror = 2, Clamp = 3, Border = 4 }
-	public enum Blend { Zero = 1, One = 2, SourceAlpha = 5, InverseSourceAlpha = 6 }
+	public enum Blend { One = 2, SourceAlpha = 5, InverseSourceAlpha = 6 }
 	public enum BlendOperation { Add = 1 }
 	[Flags] public enum ColorWriteEnableComponents { None = 0, All = 0xf }
 
@@ -55,7 +55,6 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 	public struct MappedSubresource
 	{
 		public IntPtr Data;
-		public uint RowPitch, DepthPitch;
 	}
 
 	public struct InputElementDescription

@@ -98,8 +98,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 		/// <summary>The subresource's bytes in place: what is written stays, whichever way it is mapped.</summary>
 		public MappedSubresource Map(D3DResource resource, uint subresource, Map mapType, MapOptions mapFlags)
 		{
-			var memory = resource.Memory;
-			return new MappedSubresource { Data = memory.Address(subresource), RowPitch = memory.RowPitch, DepthPitch = memory.RowPitch * memory.RowCount };
+			return new MappedSubresource { Data = resource.Memory.Address(subresource) };
 		}
 
 		public void Unmap(D3DResource resource, uint subresource) { }
@@ -162,7 +161,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 	{
 		internal SamplerState(SamplerDescription description) { this.Description = description; }
 
-		public SamplerDescription Description { get; private set; }
+		internal SamplerDescription Description { get; private set; }
 	}
 
 	public sealed class BlendState : DirectObject

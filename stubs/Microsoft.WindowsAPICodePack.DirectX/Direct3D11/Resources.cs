@@ -23,7 +23,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 			if (initialData.HasValue) this.Memory.WriteWhole(0, initialData.Value.SystemMemory, description.ByteWidth);
 		}
 
-		public BufferDescription Description { get; private set; }
+		internal BufferDescription Description { get; private set; }
 	}
 
 	public sealed class Texture2D : D3DResource
@@ -42,7 +42,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 			}
 		}
 
-		public Texture2DDescription Description { get; private set; }
+		internal Texture2DDescription Description { get; private set; }
 
 		internal static uint BytesPerPixel(Format format)
 		{

@@ -50,7 +50,6 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Graphics
 
 	public struct AdapterDescription1
 	{
-		public string Description;
 		public AdapterOptions Options;
 	}
 
@@ -65,7 +64,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Graphics
 	{
 		internal Adapter1() { }
 
-		public AdapterDescription1 Description1 { get { return new AdapterDescription1 { Description = this.Description.Description, Options = AdapterOptions.None }; } }
+		public AdapterDescription1 Description1 { get { return new AdapterDescription1 { Options = AdapterOptions.None }; } }
 	}
 
 	/// <summary>The DXGI factory: it lists the one local adapter of the stand-in.</summary>

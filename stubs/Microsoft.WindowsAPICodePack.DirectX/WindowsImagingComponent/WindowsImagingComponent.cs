@@ -9,7 +9,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.WindowsImagingComponent
 	using System.IO;
 	using System.Runtime.InteropServices;
 
-	public enum DecodeMetadataCacheOption { OnDemand = 0, OnLoad = 1 }
+	public enum DecodeMetadataCacheOption { OnLoad = 1 }
 	public enum BitmapDitherType { None = 0 }
 	public enum BitmapPaletteType { Custom = 0 }
 
