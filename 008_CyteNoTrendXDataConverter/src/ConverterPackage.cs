@@ -14,7 +14,7 @@ namespace CyteNo.TrendX.DataConverter
         public void CreateCommand(string assemblyName, string className, IProgressHelper progHelper)
         {
             m_Progress = progHelper;
-            m_Command = Module.factory(assemblyName, className, new object[] { m_Progress }) as AbstractCommand;
+            m_Command = dcAssemblyManager.CreateInstance(assemblyName, className, new object[] { m_Progress }) as AbstractCommand;
         }
         /// <summary>
         /// モジュールの実行を行います

@@ -8,7 +8,7 @@ namespace CyteNo.TrendX.DataConverter
     /// <summary>
     /// Common parameters used when conversion is done is defined.
     /// </summary>
-    public class ConverterParameters
+    public partial class ConverterParameters
     {
         /// <summary>
         /// This becomes the default to indicate that it is not in use.

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace CyteNo.TrendX.DataConverter
 {
-    public static class EntityConverter
+    public static partial class EntityConverter
     {
 
         public interface IConverter

@@ -38,7 +38,7 @@ namespace CyteNo.TrendX.DataConverter
                 return null;
             var assemblyName = new AssemblyName();
             assemblyName.CodeBase = codeBase.LastIndexOf(ConverterParameters.b(@"\", 18)) < 0
-                                        ? (AppDomain.CurrentDomain.BaseDirectory + codeBase)
+                                        ? System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, codeBase)
                                         : codeBase;
             return AppDomain.CurrentDomain.Load(assemblyName);
         }

@@ -18,6 +18,11 @@ namespace CyteNo.TrendX.DataConverter
         Reference0 = 0x04,      //補助線（始点側）
         Reference1 = 0x08,      //補助線（終点側）
 
+        ExtensionLine0 = Reference0,    //補助線（始点側）の別名
+        ExtensionLine1 = Reference1,    //補助線（終点側）の別名
+        DimensionLine = 0x10,   //寸法線
+        Leader = 0x20,          //引出線
+
         //--- 内部的な値 ---
         TextFrame = 0x100,      //寸法値の枠
         Text = 0x200,           //寸法値文字列

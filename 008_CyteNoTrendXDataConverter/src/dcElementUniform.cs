@@ -17,5 +17,7 @@ namespace CyteNo.TrendX.DataConverter
         UserLayer0 = 0x02,      //ユーザレイヤー 0
         UserLayer1 = 0x04,      //ユーザレイヤー 1
         PenColor = 0x08,        //線の色
+        PenDashStyle = 0x10,    //線の点線種別
+        PenThickness = 0x20,    //線の太さ
     }
 }

@@ -32,5 +32,24 @@ namespace CyteNo.TrendX.DataConverter
         RightParallel,      //先の短い別線
         Slash,              //斜線
         Integral,           //「１」みたいなやつ
+
+        //--- ElriZa の図面の先端線 ---
+        Arrow,
+        ReverseArrow,
+        ReverseOpenArrow,
+        ReverseFilledArrow,
+        Dot,
+        DoubleArrow,
+        FilledDot,
+        BackSlash,
+        HalfArrow,
+        HalfOpenArrow,
+        HalfFilledArrow,
+        Circle,
+        Cross,
+        Square,
+        FilledSquare,
+        Triangle,
+        FilledTriangle,
     }
 }

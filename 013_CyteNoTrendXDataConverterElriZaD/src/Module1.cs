@@ -8,175 +8,73 @@ using CyteNo.TrendX.DataConverter;
 
 internal partial class Module1
 {
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᢧ* ElementType22();
+	internal unsafe static ᢧ* ElementType22() { return (ᢧ*)NativeModule.ElementType(22); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᠢ* ElementType21();
+	internal unsafe static ᠢ* ElementType21() { return (ᠢ*)NativeModule.ElementType(21); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ជ* ElementType20();
+	internal unsafe static ជ* ElementType20() { return (ជ*)NativeModule.ElementType(20); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern av* ElementType19();
+	internal unsafe static av* ElementType19() { return (av*)NativeModule.ElementType(19); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᡮ* ElementType18();
+	internal unsafe static ᡮ* ElementType18() { return (ᡮ*)NativeModule.ElementType(18); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern aw* ElementType26();
+	internal unsafe static aw* ElementType26() { return (aw*)NativeModule.ElementType(26); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᜦ* ElementType24();
+	internal unsafe static ᜦ* ElementType24() { return (ᜦ*)NativeModule.ElementType(24); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ax* ElementType25();
+	internal unsafe static ax* ElementType25() { return (ax*)NativeModule.ElementType(25); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ay* ElementType23();
+	internal unsafe static ay* ElementType23() { return (ay*)NativeModule.ElementType(23); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᡝ* ElementType15();
+	internal unsafe static ᡝ* ElementType15() { return (ᡝ*)NativeModule.ElementType(15); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᤎ* PolyCurveElementType();
+	internal unsafe static ᤎ* PolyCurveElementType() { return (ᤎ*)NativeModule.PolyCurveElementType(); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᦆ* ElementType13();
+	internal unsafe static ᦆ* ElementType13() { return (ᦆ*)NativeModule.ElementType(13); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᨨ* PolyBezierElementType();
+	internal unsafe static ᨨ* PolyBezierElementType() { return (ᨨ*)NativeModule.PolyBezierElementType(); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᣗ* ElementType11();
+	internal unsafe static ᣗ* ElementType11() { return (ᣗ*)NativeModule.ElementType(11); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᦶ* PolylineElementType();
+	internal unsafe static ᦶ* PolylineElementType() { return (ᦶ*)NativeModule.PolylineElementType(); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern az* ElementType17();
+	internal unsafe static az* ElementType17() { return (az*)NativeModule.ElementType(17); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᠻ* ElementType16();
+	internal unsafe static ᠻ* ElementType16() { return (ᠻ*)NativeModule.ElementType(16); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ba* ElementType08();
+	internal unsafe static ba* ElementType08() { return (ba*)NativeModule.ElementType(8); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᦛ* ElementType07();
+	internal unsafe static ᦛ* ElementType07() { return (ᦛ*)NativeModule.ElementType(7); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᨂ* ElementType32();
+	internal unsafe static ᨂ* ElementType32() { return (ᨂ*)NativeModule.ElementType(32); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern bb* ElementType09();
+	internal unsafe static bb* ElementType09() { return (bb*)NativeModule.ElementType(9); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern bc* ElementType06();
+	internal unsafe static bc* ElementType06() { return (bc*)NativeModule.ElementType(6); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᢊ* ElementType05();
+	internal unsafe static ᢊ* ElementType05() { return (ᢊ*)NativeModule.ElementType(5); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᡞ* ElementType04();
+	internal unsafe static ᡞ* ElementType04() { return (ᡞ*)NativeModule.ElementType(4); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern bd* ElementType03();
+	internal unsafe static bd* ElementType03() { return (bd*)NativeModule.ElementType(3); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᠽ* ElementType02();
+	internal unsafe static ᠽ* ElementType02() { return (ᠽ*)NativeModule.ElementType(2); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᨉ* ElementType33();
+	internal unsafe static ᨉ* ElementType33() { return (ᨉ*)NativeModule.ElementType(33); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᥔ* ElementType01();
+	internal unsafe static ᥔ* ElementType01() { return (ᥔ*)NativeModule.ElementType(1); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᨪ* ElementType30();
+	internal unsafe static ᨪ* ElementType30() { return (ᨪ*)NativeModule.ElementType(30); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern be* ElementType29();
+	internal unsafe static be* ElementType29() { return (be*)NativeModule.ElementType(29); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ថ* NamedGroupElementType();
+	internal unsafe static ថ* NamedGroupElementType() { return (ថ*)NativeModule.NamedGroupElementType(); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ᜀ* ElementType27();
+	internal unsafe static ᜀ* ElementType27() { return (ᜀ*)NativeModule.ElementType(27); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern r* ElementType31();
+	internal unsafe static r* ElementType31() { return (r*)NativeModule.ElementType(31); }
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* Allocate(uint size);
+	internal unsafe static void* Allocate(uint size) { return NativeModule.Allocate(size); }
 
 	internal static uint ConvertLinetype(uint linetype)
 	{

@@ -7,6 +7,10 @@ namespace CyteNo.TrendX.DataConverter.Command
     {
         public class DwgExportCommand : AvyeCommandBase, IDisposable
         {
+            public DwgExportCommand(IProgressHelper progressHelper) : base(progressHelper)
+            {
+            }
+
             /// <summary>
             /// Six target names, ordered oldest to newest and filled once by the static
             /// constructor; index 0 is R12 and index 5 is 2007.

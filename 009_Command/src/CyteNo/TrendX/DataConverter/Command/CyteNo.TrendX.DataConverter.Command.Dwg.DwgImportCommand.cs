@@ -7,6 +7,10 @@ namespace CyteNo.TrendX.DataConverter.Command
     {
         public class DwgImportCommand : AvyeCommandBase, IDisposable
         {
+            public DwgImportCommand(IProgressHelper progressHelper) : base(progressHelper)
+            {
+            }
+
             private void DestroyOnDispose()
             {
                 base.DestroyData();

@@ -12,6 +12,10 @@ namespace CyteNo.TrendX.DataConverter.Command
     /// </summary>
     public class JwwImportCommand : AvyeCommandBase, IDisposable
     {
+        public JwwImportCommand(IProgressHelper progressHelper) : base(progressHelper)
+        {
+        }
+
         /// <summary>
         /// U1 marshals the result as a one-byte bool for native callers.
         /// </summary>
@@ -67,6 +71,10 @@ namespace CyteNo.TrendX.DataConverter.Command
     /// </summary>
     public class JwwExportCommand : AvyeCommandBase, IDisposable
     {
+        public JwwExportCommand(IProgressHelper progressHelper) : base(progressHelper)
+        {
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool ParseParameters(ConverterParameters parametervalues)
         {
