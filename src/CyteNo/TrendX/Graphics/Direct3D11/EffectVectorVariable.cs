@@ -1,12 +1,14 @@
 namespace CyteNo.TrendX.Graphics.Direct3D11
 {
-	/// <summary>ベクトルの変数です（4個までのfloat）。</summary>
+	using CyteNo.TrendX.Graphics.Direct3D;
+
+	/// <summary>ベクトルの変数です。</summary>
 	public sealed class EffectVectorVariable
 	{
 		internal EffectVectorVariable()
 		{
 		}
 
-		public float[] Vector { get; set; }
+		public Vector4 FloatVector { get; set; }
 	}
 }
