@@ -91,11 +91,11 @@ namespace CyteNo.TrendX.Tests.Geometry
 			Near(new Vector3(0, 1, 0), Vector3.TransformPoint(new Vector3(1, 0, 1), view));
 			Near(new Vector3(-1, 0, 0), Vector3.TransformPoint(new Vector3(1, 1, 0), view));
 
-			var projection = Matrix4.PerspectiveProjection(Math.PI / 2, 1, 100, 1);
+			var projection = Matrix4.PerspectiveProjection(Math.PI / 2, 1, 1, 100);
 			Assert.Equal(0d, Vector3.TransformPoint(new Vector3(0, 0, -1), projection).Z, 12);
 			Assert.Equal(1d, Vector3.TransformPoint(new Vector3(0, 0, -100), projection).Z, 12);
 			Assert.Equal(1d, Vector3.TransformPoint(new Vector3(0, 10, -10), projection).Y, 12);
-			var orthogonal = Matrix4.OrthogonalProjection(new Vector2(4, 2), 10, 0);
+			var orthogonal = Matrix4.OrthogonalProjection(new Vector2(4, 2), 0, 10);
 			Near(new Vector3(1, -1, 0.5), Vector3.TransformPoint(new Vector3(2, -1, -5), orthogonal));
 		}
 

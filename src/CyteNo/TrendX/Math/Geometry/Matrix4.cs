@@ -365,11 +365,14 @@ namespace CyteNo.TrendX.Math.Geometry
 		}
 
 		/// <summary>
-		/// 右手系の透視射影行列を生成します。奥行きは<paramref name="near"/>で0、<paramref name="far"/>で1になります。
+		/// 右手系の透視射影行列を生成します。視点からの距離<paramref name="near"/>の面で奥行き0、
+		/// <paramref name="far"/>の面で奥行き1になります (Direct3D の奥行きの範囲)。
 		/// </summary>
 		/// <param name="fieldOfView">縦方向の視野角 (ラジアン)。</param>
 		/// <param name="aspect">幅を高さで割った値。</param>
-		public static Matrix4 PerspectiveProjection(double fieldOfView, double aspect, double far, double near)
+		/// <param name="near">手前の面までの距離。</param>
+		/// <param name="far">奥の面までの距離。</param>
+		public static Matrix4 PerspectiveProjection(double fieldOfView, double aspect, double near, double far)
 		{
 			double yScale = 1d / Math.Tan(fieldOfView / 2d);
 			var result = new Matrix4();
@@ -382,9 +385,10 @@ namespace CyteNo.TrendX.Math.Geometry
 		}
 
 		/// <summary>
-		/// 右手系の平行射影行列を生成します。奥行きは<paramref name="near"/>で0、<paramref name="far"/>で1になります。
+		/// 右手系の平行射影行列を生成します。視点からの距離<paramref name="near"/>の面で奥行き0、
+		/// <paramref name="far"/>の面で奥行き1になり、画面の大きさの範囲がXY共に-1から1になります。
 		/// </summary>
-		public static Matrix4 OrthogonalProjection(Vector2 screenSize, double far, double near)
+		public static Matrix4 OrthogonalProjection(Vector2 screenSize, double near, double far)
 		{
 			var result = Identity;
 			result.M11 = 2d / screenSize.X;
