@@ -1,0 +1,11 @@
+// Stand-in for Excel's Application automation object: it keeps the books added to it, nothing more.
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Excel
+{
+	[ProgId("Excel.Application")]
+	public class Application
+	{
+		public Workbooks Workbooks { get; } = new Workbooks();
+	}
+}
