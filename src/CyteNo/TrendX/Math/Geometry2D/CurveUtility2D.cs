@@ -51,10 +51,11 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		}
 
 		/// <summary>
-		/// The parameters s in [0, 1] where the segment start + s * vector meets the unit circle
-		/// about the origin. A segment of zero length gives none.
+		/// The parameters s where the line start + s * vector meets the unit circle about the
+		/// origin, only those in [0, 1] when the line is bounded (a segment). A line of zero length
+		/// gives none.
 		/// </summary>
-		public static double[] IntersectUnitCircle(Vector2 start, Vector2 vector)
+		public static double[] IntersectUnitCircle(Vector2 start, Vector2 vector, bool bounded)
 		{
 			var a = vector.X * vector.X + vector.Y * vector.Y;
 			if (a == 0d)
@@ -75,7 +76,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			var result = new System.Collections.Generic.List<double>(2);
 			foreach (var s in new[] { (-b - root) / (2d * a), (-b + root) / (2d * a) })
 			{
-				if (s >= -tolerance && s <= 1d + tolerance)
+				if (!bounded || (s >= -tolerance && s <= 1d + tolerance))
 				{
 					result.Add(s);
 				}

@@ -1,6 +1,7 @@
 namespace CyteNo.TrendX.Math.Geometry2D
 {
 	using System;
+	using System.Collections.Generic;
 	using System.Windows.Media;
 	using CyteNo.TrendX.Framework;
 	using CyteNo.TrendX.Math.Analysis;
@@ -265,26 +266,35 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		/// </summary>
 		public bool IntersectsWith(Line2D line)
 		{
+			return this.GetIntersections(line.Start, line.Vector, true).Length != 0;
+		}
+
+		/// <summary>
+		/// The points where the line origin + s * vector meets the arc, for every s or, when
+		/// bounded, for s in [0, 1]. In the frame where the ellipse is the unit circle the polar
+		/// angle of a point is its parameter, so the crossings are tested against the trim there.
+		/// </summary>
+		internal Vector2[] GetIntersections(Vector2 origin, Vector2 vector, bool bounded)
+		{
 			if (this.Radius.X == 0d || this.Radius.Y == 0d)
 			{
-				return false;
+				return new Vector2[0];
 			}
 
-			// In the frame where the ellipse is the unit circle the polar angle of a point is its
-			// parameter, so the crossings can be tested against the trim directly.
 			var ellipse = this.GetEllipse();
-			var start = ellipse.ToUnitCircle(line.Start);
-			var vector = ellipse.ToUnitCircle(line.End) - start;
-			foreach (var s in CurveUtility2D.IntersectUnitCircle(start, vector))
+			var start = ellipse.ToUnitCircle(origin);
+			var direction = ellipse.ToUnitCircle(origin + vector) - start;
+			var result = new List<Vector2>(2);
+			foreach (var s in CurveUtility2D.IntersectUnitCircle(start, direction, bounded))
 			{
-				var point = start + vector * s;
+				var point = start + direction * s;
 				if (this.Trim.Contains(System.Math.Atan2(point.Y, point.X)))
 				{
-					return true;
+					result.Add(origin + vector * s);
 				}
 			}
 
-			return false;
+			return result.ToArray();
 		}
 
 		/// <summary>
