@@ -120,6 +120,10 @@ namespace CyteNo.TrendX.Tests.Geometry
 			Assert.False(line.IntersectsWith(new Line2D(0, 1, 4, 0)));
 
 			Assert.Equal(new Vector2(6, 0), line.Intersect(new Line2D(6, 1, 0, 1)).Value);
+			// The line is taken without ends; only the right half of the circle of radius 2 is in the arc.
+			var arc = new EllipticalArc2D(Vector2.Zero, new Vector2(2, 2), 0, -Math.PI / 2, Math.PI);
+			var crossings = new Line2D(0, 0, 0.5, 0).Intersect(arc);
+			Near(new Vector2(2, 0), crossings.Single());
 			Assert.Null(line.Intersect(new Line2D(0, 1, 1, 0)));
 
 			Assert.Equal(5d, line.GetDistance(new Vector2(7, 4)), 12);

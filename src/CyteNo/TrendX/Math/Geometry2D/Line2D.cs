@@ -140,6 +140,14 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			return this.Origin + this.Vector * s;
 		}
 
+		/// <summary>
+		/// この線分を延長した直線と楕円弧との交点を取得します。
+		/// </summary>
+		public Vector2[] Intersect(EllipticalArc2D ellipticalArc)
+		{
+			return ellipticalArc.GetIntersections(this.Origin, this.Vector, false);
+		}
+
 		private static double Cross(Vector2 vector0, Vector2 vector1)
 		{
 			return vector0.X * vector1.Y - vector0.Y * vector1.X;
