@@ -10,6 +10,7 @@ namespace CyteNo.TrendX.Tests.DataConverter
 	{
 		private const string Jww = "CyteNo.TrendX.DataConverter.Command.Jww.dll";
 		private const string Tcd = "CyteNo.TrendX.DataConverter.Command.Tcd.dll";
+		private const string Dwg = "CyteNo.TrendX.DataConverter.Command.Dwg.dll";
 
 		private static ConverterPackage Package(string assembly, string className)
 		{
@@ -32,6 +33,7 @@ namespace CyteNo.TrendX.Tests.DataConverter
 
 		[Theory]
 		[InlineData(Jww, "JwwImportCommand", ".jww")]
+		[InlineData(Dwg, "DwgImportCommand", ".dwg")]
 		[InlineData(Tcd, "TcdImportCommand", ".tcd")]
 		[InlineData(Tcd, "AvyImportCommand", ".avy")]
 		public void PlugInLoadedByNameReadsAnEmptyDrawingFromTheStandIn(string assembly, string className, string extension)
