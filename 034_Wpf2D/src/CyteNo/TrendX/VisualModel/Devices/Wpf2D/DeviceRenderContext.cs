@@ -37,6 +37,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
         /// </summary>
         public override void DestroyResources()
         {
+            LockResources();
         }
 
         static SolidColorBrushValue CreateSolidColorBrushCore(Color color)
