@@ -1,0 +1,50 @@
+namespace CyteNo.TrendX.VisualModel
+{
+	/// <summary>
+	/// トラッカー (要素を編集するためのつまみ) の種類を表します。種類は表示の形と、つまみを動かしたときの
+	/// 要素の変わり方を決めます。
+	/// </summary>
+	public enum TrackerType
+	{
+		Point,
+		Move,
+		Edge,
+		Rotate,
+		PointFraming,
+		Vector,
+		Ex,
+		EndPoint,
+		Dot,
+		Corner,
+		Center,
+		Arc,
+		ArrowRotate,
+		BezierControlPoint,
+		Circle,
+		Circular,
+		ControlPoint,
+		Diamond,
+		Ellipse1,
+		Ellipse2,
+		FigureRelation,
+		FigureScale,
+		FreeTranslate,
+		Layout,
+		Movable,
+		MoveByReference,
+		Moving,
+		NormalTarget,
+		OuterAuxiliary,
+		Outline,
+		Rect,
+		RectangularCentered,
+		Roller,
+		RoundCentered,
+		ScrewMovePoint,
+		Target,
+		Translate,
+		Translation,
+		Vertex,
+		XY,
+	}
+}
