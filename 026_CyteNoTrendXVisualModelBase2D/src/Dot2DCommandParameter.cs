@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 using CyteNo.TrendX.Data.Core;
-using CyteNo.TrendX.Math.Core.Geometry2D;
+using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Core;
 using CyteNo.TrendX.VisualModel.Core.Base2D;
 

@@ -1,6 +1,6 @@
 using System;
 using CyteNo.TrendX.Data.Core;
-using CyteNo.TrendX.Math.Core.Geometry2D;
+using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Core.Base2D;
 
 namespace CyteNo.TrendX.VisualModel.Base2D

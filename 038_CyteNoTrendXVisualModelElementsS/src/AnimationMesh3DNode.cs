@@ -472,7 +472,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
                 {
                     // Materials and meshes are paired by index, so surplus entries in the longer
                     // array are dropped.
-                    int count = Math.Min(this.Materials.Length, this.Meshes.Length);
+                    int count = System.Math.Min(this.Materials.Length, this.Meshes.Length);
                     for (int i = 0; i < count; i++)
                     {
                         var mtr = this.Materials[i];

@@ -111,7 +111,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 				_v1.X = _v1.X + _rect0.Size.X * _peakPosition / 2d;
 				_v1.TransformPoint(_rotationMatrix);
 				var _materialSize = _rect0.Size / 2d;
-				_materialSize.X = _materialSize.X * (1f + Math.Abs(_peakPosition));
+				_materialSize.X = _materialSize.X * (1f + System.Math.Abs(_peakPosition));
 				_d1X.X = _materialSize.Length;
 				_d1X.Y = 0d;
 			}
@@ -248,10 +248,10 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			int _countX, _countY;
 			int _endInd0, _endInd1;
 
-			_countX = (int)Math.Ceiling((_bounds.Left - center.X) / step.X);
-			_endInd0 = (int)Math.Floor((_bounds.Right - center.X) / step.X);
-			_countY = (int)Math.Ceiling((_bounds.Bottom - center.Y) / step.Y);
-			_endInd1 = (int)Math.Floor((_bounds.Top - center.Y) / step.Y);
+			_countX = (int)System.Math.Ceiling((_bounds.Left - center.X) / step.X);
+			_endInd0 = (int)System.Math.Floor((_bounds.Right - center.X) / step.X);
+			_countY = (int)System.Math.Ceiling((_bounds.Bottom - center.Y) / step.Y);
+			_endInd1 = (int)System.Math.Floor((_bounds.Top - center.Y) / step.Y);
 			int _countV, _countH;
 
 			_countV = _endInd0 - _countX + 1 + 1;

@@ -227,7 +227,7 @@ namespace CyteNo.TrendX.VisualModel.UI
                 this.LayerSets.RemoveAt(idx);
                 this.LayerSetsView.RemoveAt(idx);
             }
-            selIdx = Math.Min(
+            selIdx = System.Math.Min(
                 selIdx,
                 this.layerSetListBox.Items.Count - 1);
             this.SelectLayerSet(selIdx);

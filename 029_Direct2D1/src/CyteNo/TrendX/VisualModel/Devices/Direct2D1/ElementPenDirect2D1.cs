@@ -188,7 +188,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 
 			var deltaX = point1.X - point0.X;
 			var deltaY = point1.Y - point0.Y;
-			var length = (float)Math.Sqrt( deltaX * deltaX + deltaY * deltaY );
+			var length = (float)System.Math.Sqrt( deltaX * deltaX + deltaY * deltaY );
 			// A segment shorter than one period is drawn as a plain solid line, because no full
 			// dash would fit.
 			if( length < dashesLength )
