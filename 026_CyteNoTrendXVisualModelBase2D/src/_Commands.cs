@@ -243,7 +243,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 				if (attrname == scalename)
 				{
 					Double scale;
-					if (!DoubleType.TryParse(attrvalue, out scale)) { continue; }
+					if (!DoubleType.TryParse(attrvalue, null, out scale)) { continue; }
 					this.Scale = scale;
 				}
 				else if (attrname == anglename)

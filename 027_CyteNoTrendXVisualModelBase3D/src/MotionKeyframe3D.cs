@@ -164,7 +164,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 				if (object.ReferenceEquals(name, nameAtom))
 				{
 					double num3;
-					if (DoubleType.TryParse(value, out num3))
+					if (DoubleType.TryParse(value, null, out num3))
 					{
 						Time = num3;
 					}
@@ -172,7 +172,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 				else if (object.ReferenceEquals(name, nameAtom2))
 				{
 					double[] value2;
-					if (DoubleCollectionType.TryParse(value, out value2))
+					if (DoubleCollectionType.TryParse(value, null, out value2))
 					{
 						Value = value2;
 					}
