@@ -1,13 +1,17 @@
 namespace CyteNo.TrendX.VisualModel
 {
 	/// <summary>
-	/// 入力の際にレイヤーを選ぶ目的を表します。
+	/// レイヤーの用途を表します。
 	/// </summary>
 	public enum LayerPurpose
 	{
-		/// <summary>新しい要素を置くレイヤーを選びます。</summary>
-		Input,
-		/// <summary>選択した要素のレイヤーを変えます。</summary>
-		Edit,
+		/// <summary>通常の (編集する要素を置く) レイヤーです。</summary>
+		Normal = 0,
+		/// <summary>通常の (編集する要素を置く) レイヤーです。</summary>
+		Edit = Normal,
+		/// <summary>補助線を表示するレイヤーです。</summary>
+		Assistant = 1,
+		/// <summary>修正線などを表示するレイヤーです。</summary>
+		Correction = 2,
 	}
 }

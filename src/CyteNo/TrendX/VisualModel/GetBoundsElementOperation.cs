@@ -1,0 +1,110 @@
+namespace CyteNo.TrendX.VisualModel
+{
+	using CyteNo.TrendX.Math.Geometry;
+	using CyteNo.TrendX.Math.Geometry2D;
+	using CyteNo.TrendX.Math.Geometry3D;
+
+	/// <summary>
+	/// 要素の外接矩形を集める操作です。要素は外接矩形をセクション (三次元ではワールド) の座標で
+	/// <see cref="SetBounds(Rect2D, ElementBoundsPurpose, bool, bool)"/> に渡し、操作はそれらを合わせます。
+	/// </summary>
+	public class GetBoundsElementOperation : ElementOperation
+	{
+		private readonly Model model;
+		private readonly View view;
+		private readonly ElementBoundsType type;
+		private Rect3D? resultBounds;
+		private bool isExact = true;
+
+		/// <summary>モデル、ビューと外接矩形の種類を指定して操作を初期化します。</summary>
+		public GetBoundsElementOperation(Model model, View view, ElementBoundsType type)
+			: base(true, false, false)
+		{
+			this.model = model;
+			this.view = view;
+			this.type = type;
+		}
+
+		/// <summary>要素のモデルを取得します。</summary>
+		public Model Model
+		{
+			get { return this.model; }
+		}
+
+		/// <summary>外接矩形を求めるビューを取得します。ない場合は null。</summary>
+		public View View
+		{
+			get { return this.view; }
+		}
+
+		/// <summary>外接矩形の種類を取得します。</summary>
+		public ElementBoundsType Type
+		{
+			get { return this.type; }
+		}
+
+		/// <summary>集めた外接矩形を取得します。何も集めていなければ null。</summary>
+		public Rect3D? ResultBounds
+		{
+			get { return this.resultBounds; }
+		}
+
+		/// <summary>描画に必要な範囲として集めた外接矩形を取得します。何も集めていなければ null。</summary>
+		public Rect3D? ResultDrawBounds
+		{
+			get { return this.resultBounds; }
+		}
+
+		/// <summary>集めた外接矩形がすべて正確なものかどうかを取得します。</summary>
+		public bool IsExact
+		{
+			get { return this.isExact; }
+		}
+
+		/// <summary>要素からセクションへの二次元の行列を取得します。</summary>
+		public Matrix2D? GetMatrix2D(OperationElementModifier modifier)
+		{
+			return OperationElementModifier.GetElementToSectionMatrix2D(modifier);
+		}
+
+		/// <summary>要素からワールドへの三次元の行列を取得します。</summary>
+		public Matrix4? GetMatrix3D(OperationElementModifier modifier)
+		{
+			return OperationElementModifier.GetElementToWorldMatrix3D(modifier);
+		}
+
+		/// <summary>二次元の外接矩形を加えます。</summary>
+		public void SetBounds(Rect2D bounds, ElementBoundsPurpose purpose, bool isExact, bool throwsIfDuplicated = false)
+		{
+			this.SetBounds((Rect3D)bounds, purpose, isExact, throwsIfDuplicated);
+		}
+
+		/// <summary>三次元の外接矩形を加えます。</summary>
+		/// <param name="bounds">外接矩形。</param>
+		/// <param name="purpose">矩形の目的。</param>
+		/// <param name="isExact">矩形が形状に接する正確なものであるとき true。</param>
+		/// <param name="throwsIfDuplicated">同じ要素が二度目の矩形を加えたときに例外とするとき true。</param>
+		public void SetBounds(Rect3D bounds, ElementBoundsPurpose purpose, bool isExact = true, bool throwsIfDuplicated = false)
+		{
+			if (purpose == ElementBoundsPurpose.None)
+				return;
+			if (throwsIfDuplicated && this.resultBounds.HasValue)
+				throw new System.InvalidOperationException("The bounds are already set.");
+			if (this.resultBounds.HasValue) {
+				Rect3D united = this.resultBounds.Value;
+				united.Unite(bounds);
+				this.resultBounds = united;
+			} else {
+				this.resultBounds = bounds;
+			}
+			this.isExact &= isExact;
+		}
+
+		protected override void Reset()
+		{
+			base.Reset();
+			this.resultBounds = null;
+			this.isExact = true;
+		}
+	}
+}

@@ -1,0 +1,140 @@
+namespace CyteNo.TrendX.VisualModel
+{
+	using System;
+	using System.Globalization;
+	using System.Xml;
+
+	/// <summary>
+	/// モデルの文書を保存し、読み込みます。文書は形式の名前と版、モデルの拡張、要素のブロックを持ちます。
+	/// 拡張は読み込む前にモデルへ加えておきます。読み込みは同じ名前の拡張にだけ内容を読みます。
+	/// </summary>
+	public class ModelSerializer : DocumentSerializer
+	{
+		private readonly Model model;
+
+		/// <summary>モデルを保存し、読み込むように初期化します。</summary>
+		public ModelSerializer(Model model)
+		{
+			if (model == null)
+				throw new ArgumentNullException("model");
+			this.model = model;
+		}
+
+		/// <summary>対象のモデルを取得します。</summary>
+		public Model Model
+		{
+			get { return this.model; }
+		}
+
+		public override string RootName
+		{
+			get { return "model"; }
+		}
+
+		protected internal override void Store(DocumentStorer storer, XmlElement root)
+		{
+			ApplicationInformation information = this.model.ApplicationInformation;
+			if (information.DocumentFormat != null)
+				root.SetAttribute("format", information.DocumentFormat);
+			root.SetAttribute("version", information.DocumentFormatVersion.ToString(CultureInfo.InvariantCulture));
+			XmlDocument document = storer.Document;
+			XmlElement extensions = document.CreateElement("extensions");
+			root.AppendChild(extensions);
+			foreach (ModelExtensionBase extension in this.model.Extensions) {
+				XmlElement element = document.CreateElement(extension.Name);
+				extensions.AppendChild(element);
+				extension.Save(storer, element);
+			}
+			StoreBlock(storer, root, "main", this.model.ElementBlocks.Main);
+			StoreBlock(storer, root, "part", this.model.ElementBlocks.Part);
+			StoreBlock(storer, root, "symbol", this.model.ElementBlocks.Symbol);
+		}
+
+		private static void StoreBlock(DocumentStorer storer, XmlElement root, string name, ElementBlock block)
+		{
+			XmlElement blockElement = storer.Document.CreateElement(name);
+			root.AppendChild(blockElement);
+			foreach (ElementNode node in block.Roots)
+				StoreNode(storer, blockElement, node);
+		}
+
+		private static void StoreNode(DocumentStorer storer, XmlElement parent, ElementNode node)
+		{
+			XmlElement element = storer.SaveElement(parent, node.Element);
+			foreach (ElementNode child in node.Children)
+				StoreNode(storer, element, child);
+		}
+
+		/// <summary>
+		/// 文書を読み込みます。形式の名前が違う文書と、<see cref="ApplicationInformation.ValidatesDocumentFormatVersion"/>
+		/// のときに版がモデルの版より新しい文書は読み込みません。
+		/// </summary>
+		protected internal override void Load(DocumentLoader loader, XmlElement root)
+		{
+			ApplicationInformation information = this.model.ApplicationInformation;
+			string format = root.GetAttribute("format");
+			if (information.DocumentFormat != null && format != information.DocumentFormat)
+				throw new FormatException("The document format '" + format + "' is not '" + information.DocumentFormat + "'.");
+			uint version;
+			if (!uint.TryParse(root.GetAttribute("version"), NumberStyles.None, CultureInfo.InvariantCulture, out version))
+				throw new FormatException("The document has no format version.");
+			if (information.ValidatesDocumentFormatVersion && version > information.DocumentFormatVersion)
+				throw new FormatException("The document format version " + version + " is newer than " + information.DocumentFormatVersion + ".");
+			foreach (XmlNode child in root.ChildNodes) {
+				var element = child as XmlElement;
+				if (element == null)
+					continue;
+				switch (element.Name) {
+					case "extensions":
+						this.LoadExtensions(loader, element);
+						break;
+					case "main":
+						LoadBlock(loader, element, this.model.ElementBlocks.Main);
+						break;
+					case "part":
+						LoadBlock(loader, element, this.model.ElementBlocks.Part);
+						break;
+					case "symbol":
+						LoadBlock(loader, element, this.model.ElementBlocks.Symbol);
+						break;
+				}
+			}
+		}
+
+		private void LoadExtensions(DocumentLoader loader, XmlElement extensions)
+		{
+			foreach (XmlNode child in extensions.ChildNodes) {
+				var element = child as XmlElement;
+				if (element == null)
+					continue;
+				foreach (ModelExtensionBase extension in this.model.Extensions) {
+					if (extension.Name == element.Name)
+						extension.Load(loader, element);
+				}
+			}
+		}
+
+		private static void LoadBlock(DocumentLoader loader, XmlElement blockElement, ElementBlock block)
+		{
+			block.Clear();
+			var iterator = new ElementIterator(block);
+			LoadChildren(loader, blockElement, iterator, ElementRelationship.Root);
+		}
+
+		private static void LoadChildren(DocumentLoader loader, XmlElement parent, ElementIterator iterator, ElementRelationship relationship)
+		{
+			ElementIterator parentPosition = iterator.Clone();
+			foreach (XmlNode child in parent.ChildNodes) {
+				var xmlElement = child as XmlElement;
+				if (xmlElement == null)
+					continue;
+				Element element = loader.LoadElement(xmlElement);
+				if (element == null)
+					continue;
+				ElementIterator position = parentPosition.Clone();
+				position.Insert(element, relationship);
+				LoadChildren(loader, xmlElement, position, ElementRelationship.Children);
+			}
+		}
+	}
+}

@@ -1,0 +1,33 @@
+namespace CyteNo.TrendX.VisualModel
+{
+	using CyteNo.TrendX.Math.Geometry;
+	using CyteNo.TrendX.Math.Geometry2D;
+
+	/// <summary>
+	/// 回転した矩形の内側にすべて収まる要素を調べる条件です。
+	/// </summary>
+	public class RotatedRectInHitTestParameter : HitTestParameter
+	{
+		/// <summary>矩形のない条件を初期化します。</summary>
+		public RotatedRectInHitTestParameter()
+		{
+		}
+
+		/// <summary>回転した矩形を指定して初期化します。</summary>
+		public RotatedRectInHitTestParameter(RotatedRect2D rotatedRect)
+		{
+			this.RotatedRect = rotatedRect;
+		}
+
+		/// <summary>回転した矩形を取得または設定します。</summary>
+		public RotatedRect2D RotatedRect { get; set; }
+
+		public override Vector2[] GetPoints2D()
+		{
+			RotatedRect2D rect = this.RotatedRect;
+			Vector2 d1, d2;
+			rect.GetSizeVectors(out d1, out d2);
+			return new Vector2[] { rect.Origin, rect.Origin + d1, rect.Origin + d1 + d2, rect.Origin + d2 };
+		}
+	}
+}
