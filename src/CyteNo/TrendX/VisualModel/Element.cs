@@ -1,15 +1,15 @@
 namespace CyteNo.TrendX.VisualModel
 {
 	using System;
-	using System.Collections.Generic;
-	using System.Reflection;
 	using System.Xml;
+	using CyteNo.TrendX.Collections.Tree;
 
 	/// <summary>
 	/// モデルを構成する要素の基底クラスです。要素はファクトリーから生成され、操作
 	/// (<see cref="ElementOperation"/>) を受けて計算や変更を行い、XML に自身を保存して読み込みます。
+	/// ブロックの木 (<see cref="Tree{T}"/>) の項目で、編集の取り消しでは複製が使われます。
 	/// </summary>
-	public abstract class Element : IDebuggee
+	public abstract partial class Element : ITreeItem, IDebuggee
 	{
 		/// <summary>要素の状態です。</summary>
 		public ElementStates States;
@@ -64,70 +64,32 @@ namespace CyteNo.TrendX.VisualModel
 		}
 
 		/// <summary>
-		/// 操作を要素の型に合う <c>OperateCore</c> の多重定義に渡します。派生クラスが自身で振り分けない
-		/// 操作は、クラス階層をたどって操作の型に最も近い引数型を持つ多重定義に渡されます。
+		/// 派生クラスで、操作をその型に合う <c>OperateCore</c> の多重定義に振り分けます。派生クラスが扱わない
+		/// 操作は基底クラスに渡され、最後にここへ届きます。
 		/// </summary>
-		/// <returns>該当する多重定義がなければ false。</returns>
+		/// <returns>要素が操作を受け付けたとき true。ここでは受け付けず false。</returns>
 		protected virtual bool OperateCore(ElementOperation operation, OperationElementModifier modifier)
 		{
-			MethodInfo method = FindOperateCore(this.GetType(), operation.GetType());
-			if (method == null)
-				return false;
-			try {
-				return (bool)method.Invoke(this, new object[] { operation, modifier });
-			} catch (TargetInvocationException e) {
-				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-				throw;
-			}
-		}
-
-		private static readonly Dictionary<KeyValuePair<Type, Type>, MethodInfo> operateCoreCache =
-			new Dictionary<KeyValuePair<Type, Type>, MethodInfo>();
-
-		/// <summary>
-		/// 要素の型から基底の型へたどり、操作の型を受け取る <c>bool OperateCore(操作, OperationElementModifier)</c>
-		/// のうち引数型が操作の型に最も近いものを探します。<see cref="ElementOperation"/> 自体を受け取るもの
-		/// (振り分けの入口) は対象にしません。
-		/// </summary>
-		private static MethodInfo FindOperateCore(Type elementType, Type operationType)
-		{
-			var key = new KeyValuePair<Type, Type>(elementType, operationType);
-			lock (operateCoreCache) {
-				MethodInfo found;
-				if (operateCoreCache.TryGetValue(key, out found))
-					return found;
-				int bestDistance = int.MaxValue;
-				for (Type type = elementType; type != null && type != typeof(object); type = type.BaseType) {
-					foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-						if (method.Name != "OperateCore" || method.ReturnType != typeof(bool))
-							continue;
-						ParameterInfo[] parameters = method.GetParameters();
-						if (parameters.Length != 2 || parameters[1].ParameterType != typeof(OperationElementModifier))
-							continue;
-						Type parameterType = parameters[0].ParameterType;
-						if (parameterType == typeof(ElementOperation) || !parameterType.IsAssignableFrom(operationType))
-							continue;
-						int distance = 0;
-						for (Type t = operationType; t != parameterType; t = t.BaseType)
-							distance++;
-						if (distance < bestDistance) {
-							bestDistance = distance;
-							found = method;
-						}
-					}
-					if (found != null && bestDistance == 0)
-						break;
-				}
-				operateCoreCache[key] = found;
-				return found;
-			}
+			return false;
 		}
 
 		/// <summary>
-		/// 要素を描画コンテキストに描きます。既定では何も描きません。
+		/// 要素が描画のために持つ資源を解放します。既定では何もしません。
 		/// </summary>
-		public virtual void Draw(ElementDrawContext context, OperationElementModifier modifier)
+		/// <param name="context">資源を解放する描画先。null ならすべての描画先。</param>
+		/// <param name="completely">要素がもう使われないとき true。</param>
+		public virtual void DisposeResource(ResourceDisposeContext context, bool completely)
 		{
+		}
+
+		void ITreeItem.DisposeResource(bool completely)
+		{
+			this.DisposeResource(null, completely);
+		}
+
+		object ICloneable.Clone()
+		{
+			return this.Clone();
 		}
 
 		/// <summary>要素の内容を XML 要素に保存します。</summary>

@@ -51,6 +51,11 @@ namespace CyteNo.TrendX.VisualModel
 		}
 
 		/// <summary>
+		/// 現在の要素の子孫に操作を適用しないとき true を設定します。走査は要素ごとに false に戻します。
+		/// </summary>
+		public bool SkipsChildren { get; set; }
+
+		/// <summary>
 		/// 残りの要素への操作を止めるかどうかを取得または設定します。
 		/// </summary>
 		public bool Aborts { get; set; }

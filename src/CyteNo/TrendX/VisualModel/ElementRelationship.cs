@@ -15,5 +15,9 @@ namespace CyteNo.TrendX.VisualModel
 		Sibling,
 		/// <summary>ブロックの最上位の末尾に挿入します。</summary>
 		Root,
+		/// <summary>現在の要素の最後の子として、複製を挿入します。</summary>
+		Copy,
+		/// <summary>ほかの位置から持ち込んだ要素を、現在の要素の最後の子として挿入します。</summary>
+		External,
 	}
 }

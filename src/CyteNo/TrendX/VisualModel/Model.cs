@@ -4,30 +4,40 @@ namespace CyteNo.TrendX.VisualModel
 	using System.Collections.Generic;
 	using System.Linq;
 	using CyteNo.TrendX.Data.UndoManager;
+	using CyteNo.TrendX.Math.Geometry;
+	using CyteNo.TrendX.Math.Geometry3D;
 
 	/// <summary>
-	/// 文書のモデルです。要素のブロック、レイヤーの設定と拡張を持ち、編集は元に戻す記録に残ります。
+	/// 文書のモデルです。要素のブロック、レイヤーなどの設定と拡張を持ちます。要素の木と設定の変更は、
+	/// <see cref="BeginEdit"/> と <see cref="EndEdit"/> の間で一つの編集として元に戻す記録に残ります。
 	/// </summary>
-	public class Model
+	public partial class Model : IDisposable
 	{
 		private readonly ElementBlockCollection elementBlocks;
 		private readonly List<ModelExtensionBase> extensions = new List<ModelExtensionBase>();
 		private readonly UndoManager undoManager = new UndoManager();
 		private readonly SimpleUndoEngine undoEngine = new SimpleUndoEngine();
+		private int updateCount;
 
 		/// <summary>空のモデルを初期化します。</summary>
 		public Model()
 		{
 			this.elementBlocks = new ElementBlockCollection(this);
 			this.ApplicationInformation = new ApplicationInformation();
-			this.LayerMap = new LayerMap(this.undoEngine);
-			this.UserLayer0Map = new LayerMap(this.undoEngine);
-			this.UserLayer1Map = new LayerMap(this.undoEngine);
+			this.EffectiveArea = new Rect3D(new Vector3(-1e6, -1e6, -1e6), new Vector3(2e6, 2e6, 2e6));
 			this.undoManager.AddEngine(this.undoEngine);
+			foreach (ElementBlock block in this.elementBlocks.All)
+				this.undoManager.AddEngine(block.Tree.UndoEngine);
+			this.InitializeMaps();
 		}
+
+		partial void InitializeMaps();
 
 		/// <summary>文書を作るアプリケーションと文書の形式を取得します。</summary>
 		public ApplicationInformation ApplicationInformation { get; private set; }
+
+		/// <summary>文書の題名を取得または設定します。</summary>
+		public string Title { get; set; }
 
 		/// <summary>要素のブロックを取得します。</summary>
 		public ElementBlockCollection ElementBlocks
@@ -35,14 +45,11 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.elementBlocks; }
 		}
 
-		/// <summary>レイヤーの設定を取得します。</summary>
-		public LayerMap LayerMap { get; private set; }
+		/// <summary>要素を置ける範囲 (ワールド座標) を取得または設定します。</summary>
+		public Rect3D EffectiveArea { get; set; }
 
-		/// <summary>ユーザーレイヤー 0 の設定を取得します。</summary>
-		public LayerMap UserLayer0Map { get; private set; }
-
-		/// <summary>ユーザーレイヤー 1 の設定を取得します。</summary>
-		public LayerMap UserLayer1Map { get; private set; }
+		/// <summary>ビューが有効な範囲の全体を表示するときの拡大の範囲を取得または設定します。</summary>
+		public double EffectiveAreaZoomRange { get; set; }
 
 		/// <summary>編集を元に戻すための管理を取得します。</summary>
 		public UndoManager UndoManager
@@ -50,7 +57,7 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.undoManager; }
 		}
 
-		/// <summary>モデルの値の変更を記録する元に戻すエンジンを取得します。</summary>
+		/// <summary>モデルの設定と拡張の変更を記録する元に戻すエンジンを取得します。</summary>
 		public SimpleUndoEngine UndoEngine
 		{
 			get { return this.undoEngine; }
@@ -83,22 +90,80 @@ namespace CyteNo.TrendX.VisualModel
 			return this.extensions.OfType<T>().FirstOrDefault();
 		}
 
-		/// <summary>記録する編集を始めます。</summary>
+		/// <summary>記録する編集を始めます。編集は入れ子にでき、最も外側の編集が一つの記録になります。</summary>
 		public void BeginEdit(string label)
 		{
 			this.undoManager.BeginEdit(label);
 		}
 
-		/// <summary>編集を終え、記録を確定します。</summary>
+		/// <summary>編集を終え、最も外側の編集なら記録を確定します。</summary>
 		public void EndEdit()
 		{
 			this.undoManager.EndEdit();
 		}
 
-		/// <summary>編集を取り消し、記録を捨てます。</summary>
+		/// <summary>記録中の編集で変えたものを元に戻し、記録を捨てます。<see cref="EndEdit"/> は続けて呼びます。</summary>
 		public void DiscardEdit()
 		{
 			this.undoManager.DiscardEdit();
+		}
+
+		/// <summary>
+		/// ビューの更新をまとめる区間を始めます。区間は入れ子にでき、最も外側の区間の終わりでビューが更新されます。
+		/// </summary>
+		public void BeginUpdate()
+		{
+			this.updateCount++;
+		}
+
+		/// <summary>ビューの更新をまとめる区間を終えます。</summary>
+		public void EndUpdate()
+		{
+			this.EndUpdate(true);
+		}
+
+		/// <summary>ビューの更新をまとめる区間を終えます。</summary>
+		/// <param name="updates">最も外側の区間の終わりでビューを更新するとき true。</param>
+		public void EndUpdate(bool updates)
+		{
+			if (this.updateCount == 0)
+				throw new InvalidOperationException("No update is in progress.");
+			if (--this.updateCount == 0 && updates)
+				this.OnUpdateEnded();
+		}
+
+		partial void OnUpdateEnded();
+
+		/// <summary>ビューの更新をまとめる区間の中かどうかを取得します。</summary>
+		public bool IsUpdating
+		{
+			get { return this.updateCount != 0; }
+		}
+
+		/// <summary>本体のブロックに選択された要素があるかどうかを返します。</summary>
+		public bool HasSelections()
+		{
+			var iterator = new ElementIterator(this.elementBlocks.Main);
+			iterator.Filter = ElementIteratorFilter.Selected;
+			return iterator.SeekNext();
+		}
+
+		/// <summary>
+		/// 本体のブロックに、選択されていて編集できない要素 (ロックされたもの、検索できないレイヤーのもの)
+		/// があるかどうかを返します。
+		/// </summary>
+		public bool HasUneditableSelections()
+		{
+			var iterator = new ElementIterator(this.elementBlocks.Main);
+			iterator.Filter = ElementIteratorFilter.Selected;
+			var editable = iterator.Clone();
+			editable.Filter = ElementIteratorFilter.Selected | ElementIteratorFilter.Editable;
+			while (iterator.SeekNext()) {
+				editable.Seek(iterator);
+				if (!editable.IsMatched)
+					return true;
+			}
+			return false;
 		}
 
 		/// <summary>
@@ -111,14 +176,37 @@ namespace CyteNo.TrendX.VisualModel
 		{
 			if (operation == null)
 				throw new ArgumentNullException("operation");
-			if (records)
-				this.undoManager.BeginEdit(operation.GetType().Name);
+			this.undoManager.BeginEdit(records, operation.GetType().Name);
 			try {
-				return this.elementBlocks.Main.Operate(operation, ElementIteratorFilter.Selected);
+				return this.elementBlocks.Main.Operate(operation, ElementIteratorFilter.Tracked);
 			} finally {
-				if (records)
-					this.undoManager.EndEdit();
+				this.undoManager.EndEdit();
 			}
+		}
+
+		/// <summary>レイヤーの設定が条件 (表示、検索) に合うかどうかを返します。設定のないレイヤーは合います。</summary>
+		internal bool AcceptsLayer(uint layer, ElementIteratorFilter filter)
+		{
+			bool accepted = true;
+			this.FilterLayer(layer, filter, ref accepted);
+			return accepted;
+		}
+
+		partial void FilterLayer(uint layer, ElementIteratorFilter filter, ref bool accepted);
+
+		/// <summary>要素の選択が変わったことを選択の監視者に伝えます。</summary>
+		internal void NotifySelectionChanged()
+		{
+			this.OnSelectionChanged();
+		}
+
+		partial void OnSelectionChanged();
+
+		/// <summary>要素の資源を解放します。</summary>
+		public void Dispose()
+		{
+			foreach (ElementBlock block in this.elementBlocks.All)
+				block.Dispose();
 		}
 	}
 }

@@ -1,6 +1,7 @@
 namespace CyteNo.TrendX.VisualModel
 {
 	using System;
+	using System.Collections.Generic;
 	using System.Globalization;
 	using System.Xml;
 
@@ -54,15 +55,14 @@ namespace CyteNo.TrendX.VisualModel
 		{
 			XmlElement blockElement = storer.Document.CreateElement(name);
 			root.AppendChild(blockElement);
-			foreach (ElementNode node in block.Roots)
-				StoreNode(storer, blockElement, node);
-		}
-
-		private static void StoreNode(DocumentStorer storer, XmlElement parent, ElementNode node)
-		{
-			XmlElement element = storer.SaveElement(parent, node.Element);
-			foreach (ElementNode child in node.Children)
-				StoreNode(storer, element, child);
+			var parents = new Stack<XmlElement>();
+			parents.Push(blockElement);
+			var iterator = new ElementIterator(block);
+			while (iterator.SeekNext()) {
+				while (parents.Count > iterator.Depth)
+					parents.Pop();
+				parents.Push(storer.SaveElement(parents.Peek(), iterator.Element));
+			}
 		}
 
 		/// <summary>
@@ -117,13 +117,11 @@ namespace CyteNo.TrendX.VisualModel
 		private static void LoadBlock(DocumentLoader loader, XmlElement blockElement, ElementBlock block)
 		{
 			block.Clear();
-			var iterator = new ElementIterator(block);
-			LoadChildren(loader, blockElement, iterator, ElementRelationship.Root);
+			LoadChildren(loader, blockElement, new ElementIterator(block));
 		}
 
-		private static void LoadChildren(DocumentLoader loader, XmlElement parent, ElementIterator iterator, ElementRelationship relationship)
+		private static void LoadChildren(DocumentLoader loader, XmlElement parent, ElementIterator position)
 		{
-			ElementIterator parentPosition = iterator.Clone();
 			foreach (XmlNode child in parent.ChildNodes) {
 				var xmlElement = child as XmlElement;
 				if (xmlElement == null)
@@ -131,9 +129,9 @@ namespace CyteNo.TrendX.VisualModel
 				Element element = loader.LoadElement(xmlElement);
 				if (element == null)
 					continue;
-				ElementIterator position = parentPosition.Clone();
-				position.Insert(element, relationship);
-				LoadChildren(loader, xmlElement, position, ElementRelationship.Children);
+				ElementIterator inserted = position.Clone();
+				inserted.Insert(element, ElementRelationship.Children);
+				LoadChildren(loader, xmlElement, inserted);
 			}
 		}
 	}
