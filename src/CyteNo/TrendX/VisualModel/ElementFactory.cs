@@ -66,7 +66,7 @@ namespace CyteNo.TrendX.VisualModel
 					types = e.Types;
 				}
 				foreach (Type type in types) {
-					if (type == null || type.IsAbstract || !typeof(ElementFactory).IsAssignableFrom(type))
+					if (type == null || type.IsAbstract || !IsFactoryType(type))
 						continue;
 					PropertyInfo instance = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly);
 					if (instance != null && typeof(ElementFactory).IsAssignableFrom(instance.PropertyType))
@@ -77,6 +77,18 @@ namespace CyteNo.TrendX.VisualModel
 				factories.TryGetValue(name, out factory);
 			}
 			return factory;
+		}
+
+		/// <summary>型が要素のファクトリーかどうかを返します。読み込めない型 (ない参照に依るもの) は除きます。</summary>
+		private static bool IsFactoryType(Type type)
+		{
+			try {
+				return typeof(ElementFactory).IsAssignableFrom(type);
+			} catch (TypeLoadException) {
+				return false;
+			} catch (System.IO.FileNotFoundException) {
+				return false;
+			}
 		}
 	}
 }

@@ -257,7 +257,7 @@ namespace CyteNo.TrendX.VisualModel
 		public new ElementIterator Clone()
 		{
 			var clone = (ElementIterator)base.Clone();
-			clone.scopes = new Stack<TreeItemNode<Element>>(this.scopes.ToArray().Reverse());
+			clone.scopes = new Stack<TreeItemNode<Element>>(Enumerable.Reverse(this.scopes.ToArray()));
 			return clone;
 		}
 
@@ -380,21 +380,6 @@ namespace CyteNo.TrendX.VisualModel
 					operated |= this.OperateNode(child, operation, childModifier, true);
 			}
 			return operated;
-		}
-
-		/// <summary>
-		/// 現在の位置から条件に合う要素を順に調べ、最初に当たった要素で止まります。
-		/// </summary>
-		/// <returns>当たった要素があれば true で、走査はその要素の位置になります。</returns>
-		public bool HitTest(HitTestElementOperation operation)
-		{
-			while (this.SeekNext()) {
-				operation.IsMatched = false;
-				this.Operate(operation);
-				if (operation.IsMatched)
-					return true;
-			}
-			return false;
 		}
 
 		/// <summary>

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Xml;
+using CyteNo.TrendX.VisualModel;
+using Xunit;
+
+namespace CyteNo.TrendX.Tests.VisualModel
+{
+	/// <summary>
+	/// The model document saved to XML and loaded back through DocumentStorer, DocumentLoader and
+	/// ModelSerializer. Saving and loading elements needs concrete elements (the elements' issue).
+	/// </summary>
+	public class DocumentTests
+	{
+		private static string Save(Model model)
+		{
+			var text = new StringWriter();
+			using (XmlWriter writer = XmlWriter.Create(text)) {
+				writer.WriteStartDocument();
+				new DocumentStorer(new ModelSerializer(model)).Save(writer);
+				writer.WriteEndDocument();
+			}
+			return text.ToString();
+		}
+
+		private static void Load(Model model, string xml)
+		{
+			using (XmlReader reader = XmlReader.Create(new StringReader(xml))) {
+				reader.Read();
+				new DocumentLoader(new ModelSerializer(model)).Load(reader);
+			}
+		}
+
+		[Fact]
+		public void SavedDocumentNamesItsFormatAndVersionAndLoadsIntoAnotherModel()
+		{
+			var model = new Model();
+			model.ApplicationInformation.DocumentFormatVersion = 3;
+			string xml = Save(model);
+
+			var document = new XmlDocument();
+			document.LoadXml(xml);
+			Assert.Equal("model", document.DocumentElement.Name);
+			Assert.Equal("TrendX.NET", document.DocumentElement.GetAttribute("format"));
+			Assert.Equal("3", document.DocumentElement.GetAttribute("version"));
+
+			var loaded = new Model();
+			loaded.ApplicationInformation.DocumentFormatVersion = 3;
+			Load(loaded, xml);
+			Assert.False(loaded.ElementBlocks.Main.HasElements);
+		}
+
+		[Fact]
+		public void DocumentOfAnotherFormatOrRootIsRefused()
+		{
+			var model = new Model();
+			Assert.Throws<FormatException>(() => Load(model, "<model format=\"Other\" version=\"0\"/>"));
+			Assert.Throws<FormatException>(() => Load(model, "<symbols format=\"TrendX.NET\" version=\"0\"/>"));
+			Assert.Throws<FormatException>(() => Load(model, "<model format=\"TrendX.NET\"/>"));
+		}
+
+		[Fact]
+		public void NewerVersionIsRefusedOnlyWhileTheVersionIsValidated()
+		{
+			const string newer = "<model format=\"TrendX.NET\" version=\"5\"><main/></model>";
+			var model = new Model();
+			model.ApplicationInformation.DocumentFormatVersion = 4;
+			Assert.Throws<FormatException>(() => Load(model, newer));
+
+			model.ApplicationInformation.ValidatesDocumentFormatVersion = false;
+			Load(model, newer);
+		}
+
+		[Fact]
+		public void ElementWhoseNameHasNoFactoryIsSkipped()
+		{
+			var model = new Model();
+			Load(model, "<model format=\"TrendX.NET\" version=\"0\"><main><NoSuchElement layer=\"2\"/></main></model>");
+			Assert.False(model.ElementBlocks.Main.HasElements);
+		}
+	}
+}
