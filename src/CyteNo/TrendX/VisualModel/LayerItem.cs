@@ -1,6 +1,9 @@
 namespace CyteNo.TrendX.VisualModel
 {
+	using System;
 	using System.Collections.Generic;
+	using System.Globalization;
+	using System.Xml;
 	using CyteNo.TrendX.Data.UndoManager;
 
 	/// <summary>
@@ -188,6 +191,89 @@ namespace CyteNo.TrendX.VisualModel
 					this.EndChange();
 				}
 			}
+		}
+
+		/// <summary>レイヤーを、キーとともに親の XML 要素の末尾の XML 要素に保存します。既定の値は書きません。</summary>
+		internal void Store(DocumentStorer storer, XmlElement root, string name, uint key)
+		{
+			XmlElement element = storer.Document.CreateElement(name);
+			root.AppendChild(element);
+			element.SetAttribute("key", key.ToString(CultureInfo.InvariantCulture));
+			if (!string.IsNullOrEmpty(this.name))
+				element.SetAttribute("name", this.name);
+			if (this.color != 0)
+				element.SetAttribute("color", this.color.ToString(CultureInfo.InvariantCulture));
+			if (!this.isVisible)
+				element.SetAttribute("visible", "false");
+			if (!this.isSearchable)
+				element.SetAttribute("searchable", "false");
+			if (!this.isSnappable)
+				element.SetAttribute("snappable", "false");
+			if (this.purpose != default(LayerPurpose))
+				element.SetAttribute("purpose", this.purpose.ToString());
+			if (this.regularPenColor != 0)
+				element.SetAttribute("penColor", this.regularPenColor.ToString(CultureInfo.InvariantCulture));
+			if (this.regularPenDashStyle != 0)
+				element.SetAttribute("penDashStyle", this.regularPenDashStyle.ToString(CultureInfo.InvariantCulture));
+			if (this.regularPenThickness != 0)
+				element.SetAttribute("penThickness", this.regularPenThickness.ToString(CultureInfo.InvariantCulture));
+			if (this.renderOrder != 0)
+				element.SetAttribute("renderOrder", this.renderOrder.ToString(CultureInfo.InvariantCulture));
+		}
+
+		/// <summary>レイヤーを XML 要素から読み込みます。属性のない値は既定の値になります。</summary>
+		/// <returns>レイヤーのキー。</returns>
+		internal uint Load(DocumentLoader loader, XmlElement element)
+		{
+			uint key = 0;
+			this.name = null;
+			this.color = this.regularPenColor = this.regularPenDashStyle = this.regularPenThickness = this.renderOrder = 0;
+			this.isVisible = this.isSearchable = this.isSnappable = true;
+			this.purpose = default(LayerPurpose);
+			object keyName = loader.GetAtomizedName("key");
+			object nameName = loader.GetAtomizedName("name");
+			object colorName = loader.GetAtomizedName("color");
+			object visibleName = loader.GetAtomizedName("visible");
+			object searchableName = loader.GetAtomizedName("searchable");
+			object snappableName = loader.GetAtomizedName("snappable");
+			object purposeName = loader.GetAtomizedName("purpose");
+			object penColorName = loader.GetAtomizedName("penColor");
+			object penDashStyleName = loader.GetAtomizedName("penDashStyle");
+			object penThicknessName = loader.GetAtomizedName("penThickness");
+			object renderOrderName = loader.GetAtomizedName("renderOrder");
+			foreach (XmlAttribute attribute in element.Attributes) {
+				object name = attribute.Name;
+				string value = attribute.Value;
+				uint number;
+				bool flag;
+				LayerPurpose purpose;
+				if (object.ReferenceEquals(name, nameName))
+					this.name = value;
+				else if (object.ReferenceEquals(name, purposeName) && Enum.TryParse(value, out purpose))
+					this.purpose = purpose;
+				else if (bool.TryParse(value, out flag)) {
+					if (object.ReferenceEquals(name, visibleName))
+						this.isVisible = flag;
+					else if (object.ReferenceEquals(name, searchableName))
+						this.isSearchable = flag;
+					else if (object.ReferenceEquals(name, snappableName))
+						this.isSnappable = flag;
+				} else if (uint.TryParse(value, NumberStyles.None, CultureInfo.InvariantCulture, out number)) {
+					if (object.ReferenceEquals(name, keyName))
+						key = number;
+					else if (object.ReferenceEquals(name, colorName))
+						this.color = number;
+					else if (object.ReferenceEquals(name, penColorName))
+						this.regularPenColor = number;
+					else if (object.ReferenceEquals(name, penDashStyleName))
+						this.regularPenDashStyle = number;
+					else if (object.ReferenceEquals(name, penThicknessName))
+						this.regularPenThickness = number;
+					else if (object.ReferenceEquals(name, renderOrderName))
+						this.renderOrder = number;
+				}
+			}
+			return key;
 		}
 
 		bool ISimpleUndoItem.Backup(object id, bool reserved, List<object> data)

@@ -6,7 +6,7 @@ namespace CyteNo.TrendX.VisualModel
 	using System.Xml;
 
 	/// <summary>
-	/// モデルの文書を保存し、読み込みます。文書は形式の名前と版、モデルの拡張、要素のブロックを持ちます。
+	/// モデルの文書を保存し、読み込みます。文書は形式の名前と版、モデルの拡張、レイヤーの設定、要素のブロックを持ちます。
 	/// 拡張は読み込む前にモデルへ加えておきます。読み込みは同じ名前の拡張にだけ内容を読みます。
 	/// </summary>
 	public class ModelSerializer : DocumentSerializer
@@ -46,6 +46,9 @@ namespace CyteNo.TrendX.VisualModel
 				extensions.AppendChild(element);
 				extension.Save(storer, element);
 			}
+			this.model.LayerMap.Store(storer, root, "layers");
+			this.model.UserLayer0Map.Store(storer, root, "userLayers0");
+			this.model.UserLayer1Map.Store(storer, root, "userLayers1");
 			StoreBlock(storer, root, "main", this.model.ElementBlocks.Main);
 			StoreBlock(storer, root, "part", this.model.ElementBlocks.Part);
 			StoreBlock(storer, root, "symbol", this.model.ElementBlocks.Symbol);
@@ -87,6 +90,15 @@ namespace CyteNo.TrendX.VisualModel
 				switch (element.Name) {
 					case "extensions":
 						this.LoadExtensions(loader, element);
+						break;
+					case "layers":
+						this.model.LayerMap.Load(loader, element);
+						break;
+					case "userLayers0":
+						this.model.UserLayer0Map.Load(loader, element);
+						break;
+					case "userLayers1":
+						this.model.UserLayer1Map.Load(loader, element);
 						break;
 					case "main":
 						LoadBlock(loader, element, this.model.ElementBlocks.Main);
