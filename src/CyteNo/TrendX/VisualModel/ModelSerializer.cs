@@ -1,0 +1,150 @@
+namespace CyteNo.TrendX.VisualModel
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Globalization;
+	using System.Xml;
+
+	/// <summary>
+	/// モデルの文書を保存し、読み込みます。文書は形式の名前と版、モデルの拡張、レイヤーの設定、要素のブロックを持ちます。
+	/// 拡張は読み込む前にモデルへ加えておきます。読み込みは同じ名前の拡張にだけ内容を読みます。
+	/// </summary>
+	public class ModelSerializer : DocumentSerializer
+	{
+		private readonly Model model;
+
+		/// <summary>モデルを保存し、読み込むように初期化します。</summary>
+		public ModelSerializer(Model model)
+		{
+			if (model == null)
+				throw new ArgumentNullException("model");
+			this.model = model;
+		}
+
+		/// <summary>対象のモデルを取得します。</summary>
+		public Model Model
+		{
+			get { return this.model; }
+		}
+
+		public override string RootName
+		{
+			get { return "model"; }
+		}
+
+		protected internal override void Store(DocumentStorer storer, XmlElement root)
+		{
+			ApplicationInformation information = this.model.ApplicationInformation;
+			if (information.DocumentFormat != null)
+				root.SetAttribute("format", information.DocumentFormat);
+			root.SetAttribute("version", information.DocumentFormatVersion.ToString(CultureInfo.InvariantCulture));
+			XmlDocument document = storer.Document;
+			XmlElement extensions = document.CreateElement("extensions");
+			root.AppendChild(extensions);
+			foreach (ModelExtensionBase extension in this.model.Extensions) {
+				XmlElement element = document.CreateElement(extension.Name);
+				extensions.AppendChild(element);
+				extension.Save(storer, element);
+			}
+			this.model.LayerMap.Store(storer, root, "layers");
+			this.model.UserLayer0Map.Store(storer, root, "userLayers0");
+			this.model.UserLayer1Map.Store(storer, root, "userLayers1");
+			StoreBlock(storer, root, "main", this.model.ElementBlocks.Main);
+			StoreBlock(storer, root, "part", this.model.ElementBlocks.Part);
+			StoreBlock(storer, root, "symbol", this.model.ElementBlocks.Symbol);
+		}
+
+		private static void StoreBlock(DocumentStorer storer, XmlElement root, string name, ElementBlock block)
+		{
+			XmlElement blockElement = storer.Document.CreateElement(name);
+			root.AppendChild(blockElement);
+			var parents = new Stack<XmlElement>();
+			parents.Push(blockElement);
+			var iterator = new ElementIterator(block);
+			while (iterator.SeekNext()) {
+				while (parents.Count > iterator.Depth)
+					parents.Pop();
+				parents.Push(storer.SaveElement(parents.Peek(), iterator.Element));
+			}
+		}
+
+		/// <summary>
+		/// 文書を読み込みます。形式の名前が違う文書と、<see cref="ApplicationInformation.ValidatesDocumentFormatVersion"/>
+		/// のときに版がモデルの版より新しい文書は読み込みません。
+		/// </summary>
+		protected internal override void Load(DocumentLoader loader, XmlElement root)
+		{
+			ApplicationInformation information = this.model.ApplicationInformation;
+			string format = root.GetAttribute("format");
+			if (information.DocumentFormat != null && format != information.DocumentFormat)
+				throw new FormatException("The document format '" + format + "' is not '" + information.DocumentFormat + "'.");
+			uint version;
+			if (!uint.TryParse(root.GetAttribute("version"), NumberStyles.None, CultureInfo.InvariantCulture, out version))
+				throw new FormatException("The document has no format version.");
+			if (information.ValidatesDocumentFormatVersion && version > information.DocumentFormatVersion)
+				throw new FormatException("The document format version " + version + " is newer than " + information.DocumentFormatVersion + ".");
+			foreach (XmlNode child in root.ChildNodes) {
+				var element = child as XmlElement;
+				if (element == null)
+					continue;
+				switch (element.Name) {
+					case "extensions":
+						this.LoadExtensions(loader, element);
+						break;
+					case "layers":
+						this.model.LayerMap.Load(loader, element);
+						break;
+					case "userLayers0":
+						this.model.UserLayer0Map.Load(loader, element);
+						break;
+					case "userLayers1":
+						this.model.UserLayer1Map.Load(loader, element);
+						break;
+					case "main":
+						LoadBlock(loader, element, this.model.ElementBlocks.Main);
+						break;
+					case "part":
+						LoadBlock(loader, element, this.model.ElementBlocks.Part);
+						break;
+					case "symbol":
+						LoadBlock(loader, element, this.model.ElementBlocks.Symbol);
+						break;
+				}
+			}
+		}
+
+		private void LoadExtensions(DocumentLoader loader, XmlElement extensions)
+		{
+			foreach (XmlNode child in extensions.ChildNodes) {
+				var element = child as XmlElement;
+				if (element == null)
+					continue;
+				foreach (ModelExtensionBase extension in this.model.Extensions) {
+					if (extension.Name == element.Name)
+						extension.Load(loader, element);
+				}
+			}
+		}
+
+		private static void LoadBlock(DocumentLoader loader, XmlElement blockElement, ElementBlock block)
+		{
+			block.Clear();
+			LoadChildren(loader, blockElement, new ElementIterator(block));
+		}
+
+		private static void LoadChildren(DocumentLoader loader, XmlElement parent, ElementIterator position)
+		{
+			foreach (XmlNode child in parent.ChildNodes) {
+				var xmlElement = child as XmlElement;
+				if (xmlElement == null)
+					continue;
+				Element element = loader.LoadElement(xmlElement);
+				if (element == null)
+					continue;
+				ElementIterator inserted = position.Clone();
+				inserted.Insert(element, ElementRelationship.Children);
+				LoadChildren(loader, xmlElement, inserted);
+			}
+		}
+	}
+}
