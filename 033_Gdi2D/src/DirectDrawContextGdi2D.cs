@@ -12,7 +12,7 @@ internal sealed class DirectDrawContextGdi2D : ElementDrawContextWithFragments
 	/// <summary>
 	/// Invalidated areas widen the renderer's dirty rectangle so they get repainted.
 	/// </summary>
-	protected override void InvalidateRegion(Rect2D rectangle)
+	protected override void AddImmediateBounds(Rect2D rectangle)
 	{
 		base.Context.ExpandDirtyRect(rectangle);
 	}

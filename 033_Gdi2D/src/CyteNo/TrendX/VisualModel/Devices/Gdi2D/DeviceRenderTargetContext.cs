@@ -8,9 +8,16 @@ namespace CyteNo.TrendX.VisualModel.Devices.Gdi2D
 	{
 		internal abstract bool RecreatesGraphics { get; }
 
-		internal abstract Graphics GetGraphics();
+		internal abstract System.Drawing.Graphics GetGraphics();
 
 		internal abstract void ReleaseGraphics();
+
+		internal abstract bool IsAvailable();
+
+		/// <summary>
+		/// The height about which the device transform mirrors the y axis, in pixels.
+		/// </summary>
+		internal abstract int DeviceTransformHeight { get; }
 
 		/// <summary>
 		/// A failure in CreateResources is swallowed after DestroyResources runs, so construction

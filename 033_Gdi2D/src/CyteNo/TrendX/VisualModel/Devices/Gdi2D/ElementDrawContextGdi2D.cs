@@ -52,7 +52,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Gdi2D
 				return false;
 			}
 
-			if (View.MaterialRepresentation == MaterialRepresentation.Disabled)
+			if (View.MaterialRepresentation == MaterialRepresentation.None)
 			{
 				return false;
 			}
@@ -108,7 +108,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Gdi2D
 			{
 				return null;
 			}
-			if (View.MaterialRepresentation == MaterialRepresentation.Disabled)
+			if (View.MaterialRepresentation == MaterialRepresentation.None)
 			{
 				return null;
 			}

@@ -29,6 +29,11 @@ namespace CyteNo.TrendX.VisualModel.Devices.Gdi2D
 			v.Camera = new Camera2D();
 		}
 
+		internal static string DecodeString(string text, int key)
+		{
+			return Module.DecodeString(text, key);
+		}
+
 		/// <summary>
 		/// The owned model is disposed only on explicit disposal; base disposal runs even if that
 		/// throws.

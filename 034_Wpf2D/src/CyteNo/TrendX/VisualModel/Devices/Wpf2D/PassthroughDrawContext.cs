@@ -16,15 +16,15 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 		{
 		}
 
-		protected override void SetBounds(Rect2D bounds)
+		protected override void AddImmediateBounds(Rect2D bounds)
 		{
 			// Bounds go to the surface unchanged, with no clipping or copy kept here.
-			base.DrawSurface.ᜀ(bounds);
+			base.DrawSurface.ExpandDirtyRect(bounds);
 		}
 
 		public override void AddFragment(ElementDrawFragmentWpf2D fragment)
 		{
-			base.DrawSurface.ᜁ(fragment);
+			base.DrawSurface.AddFragment(fragment);
 		}
 	}
 }
