@@ -1,0 +1,447 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+using CyteNo.TrendX.Math.Geometry;
+using CyteNo.TrendX.Math.Geometry2D;
+
+namespace CyteNo.TrendX.VisualModel.Base2D
+{
+	/// <summary>
+	/// 2D のテキスト（1 行の文字列）のグリフ、寸法、配置を求め、描画を作ります。
+	/// </summary>
+	/// <remarks>
+	/// テキストの座標系は断面座標系（Y は上向き）です。テキストの矩形（テキスト矩形）は、配置矩形の中に
+	/// <see cref="TextAlignment"/> に従って置かれ、配置矩形と同じ向きを持ちます。
+	/// </remarks>
+	public static class TextUtility
+	{
+		#region 型
+
+		/// <summary>
+		/// テキストの 1 文字のグリフを表します。
+		/// </summary>
+		public struct Glyph
+		{
+			/// <summary>文字（Unicode のコードポイント）。</summary>
+			public int Char;
+
+			/// <summary>書体の中のグリフの番号。</summary>
+			public ushort Index;
+
+			/// <summary>グリフの送り幅（em 単位）。</summary>
+			public double Width;
+
+			/// <summary>フォントに文字がなく、既定のフォントのグリフを使う場合は <see langword="true"/>。</summary>
+			public bool IsFallback;
+		}
+
+		/// <summary>
+		/// グリフの並びの中の範囲を表します。
+		/// </summary>
+		public struct GlyphRange
+		{
+			/// <summary>範囲の最初のグリフの位置。</summary>
+			public int Start;
+
+			/// <summary>範囲のグリフの数。</summary>
+			public int Count;
+
+			/// <summary>最初の位置と数を指定して、範囲を初期化します。</summary>
+			/// <param name="start">最初のグリフの位置。</param>
+			/// <param name="count">グリフの数。</param>
+			public GlyphRange(int start, int count)
+			{
+				this.Start = start;
+				this.Count = count;
+			}
+		}
+
+		#endregion
+
+		/// <summary>テキストの向きを読める向きに直す角度の範囲（この範囲の外を向くテキストは半回転させます）。</summary>
+		public static readonly AngleRange DefaultDirectionAdjustRange = new AngleRange(-AngleType.Pi / 2, AngleType.Pi);
+
+		#region グリフ
+
+		/// <summary>文字列のグリフを求めます。</summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="text">文字列。</param>
+		/// <param name="typeface">フォントの書体。</param>
+		/// <param name="fbTypeface">フォントにない文字に使う既定の書体。</param>
+		/// <param name="glyphs">グリフの並び。</param>
+		public static void GetGlyphs(Font font, string text, out Font.Typefaces typeface, out Font.Typefaces fbTypeface, out Glyph[] glyphs)
+		{
+			typeface = font.GetTypefaces();
+			fbTypeface = font.GetDefaultTypefaces();
+
+			var primary = typeface != null ? typeface.GlyphTypeface : null;
+			var fallback = fbTypeface != null ? fbTypeface.GlyphTypeface : null;
+			var result = new List<Glyph>();
+			text = text ?? string.Empty;
+
+			for (var i = 0; i < text.Length; i++)
+			{
+				int c;
+				if (char.IsHighSurrogate(text[i]) && i + 1 < text.Length && char.IsLowSurrogate(text[i + 1]))
+				{
+					c = char.ConvertToUtf32(text[i], text[i + 1]);
+					i++;
+				}
+				else
+				{
+					c = text[i];
+				}
+
+				var glyph = new Glyph { Char = c };
+				ushort index;
+				if (primary != null && primary.CharacterToGlyphMap.TryGetValue(c, out index))
+				{
+					glyph.Index = index;
+					glyph.Width = primary.AdvanceWidths[index];
+				}
+				else if (fallback != null)
+				{
+					fallback.CharacterToGlyphMap.TryGetValue(c, out index);
+					glyph.Index = index;
+					glyph.Width = fallback.AdvanceWidths[index];
+					glyph.IsFallback = true;
+				}
+				result.Add(glyph);
+			}
+
+			glyphs = result.ToArray();
+		}
+
+		/// <summary>文字列のグリフを求めます。</summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="text">文字列。</param>
+		public static Glyph[] GetGlyphs(Font font, string text)
+		{
+			Font.Typefaces typeface, fbTypeface;
+			Glyph[] glyphs;
+			GetGlyphs(font, text, out typeface, out fbTypeface, out glyphs);
+			return glyphs;
+		}
+
+		/// <summary>グリフの並びの範囲を取り出します。</summary>
+		/// <param name="glyphs">グリフの並び。</param>
+		/// <param name="range">範囲。<see langword="null"/> ならすべて。</param>
+		public static IEnumerable<Glyph> GetGlyphs(IEnumerable<Glyph> glyphs, GlyphRange? range)
+		{
+			if (!range.HasValue)
+				return glyphs;
+			return glyphs.Skip(range.Value.Start).Take(range.Value.Count);
+		}
+
+		#endregion
+
+		#region 寸法
+
+		/// <summary>グリフの範囲の幅（断面座標系）を求めます。</summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="glyphs">グリフの並び。</param>
+		/// <param name="range">範囲。<see langword="null"/> ならすべて。</param>
+		public static double GetWidth(Font font, IEnumerable<Glyph> glyphs, GlyphRange? range)
+		{
+			return FontUtility.GetWidth(font, glyphs, range);
+		}
+
+		/// <summary>1 行の高さ（断面座標系）を求めます。</summary>
+		/// <param name="font">フォント。</param>
+		public static double GetHeight(Font font)
+		{
+			return FontUtility.GetHeight(font);
+		}
+
+		/// <summary>グリフの範囲のテキストの大きさ（断面座標系）を求めます。</summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="glyphs">グリフの並び。</param>
+		/// <param name="range">範囲。<see langword="null"/> ならすべて。</param>
+		public static Vector2 GetTextSize(Font font, IEnumerable<Glyph> glyphs, GlyphRange? range)
+		{
+			return FontUtility.GetSize(font, glyphs, range);
+		}
+
+		/// <summary>文字列のテキストの大きさ（断面座標系）を求めます。</summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="text">文字列。</param>
+		public static Vector2 GetTextSize(Font font, string text)
+		{
+			return GetTextSize(font, GetGlyphs(font, text), null);
+		}
+
+		/// <summary>
+		/// 実際の文字間隔を求めます。均等割り付けのテキストは、配置矩形の幅に広がるように文字間隔を広げます。
+		/// </summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="glyphs">グリフの並び。</param>
+		/// <param name="alignmentRect">配置矩形。</param>
+		/// <param name="alignment">配置。</param>
+		public static double GetActualSpacing(Font font, IEnumerable<Glyph> glyphs, RotatedRect2D alignmentRect, TextAlignment alignment)
+		{
+			if ((alignment & TextAlignment.HorizontalMask) != TextAlignment.Justification)
+				return font.Spacing;
+
+			var count = glyphs.Count();
+			var natural = FontUtility.GetWidth(font, glyphs, null);
+			if (count < 2 || alignmentRect.Size.X <= natural)
+				return font.Spacing;
+			return font.Spacing + (alignmentRect.Size.X - natural) / (count - 1);
+		}
+
+		#endregion
+
+		#region 配置
+
+		static Vector2 GetAlignmentFactor(TextAlignment alignment)
+		{
+			var factor = Vector2.Zero;
+			switch (alignment & TextAlignment.HorizontalMask)
+			{
+				case TextAlignment.HorizontalCenter: factor.X = 0.5; break;
+				case TextAlignment.Right: factor.X = 1.0; break;
+			}
+			switch (alignment & TextAlignment.VerticalMask)
+			{
+				case TextAlignment.VerticalCenter: factor.Y = 0.5; break;
+				case TextAlignment.Top: factor.Y = 1.0; break;
+			}
+			return factor;
+		}
+
+		static Vector2 ToWorld(RotatedRect2D rect, Vector2 local)
+		{
+			var matrix = Matrix2D.Rotation(rect.Angle) * Matrix2D.Translation(rect.Origin);
+			local.TransformPoint(matrix);
+			return local;
+		}
+
+		/// <summary>配置矩形の中の、配置の基準点を求めます。</summary>
+		/// <param name="alignmentRect">配置矩形。</param>
+		/// <param name="alignment">配置。</param>
+		public static Vector2 GetAlignmentOrigin(RotatedRect2D alignmentRect, TextAlignment alignment)
+		{
+			var factor = GetAlignmentFactor(alignment);
+			return ToWorld(alignmentRect, new Vector2(alignmentRect.Size.X * factor.X, alignmentRect.Size.Y * factor.Y));
+		}
+
+		/// <summary>
+		/// 配置矩形の中にテキストを置いたテキスト矩形を求めます。均等割り付けのテキストは配置矩形の幅に広げます。
+		/// </summary>
+		/// <param name="alignmentRect">配置矩形。</param>
+		/// <param name="textSize">テキストの大きさ。</param>
+		/// <param name="alignment">配置。</param>
+		public static RotatedRect2D GetTextRect(RotatedRect2D alignmentRect, Vector2 textSize, TextAlignment alignment)
+		{
+			var factor = GetAlignmentFactor(alignment);
+			var size = textSize;
+			if ((alignment & TextAlignment.HorizontalMask) == TextAlignment.Justification && alignmentRect.Size.X > textSize.X)
+				size.X = alignmentRect.Size.X;
+
+			var local = new Vector2(
+				(alignmentRect.Size.X - size.X) * factor.X,
+				(alignmentRect.Size.Y - size.Y) * factor.Y);
+
+			var result = new RotatedRect2D();
+			result.Origin = ToWorld(alignmentRect, local);
+			result.Size = size;
+			result.Angle = alignmentRect.Angle;
+			return result;
+		}
+
+		#endregion
+
+		#region 変換
+
+		/// <summary>回転した矩形を行列で変換します。変換した X 軸の向きが新しい角度になり、大きさは正の値に保たれます。</summary>
+		/// <param name="rect">矩形。</param>
+		/// <param name="matrix">変換行列。</param>
+		public static RotatedRect2D Transform(RotatedRect2D rect, Matrix2D matrix)
+		{
+			var origin = rect.Origin;
+			var axisX = Vector2.PolarVector(rect.Size.X, rect.Angle);
+			var axisY = Vector2.PolarVector(rect.Size.Y, rect.Angle + AngleType.Pi / 2);
+			origin.TransformPoint(matrix);
+			axisX.TransformVector(matrix);
+			axisY.TransformVector(matrix);
+
+			var angle = rect.Size.X != 0 ? axisX.Angle : axisY.Angle - AngleType.Pi / 2;
+			var unitX = Vector2.PolarVector(1, angle);
+			var unitY = Vector2.PolarVector(1, angle + AngleType.Pi / 2);
+			var width = axisX.X * unitX.X + axisX.Y * unitX.Y;
+			var height = axisY.X * unitY.X + axisY.Y * unitY.Y;
+
+			// 鏡映で Y 軸が反転した場合は、反対側の辺を原点にして大きさを正に保つ。
+			if (height < 0)
+			{
+				origin += unitY * height;
+				height = -height;
+			}
+
+			var result = new RotatedRect2D();
+			result.Origin = origin;
+			result.Size = new Vector2(width, height);
+			result.Angle = angle;
+			return result;
+		}
+
+		/// <summary>回転した矩形を、配置の基準点が変換した基準点に重なるように変換します。</summary>
+		/// <param name="rect">配置矩形。</param>
+		/// <param name="matrix">変換行列。</param>
+		/// <param name="alignment">配置。</param>
+		public static RotatedRect2D Transform(RotatedRect2D rect, Matrix2D matrix, TextAlignment alignment)
+		{
+			var anchor = GetAlignmentOrigin(rect, alignment);
+			anchor.TransformPoint(matrix);
+
+			var result = Transform(rect, matrix);
+			result.Origin += anchor - GetAlignmentOrigin(result, alignment);
+			return result;
+		}
+
+		/// <summary>矩形を行列で変換した範囲を求めます。</summary>
+		/// <param name="rect">矩形。</param>
+		/// <param name="matrix">変換行列。</param>
+		public static Rect2D Transform(Rect2D rect, Matrix2D matrix)
+		{
+			return rect.GetTransformedBounds(matrix);
+		}
+
+		static void GetAxisScales(double textAngle, Matrix2D matrix, out double scaleX, out double scaleY)
+		{
+			var axisX = Vector2.PolarVector(1, textAngle);
+			var axisY = Vector2.PolarVector(1, textAngle + AngleType.Pi / 2);
+			axisX.TransformVector(matrix);
+			axisY.TransformVector(matrix);
+
+			scaleX = axisX.Length;
+			// 高さは、変換した X 軸に垂直な成分の長さ。
+			scaleY = scaleX != 0 ? System.Math.Abs(axisX.X * axisY.Y - axisX.Y * axisY.X) / scaleX : axisY.Length;
+		}
+
+		/// <summary>テキストの向きの角度のフォントの大きさを行列で変換します。</summary>
+		/// <param name="size">フォントの大きさ。</param>
+		/// <param name="textAngle">テキストの向きの角度。</param>
+		/// <param name="matrix">変換行列。<see langword="null"/> なら変換しません。</param>
+		public static double TransformFontSize(double size, double textAngle, Matrix2D? matrix)
+		{
+			if (!matrix.HasValue)
+				return size;
+
+			double scaleX, scaleY;
+			GetAxisScales(textAngle, matrix.Value, out scaleX, out scaleY);
+			return size * scaleY;
+		}
+
+		/// <summary>
+		/// テキストの向きの角度のフォントを行列で変換します。大きさと行間は高さの倍率で、文字間隔は幅の倍率で変わり、
+		/// 幅と高さの倍率の違いは文字の幅の比率に加わります。
+		/// </summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="textAngle">テキストの向きの角度。</param>
+		/// <param name="matrix">変換行列。<see langword="null"/> なら変換しません。</param>
+		public static Font TransformFont(Font font, double textAngle, Matrix2D? matrix)
+		{
+			if (!matrix.HasValue)
+				return font;
+
+			double scaleX, scaleY;
+			GetAxisScales(textAngle, matrix.Value, out scaleX, out scaleY);
+			if (scaleY == 0)
+				return font;
+
+			var result = font;
+			result.Size = font.Size * scaleY;
+			result.LineSpacing = font.LineSpacing * scaleY;
+			result.Spacing = font.Spacing * scaleX;
+			result.Stretch = Font.GetOmittedStretch(font.ActualStretch * scaleX / scaleY);
+			return result;
+		}
+
+		#endregion
+
+		#region 描画
+
+		/// <summary>
+		/// テキストの描画を作ります。背景はテキスト矩形を塗り、前景はグリフをテキスト矩形の中に描きます（断面座標系）。
+		/// </summary>
+		/// <param name="bgBrush">背景のブラシ。<see langword="null"/> なら背景を描きません。</param>
+		/// <param name="fgBrush">文字のブラシ。<see langword="null"/> なら文字を描きません。</param>
+		/// <param name="font">フォント。</param>
+		/// <param name="typeface">フォントの書体。</param>
+		/// <param name="fbTypeface">フォントにない文字に使う既定の書体。</param>
+		/// <param name="glyphs">グリフの並び。</param>
+		/// <param name="range">描くグリフの範囲。<see langword="null"/> ならすべて。</param>
+		/// <param name="alignmentRect">配置矩形。</param>
+		/// <param name="textRect">テキスト矩形。</param>
+		/// <param name="alignment">配置。</param>
+		/// <returns>描画。描くものがない場合は <see langword="null"/>。</returns>
+		public static Drawing CreateTextDrawing(Brush bgBrush, Brush fgBrush, Font font, GlyphTypeface typeface, GlyphTypeface fbTypeface, IEnumerable<Glyph> glyphs, GlyphRange? range, RotatedRect2D alignmentRect, RotatedRect2D textRect, TextAlignment alignment)
+		{
+			var group = new DrawingGroup();
+
+			if (bgBrush != null)
+			{
+				var corners = new[]
+				{
+					ToWorld(textRect, Vector2.Zero),
+					ToWorld(textRect, new Vector2(textRect.Size.X, 0)),
+					ToWorld(textRect, textRect.Size),
+					ToWorld(textRect, new Vector2(0, textRect.Size.Y)),
+				};
+				var figure = new PathFigure((Point)corners[0], corners.Skip(1).Select(p => (PathSegment)new LineSegment((Point)p, false)), true);
+				group.Children.Add(new GeometryDrawing(bgBrush, null, new PathGeometry(new[] { figure })));
+			}
+
+			var list = glyphs != null ? GetGlyphs(glyphs, range).ToList() : new List<Glyph>();
+			if (fgBrush != null && list.Count > 0 && font.Size > 0)
+			{
+				var emSize = font.Size;
+				var stretch = font.ActualStretch;
+				var italic = (font.Style & FontStyle.Italic) != 0;
+				var spacing = GetActualSpacing(font, list, textRect, alignment);
+
+				// グリフは Y 下向きで並べ、文字の幅の比率で X を伸ばし、Y を反転してテキスト矩形へ写す。
+				var transform = Matrix2D.Scaling(new Vector2(stretch, -1)) * Matrix2D.Rotation(textRect.Angle) * Matrix2D.Translation(textRect.Origin);
+				var runs = new DrawingGroup { Transform = new MatrixTransform((Matrix)transform) };
+
+				var x = 0.0;
+				var start = 0;
+				while (start < list.Count)
+				{
+					var isFallback = list[start].IsFallback;
+					var glyphTypeface = isFallback ? fbTypeface : typeface;
+					var end = start;
+					var indices = new List<ushort>();
+					var advances = new List<double>();
+					while (end < list.Count && list[end].IsFallback == isFallback)
+					{
+						indices.Add(list[end].Index);
+						advances.Add((italic ? emSize : list[end].Width * emSize) + spacing / stretch);
+						end++;
+					}
+
+					if (glyphTypeface != null)
+					{
+						var baseline = -emSize * (1 - glyphTypeface.Baseline);
+						var run = new GlyphRun(glyphTypeface, 0, false, emSize, indices, new Point(x, baseline), advances, null, null, null, null, null, null);
+						runs.Children.Add(new GlyphRunDrawing(fgBrush, run));
+					}
+
+					x += advances.Sum();
+					start = end;
+				}
+				group.Children.Add(runs);
+			}
+
+			if (group.Children.Count == 0)
+				return null;
+			group.Freeze();
+			return group;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Input;
+using CyteNo.TrendX.Math.Geometry;
+
+namespace CyteNo.TrendX.VisualModel
+{
+	/// <summary>
+	/// ビューを画面に表示し、マウスとキーの入力でカメラを操作するコントロールを表します。
+	/// </summary>
+	public abstract class ViewControl : System.Windows.Controls.Control, IDisposable
+	{
+		readonly ReadOnlyCollection<RenderTarget> renderTargets;
+		View view;
+		Point? dragStart;
+		Point dragLast;
+		CameraOperation dragOperation;
+		bool isDisposed;
+
+		/// <summary>描画先を指定して、新しいコントロールのインスタンスを初期化します。</summary>
+		/// <param name="renderTargets">コントロールが持つ描画先。最初の描画先がビューの描画先になります。</param>
+		protected ViewControl(params RenderTarget[] renderTargets)
+		{
+			this.renderTargets = new ReadOnlyCollection<RenderTarget>(renderTargets ?? new RenderTarget[0]);
+			this.Focusable = true;
+		}
+
+		/// <summary>コントロールが持つ描画先を取得します。</summary>
+		public IList<RenderTarget> RenderTargets
+		{
+			get { return this.renderTargets; }
+		}
+
+		/// <summary>表示しているビューを取得します。</summary>
+		public View View
+		{
+			get { return this.view; }
+		}
+
+		/// <summary>表示しているビューのモデルを取得します。</summary>
+		public Model Model
+		{
+			get { return this.view != null ? this.view.Model : null; }
+		}
+
+		/// <summary>表示しているビューのコマンドマネージャを取得します。</summary>
+		public CommandManager CommandManager
+		{
+			get { return this.view != null ? this.view.CommandManager : null; }
+		}
+
+		internal void AttachView(View view)
+		{
+			if (this.view != null && this.view != view)
+				this.view.Control = null;
+
+			this.view = view;
+			this.UpdateDeviceSize();
+		}
+
+		internal void DetachView(View view)
+		{
+			if (this.view == view)
+				this.view = null;
+		}
+
+		/// <summary>表示しているビューを再描画します。</summary>
+		/// <param name="content">再描画する内容。</param>
+		public void UpdateRender(UpdateRenderContent content)
+		{
+			if (this.view != null)
+				this.view.UpdateRender(content);
+		}
+
+		#region 複製
+
+		/// <summary>派生クラスで、同じ型の新しいコントロールを作成します。</summary>
+		protected abstract ViewControl CreateInstance();
+
+		/// <summary>派生クラスで、元のコントロールの設定をこのコントロールへ写します。</summary>
+		/// <param name="source">元のコントロール。</param>
+		protected virtual void CloneCore(ViewControl source)
+		{
+			this.Width = source.Width;
+			this.Height = source.Height;
+		}
+
+		/// <summary>コントロールの複製を作成します。複製はビューを表示していません。</summary>
+		public ViewControl Clone()
+		{
+			var control = this.CreateInstance();
+			control.CloneCore(this);
+			return control;
+		}
+
+		#endregion
+
+		#region 入力
+
+		void UpdateDeviceSize()
+		{
+			if (this.view == null)
+				return;
+
+			var width = this.ActualWidth;
+			var height = this.ActualHeight;
+			if (width > 0 && height > 0)
+				this.view.DeviceSize = new Vector2(width, height);
+		}
+
+		bool OperateCamera(CameraOperation operation, Point point, Vector vector, double ratio)
+		{
+			if (this.view == null || this.view.Camera == null)
+				return false;
+			if ((this.view.Behavior & ViewBehavior.Movable) == 0)
+				return false;
+			return this.view.Camera.Operate(operation, point, vector, ratio);
+		}
+
+		/// <summary>大きさが変わったとき、ビューのデバイスの大きさを合わせます。</summary>
+		protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
+		{
+			base.OnRenderSizeChanged(sizeInfo);
+			this.UpdateDeviceSize();
+		}
+
+		/// <summary>ホイールの回転でカメラをズームします。1 ノッチ（120）で 1 段階です。</summary>
+		protected override void OnMouseWheel(MouseWheelEventArgs e)
+		{
+			base.OnMouseWheel(e);
+			var ratio = -e.Delta / 120.0;
+			if (this.OperateCamera(CameraOperation.Wheel, e.GetPosition(this), new Vector(), ratio))
+				e.Handled = true;
+		}
+
+		/// <summary>中ボタンの押下で、ドラッグによるカメラ操作を始めます。ドラッグは移動、Shift キーと同時なら回転、Ctrl キーと同時なら前後移動です。</summary>
+		protected override void OnMouseDown(MouseButtonEventArgs e)
+		{
+			base.OnMouseDown(e);
+			if (e.ChangedButton != MouseButton.Middle || this.view == null || this.view.Camera == null)
+				return;
+
+			var point = e.GetPosition(this);
+			this.dragOperation = (Keyboard.Modifiers & ModifierKeys.Control) != 0 ? CameraOperation.DragZoom
+				: (Keyboard.Modifiers & ModifierKeys.Shift) != 0 ? CameraOperation.Drag
+				: CameraOperation.Manipulation;
+			this.dragStart = this.dragLast = point;
+			this.view.Camera.StartOperation(this.dragOperation, point);
+			this.CaptureMouse();
+			e.Handled = true;
+		}
+
+		/// <summary>ドラッグ中の移動量でカメラを操作します。</summary>
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			if (!this.dragStart.HasValue)
+				return;
+
+			var point = e.GetPosition(this);
+			var vector = point - this.dragLast;
+			this.dragLast = point;
+			this.OperateCamera(this.dragOperation, point, vector, 1.0);
+		}
+
+		/// <summary>ドラッグによるカメラ操作を終えます。</summary>
+		protected override void OnMouseUp(MouseButtonEventArgs e)
+		{
+			base.OnMouseUp(e);
+			if (e.ChangedButton != MouseButton.Middle || !this.dragStart.HasValue)
+				return;
+
+			this.dragStart = null;
+			this.ReleaseMouseCapture();
+			e.Handled = true;
+		}
+
+		/// <summary>矢印キーで移動（Shift キーと同時なら回転）、PageUp/PageDown キーでズーム、Home キーでホーム領域を表示します。</summary>
+		protected override void OnKeyDown(KeyEventArgs e)
+		{
+			base.OnKeyDown(e);
+
+			CameraOperation operation;
+			switch (e.Key)
+			{
+				case Key.Left: operation = CameraOperation.Left; break;
+				case Key.Right: operation = CameraOperation.Right; break;
+				case Key.Up: operation = CameraOperation.Up; break;
+				case Key.Down: operation = CameraOperation.Down; break;
+				case Key.PageUp: operation = CameraOperation.ZoomIn; break;
+				case Key.PageDown: operation = CameraOperation.ZoomOut; break;
+				case Key.Home: operation = CameraOperation.HomePosition; break;
+				default: return;
+			}
+
+			if ((Keyboard.Modifiers & ModifierKeys.Shift) != 0 && e.Key != Key.Home)
+				operation |= CameraOperation.Shift;
+			if ((Keyboard.Modifiers & ModifierKeys.Control) != 0)
+				operation |= CameraOperation.Control;
+
+			var center = new Point(this.ActualWidth / 2, this.ActualHeight / 2);
+			if (this.OperateCamera(operation, center, new Vector(), 0.0))
+				e.Handled = true;
+		}
+
+		#endregion
+
+		#region 破棄
+
+		/// <summary>コントロールと描画先が持つ資源を解放します。</summary>
+		public void Dispose()
+		{
+			this.Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+		/// <summary>派生クラスで、コントロールが持つ資源を解放します。</summary>
+		protected virtual void Dispose(bool disposing)
+		{
+			if (this.isDisposed)
+				return;
+
+			this.isDisposed = true;
+			if (!disposing)
+				return;
+
+			if (this.view != null)
+				this.view.Control = null;
+			foreach (var target in this.renderTargets)
+				target.Dispose();
+		}
+
+		#endregion
+	}
+}
