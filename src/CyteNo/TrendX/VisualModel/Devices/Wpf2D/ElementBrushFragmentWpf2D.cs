@@ -15,22 +15,15 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 		{
 		}
 
-		/// <summary>この断片が描画に使う資源を保持します。</summary>
-		/// <returns>保持できた場合は <see langword="true"/>。</returns>
-		public virtual bool KeepResources()
-		{
-			return true;
-		}
-
-		/// <summary><see cref="KeepResources"/> で保持した資源を手放します。</summary>
-		public virtual void UnkeepResources()
-		{
-		}
-
 		/// <summary>派生クラスで、ブラシを作成します。</summary>
 		/// <param name="context">描画状態。</param>
 		/// <param name="elementPosition">要素の位置。</param>
 		/// <param name="translation">移動要素の変位。移動要素でなければ <see langword="null"/>。</param>
 		public abstract ElementBrushWpf2D CreateBrush(ElementDrawFragmentContextWpf2D context, Vector2 elementPosition, Vector2? translation);
+
+		/// <summary>派生クラスで、素材の見本を塗るブラシを作成します。</summary>
+		/// <param name="model">見本を描くモデル。</param>
+		/// <returns>見本のブラシ。見本を塗れない場合は <see langword="null"/>。</returns>
+		public abstract ElementPreviewBrush CreatePreviewBrush(Model model);
 	}
 }

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Media;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 {
 	/// <summary>
-	/// WPF の要素の描画で使用されるブラシを表します。要素は塗りのブラシの上に、状態色を重ねて塗ります。
+	/// WPF の要素の描画で使用されるブラシを表します。要素は塗りのブラシ（重ねる順）の上に、状態色を重ねて塗ります。
 	/// </summary>
 	public sealed class ElementBrushWpf2D : ElementBrush
 	{
@@ -13,16 +14,24 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 		public delegate void FillGeometry(Brush brush);
 
 		readonly ElementBrushFragmentWpf2D source;
-		readonly Brush brush;
+		readonly Brush[] brushes;
 		readonly uint color;
 
 		/// <summary>断片と塗りのブラシから新しいブラシを初期化します。</summary>
 		/// <param name="source">元の断片。</param>
 		/// <param name="brush">塗りのブラシ。塗らない場合は <see langword="null"/>。</param>
 		public ElementBrushWpf2D(ElementBrushFragmentWpf2D source, Brush brush)
+			: this(source, new[] { brush })
+		{
+		}
+
+		/// <summary>断片と、重ねて塗るブラシから新しいブラシを初期化します。</summary>
+		/// <param name="source">元の断片。</param>
+		/// <param name="brushes">下から順に重ねて塗るブラシ。</param>
+		public ElementBrushWpf2D(ElementBrushFragmentWpf2D source, IEnumerable<Brush> brushes)
 		{
 			this.source = source;
-			this.brush = brush;
+			this.brushes = brushes.Where(brush => brush != null).ToArray();
 		}
 
 		/// <summary>断片と塗りの色から新しいブラシを初期化します。</summary>
@@ -37,9 +46,9 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 		/// <summary>塗る順に、塗りのブラシと状態色のブラシを集めます。</summary>
 		List<Brush> GetLayers(ElementDrawFragmentContextWpf2D context)
 		{
-			var layers = new List<Brush>(2);
-			if (this.brush != null)
-				layers.Add(this.brush);
+			var layers = new List<Brush>();
+			if (this.brushes != null)
+				layers.AddRange(this.brushes);
 			else if ((this.color & 0xFF000000U) != 0U)
 				layers.Add(CreateSolidBrush(context, this.color));
 			if ((this.source.StateColor & 0xFF000000U) != 0U)

@@ -162,14 +162,19 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 		}
 
 		/// <summary>ブラシとペンの組を作成します。</summary>
+		/// <param name="brush">ブラシの断片。</param>
+		/// <param name="pen">ペンの断片。</param>
+		/// <param name="origin">要素の位置。</param>
+		/// <param name="dr">描画の制限。</param>
+		/// <param name="centerTranslation">移動要素の変位。移動要素でなければ <see langword="null"/>。</param>
 		/// <returns>組。ブラシもペンもない場合は <see langword="null"/>。</returns>
-		public ElementBrushAndPenWpf2D CreateBrushAndPen(ElementBrushFragmentWpf2D brushFragment, ElementPenFragmentWpf2D penFragment, Vector2 elementPosition, DrawRestrictionWpf2D drawRestriction, Vector2? translation)
+		public ElementBrushAndPenWpf2D CreateBrushAndPen(ElementBrushFragmentWpf2D brush, ElementPenFragmentWpf2D pen, Vector2 origin, DrawRestrictionWpf2D dr, Vector2? centerTranslation)
 		{
-			var brush = this.CreateBrush(brushFragment, elementPosition, drawRestriction, translation);
-			var pen = this.CreatePen(penFragment, drawRestriction);
-			if (brush == null && pen == null)
+			var elementBrush = this.CreateBrush(brush, origin, dr, centerTranslation);
+			var elementPen = this.CreatePen(pen, dr);
+			if (elementBrush == null && elementPen == null)
 				return null;
-			return new ElementBrushAndPenWpf2D(brush, pen);
+			return new ElementBrushAndPenWpf2D(elementBrush, elementPen);
 		}
 
 		/// <summary>ブラシとペンの組を作成します。</summary>

@@ -37,5 +37,16 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 				return null;
 			return new ElementBrushWpf2D(this, this.fillColor);
 		}
+
+		/// <summary>塗りの色で見本を塗るブラシを作成します。塗りの色が透明なら <see langword="null"/>。</summary>
+		/// <param name="model">見本を描くモデル。</param>
+		public override ElementPreviewBrush CreatePreviewBrush(Model model)
+		{
+			if ((this.fillColor & 0xFF000000U) == 0U)
+				return null;
+			var brush = new SolidColorBrush(ColorType.ArgbToColor(this.fillColor));
+			brush.Freeze();
+			return new ElementPreviewBrush(brush);
+		}
 	}
 }
