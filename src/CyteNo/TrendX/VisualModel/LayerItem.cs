@@ -193,12 +193,9 @@ namespace CyteNo.TrendX.VisualModel
 			}
 		}
 
-		/// <summary>レイヤーを、キーとともに親の XML 要素の末尾の XML 要素に保存します。既定の値は書きません。</summary>
-		internal void Store(DocumentStorer storer, XmlElement root, string name, uint key)
+		/// <summary>レイヤーを XML 要素の属性に保存します。既定の値は書きません。</summary>
+		internal void Store(XmlElement element)
 		{
-			XmlElement element = storer.Document.CreateElement(name);
-			root.AppendChild(element);
-			element.SetAttribute("key", key.ToString(CultureInfo.InvariantCulture));
 			if (!string.IsNullOrEmpty(this.name))
 				element.SetAttribute("name", this.name);
 			if (this.color != 0)
@@ -222,15 +219,12 @@ namespace CyteNo.TrendX.VisualModel
 		}
 
 		/// <summary>レイヤーを XML 要素から読み込みます。属性のない値は既定の値になります。</summary>
-		/// <returns>レイヤーのキー。</returns>
-		internal uint Load(DocumentLoader loader, XmlElement element)
+		internal void Load(DocumentLoader loader, XmlElement element)
 		{
-			uint key = 0;
 			this.name = null;
 			this.color = this.regularPenColor = this.regularPenDashStyle = this.regularPenThickness = this.renderOrder = 0;
 			this.isVisible = this.isSearchable = this.isSnappable = true;
 			this.purpose = default(LayerPurpose);
-			object keyName = loader.GetAtomizedName("key");
 			object nameName = loader.GetAtomizedName("name");
 			object colorName = loader.GetAtomizedName("color");
 			object visibleName = loader.GetAtomizedName("visible");
@@ -259,9 +253,7 @@ namespace CyteNo.TrendX.VisualModel
 					else if (object.ReferenceEquals(name, snappableName))
 						this.isSnappable = flag;
 				} else if (uint.TryParse(value, NumberStyles.None, CultureInfo.InvariantCulture, out number)) {
-					if (object.ReferenceEquals(name, keyName))
-						key = number;
-					else if (object.ReferenceEquals(name, colorName))
+					if (object.ReferenceEquals(name, colorName))
 						this.color = number;
 					else if (object.ReferenceEquals(name, penColorName))
 						this.regularPenColor = number;
@@ -273,7 +265,6 @@ namespace CyteNo.TrendX.VisualModel
 						this.renderOrder = number;
 				}
 			}
-			return key;
 		}
 
 		bool ISimpleUndoItem.Backup(object id, bool reserved, List<object> data)

@@ -1,7 +1,6 @@
 namespace CyteNo.TrendX.VisualModel
 {
 	using System.Linq;
-	using System.Xml;
 
 	/// <summary>
 	/// レイヤー番号ごとのレイヤーの設定です。モデルはレイヤー、ユーザーレイヤー 0、1 に一つずつ持ちます。
@@ -42,30 +41,6 @@ namespace CyteNo.TrendX.VisualModel
 				LayerItem item;
 				if (this.TryGetValue(layer, out item) && (!item.IsVisible || !item.IsSearchable))
 					iterator.Select(false);
-			}
-		}
-
-		/// <summary>レイヤーを、指定した名前の XML 要素の "item" 要素として保存します。</summary>
-		internal void Store(DocumentStorer storer, XmlElement root, string name)
-		{
-			XmlElement element = storer.Document.CreateElement(name);
-			root.AppendChild(element);
-			foreach (var pair in this)
-				pair.Value.Store(storer, element, "item", pair.Key);
-		}
-
-		/// <summary>レイヤーを XML 要素の "item" 要素から読み込みます。前のレイヤーは取り除かれます。</summary>
-		internal void Load(DocumentLoader loader, XmlElement element)
-		{
-			this.Clear();
-			object itemName = loader.GetAtomizedName("item");
-			foreach (XmlNode child in element.ChildNodes) {
-				var itemElement = child as XmlElement;
-				if (itemElement == null || !object.ReferenceEquals(itemElement.Name, itemName))
-					continue;
-				var item = new LayerItem();
-				uint key = item.Load(loader, itemElement);
-				this[key] = item;
 			}
 		}
 	}

@@ -14,11 +14,27 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>ユーザーレイヤー 1 の設定を取得します。</summary>
 		public LayerMap UserLayer1Map { get; private set; }
 
+		/// <summary>ペンの色の番号ごとの色を取得します。</summary>
+		public PenColorMap PenColorMap { get; private set; }
+
+		/// <summary>ペンの線種の番号ごとの点線の定義を取得します。</summary>
+		public PenDashStyleMap PenDashStyleMap { get; private set; }
+
+		/// <summary>ペンの太さの番号ごとの太さを取得します。</summary>
+		public PenThicknessMap PenThicknessMap { get; private set; }
+
+		/// <summary>図形の設定を取得します。</summary>
+		public FigureMap FigureMap { get; private set; }
+
 		partial void InitializeMaps()
 		{
 			this.LayerMap = new LayerMap(this, ElementUniform.Layer);
 			this.UserLayer0Map = new LayerMap(this, ElementUniform.UserLayer0);
 			this.UserLayer1Map = new LayerMap(this, ElementUniform.UserLayer1);
+			this.PenColorMap = new PenColorMap(this);
+			this.PenDashStyleMap = new PenDashStyleMap(this);
+			this.PenThicknessMap = new PenThicknessMap(this);
+			this.FigureMap = new FigureMap(this);
 		}
 
 		partial void FilterLayer(uint layer, ElementIteratorFilter filter, ref bool accepted)

@@ -4,9 +4,10 @@ namespace CyteNo.TrendX.VisualModel
 	using System.Collections.Generic;
 	using System.Globalization;
 	using System.Xml;
+	using CyteNo.TrendX.Framework;
 
 	/// <summary>
-	/// モデルの文書を保存し、読み込みます。文書は形式の名前と版、モデルの拡張、レイヤーの設定、要素のブロックを持ちます。
+	/// モデルの文書を保存し、読み込みます。文書は形式の名前と版、モデルの拡張、レイヤー、ペンと図形の設定、要素のブロックを持ちます。
 	/// 拡張は読み込む前にモデルへ加えておきます。読み込みは同じ名前の拡張にだけ内容を読みます。
 	/// </summary>
 	public class ModelSerializer : DocumentSerializer
@@ -46,9 +47,16 @@ namespace CyteNo.TrendX.VisualModel
 				extensions.AppendChild(element);
 				extension.Save(storer, element);
 			}
-			this.model.LayerMap.Store(storer, root, "layers");
-			this.model.UserLayer0Map.Store(storer, root, "userLayers0");
-			this.model.UserLayer1Map.Store(storer, root, "userLayers1");
+			MapDocument.Store(storer, root, "layers", this.model.LayerMap, (item, element) => item.Store(element));
+			MapDocument.Store(storer, root, "userLayers0", this.model.UserLayer0Map, (item, element) => item.Store(element));
+			MapDocument.Store(storer, root, "userLayers1", this.model.UserLayer1Map, (item, element) => item.Store(element));
+			MapDocument.Store(storer, root, "penColors", this.model.PenColorMap, (item, element) => item.Store(element));
+			MapDocument.Store(storer, root, "penDashStyles", this.model.PenDashStyleMap, (item, element) => item.Store(element));
+			MapDocument.Store(storer, root, "penThicknesses", this.model.PenThicknessMap, (item, element) => item.Store(element));
+			XmlElement figures = MapDocument.Store(storer, root, "figures", this.model.FigureMap, (item, element) => item.Store(element));
+			figures.SetAttribute("rootScale", DoubleType.ToString(this.model.FigureMap.RootScale));
+			if (!this.model.FigureMap.RootIsVisible)
+				figures.SetAttribute("rootVisible", "false");
 			StoreBlock(storer, root, "main", this.model.ElementBlocks.Main);
 			StoreBlock(storer, root, "part", this.model.ElementBlocks.Part);
 			StoreBlock(storer, root, "symbol", this.model.ElementBlocks.Symbol);
@@ -92,13 +100,28 @@ namespace CyteNo.TrendX.VisualModel
 						this.LoadExtensions(loader, element);
 						break;
 					case "layers":
-						this.model.LayerMap.Load(loader, element);
+						MapDocument.Load(loader, element, this.model.LayerMap, (item, e) => item.Load(loader, e));
 						break;
 					case "userLayers0":
-						this.model.UserLayer0Map.Load(loader, element);
+						MapDocument.Load(loader, element, this.model.UserLayer0Map, (item, e) => item.Load(loader, e));
 						break;
 					case "userLayers1":
-						this.model.UserLayer1Map.Load(loader, element);
+						MapDocument.Load(loader, element, this.model.UserLayer1Map, (item, e) => item.Load(loader, e));
+						break;
+					case "penColors":
+						MapDocument.Load(loader, element, this.model.PenColorMap, (item, e) => item.Load(e));
+						break;
+					case "penDashStyles":
+						MapDocument.Load(loader, element, this.model.PenDashStyleMap, (item, e) => item.Load(e));
+						break;
+					case "penThicknesses":
+						MapDocument.Load(loader, element, this.model.PenThicknessMap, (item, e) => item.Load(e));
+						break;
+					case "figures":
+						MapDocument.Load(loader, element, this.model.FigureMap, (item, e) => item.Load(e));
+						double rootScale = 1.0;
+						this.model.FigureMap.RootScale = DoubleType.TryParse(element.GetAttribute("rootScale"), ref rootScale) ? rootScale : 1.0;
+						this.model.FigureMap.RootIsVisible = element.GetAttribute("rootVisible") != "false";
 						break;
 					case "main":
 						LoadBlock(loader, element, this.model.ElementBlocks.Main);
