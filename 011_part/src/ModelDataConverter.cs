@@ -121,7 +121,7 @@ static class ModelDataConverter
     static DataConverter.dcPolyCurvePoint2D[] ToDC(this Math.Geometry2D.PolyCurvePoint2D[] source)
     {
         var R_point = new List<DataConverter.dcPolyCurvePoint2D>();
-        foreach (var pt in source)    R_point.Add(new dcPolyCurvePoint2D() { Type = pt.Type,
+        foreach (var pt in source)    R_point.Add(new dcPolyCurvePoint2D() { Type = (DataConverter.dcPolyCurvePointType2D)pt.Type,
                                                                              Position = pt.Position.ToDC() });
 
         return R_point.ToArray();
@@ -754,7 +754,7 @@ static class ModelDataConverter
     static Math.Geometry2D.PolyCurvePoint2D[] ToW(this DataConverter.dcPolyCurvePoint2D[] source)
     {
         var R_point = new List<Math.Geometry2D.PolyCurvePoint2D>();
-        foreach (var pt in source)    R_point.Add(new Math.Geometry2D.PolyCurvePoint2D() { Type = pt.Type,
+        foreach (var pt in source)    R_point.Add(new Math.Geometry2D.PolyCurvePoint2D() { Type = (Math.Geometry2D.PolyCurvePointType2D)pt.Type,
                                                                                            Position = pt.Position.ToW() });
 
         return R_point.ToArray();
