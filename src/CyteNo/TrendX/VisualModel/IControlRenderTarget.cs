@@ -1,3 +1,5 @@
+using System.Windows.Media;
+
 namespace CyteNo.TrendX.VisualModel
 {
 	/// <summary>
@@ -5,5 +7,7 @@ namespace CyteNo.TrendX.VisualModel
 	/// </summary>
 	public interface IControlRenderTarget
 	{
+		/// <summary>描画先がコントロールに表示する描画を取得します。描画先はこの描画（保持される描画グループ）を描き直します。</summary>
+		Drawing Drawing { get; }
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Media.Imaging;
 
 namespace CyteNo.TrendX.VisualModel
@@ -8,8 +9,29 @@ namespace CyteNo.TrendX.VisualModel
 	/// </summary>
 	public abstract class RenderTarget : IDisposable
 	{
+		static readonly Dictionary<Type, DeviceRenderContextBase> contexts = new Dictionary<Type, DeviceRenderContextBase>();
+
 		View view;
 		bool isDisposed;
+
+		/// <summary>
+		/// デバイスのすべての描画先が共有する描画コンテキストを取得します。最初の呼び出しで作成し、資源を作ります。
+		/// </summary>
+		/// <typeparam name="T">デバイスの描画コンテキストの型。</typeparam>
+		public static T GetContext<T>() where T : DeviceRenderContextBase, new()
+		{
+			lock (contexts)
+			{
+				DeviceRenderContextBase context;
+				if (!contexts.TryGetValue(typeof(T), out context))
+				{
+					context = new T();
+					context.CreateResources();
+					contexts.Add(typeof(T), context);
+				}
+				return (T)context;
+			}
+		}
 
 		/// <summary>描画先が接続されているビューを取得します。</summary>
 		public View View

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Media;
 using CyteNo.TrendX.Math.Geometry;
 
 namespace CyteNo.TrendX.VisualModel
@@ -93,6 +94,23 @@ namespace CyteNo.TrendX.VisualModel
 			var control = this.CreateInstance();
 			control.CloneCore(this);
 			return control;
+		}
+
+		#endregion
+
+		#region 描画
+
+		/// <summary>コントロールの画面へ描く描画先の描画を、描画先の順に描きます。</summary>
+		protected override void OnRender(DrawingContext drawingContext)
+		{
+			base.OnRender(drawingContext);
+			foreach (var target in this.renderTargets)
+			{
+				var controlTarget = target as IControlRenderTarget;
+				var drawing = controlTarget != null ? controlTarget.Drawing : null;
+				if (drawing != null)
+					drawingContext.DrawDrawing(drawing);
+			}
 		}
 
 		#endregion
