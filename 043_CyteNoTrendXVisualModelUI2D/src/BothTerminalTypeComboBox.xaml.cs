@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using CyteNo.TrendX.VisualModel.Base2D;
-using CyteNo.TrendX.VisualModel.Materials;
 using CyteNo.TrendX.VisualModel.TopologyObject;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -19,10 +19,10 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 
         #region Properties
 
-        public static readonly DependencyProperty StartTerminalTypeProperty = DependencyProperty.Register("StartTerminalType", typeof(TerminalType), typeof(BothTerminalTypeImage), new FrameworkPropertyMetadata(TerminalType.none, FrameworkPropertyMetadataOptions.AffectsRender));
+        public static readonly DependencyProperty StartTerminalTypeProperty = DependencyProperty.Register("StartTerminalType", typeof(TerminalType), typeof(BothTerminalTypeImage), new FrameworkPropertyMetadata(TerminalType.None, FrameworkPropertyMetadataOptions.AffectsRender));
         public TerminalType StartTerminalType { get { return (TerminalType)GetValue(StartTerminalTypeProperty); } set { SetValue(StartTerminalTypeProperty, value); } }
 
-        public static readonly DependencyProperty EndTerminalTypeProperty = DependencyProperty.Register("EndTerminalType", typeof(TerminalType), typeof(BothTerminalTypeImage), new FrameworkPropertyMetadata(TerminalType.none, FrameworkPropertyMetadataOptions.AffectsRender));
+        public static readonly DependencyProperty EndTerminalTypeProperty = DependencyProperty.Register("EndTerminalType", typeof(TerminalType), typeof(BothTerminalTypeImage), new FrameworkPropertyMetadata(TerminalType.None, FrameworkPropertyMetadataOptions.AffectsRender));
         public TerminalType EndTerminalType { get { return (TerminalType)GetValue(EndTerminalTypeProperty); } set { SetValue(EndTerminalTypeProperty, value); } }
 
         public static readonly DependencyProperty ForegroundProperty = Control.ForegroundProperty.AddOwner(typeof(BothTerminalTypeImage));

@@ -1,4 +1,5 @@
 using CyteNo.TrendX.VisualModel.Base2D;
+using CyteNo.TrendX.VisualModel.UI;
 
 namespace CyteNo.TrendX.VisualModel.UI2D
 {

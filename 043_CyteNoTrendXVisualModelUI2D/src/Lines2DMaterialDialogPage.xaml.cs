@@ -101,7 +101,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 
             this.InitialMaterialFeel = this.Material.Feel;
 
-            if(this.UIType == MaterialUIType.Simple)
+            if(this.UIType == MaterialUIType.Detailed)
             {
                 frameIsVisiblePanel.Visibility = Visibility.Visible;
                 feelPanel.Visibility           = Visibility.Collapsed;

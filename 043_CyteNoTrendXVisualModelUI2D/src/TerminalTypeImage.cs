@@ -41,24 +41,24 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 
         static TerminalTypeImage()
         {
-            TerminalTypeProperty = DependencyProperty.Register("TerminalType", typeof(TerminalType), typeof(TerminalTypeImage), new FrameworkPropertyMetadata(TerminalType.none, FrameworkPropertyMetadataOptions.AffectsRender));
+            TerminalTypeProperty = DependencyProperty.Register("TerminalType", typeof(TerminalType), typeof(TerminalTypeImage), new FrameworkPropertyMetadata(TerminalType.None, FrameworkPropertyMetadataOptions.AffectsRender));
 
-            StartTerminalTypeProperty.OverrideMetadata(typeof(TerminalTypeImage), new FrameworkPropertyMetadata(TerminalType.none, FrameworkPropertyMetadataOptions.AffectsRender, null, StartTerminalTypeCoerceValue));
-            EndTerminalTypeProperty.OverrideMetadata(typeof(TerminalTypeImage), new FrameworkPropertyMetadata(TerminalType.none, FrameworkPropertyMetadataOptions.AffectsRender, null, EndTerminalTypeCoerceValue));
+            StartTerminalTypeProperty.OverrideMetadata(typeof(TerminalTypeImage), new FrameworkPropertyMetadata(TerminalType.None, FrameworkPropertyMetadataOptions.AffectsRender, null, StartTerminalTypeCoerceValue));
+            EndTerminalTypeProperty.OverrideMetadata(typeof(TerminalTypeImage), new FrameworkPropertyMetadata(TerminalType.None, FrameworkPropertyMetadataOptions.AffectsRender, null, EndTerminalTypeCoerceValue));
         }
 
         private static object StartTerminalTypeCoerceValue(DependencyObject d, object baseValue)
         {
             TerminalTypeImage selectorBox = (TerminalTypeImage)d;
             bool isEndTerminal = TerminalTypeComboBox.GetIsEndTerminal(d);
-            return isEndTerminal ? TerminalType.none : selectorBox.TerminalType;
+            return isEndTerminal ? TerminalType.None : selectorBox.TerminalType;
         }
 
         private static object EndTerminalTypeCoerceValue(DependencyObject d, object baseValue)
         {
             TerminalTypeImage selectorBox = (TerminalTypeImage)d;
             bool isEndTerminal = TerminalTypeComboBox.GetIsEndTerminal(d);
-            return isEndTerminal ? selectorBox.TerminalType : TerminalType.none;
+            return isEndTerminal ? selectorBox.TerminalType : TerminalType.None;
         }
 
         #endregion

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media.TextFormatting;
 using CyteNo.TrendX.VisualModel;
 using CyteNo.TrendX.VisualModel.Base3D;
+using CyteNo.TrendX.VisualModel.UI;
 
 namespace CyteNo.TrendX.VisualModel.UI3D
 {

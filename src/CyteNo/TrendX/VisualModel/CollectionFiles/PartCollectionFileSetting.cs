@@ -1,0 +1,29 @@
+namespace CyteNo.TrendX.VisualModel.CollectionFiles
+{
+	/// <summary>
+	/// 部品のコレクション ファイルの設定を表します。
+	/// </summary>
+	public sealed class PartCollectionFileSetting : CollectionFileSetting
+	{
+		/// <summary>空の設定を初期化します。</summary>
+		public PartCollectionFileSetting()
+			: base(CollectionFileType.Part)
+		{
+		}
+
+		/// <summary>新しいファイルを置く既定のフォルダを取得または設定します。設定されるまでは <see langword="null"/>。</summary>
+		public static string DefaultFolder { get; set; }
+
+		/// <summary><see cref="DefaultFolder"/> を返します。</summary>
+		protected override string GetDefaultFolder()
+		{
+			return DefaultFolder;
+		}
+
+		/// <summary>ファイルを開く部品のコレクション ファイルを作成します。</summary>
+		public override CollectionFile CreateCollection(File file)
+		{
+			return new PartCollectionFile(file.Path);
+		}
+	}
+}
