@@ -319,20 +319,20 @@ namespace CyteNo.TrendX.VisualModel
 		}
 
 		/// <summary>
-		/// 現在の要素に操作を適用するための修正を取得します。座標系を持つ祖先
-		/// (<see cref="ICoordinateSystemElement"/>) の行列が外側から合成されます。
+		/// 現在の要素に操作を適用するための修正を取得します。<see cref="Section"/> の座標系 (セクションから
+		/// ワールドへ) に、座標系を持つ祖先 (<see cref="ICoordinateSystemElement"/>) の行列が外側から合成されます。
 		/// </summary>
 		public OperationElementModifier GetOperationModifier()
 		{
 			return GetModifier(this.CurrentNode);
 		}
 
-		private static OperationElementModifier GetModifier(TreeItemNode<Element> node)
+		private OperationElementModifier GetModifier(TreeItemNode<Element> node)
 		{
 			var ancestors = new Stack<TreeItemNode<Element>>();
 			for (TreeItemNode<Element> n = node.Parent; n != null && n.Depth != 0; n = n.Parent)
 				ancestors.Push(n);
-			OperationElementModifier modifier = OperationElementModifier.Current;
+			OperationElementModifier modifier = this.GetSectionModifier();
 			foreach (TreeItemNode<Element> ancestor in ancestors) {
 				var coordinateSystem = ancestor.Item as ICoordinateSystemElement;
 				if (coordinateSystem != null)

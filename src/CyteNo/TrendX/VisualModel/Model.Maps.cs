@@ -26,8 +26,21 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>図形の設定を取得します。</summary>
 		public FigureMap FigureMap { get; private set; }
 
+		/// <summary>セクションを取得します。</summary>
+		public SectionMap SectionMap { get; private set; }
+
+		/// <summary>根のセクション (ビューが初めに表示するもの) の番号を取得または設定します。</summary>
+		public uint RootSectionKey { get; set; }
+
+		/// <summary>根のセクションを取得します。ない場合は null。</summary>
+		public Section RootSection
+		{
+			get { return this.SectionMap[this.RootSectionKey]; }
+		}
+
 		partial void InitializeMaps()
 		{
+			this.SectionMap = new SectionMap(this);
 			this.LayerMap = new LayerMap(this, ElementUniform.Layer);
 			this.UserLayer0Map = new LayerMap(this, ElementUniform.UserLayer0);
 			this.UserLayer1Map = new LayerMap(this, ElementUniform.UserLayer1);

@@ -25,6 +25,7 @@ namespace CyteNo.TrendX.VisualModel
 			this.elementBlocks = new ElementBlockCollection(this);
 			this.ApplicationInformation = new ApplicationInformation();
 			this.EffectiveArea = new Rect3D(new Vector3(-1e6, -1e6, -1e6), new Vector3(2e6, 2e6, 2e6));
+			this.HomeArea = new HomeArea { Rect = this.EffectiveArea };
 			this.undoManager.AddEngine(this.undoEngine);
 			foreach (ElementBlock block in this.elementBlocks.All)
 				this.undoManager.AddEngine(block.Tree.UndoEngine);
@@ -47,6 +48,9 @@ namespace CyteNo.TrendX.VisualModel
 
 		/// <summary>要素を置ける範囲 (ワールド座標) を取得または設定します。</summary>
 		public Rect3D EffectiveArea { get; set; }
+
+		/// <summary>ビューが初めに表示する範囲を取得します。</summary>
+		public HomeArea HomeArea { get; private set; }
 
 		/// <summary>ビューが有効な範囲の全体を表示するときの拡大の範囲を取得または設定します。</summary>
 		public double EffectiveAreaZoomRange { get; set; }

@@ -53,6 +53,8 @@ namespace CyteNo.TrendX.VisualModel
 			MapDocument.Store(storer, root, "penColors", this.model.PenColorMap, (item, element) => item.Store(element));
 			MapDocument.Store(storer, root, "penDashStyles", this.model.PenDashStyleMap, (item, element) => item.Store(element));
 			MapDocument.Store(storer, root, "penThicknesses", this.model.PenThicknessMap, (item, element) => item.Store(element));
+			XmlElement sections = MapDocument.Store(storer, root, "sections", this.model.SectionMap, (item, element) => item.Store(element));
+			sections.SetAttribute("root", this.model.RootSectionKey.ToString(CultureInfo.InvariantCulture));
 			XmlElement figures = MapDocument.Store(storer, root, "figures", this.model.FigureMap, (item, element) => item.Store(element));
 			figures.SetAttribute("rootScale", DoubleType.ToString(this.model.FigureMap.RootScale));
 			if (!this.model.FigureMap.RootIsVisible)
@@ -116,6 +118,11 @@ namespace CyteNo.TrendX.VisualModel
 						break;
 					case "penThicknesses":
 						MapDocument.Load(loader, element, this.model.PenThicknessMap, (item, e) => item.Load(e));
+						break;
+					case "sections":
+						MapDocument.Load(loader, element, this.model.SectionMap, (item, e) => item.Load(e));
+						uint rootKey;
+						this.model.RootSectionKey = uint.TryParse(element.GetAttribute("root"), NumberStyles.None, CultureInfo.InvariantCulture, out rootKey) ? rootKey : 0;
 						break;
 					case "figures":
 						MapDocument.Load(loader, element, this.model.FigureMap, (item, e) => item.Load(e));

@@ -1,0 +1,136 @@
+namespace CyteNo.TrendX.VisualModel
+{
+	using System;
+	using System.Xml;
+	using CyteNo.TrendX.Framework;
+	using CyteNo.TrendX.Math.Geometry;
+
+	/// <summary>
+	/// セクションの図面を印刷する用紙です。大きさは規格の大きさか数値 (ミリメートル) で決め、向きで縦横を決めます。
+	/// </summary>
+	public sealed class Sheet
+	{
+		/// <summary>初期の用紙 (A3 横、余白なし) を初期化します。</summary>
+		public Sheet()
+		{
+			this.StandardSize = StandardSheetSize.A3;
+			this.Orientation = SheetOrientation.Landscape;
+			this.IsVisible = true;
+		}
+
+		/// <summary>規格の大きさを取得または設定します。Free なら <see cref="FreeSize"/> の大きさです。</summary>
+		public StandardSheetSize StandardSize { get; set; }
+
+		/// <summary>規格によらない用紙の大きさ (縦向きの幅と高さ、ミリメートル) を取得または設定します。</summary>
+		public Vector2 FreeSize { get; set; }
+
+		/// <summary>用紙の向きを取得または設定します。</summary>
+		public SheetOrientation Orientation { get; set; }
+
+		/// <summary>用紙の左下の位置 (セクションの座標) を取得または設定します。</summary>
+		public Vector2 Origin { get; set; }
+
+		/// <summary>左の余白 (ミリメートル) を取得または設定します。</summary>
+		public double LeftMargin { get; set; }
+
+		/// <summary>下の余白 (ミリメートル) を取得または設定します。</summary>
+		public double BottomMargin { get; set; }
+
+		/// <summary>右の余白 (ミリメートル) を取得または設定します。</summary>
+		public double RightMargin { get; set; }
+
+		/// <summary>上の余白 (ミリメートル) を取得または設定します。</summary>
+		public double TopMargin { get; set; }
+
+		/// <summary>用紙をビューに表示するかどうかを取得または設定します。</summary>
+		public bool IsVisible { get; set; }
+
+		/// <summary>用紙の外の要素を描かない (用紙で切り取る) かどうかを取得または設定します。</summary>
+		public bool Clips { get; set; }
+
+		/// <summary>向きを考えた用紙の幅と高さ (ミリメートル) を取得します。</summary>
+		public Vector2 Size
+		{
+			get { return GetSheetSize(this.StandardSize, this.FreeSize, this.Orientation); }
+		}
+
+		/// <summary>同じ設定の用紙を作ります。</summary>
+		public Sheet Clone()
+		{
+			return (Sheet)this.MemberwiseClone();
+		}
+
+		/// <summary>用紙の設定を、セクションの XML 要素の "sheet" で始まる属性に保存します。既定の値は書きません。</summary>
+		internal void Store(XmlElement element)
+		{
+			var initial = new Sheet();
+			if (this.StandardSize != initial.StandardSize)
+				element.SetAttribute("sheetSize", this.StandardSize.ToString());
+			if (this.FreeSize != initial.FreeSize)
+				element.SetAttribute("sheetFreeSize", this.FreeSize.ToString());
+			if (this.Orientation != initial.Orientation)
+				element.SetAttribute("sheetOrientation", this.Orientation.ToString());
+			if (this.Origin != initial.Origin)
+				element.SetAttribute("sheetOrigin", this.Origin.ToString());
+			if (this.LeftMargin != 0 || this.BottomMargin != 0 || this.RightMargin != 0 || this.TopMargin != 0)
+				element.SetAttribute("sheetMargins", DoubleCollectionType.ToString(new[] { this.LeftMargin, this.BottomMargin, this.RightMargin, this.TopMargin }));
+			if (!this.IsVisible)
+				element.SetAttribute("sheetVisible", "false");
+			if (this.Clips)
+				element.SetAttribute("sheetClips", "true");
+		}
+
+		/// <summary>用紙の設定を XML 要素の属性から読み込みます。属性のない値は初期の値です。</summary>
+		internal void Load(XmlElement element)
+		{
+			StandardSheetSize standardSize;
+			SheetOrientation orientation;
+			Vector2 vector;
+			double[] margins;
+			if (Enum.TryParse(element.GetAttribute("sheetSize"), out standardSize))
+				this.StandardSize = standardSize;
+			if (Vector2.TryParse(element.GetAttribute("sheetFreeSize"), out vector))
+				this.FreeSize = vector;
+			if (Enum.TryParse(element.GetAttribute("sheetOrientation"), out orientation))
+				this.Orientation = orientation;
+			if (Vector2.TryParse(element.GetAttribute("sheetOrigin"), out vector))
+				this.Origin = vector;
+			if (DoubleCollectionType.TryParse(element.GetAttribute("sheetMargins"), null, 4, out margins)) {
+				this.LeftMargin = margins[0];
+				this.BottomMargin = margins[1];
+				this.RightMargin = margins[2];
+				this.TopMargin = margins[3];
+			}
+			this.IsVisible = element.GetAttribute("sheetVisible") != "false";
+			this.Clips = element.GetAttribute("sheetClips") == "true";
+		}
+
+		/// <summary>
+		/// 規格の大きさ (Free なら数値の大きさ) と向きから、用紙の幅と高さ (ミリメートル) を返します。
+		/// 横向きでは長い辺が幅、縦向きでは高さです。
+		/// </summary>
+		public static Vector2 GetSheetSize(StandardSheetSize standardSize, Vector2 freeSize, SheetOrientation orientation)
+		{
+			Vector2 size;
+			switch (standardSize) {
+				case StandardSheetSize.Free:
+					return freeSize;
+				case StandardSheetSize.A0: size = new Vector2(841, 1189); break;
+				case StandardSheetSize.A1: size = new Vector2(594, 841); break;
+				case StandardSheetSize.A2: size = new Vector2(420, 594); break;
+				case StandardSheetSize.A3: size = new Vector2(297, 420); break;
+				case StandardSheetSize.A4: size = new Vector2(210, 297); break;
+				case StandardSheetSize.A5: size = new Vector2(148, 210); break;
+				case StandardSheetSize.B0: size = new Vector2(1030, 1456); break;
+				case StandardSheetSize.B1: size = new Vector2(728, 1030); break;
+				case StandardSheetSize.B2: size = new Vector2(515, 728); break;
+				case StandardSheetSize.B3: size = new Vector2(364, 515); break;
+				case StandardSheetSize.B4: size = new Vector2(257, 364); break;
+				case StandardSheetSize.B5: size = new Vector2(182, 257); break;
+				default:
+					throw new ArgumentOutOfRangeException("standardSize");
+			}
+			return orientation == SheetOrientation.Landscape ? new Vector2(size.Y, size.X) : size;
+		}
+	}
+}
