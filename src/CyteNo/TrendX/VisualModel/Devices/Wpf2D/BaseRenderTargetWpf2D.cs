@@ -11,7 +11,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 	/// 同期の描画（コマンドの描く要素など）は <see cref="DirectElementRenderer"/> がその場で WPF の描画へ描きます。
 	/// ほかのデバイスの描画先も、WPF で重ねて描く内容のためにこのクラスを基底にできます。
 	/// </remarks>
-	public abstract class BaseRenderTargetWpf2D : RenderTargetWpf2D
+	public abstract class BaseRenderTargetWpf2D : RenderTargetWpf2D, IControlRenderTarget
 	{
 		readonly DrawingGroup drawing = new DrawingGroup();
 		readonly ElementRendererHolder rendererHolder;
@@ -25,6 +25,11 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 
 		/// <summary>コントロールに表示する描画を取得します。</summary>
 		public DrawingGroup Drawing
+		{
+			get { return this.drawing; }
+		}
+
+		System.Windows.Media.Drawing IControlRenderTarget.Drawing
 		{
 			get { return this.drawing; }
 		}
