@@ -77,6 +77,12 @@ namespace CyteNo.TrendX.Tests.Geometry
 			Assert.False(rr.Contains(new Vector2(1.5, 2)));
 			Assert.Equal(new Rect2D(0, 1, 1, 2), new Rect2D(Math.Round(rr.Bounds.Origin.X, 9), rr.Bounds.Origin.Y, Math.Round(rr.Bounds.Size.X, 9), rr.Bounds.Size.Y));
 
+			var frame = new RotatedRect2D(1, 0, 4, 4, Math.PI / 4);
+			Assert.True(new Rect2D(0.5, 1, 1, 1).IsContainedBy(frame));
+			Assert.False(new Rect2D(0, 0, 1, 1).IsContainedBy(frame));
+			Assert.True(RotatedRect2D.FromCenterSizeAngle(frame.Center, new Vector2(2, 2), 0.3).IsContainedBy(frame));
+			Assert.False(new RotatedRect2D(1, -1, 1, 1, 0.2).IsContainedBy(frame));
+
 			var fromPoints = RotatedRect2D.FromPointsAngle(new Vector2(0, 3), new Vector2(1, 1), Math.PI / 2);
 			Assert.True(fromPoints.Size.X > 0 && fromPoints.Size.Y > 0);
 			Near(rr.Center, fromPoints.Center);

@@ -219,6 +219,14 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			return !this.IsEmpty && this.Bounds.IsContainedBy(rect);
 		}
 
+		/// <summary>
+		/// 指定された回転した矩形に完全に含まれる (境界を含む) かどうかを判定します。
+		/// </summary>
+		public bool IsContainedBy(RotatedRect2D rotatedRect)
+		{
+			return !this.IsEmpty && this.Points.All(rotatedRect.Contains);
+		}
+
 		#endregion
 
 		#region 変形
