@@ -86,6 +86,7 @@ namespace CyteNo.TrendX.VisualModel
 				throw new InvalidOperationException("An extension of the type " + extension.GetType().Name + " is already added.");
 			this.extensions.Add(extension);
 			extension.Model = this;
+			this.undoManager.AddEngine(extension.UndoEngine);
 		}
 
 		/// <summary>指定した型の拡張を取得します。加えられていなければ null。</summary>

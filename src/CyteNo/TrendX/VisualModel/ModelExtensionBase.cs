@@ -10,8 +10,19 @@ namespace CyteNo.TrendX.VisualModel
 	/// </summary>
 	public abstract class ModelExtensionBase : ISimpleUndoItem, IDebuggee
 	{
+		private readonly SimpleUndoEngine undoEngine = new SimpleUndoEngine();
+
 		/// <summary>拡張の加えられたモデルを取得します。加えられていなければ null。</summary>
 		public Model Model { get; internal set; }
+
+		/// <summary>
+		/// 拡張とその設定の変更を記録する元に戻すエンジンを取得します。拡張をモデルに加えると、モデルの元に戻す
+		/// 管理に加わります。
+		/// </summary>
+		public SimpleUndoEngine UndoEngine
+		{
+			get { return this.undoEngine; }
+		}
 
 		/// <summary>文書の中で拡張を表す XML 要素の名前を取得します。既定では型の名前です。</summary>
 		public virtual string Name
@@ -25,9 +36,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// <param name="id">変える値の部分を表す識別子。全体なら null。</param>
 		protected void BeginChange(object id)
 		{
-			Model model = this.Model;
-			if (model != null && model.UndoManager.IsRecording)
-				model.UndoEngine.RecordItem(this, id);
+			this.undoEngine.RecordItem(this, id);
 		}
 
 		/// <summary>値を変えた後に呼びます。</summary>
