@@ -267,6 +267,17 @@ namespace CyteNo.TrendX.VisualModel
 			}
 		}
 
+		/// <summary>マップに属さない複製を作ります。</summary>
+		public LayerItem Clone()
+		{
+			return new LayerItem {
+				name = this.name, color = this.color, isVisible = this.isVisible, isSearchable = this.isSearchable,
+				isSnappable = this.isSnappable, purpose = this.purpose, regularPenColor = this.regularPenColor,
+				regularPenDashStyle = this.regularPenDashStyle, regularPenThickness = this.regularPenThickness,
+				renderOrder = this.renderOrder,
+			};
+		}
+
 		bool ISimpleUndoItem.Backup(object id, bool reserved, List<object> data)
 		{
 			if (id != null)

@@ -38,6 +38,12 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.SectionMap[this.RootSectionKey]; }
 		}
 
+		/// <summary>部品を取得します。部品の要素は部品のブロックにあります。</summary>
+		public PartMap PartMap { get; private set; }
+
+		/// <summary>記号を取得します。記号の要素は記号のブロックにあります。</summary>
+		public SymbolMap SymbolMap { get; private set; }
+
 		partial void InitializeMaps()
 		{
 			this.SectionMap = new SectionMap(this);
@@ -48,6 +54,8 @@ namespace CyteNo.TrendX.VisualModel
 			this.PenDashStyleMap = new PenDashStyleMap(this);
 			this.PenThicknessMap = new PenThicknessMap(this);
 			this.FigureMap = new FigureMap(this);
+			this.PartMap = new PartMap(this);
+			this.SymbolMap = new SymbolMap(this);
 		}
 
 		partial void FilterLayer(uint layer, ElementIteratorFilter filter, ref bool accepted)

@@ -7,7 +7,7 @@ namespace CyteNo.TrendX.VisualModel
 	using CyteNo.TrendX.Framework;
 
 	/// <summary>
-	/// モデルの文書を保存し、読み込みます。文書は形式の名前と版、モデルの拡張、レイヤー、ペンと図形の設定、要素のブロックを持ちます。
+	/// モデルの文書を保存し、読み込みます。文書は形式の名前と版、モデルの拡張、レイヤー、ペン、部品、記号、セクションと図形の設定、要素のブロックを持ちます。
 	/// 拡張は読み込む前にモデルへ加えておきます。読み込みは同じ名前の拡張にだけ内容を読みます。
 	/// </summary>
 	public class ModelSerializer : DocumentSerializer
@@ -53,6 +53,8 @@ namespace CyteNo.TrendX.VisualModel
 			MapDocument.Store(storer, root, "penColors", this.model.PenColorMap, (item, element) => item.Store(element));
 			MapDocument.Store(storer, root, "penDashStyles", this.model.PenDashStyleMap, (item, element) => item.Store(element));
 			MapDocument.Store(storer, root, "penThicknesses", this.model.PenThicknessMap, (item, element) => item.Store(element));
+			MapDocument.Store(storer, root, "parts", this.model.PartMap, (item, element) => item.Store(element));
+			MapDocument.Store(storer, root, "symbols", this.model.SymbolMap, (item, element) => item.Store(element));
 			XmlElement sections = MapDocument.Store(storer, root, "sections", this.model.SectionMap, (item, element) => item.Store(element));
 			sections.SetAttribute("root", this.model.RootSectionKey.ToString(CultureInfo.InvariantCulture));
 			XmlElement figures = MapDocument.Store(storer, root, "figures", this.model.FigureMap, (item, element) => item.Store(element));
@@ -118,6 +120,12 @@ namespace CyteNo.TrendX.VisualModel
 						break;
 					case "penThicknesses":
 						MapDocument.Load(loader, element, this.model.PenThicknessMap, (item, e) => item.Load(e));
+						break;
+					case "parts":
+						MapDocument.Load(loader, element, this.model.PartMap, (item, e) => item.Load(e));
+						break;
+					case "symbols":
+						MapDocument.Load(loader, element, this.model.SymbolMap, (item, e) => item.Load(e));
 						break;
 					case "sections":
 						MapDocument.Load(loader, element, this.model.SectionMap, (item, e) => item.Load(e));

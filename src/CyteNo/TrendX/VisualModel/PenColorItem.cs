@@ -29,6 +29,12 @@ namespace CyteNo.TrendX.VisualModel
 			}
 		}
 
+		/// <summary>色を WPF の色で取得します。</summary>
+		public System.Windows.Media.Color DeviceColor
+		{
+			get { return CyteNo.TrendX.Framework.ColorType.ArgbToColor(this.color); }
+		}
+
 		/// <summary>マップに属さない複製を作ります。</summary>
 		public PenColorItem Clone()
 		{

@@ -50,6 +50,12 @@ namespace CyteNo.TrendX.VisualModel
 			}
 		}
 
+		/// <summary>線と間の長さを画面 (96 dpi) の画素で取得します。実線なら null。</summary>
+		public double[] DeviceDashStyle
+		{
+			get { return this.dashStyle != null ? this.dashStyle.Select(length => length * 96.0 / 25.4).ToArray() : null; }
+		}
+
 		/// <summary>一周期の長さを取得します。</summary>
 		public double DashStyleLength
 		{

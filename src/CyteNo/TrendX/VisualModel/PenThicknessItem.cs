@@ -49,6 +49,12 @@ namespace CyteNo.TrendX.VisualModel
 			}
 		}
 
+		/// <summary>太さを画面 (96 dpi) の画素で取得します。1 画素より細くはなりません。</summary>
+		public double DeviceThickness
+		{
+			get { return PenThicknessMap.GetPreviewThickness(this.thickness); }
+		}
+
 		/// <summary>マップに属さない複製を作ります。</summary>
 		public PenThicknessItem Clone()
 		{
