@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CyteNo.TrendX.Framework;
 
 namespace CyteNo.TrendX.VisualModel
 {
