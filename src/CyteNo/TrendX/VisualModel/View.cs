@@ -23,7 +23,8 @@ namespace CyteNo.TrendX.VisualModel
 
 		readonly ViewBehavior behavior;
 		Model model;
-		ViewControl control;
+		// ViewControl は WPF のコントロールなので、WPF のない環境でもビューを読み込めるように object で持つ（背景と編集ツールも同じ）。
+		object control;
 		RenderTarget renderTarget;
 		CommandManager commandManager;
 		Camera camera;
@@ -33,16 +34,16 @@ namespace CyteNo.TrendX.VisualModel
 		Sheet sheet;
 		HomeArea homeArea;
 		Grid grid;
-		Background background;
-		EditTools editTools;
+		object background;
+		object editTools;
 		ElementRenderOrder elementRenderOrder;
 		bool isPrinting;
 		bool isVisible = true;
 		View masterView;
 		readonly List<View> subViews = new List<View>();
 
-		static Background defaultBackground;
-		static EditTools defaultEditTools;
+		static object defaultBackground;
+		static object defaultEditTools;
 		static readonly Grid DefaultGrid = new Grid();
 
 		#endregion
@@ -105,13 +106,13 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>ビューを表示するコントロールを取得または設定します。コントロールの最初の描画先がこのビューの描画先になります。</summary>
 		public ViewControl Control
 		{
-			get { return this.control; }
+			get { return (ViewControl)this.control; }
 			set
 			{
 				if (this.control == value)
 					return;
 
-				var old = this.control;
+				var old = (ViewControl)this.control;
 				this.control = null;
 				if (old != null)
 				{
@@ -288,7 +289,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>ビューに固有の背景を取得または設定します。</summary>
 		public Background Background
 		{
-			get { return this.background; }
+			get { return (Background)this.background; }
 			set
 			{
 				this.background = value;
@@ -299,13 +300,13 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>有効な背景を取得します。</summary>
 		public Background EnabledBackground
 		{
-			get { return this.background ?? (defaultBackground ?? (defaultBackground = new Background())); }
+			get { return (Background)(this.background ?? (defaultBackground ?? (defaultBackground = new Background()))); }
 		}
 
 		/// <summary>ビューに固有の編集ツールの表示設定を取得または設定します。</summary>
 		public EditTools EditTools
 		{
-			get { return this.editTools; }
+			get { return (EditTools)this.editTools; }
 			set
 			{
 				this.editTools = value;
@@ -316,7 +317,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>有効な編集ツールの表示設定を取得します。</summary>
 		public EditTools EnabledEditTools
 		{
-			get { return this.editTools ?? (defaultEditTools ?? (defaultEditTools = new EditTools())); }
+			get { return (EditTools)(this.editTools ?? (defaultEditTools ?? (defaultEditTools = new EditTools()))); }
 		}
 
 		/// <summary>要素の描画順序を取得または設定します。</summary>
