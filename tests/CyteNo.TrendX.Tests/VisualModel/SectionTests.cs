@@ -1,6 +1,7 @@
 using System.IO;
 using System.Xml;
 using CyteNo.TrendX.Math.Geometry;
+using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.Math.Geometry3D;
 using CyteNo.TrendX.VisualModel;
 using Xunit;
@@ -76,6 +77,27 @@ namespace CyteNo.TrendX.Tests.VisualModel
 			var copy = new Sheet().Clone();
 			copy.Orientation = SheetOrientation.Portrait;
 			Assert.Equal(new Vector2(297, 420), copy.Size);
+		}
+
+		[Fact]
+		public void BoundsAreInTheEffectiveAreaOnlyWhereTheSectionPlacesThem()
+		{
+			var model = new Model();
+			model.EffectiveArea = new Rect3D(new Vector3(0, 0, -1), new Vector3(100, 100, 2));
+			model.SectionMap[0] = new Section();
+			model.SectionMap[1] = new Section { CoordinateSystem = new CoordinateSystem3D(new Vector3(90, 0, 0), Vector3.One) };
+			var bounds = new Rect2D(new Vector2(10, 10), new Vector2(20, 20));
+			Assert.True(model.BoundsAreInEffectiveArea(null, bounds));
+			Assert.False(model.BoundsAreInEffectiveArea(1, bounds));
+			Assert.False(model.BoundsAreInEffectiveArea(0, new Rect2D(new Vector2(-5, 10), new Vector2(20, 20))));
+		}
+
+		[Fact]
+		public void PrintRectLiesInsideTheMargins()
+		{
+			var sheet = new Sheet { StandardSize = StandardSheetSize.A4, Orientation = SheetOrientation.Portrait, Origin = new Vector2(100, 0), LeftMargin = 10, RightMargin = 5, BottomMargin = 20, TopMargin = 7 };
+			Assert.Equal(new Rect2D(new Vector2(100, 0), new Vector2(210, 297)), sheet.ContentSheetRect);
+			Assert.Equal(new Rect2D(new Vector2(110, 20), new Vector2(195, 270)), sheet.ContentPrintRect);
 		}
 
 		[Fact]

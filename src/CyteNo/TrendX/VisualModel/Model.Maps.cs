@@ -1,5 +1,9 @@
 namespace CyteNo.TrendX.VisualModel
 {
+	using CyteNo.TrendX.Math.Geometry;
+	using CyteNo.TrendX.Math.Geometry2D;
+	using CyteNo.TrendX.Math.Geometry3D;
+
 	/// <summary>
 	/// モデルのキーで引く設定 (<see cref="MapBase{T}"/>) です。
 	/// </summary>
@@ -43,6 +47,23 @@ namespace CyteNo.TrendX.VisualModel
 
 		/// <summary>記号を取得します。記号の要素は記号のブロックにあります。</summary>
 		public SymbolMap SymbolMap { get; private set; }
+
+		/// <summary>
+		/// セクションの座標の範囲が、ワールドに置いたとき有効な範囲 (<see cref="EffectiveArea"/>) に収まるかどうかを返します。
+		/// </summary>
+		/// <param name="sectionKey">範囲のセクションの番号。null なら根のセクション。</param>
+		/// <param name="bounds">セクションの座標の範囲。</param>
+		public bool BoundsAreInEffectiveArea(uint? sectionKey, Rect2D bounds)
+		{
+			Section section = this.SectionMap[sectionKey ?? this.RootSectionKey];
+			Rect3D world = bounds;
+			if (section != null)
+				world = world.GetTransformedBounds(section.CoordinateSystem.LocalToWorldMatrix);
+			Rect3D area = this.EffectiveArea;
+			Vector3 end = world.Origin + world.Size, areaEnd = area.Origin + area.Size;
+			return area.Origin.X <= world.Origin.X && area.Origin.Y <= world.Origin.Y && area.Origin.Z <= world.Origin.Z
+				&& end.X <= areaEnd.X && end.Y <= areaEnd.Y && end.Z <= areaEnd.Z;
+		}
 
 		partial void InitializeMaps()
 		{

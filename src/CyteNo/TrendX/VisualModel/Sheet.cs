@@ -4,6 +4,7 @@ namespace CyteNo.TrendX.VisualModel
 	using System.Xml;
 	using CyteNo.TrendX.Framework;
 	using CyteNo.TrendX.Math.Geometry;
+	using CyteNo.TrendX.Math.Geometry2D;
 
 	/// <summary>
 	/// セクションの図面を印刷する用紙です。大きさは規格の大きさか数値 (ミリメートル) で決め、向きで縦横を決めます。
@@ -52,6 +53,24 @@ namespace CyteNo.TrendX.VisualModel
 		public Vector2 Size
 		{
 			get { return GetSheetSize(this.StandardSize, this.FreeSize, this.Orientation); }
+		}
+
+		/// <summary>用紙の範囲 (セクションの座標、<see cref="Origin"/> から <see cref="Size"/>) を取得します。</summary>
+		public Rect2D ContentSheetRect
+		{
+			get { return new Rect2D(this.Origin, this.Size); }
+		}
+
+		/// <summary>用紙の範囲から余白を除いた、印刷する範囲を取得します。</summary>
+		public Rect2D ContentPrintRect
+		{
+			get
+			{
+				Vector2 size = this.Size;
+				var origin = new Vector2(this.Origin.X + this.LeftMargin, this.Origin.Y + this.BottomMargin);
+				var printSize = new Vector2(System.Math.Max(0, size.X - this.LeftMargin - this.RightMargin), System.Math.Max(0, size.Y - this.BottomMargin - this.TopMargin));
+				return new Rect2D(origin, printSize);
+			}
 		}
 
 		/// <summary>同じ設定の用紙を作ります。</summary>

@@ -1,0 +1,9 @@
+namespace CyteNo.TrendX.VisualModel.Base2D.Interpreter
+{
+	/// <summary>
+	/// 026 (CommandSupport2D) import this namespace but take no type from it; this marker makes it exist.
+	/// </summary>
+	internal static class NamespaceMarker
+	{
+	}
+}
