@@ -53,7 +53,7 @@ namespace CyteNo.TrendX.Data.NotationManager.UI
         static NullableNotationValueTextBox()
         {
             ValueProperty = DependencyProperty.Register(
-                GeneratedInternalTypeHelper.b("", 12),
+                GeneratedInternalTypeHelper.DecodeString("", 12),
                 typeof(double?),
                 typeof(NullableNotationValueTextBox),
                 new FrameworkPropertyMetadata(
@@ -62,14 +62,14 @@ namespace CyteNo.TrendX.Data.NotationManager.UI
                     new PropertyChangedCallback(OnValueChanged)));
             ValuePath = new PropertyPath(ValueProperty);
             ValueIsNullPropertyKey = DependencyProperty.RegisterReadOnly(
-                GeneratedInternalTypeHelper.b("", 12),
+                GeneratedInternalTypeHelper.DecodeString("", 12),
                 typeof(bool),
                 typeof(NullableNotationValueTextBox),
                 new UIPropertyMetadata(true));
             ValueIsNullProperty = ValueIsNullPropertyKey.DependencyProperty;
             InformationProperty = InformationTextBox.InformationProperty.AddOwner(typeof(NullableNotationValueTextBox));
             ValueChangedEvent = EventManager.RegisterRoutedEvent(
-                GeneratedInternalTypeHelper.b("", 12),
+                GeneratedInternalTypeHelper.DecodeString("", 12),
                 RoutingStrategy.Bubble,
                 typeof(ValueChangedEventHandler<double?>),
                 typeof(NullableNotationValueTextBox));
@@ -171,7 +171,7 @@ namespace CyteNo.TrendX.Data.NotationManager.UI
                     styleOnRibbonBarKey
                         = new ComponentResourceKey(
                             typeof(NullableNotationValueTextBox),
-                            GeneratedInternalTypeHelper.b("", 17));
+                            GeneratedInternalTypeHelper.DecodeString("", 17));
                 }
                 return styleOnRibbonBarKey;
             }

@@ -1,0 +1,11 @@
+namespace CyteNo.TrendX.Controls
+{
+	using System.Windows.Controls;
+
+	/// <summary>
+	/// The ribbon over a view: one <see cref="RibbonTabItem"/> a command context, each holding its ribbon bars.
+	/// </summary>
+	public class Ribbon : TabControl
+	{
+	}
+}
