@@ -11,14 +11,16 @@ namespace CyteNo.TrendX.Controls
 		/// The attached property that names the contents a control shows.
 		/// </summary>
 		public static readonly DependencyProperty UIContentsProperty = DependencyProperty.RegisterAttached(
-			"UIContents", typeof(UIContents), typeof(UIContentsManager), new PropertyMetadata(null, UIElementSet.OnSetChanged));
+			"UIContents", typeof(UIContents), typeof(UIContentsManager), new PropertyMetadata(null));
 
 		/// <summary>
 		/// Makes <paramref name="element"/> show <paramref name="contents"/>: it is updated now and whenever the contents are.
 		/// </summary>
 		public static void SetUIContents(DependencyObject element, UIContents contents)
 		{
+			var old = (UIElementSet)element.GetValue(UIContentsProperty);
 			element.SetValue(UIContentsProperty, contents);
+			UIElementSet.Move(element, old, contents);
 		}
 
 		/// <summary>

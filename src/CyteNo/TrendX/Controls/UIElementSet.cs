@@ -63,16 +63,14 @@ namespace CyteNo.TrendX.Controls
 		}
 
 		/// <summary>
-		/// Moves an element from the set it was in to the new one, for the attached properties that name the set.
+		/// Moves <paramref name="element"/> from the set it was in to the new one.
 		/// </summary>
-		internal static void OnSetChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
+		internal static void Move(DependencyObject element, UIElementSet oldSet, UIElementSet newSet)
 		{
-			var oldSet = e.OldValue as UIElementSet;
-			if (oldSet != null)
+			if (oldSet != null && oldSet != newSet)
 			{
 				oldSet.Detach(element);
 			}
-			var newSet = e.NewValue as UIElementSet;
 			if (newSet != null)
 			{
 				newSet.Attach(element);

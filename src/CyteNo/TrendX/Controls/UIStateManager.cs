@@ -11,14 +11,16 @@ namespace CyteNo.TrendX.Controls
 		/// The attached property that names the state a control follows.
 		/// </summary>
 		public static readonly DependencyProperty UIStateProperty = DependencyProperty.RegisterAttached(
-			"UIState", typeof(UIState), typeof(UIStateManager), new PropertyMetadata(null, UIElementSet.OnSetChanged));
+			"UIState", typeof(UIState), typeof(UIStateManager), new PropertyMetadata(null));
 
 		/// <summary>
 		/// Makes <paramref name="element"/> follow <paramref name="state"/>: it is updated now and whenever the state is.
 		/// </summary>
 		public static void SetUIState(DependencyObject element, UIState state)
 		{
+			var old = (UIElementSet)element.GetValue(UIStateProperty);
 			element.SetValue(UIStateProperty, state);
+			UIElementSet.Move(element, old, state);
 		}
 	}
 }
