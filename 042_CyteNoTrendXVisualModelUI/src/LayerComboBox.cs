@@ -6,12 +6,11 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
-using Obsolete = System.ObsoleteAttribute;
 using System.ComponentModel;
 
 namespace CyteNo.TrendX.VisualModel.UI
 {
-	public partial class LayerComboBox : Grid
+	public partial class LayerComboBox : System.Windows.Controls.Grid
 	{
 		public static bool EnablesSettingMenu = true;
 

@@ -198,7 +198,7 @@ namespace CyteNo.TrendX.VisualModel.UI {
         }
 
         // utility
-        internal sealed class ObservedCollection : ObservableCollection<ItemView> {
+        internal sealed class ObservedCollection : System.Collections.ObjectModel.ObservableCollection<ItemView> {
             private readonly LayerListBox _owner;
 
             public ObservedCollection(LayerListBox owner) {

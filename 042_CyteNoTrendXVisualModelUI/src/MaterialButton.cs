@@ -11,7 +11,7 @@ namespace CyteNo.TrendX.VisualModel.UI
     {
         private CommandManager commandManager;
 
-        private readonly Grid iconHolderGrid = new Grid();
+        private readonly System.Windows.Controls.Grid iconHolderGrid = new System.Windows.Controls.Grid();
         private readonly Image previewImage = new Image();
         private readonly MaterialPreview materialPreview = new MaterialPreview();
         private readonly SuperToolTip superToolTip = new SuperToolTip();

@@ -12,7 +12,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 	/// A control which displays a material's appearance
 	/// </summary>
 	public sealed partial class MaterialPreview
-		: Grid
+		: System.Windows.Controls.Grid
 	{
 		private CommandManager commandManager;
 

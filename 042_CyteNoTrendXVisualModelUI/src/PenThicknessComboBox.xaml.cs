@@ -13,7 +13,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 	/// <summary>
 	/// Interaction logic for PenThicknessComboBox.xaml
 	/// </summary>
-	public partial class PenThicknessComboBox : Grid
+	public partial class PenThicknessComboBox : System.Windows.Controls.Grid
 	{
 		public static readonly DependencyProperty SelectedValueProperty =
 			DependencyProperty.Register("SelectedValue",

@@ -53,8 +53,8 @@ namespace CyteNo.TrendX.VisualModel.UI
 
             SelectCommandParameter parameter = this.SelectCommandParameter;
 
-            Binding binding1 = new Binding("OBJECT_TYPE_PATH");
-            Binding binding2 = new Binding("IS_LOCKED_PATH");
+            Binding binding1 = new Binding("ObjectType");
+            Binding binding2 = new Binding("IsLocked");
             
             binding1.Source = parameter;
             binding2.Source = parameter;

@@ -16,7 +16,7 @@ namespace CyteNo.TrendX.VisualModel.UI
     /// <summary>
     /// ペンの色を選択するコンボボックスです。
     /// </summary>
-	public partial class PenColorComboBox : Grid
+	public partial class PenColorComboBox : System.Windows.Controls.Grid
     {
         public event SelectionChangedEventHandler SelectionChanged;
 

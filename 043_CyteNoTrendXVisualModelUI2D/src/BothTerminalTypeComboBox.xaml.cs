@@ -15,7 +15,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
     [SuppressMessage(
         "Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity",
         Justification = "GUIコードのため、変数の循環参照を除去しない限り、複雑度を下げられない")]
-    public partial class BothTerminalTypeComboBox : Grid
+    public partial class BothTerminalTypeComboBox : System.Windows.Controls.Grid
     {
         public static readonly DependencyProperty SelectedValueProperty = DependencyProperty.Register("SelectedValue", typeof(TerminalTypePair?), typeof(BothTerminalTypeComboBox), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
         private event SelectionChangedEventHandler XXXSelectionChanged;

@@ -7,7 +7,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
     /// <summary>
     /// FigureBox用のアイテム
     /// </summary>
-    public partial class FigureBoxItem : Grid
+    public partial class FigureBoxItem : System.Windows.Controls.Grid
     {
         static FigureBoxItem()
         {

@@ -21,18 +21,18 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             this.InitializeComponent();
         }
 
-        protected override Type MaterialType
+        protected internal override Type MaterialType
         {
             get { return typeof(Gradient2DMaterial); }
         }
 
-        protected override Material Material
+        protected internal override Material Material
         {
             get{ return this.material; }
             set{ this.material = (Gradient2DMaterial)value; }
         }
 
-        protected override void Update(GetMaterialElementOperation operation, bool updatesAll)
+        protected internal override void Update(GetMaterialElementOperation operation, bool updatesAll)
         {
             this.isInitializing = true;
             this.InitialMaterialFeel = this.material.Feel;
@@ -118,7 +118,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             this.isInitializing = false;
         }
 
-        protected override SetMaterialElementOperationContent CreateSetElementOperationContent()
+        protected internal override SetMaterialElementOperationContent CreateSetElementOperationContent()
         {
             bool? frameIsVisible = this.frameIsVisibleCheckBox.IsChecked;
             MaterialFeel feel = this.material.Feel;

@@ -18,7 +18,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
         /// <summary>
         /// 作成時に呼び出されます。
         /// </summary>
-        protected override void OnCreated()
+        protected internal override void OnCreated()
         {
             base.OnCreated();
 

@@ -12,7 +12,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             this.InitializeComponent();
         }
 
-        protected override void OnCreated()
+        protected internal override void OnCreated()
         {
             base.OnCreated();
             this.materialButton.Orientation = this.Orientation;

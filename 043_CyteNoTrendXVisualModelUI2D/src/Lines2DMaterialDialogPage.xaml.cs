@@ -64,12 +64,12 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 
         #region MaterialDialogPage の実装
 
-        protected override System.Type MaterialType
+        protected internal override System.Type MaterialType
         {
             get { return typeof(Lines2DMaterial); }
         }
 
-        protected override Material Material
+        protected internal override Material Material
         {
             get
             {
@@ -95,7 +95,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             }
         }
 
-        protected override void Update(GetMaterialElementOperation operation, bool updatesAll)
+        protected internal override void Update(GetMaterialElementOperation operation, bool updatesAll)
         {
             this.mute = true;
 
@@ -207,7 +207,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             this.mute = false;
         }
 
-        protected override SetMaterialElementOperationContent CreateSetElementOperationContent()
+        protected internal override SetMaterialElementOperationContent CreateSetElementOperationContent()
         {
             bool? frameIsVisible = frameIsVisibleCheckBox.IsChecked;
             MaterialFeel feel = MaterialCore.Feel;

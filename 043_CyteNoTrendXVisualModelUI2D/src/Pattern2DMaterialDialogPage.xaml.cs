@@ -200,16 +200,16 @@ namespace CyteNo.TrendX.VisualModel.UI2D
       this.originXTextBox.NotationPurpose = this.originYTextBox.NotationPurpose = purpose;
     }
 
-    protected override Type MaterialType
+    protected internal override Type MaterialType
     {
       get { return typeof(Pattern2DMaterial); }
     }
-    protected override Material Material
+    protected internal override Material Material
     {
       get { return this.material; }
       set { this.material = (Pattern2DMaterial)value; }
     }
-    protected override void Update(GetMaterialElementOperation operation, bool updatesAll)
+    protected internal override void Update(GetMaterialElementOperation operation, bool updatesAll)
     {
       this.isPreviewing = true;
       this.InitialMaterialFeel = this.material.Feel;
@@ -426,7 +426,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
       this.updatesFeel = updatesAll;
       this.isPreviewing = false;
     }
-    protected override SetMaterialElementOperationContent CreateSetElementOperationContent()
+    protected internal override SetMaterialElementOperationContent CreateSetElementOperationContent()
     {
       var frameIsVisible = this.checkBoxFrameIsVisible.IsChecked;
       var feel = this.material.Feel;

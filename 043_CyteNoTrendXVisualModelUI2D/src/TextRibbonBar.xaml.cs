@@ -22,7 +22,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             }
         }
 
-        protected override void OnCreated()
+        protected internal override void OnCreated()
         {
             base.OnCreated();
             TextBox.Visibility = IsMultiline == true ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;

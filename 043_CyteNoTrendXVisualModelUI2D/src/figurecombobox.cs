@@ -22,7 +22,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
     /// FigureComboBox.xaml の相互作用ロジック
     /// </summary>
     [SuppressMessage("Microsoft.Design", "CA1001:TypesThatOwnDisposableFieldsShouldBeDisposable")]
-    public partial class FigureComboBox : Grid
+    public partial class FigureComboBox : System.Windows.Controls.Grid
     {
         public static bool EnablesSettingMenu = true;
         private bool IsIndependentButtonIsAvailable;

@@ -21,7 +21,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 	{
 		#region Type
 
-		protected override Type MaterialType
+		protected internal override Type MaterialType
 		{
 			get
 			{
@@ -32,7 +32,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 		#endregion
 		#region Material
 
-		protected override Material Material
+		protected internal override Material Material
 		{
 			get
 			{
@@ -47,7 +47,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 		#endregion
 		#region Update
 
-		protected override void Update(GetMaterialElementOperation operation, bool updatesAll)
+		protected internal override void Update(GetMaterialElementOperation operation, bool updatesAll)
 		{
 			var getOperationContent = operation?.Content as GetSymbol2DMaterialElementOperationContent;
 
@@ -381,7 +381,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 		#endregion
 		#region Create SetElementOperationContent
 
-		protected override SetMaterialElementOperationContent CreateSetElementOperationContent()
+		protected internal override SetMaterialElementOperationContent CreateSetElementOperationContent()
 		{
 			#region 表示
 

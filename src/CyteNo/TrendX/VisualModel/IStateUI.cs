@@ -1,4 +1,4 @@
-namespace CyteNo.TrendX.VisualModel.UI
+namespace CyteNo.TrendX.VisualModel
 {
 	/// <summary>
 	/// ビューの内容と状態に従って更新される UI を表します。

@@ -1,6 +1,7 @@
 using System.Windows.Controls;
+using CyteNo.TrendX.VisualModel.UI;
 
-namespace CyteNo.TrendX.VisualModel.UI
+namespace CyteNo.TrendX.VisualModel.UI2D
 {
 	/// <summary>
 	/// コマンドの設定（入力する値）を入力するユーザー インターフェイスを表します。ビューの状態に従って更新されます。
