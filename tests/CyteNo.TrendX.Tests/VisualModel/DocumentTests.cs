@@ -78,5 +78,27 @@ namespace CyteNo.TrendX.Tests.VisualModel
 			Load(model, "<model format=\"TrendX.NET\" version=\"0\"><main><NoSuchElement layer=\"2\"/></main></model>");
 			Assert.False(model.ElementBlocks.Main.HasElements);
 		}
+
+		[Fact]
+		public void MaterialIsSavedUnderItsTypeAndLoadedBackWithFrameAndFeel()
+		{
+			var material = new SystemSolidMaterial(0xff112233u) { FrameIsVisible = false, Feel = new MaterialFeel { DiffuseRatio = 0.5f, Reflective = 0.25f } };
+			var storer = new DocumentStorer(new ModelSerializer(new Model()));
+			XmlElement root = storer.Document.CreateElement("element");
+			storer.Document.AppendChild(root);
+			material.Save(storer, root, "material");
+
+			var loader = new DocumentLoader(new ModelSerializer(new Model()));
+			var loaded = (SystemSolidMaterial)Material.Load(loader, (XmlElement)root.FirstChild);
+			Assert.Equal(0xff112233u, loaded.Color);
+			Assert.False(loaded.FrameIsVisible);
+			Assert.Equal(0.5f, loaded.Feel.DiffuseRatio);
+			Assert.Equal(0.25f, loaded.Feel.Reflective);
+			Assert.Equal(1f, loaded.Feel.AmbientRatio);
+			Assert.True(loaded.IsSystem);
+
+			((XmlElement)root.FirstChild).SetAttribute("type", "CyteNo.TrendX.VisualModel.NoSuchMaterial");
+			Assert.Null(Material.Load(loader, (XmlElement)root.FirstChild));
+		}
 	}
 }

@@ -17,6 +17,7 @@ namespace CyteNo.TrendX.VisualModel
 		private readonly List<ModelExtensionBase> extensions = new List<ModelExtensionBase>();
 		private readonly UndoManager undoManager = new UndoManager();
 		private readonly SimpleUndoEngine undoEngine = new SimpleUndoEngine();
+		private readonly ElementTypeResourceCollection elementTypeResources = new ElementTypeResourceCollection();
 		private int updateCount;
 
 		/// <summary>空のモデルを初期化します。</summary>
@@ -26,6 +27,8 @@ namespace CyteNo.TrendX.VisualModel
 			this.ApplicationInformation = new ApplicationInformation();
 			this.EffectiveArea = new Rect3D(new Vector3(-1e6, -1e6, -1e6), new Vector3(2e6, 2e6, 2e6));
 			this.HomeArea = new HomeArea { Rect = this.EffectiveArea };
+			this.NotationManager = new CyteNo.TrendX.Data.NotationManager.NotationManager();
+			this.SheetTemplate = new Sheet();
 			this.undoManager.AddEngine(this.undoEngine);
 			foreach (ElementBlock block in this.elementBlocks.All)
 				this.undoManager.AddEngine(block.Tree.UndoEngine);
@@ -36,6 +39,15 @@ namespace CyteNo.TrendX.VisualModel
 
 		/// <summary>文書を作るアプリケーションと文書の形式を取得します。</summary>
 		public ApplicationInformation ApplicationInformation { get; private set; }
+
+		/// <summary>数値の表記 (長さ、角度、座標など) を取得します。</summary>
+		public CyteNo.TrendX.Data.NotationManager.NotationManager NotationManager { get; private set; }
+
+		/// <summary>文書が保存の後で変わったかどうかを取得または設定します。記録した編集を終えると true になります。</summary>
+		public bool IsModified { get; set; }
+
+		/// <summary>新しい用紙の設定の見本を取得または設定します。</summary>
+		public Sheet SheetTemplate { get; set; }
 
 		/// <summary>文書の題名を取得または設定します。</summary>
 		public string Title { get; set; }
@@ -101,10 +113,13 @@ namespace CyteNo.TrendX.VisualModel
 			this.undoManager.BeginEdit(label);
 		}
 
-		/// <summary>編集を終え、最も外側の編集なら記録を確定します。</summary>
+		/// <summary>編集を終え、最も外側の編集なら記録を確定します。記録した編集なら文書は変わったものになります。</summary>
 		public void EndEdit()
 		{
+			bool recording = this.undoManager.IsRecording;
 			this.undoManager.EndEdit();
+			if (recording && !this.undoManager.IsRecording)
+				this.IsModified = true;
 		}
 
 		/// <summary>記録中の編集で変えたものを元に戻し、記録を捨てます。<see cref="EndEdit"/> は続けて呼びます。</summary>
@@ -207,11 +222,18 @@ namespace CyteNo.TrendX.VisualModel
 
 		partial void OnSelectionChanged();
 
-		/// <summary>要素の資源を解放します。</summary>
+		/// <summary>要素の型ごとの描画の資源を取得します。</summary>
+		public ElementTypeResourceCollection ElementTypeResources
+		{
+			get { return this.elementTypeResources; }
+		}
+
+		/// <summary>要素の資源と、要素の型ごとの描画の資源を解放します。</summary>
 		public void Dispose()
 		{
 			foreach (ElementBlock block in this.elementBlocks.All)
 				block.Dispose();
+			this.elementTypeResources.DisposeResources(null);
 		}
 	}
 }
