@@ -13,7 +13,7 @@ internal sealed class BezierGeometryDrawer
     {
     }
 
-    void IBezierGeometryDrawer.ᜁ(
+    void IBezierGeometryDrawer.DrawOutline(
         ElementPenDirect3D112D A_0, Vector2[] A_1, bool A_2)
     {
         // Drawer の委譲
@@ -28,7 +28,7 @@ internal sealed class BezierGeometryDrawer
 
         foreach (var edge in edges)
         {
-            l1.ᜀ(A_0, edge);
+            l1.Draw(A_0, edge);
         }
     }
 
@@ -39,12 +39,12 @@ internal sealed class BezierGeometryDrawer
         foreach (var p in A_0.Edges)
         {
             vs.Add(p.Start);
-            l1.ᜀ(p, (ICollection<Vector2>)vs);
+            l1.Draw(p, (ICollection<Vector2>)vs);
         }
-        DrawerSet.PolylineDrawer.ᜀ(vs.ToArray());
+        DrawerSet.PolylineDrawer.Draw(vs.ToArray());
     }
 
-    void IBezierGeometryDrawer.ᜀ(
+    void IBezierGeometryDrawer.DrawArea(
         ElementBrushDirect3D112D A_0, PolyBezierArea2D A_1)
     {
         if (A_1.Points.Length < 3)
@@ -52,16 +52,16 @@ internal sealed class BezierGeometryDrawer
             return;
         }
 
-        ᜀ(() => _DrawPrimitive(A_1), false);
+        BeginStencil(() => _DrawPrimitive(A_1), false);
 
         try
         {
             var rb = A_1.RoughBounds;
-            ᜂ(A_0, rb);
+            FillBounds(A_0, rb);
         }
         finally
         {
-            ᜍ();
+            EndStencil();
         }
     }
 }

@@ -32,6 +32,6 @@ sealed class Direct2DDrawContext : ElementDrawContextDirect3D112D
 
     public override void AddFragment(ElementDrawFragmentDirect3D112D fragment)
     {
-        _dumbRT.ᜀ(fragment);
+        _dumbRT.AddFragment(fragment);
     }
 }

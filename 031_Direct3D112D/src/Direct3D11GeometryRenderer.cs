@@ -29,8 +29,8 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
         {
             if (m_effect != null)
                 break;
-            var context = m_parent;
-            var device = m_fragmentContext.D3d11Device;
+            var context = RenderContext;
+            var device = FragmentContext.D3d11Device;
             var type = this.GetType();
             string name = "";
             this.m_effect = ShaderUtility.CreateEffect(device, type, name);
@@ -39,7 +39,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
             m_passFill = m_effect.Techniques[0].Passes[2];
             var constant = m_effect.ConstantBuffers[""];
             var dashTexture = m_effect.Variables[""].AsShaderResource;
-            constant.ConstantBuffer = m_bufferConstant;
+            constant.ConstantBuffer = ConstantBuffer;
             dashTexture.Resource = context.DashStyleTexture;
             this.m_effect.Optimize();
             break;
@@ -55,7 +55,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
             if (m_inputLayout != null)
                 break;
             CreateEffect();
-            var device = m_fragmentContext.D3d11Device;
+            var device = FragmentContext.D3d11Device;
             do
             {
                 var elements = new InputElementDescription[]{
@@ -96,7 +96,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
             if (m_inputLayoutDash != null)
                 break;
             CreateEffect();
-            var device = m_fragmentContext.D3d11Device;
+            var device = FragmentContext.D3d11Device;
             do
             {
                 var elements = new InputElementDescription[]{
@@ -118,7 +118,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
         }
     }
 
-    public override void ReleaseDeviceResources()
+    public override void ReleaseResources()
     {
         while (true)
         {
@@ -146,15 +146,15 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
         do
         {
             CreateInputLayout();
-            var context = m_fragmentContext.D3d11Context;
-            ((GeometryDrawerBase2)this).ApplyPen(pen);
-            if (EnterStage(RenderStage.Stroke, true, null))
+            var context = FragmentContext.D3d11Context;
+            ((GeometryDrawerBase2)this).SetBlendMode(pen);
+            if (ChangeStage(RenderStage.Stroke, true, null))
             {
                 context.IA.InputLayout = m_inputLayout;
                 context.IA.PrimitiveTopology = Microsoft.WindowsAPICodePack.DirectX.Direct3D11.PrimitiveTopology.LineStrip;
                 this.m_passStroke.Apply(0, context);
             }
-            var style = pen.GetCachedStrokeStyle(m_fragmentContext);
+            var style = pen.GetCachedStrokeStyle(FragmentContext);
             var origin = style != null
                 ? new CyteNo.TrendX.Graphics.Direct3D.Vector2(style.OriginX, style.OriginY)
                 : CyteNo.TrendX.Graphics.Direct3D.Vector2.Zero;
@@ -168,7 +168,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
             {
                 if (index != 0) index--;
                 var count = System.Math.Min(total - index, limit);
-                var map = ((GeometryDrawerBase2)this).MapVertexBuffer<PenVertex>(count);
+                var map = ((GeometryDrawerBase2)this).MapVertices<PenVertex>(count);
                 var it = (PenVertex*)map.ToPointer();
 
                 for (int i = 0; i < count; i++, it++)
@@ -180,7 +180,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
                     it->BackgroundColor = background;
                     it->ForegroundColor = foreground;
                 }
-                var start = GetVertexOffset();
+                var start = UnmapVertices();
                 context.Draw(count, start);
                 index += count;
             }
@@ -193,9 +193,9 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
         do
         {
             CreateInputLayoutDash();
-            var context = m_fragmentContext.D3d11Context;
-            ((GeometryDrawerBase2)this).Apply(true);
-            if (EnterStage(RenderStage.Brush, true, null))
+            var context = FragmentContext.D3d11Context;
+            ((GeometryDrawerBase2)this).SetBlendMode(true);
+            if (ChangeStage(RenderStage.Brush, true, null))
             {
                 context.IA.InputLayout = m_inputLayoutDash;
                 context.IA.PrimitiveTopology = Microsoft.WindowsAPICodePack.DirectX.Direct3D11.PrimitiveTopology.TriangleStrip;
@@ -212,7 +212,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
                 var count = System.Math.Min(total - index, multiple);
                 var set = solid * count;
 
-                var map = ((GeometryDrawerBase2)this).MapVertexBuffer<BrushVertex>(set);
+                var map = ((GeometryDrawerBase2)this).MapVertices<BrushVertex>(set);
                 var it = (BrushVertex*)map.ToPointer();
 
                 foreach (var color in colors)
@@ -223,7 +223,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
                         it->Color = color;
                     }
                 }
-                var start = GetVertexOffset();
+                var start = UnmapVertices();
                 context.Draw(set, start);
                 index += count;
             }
@@ -235,8 +235,8 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
         while (true)
         {
             CreateInputLayoutDash();
-            var context = m_fragmentContext.D3d11Context;
-            if (EnterStage(RenderStage.Fill, true, null))
+            var context = FragmentContext.D3d11Context;
+            if (ChangeStage(RenderStage.Fill, true, null))
             {
                 context.IA.InputLayout = m_inputLayoutDash;
                 context.IA.PrimitiveTopology = Microsoft.WindowsAPICodePack.DirectX.Direct3D11.PrimitiveTopology.TriangleStrip;
@@ -249,7 +249,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
             {
                 if (index != 0) index -= 2;
                 var count = System.Math.Min(total - index, limit);
-                var map = ((GeometryDrawerBase2)this).MapVertexBuffer<BrushVertex>(count);
+                var map = ((GeometryDrawerBase2)this).MapVertices<BrushVertex>(count);
                 var it = (BrushVertex*)map.ToPointer();
 
                 for (int i = 0; i < count; i++, it++)
@@ -257,7 +257,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
                     it->Position = points[index + i];
                     it->Color = 0;
                 }
-                var start = GetVertexOffset();
+                var start = UnmapVertices();
                 context.Draw(count, start);
                 index += count;
             }
@@ -291,7 +291,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
 
     #region IGeometryDrawer2 メンバ
 
-    void IGeometryDrawer2.DrawLine(ElementPenDirect3D112D pen, Vector2[] points, bool closed)
+    void IGeometryDrawer2.Draw(ElementPenDirect3D112D pen, Vector2[] points, bool closed)
     {
         while (true)
         {
@@ -302,7 +302,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
         }
     }
 
-    void IGeometryDrawer2.DrawPolygon(Vector2[] points)
+    void IGeometryDrawer2.Draw(Vector2[] points)
     {
         while (true)
         {
@@ -315,7 +315,7 @@ internal sealed class Direct3D11GeometryRenderer : Direct3DPathBuilder, IGeometr
         }
     }
 
-    void IGeometryDrawer2.DrawFigure(ElementBrushAndPenDirect3D112D brushAndPen, Vector2[] points)
+    void IGeometryDrawer2.Draw(ElementBrushAndPenDirect3D112D brushAndPen, Vector2[] points)
     {
         while (true)
         {

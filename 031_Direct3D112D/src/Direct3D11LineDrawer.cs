@@ -7,6 +7,8 @@ using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
 using G = CyteNo.TrendX.Math.Geometry;
 
+namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
+
 internal sealed class Direct3D11LineDrawer : GeometryDrawerBase2,
     IGeometryDrawer,
     GeometryDrawerBase
@@ -22,13 +24,13 @@ internal sealed class Direct3D11LineDrawer : GeometryDrawerBase2,
     {
         if (mEffect != null) return;
 
-        DeviceRenderContext RenderContext = mRenderContext;
-        D.D3DDevice Device = mDirect3DController.D3d11Device;
+        DeviceRenderContext RenderContext = this.RenderContext;
+        D.D3DDevice Device = FragmentContext.D3d11Device;
         mEffect = ShaderUtility.CreateEffect(Device, GetType(), "#ML_Resources:TrendX/DashedLine.fxo", EffectFlags.None);
         mEffectPass = mEffect.Techniques[0].Passes[0];
         var ConstantBufferUsage = mEffect.ConstantBuffers["ElementConstants"];
         var PatternVariable = mEffect.Variables["PatternTexture"].AsShaderResource;
-        ConstantBufferUsage.ConstantBuffer = mConstantBuffer;
+        ConstantBufferUsage.ConstantBuffer = ConstantBuffer;
         PatternVariable.Resource = RenderContext.DashStyleTexture;
         mEffect.Optimize();
 
@@ -88,17 +90,17 @@ internal sealed class Direct3D11LineDrawer : GeometryDrawerBase2,
     unsafe void IGeometryDrawer.Draw(ElementPenDirect3D112D APen, Line2D ALine)
     {
         Assure_Effect();
-        D.DeviceContext DeviceContext = mDirect3DController.D3d11Context;
-        ApplyElementConstants(APen);
+        D.DeviceContext DeviceContext = FragmentContext.D3d11Context;
+        SetBlendMode(APen);
 
-        if (ChangeRenderStage(RenderStage.Lines, true, null))
+        if (ChangeStage(RenderStage.Lines, true, null))
         {
             DeviceContext.IA.InputLayout = mInputLayout;
             DeviceContext.IA.PrimitiveTopology = D.PrimitiveTopology.PointList;
             mEffectPass.Apply(0, DeviceContext);
         }
 
-        CachedEntry Cached = APen.GetCachedStrokeStyle(mDirect3DController);
+        CachedEntry Cached = APen.GetCachedStrokeStyle(FragmentContext);
         Vector2 TexCoord;
         if (Cached != null)
             TexCoord = new Vector2(Cached.OriginX, Cached.OriginY);
@@ -127,17 +129,17 @@ internal sealed class Direct3D11LineDrawer : GeometryDrawerBase2,
         if (ALines.Length == 0) return;
 
         Assure_Effect();
-        D.DeviceContext DeviceContext = mDirect3DController.D3d11Context;
-        ApplyElementConstants(APen);
+        D.DeviceContext DeviceContext = FragmentContext.D3d11Context;
+        SetBlendMode(APen);
 
-        if (ChangeRenderStage(RenderStage.Lines, true, null))
+        if (ChangeStage(RenderStage.Lines, true, null))
         {
             DeviceContext.IA.InputLayout = mInputLayout;
             DeviceContext.IA.PrimitiveTopology = D.PrimitiveTopology.PointList;
             mEffectPass.Apply(0, DeviceContext);
         }
 
-        CachedEntry Cached = APen.GetCachedStrokeStyle(mDirect3DController);
+        CachedEntry Cached = APen.GetCachedStrokeStyle(FragmentContext);
         Vector2 TexCoord;
         if (Cached != null)
             TexCoord = new Vector2(Cached.OriginX, Cached.OriginY);
@@ -147,12 +149,12 @@ internal sealed class Direct3D11LineDrawer : GeometryDrawerBase2,
         uint BackgroundColor = APen.BackgroundColor;
         uint ForegroundColor = APen.ForegroundColor;
         uint ACount = (uint)ALines.Length;
-        uint LimitedLineCount = Math.Min(ACount, 1000u);
+        uint LimitedLineCount = System.Math.Min(ACount, 1000u);
         double Length = 0;
         uint Start = 0;
         while (Start < ACount)
         {
-            uint Count = Math.Min(ACount - Start, LimitedLineCount);
+            uint Count = System.Math.Min(ACount - Start, LimitedLineCount);
             IntPtr VertexDataPtr = MapVertices<LineVertex>(Count);
             LineVertex* Vertex = (LineVertex*)VertexDataPtr.ToPointer();
             for (int Index = 0; Index < Count; ++Index)

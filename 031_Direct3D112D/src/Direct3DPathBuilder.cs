@@ -65,7 +65,7 @@ internal abstract class Direct3DPathBuilder : GeometryDrawerBase2
         if ( addAnotherPoint )
             vertexes[index] = vertexes[0];
 
-        if ( pen.GetCachedStrokeStyle( m_context ) != null )
+        if ( pen.GetCachedStrokeStyle( FragmentContext ) != null )
             NormilizeLength( vertexes );
 
         return vertexes;
@@ -131,7 +131,7 @@ internal abstract class Direct3DPathBuilder : GeometryDrawerBase2
 
         // The running length is only filled in when the pen has a stroke style; otherwise every
         // Length stays zero.
-        if ( pen.GetCachedStrokeStyle( m_context ) != null )
+        if ( pen.GetCachedStrokeStyle( FragmentContext ) != null )
         {
             // Size components can be negative, so their absolute values are used to keep the
             // running length increasing around the four sides.
@@ -164,13 +164,13 @@ internal abstract class Direct3DPathBuilder : GeometryDrawerBase2
 
     protected D3DVector2[] GetArcPoints( Arc2D shape )
     {
-        Vector2[] points = GetPolygone( shape );
+        Vector2[] points = GetVertices( shape );
         return ConvertPoints( points );
     }
 
     protected D3DVector2[] GetEllipticalArcPoints( EllipticalArc2D shape )
     {
-        Vector2[] points = GetPolygone( shape );
+        Vector2[] points = GetVertices( shape );
         return ConvertPoints( points );
     }
 
@@ -180,7 +180,7 @@ internal abstract class Direct3DPathBuilder : GeometryDrawerBase2
         IEnumerable<Vector2> temp = EnumerableUtility.Append<Vector2>( points, points[0] );
         StrokeVertex[] result = temp.Select( point => StrokeVertex.From( point ) ).ToArray();
 
-        if ( pen.GetCachedStrokeStyle( m_context ) == null )
+        if ( pen.GetCachedStrokeStyle( FragmentContext ) == null )
             return result;
 
         // Uses the full circumference split evenly over the input points, so the closing vertex
@@ -197,7 +197,7 @@ internal abstract class Direct3DPathBuilder : GeometryDrawerBase2
         IEnumerable<Vector2> temp = EnumerableUtility.Append<Vector2>( points, points[0] );
         StrokeVertex[] result = temp.Select( point => StrokeVertex.From( point ) ).ToArray();
 
-        if ( pen.GetCachedStrokeStyle( m_context ) != null )
+        if ( pen.GetCachedStrokeStyle( FragmentContext ) != null )
             NormilizeLength( result );
 
         return result;
@@ -205,10 +205,10 @@ internal abstract class Direct3DPathBuilder : GeometryDrawerBase2
 
     protected StrokeVertex[] BuildArcVertices( ElementPenDirect3D112D pen, Arc2D shape )
     {
-        Vector2[] points = GetPolygone( shape );
+        Vector2[] points = GetVertices( shape );
         StrokeVertex[] result = points.Select( point => StrokeVertex.From( point ) ).ToArray();
 
-        if ( pen.GetCachedStrokeStyle( m_context ) == null )
+        if ( pen.GetCachedStrokeStyle( FragmentContext ) == null )
             return result;
 
         // Gives equal arc length per segment: radius times the trim size over the number of
@@ -222,10 +222,10 @@ internal abstract class Direct3DPathBuilder : GeometryDrawerBase2
 
     protected StrokeVertex[] BuildEllipticalArcVertices( ElementPenDirect3D112D pen, EllipticalArc2D shape )
     {
-        Vector2[] points = GetPolygone( shape );
+        Vector2[] points = GetVertices( shape );
         StrokeVertex[] result = points.Select( point => StrokeVertex.From( point ) ).ToArray();
 
-        if ( pen.GetCachedStrokeStyle( m_context ) != null )
+        if ( pen.GetCachedStrokeStyle( FragmentContext ) != null )
             NormilizeLength( result );
 
         return result;
@@ -233,16 +233,16 @@ internal abstract class Direct3DPathBuilder : GeometryDrawerBase2
 
     protected D3DVector2[] GetBezierPoints( Bezier2D shape )
     {
-        Vector2[] points = GetPolygone( shape );
+        Vector2[] points = GetVertices( shape );
         return ConvertPoints( points );
     }
 
     protected StrokeVertex[] BuildBezierVertices( ElementPenDirect3D112D pen, Bezier2D shape )
     {
-        Vector2[] points = GetPolygone( shape );
+        Vector2[] points = GetVertices( shape );
         StrokeVertex[] vertexes = points.Select( point => StrokeVertex.From( point ) ).ToArray();
 
-        if ( pen.GetCachedStrokeStyle( m_context ) != null )
+        if ( pen.GetCachedStrokeStyle( FragmentContext ) != null )
             NormilizeLength( vertexes );
 
         return vertexes;

@@ -27,8 +27,8 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
             return;
         }
 
-        var dc = n_;
-        var device = m_.D3d11Device;
+        var dc = RenderContext;
+        var device = FragmentContext.D3d11Device;
 
         _effect = ShaderUtility.CreateEffect(device,
             this.GetType(), "GeometryDrawerSolidLine.fx", EffectFlags.None);
@@ -44,7 +44,7 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
         var texDash =
             _effect.Variables["txDash"].AsShaderResource;
 
-        cb0.ConstantBuffer = o_;
+        cb0.ConstantBuffer = ConstantBuffer;
         texDash.Resource = dc.DashStyleTexture;
 
         _effect.Optimize();
@@ -61,7 +61,7 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
 
         _LoadEffect();
 
-        var device = m_.D3d11Device;
+        var device = FragmentContext.D3d11Device;
 
         desc = new InputElementDescription[5];
 
@@ -124,7 +124,7 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
 
         _LoadEffect();
 
-        var device = m_.D3d11Device;
+        var device = FragmentContext.D3d11Device;
 
         desc = new InputElementDescription[3];
 
@@ -160,7 +160,7 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
         );
     }
 
-    public override void ReleaseDeviceResources()
+    public override void ReleaseResources()
     {
         if (_effect != null)
         {
@@ -209,11 +209,11 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
     {
         _LoadInputLayout();
 
-        var dc = m_.D3d11Context;
+        var dc = FragmentContext.D3d11Context;
 
-        ᜀ(A_0);
+        SetBlendMode(A_0);
 
-        if (ᜀ(RenderStage.ᜂ, true, null))
+        if (ChangeStage(RenderStage.RectStroke, true, null))
         {
             // IA
             dc.IA.InputLayout = _inputLayout;
@@ -223,14 +223,14 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
             _passLine.Apply(0, dc);
         }
 
-        var style = A_0.GetCachedStrokeStyle(m_);
+        var style = A_0.GetCachedStrokeStyle(FragmentContext);
         var uv = style != null
             ? new Vector2(style.OriginX, style.OriginY)
             : Vector2.Zero;
 
         uint count = 1;
         PenVertex* vp;
-        var pvp = ᜀ<PenVertex>(count);
+        var pvp = MapVertices<PenVertex>(count);
         vp = (PenVertex*)pvp.ToPointer();
 
         vp->Origin = GeometryConverter.ToDirect3D(A_1.Origin);
@@ -240,7 +240,7 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
         vp->BackgroundColor = A_0.BackgroundColor;
         vp->ForegroundColor = A_0.ForegroundColor;
 
-        uint start = ᜊ();
+        uint start = UnmapVertices();
         dc.Draw(count, start);
     }
 
@@ -249,9 +249,9 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
     {
         _LoadInputLayoutInstance();
 
-        var dc = m_.D3d11Context;
+        var dc = FragmentContext.D3d11Context;
 
-        if (ᜀ(RenderStage.ᜄ, true, null))
+        if (ChangeStage(RenderStage.RectFill, true, null))
         {
             // IA
             dc.IA.InputLayout = _instanceInputLayout;
@@ -263,7 +263,7 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
 
         uint count = 1;
         BrushVertex* vp;
-        var pvp = ᜀ<BrushVertex>(count);
+        var pvp = MapVertices<BrushVertex>(count);
         vp = (BrushVertex*)pvp.ToPointer();
 
         vp->Origin = GeometryConverter.ToDirect3D(A_0.Origin);
@@ -271,7 +271,7 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
         vp->Width = (float)A_1;
         vp->Color = 0;
 
-        uint start = ᜊ();
+        uint start = UnmapVertices();
         dc.Draw(count, start);
     }
 
@@ -281,11 +281,11 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
     {
         _LoadInputLayoutInstance();
 
-        var dc = m_.D3d11Context;
+        var dc = FragmentContext.D3d11Context;
 
-        ᜀ(true);
+        SetBlendMode(true);
 
-        if (ᜀ(RenderStage.ᜃ, true, null))
+        if (ChangeStage(RenderStage.RectBrush, true, null))
         {
             // IA
             dc.IA.InputLayout = _instanceInputLayout;
@@ -302,7 +302,7 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
         var count = (uint)colors.Length;
 
         BrushVertex* vp;
-        var pvp = ᜀ<BrushVertex>(count);
+        var pvp = MapVertices<BrushVertex>(count);
         vp = (BrushVertex*)pvp.ToPointer();
 
         foreach (var color in colors)
@@ -314,7 +314,7 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
             vp++;
         }
 
-        uint start = ᜊ();
+        uint start = UnmapVertices();
         dc.Draw(count, start);
     }
 
@@ -334,38 +334,38 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
             return;
         }
 
-        ᜀ(() => _DrawPolylines(A_1, A_2), false);
+        BeginStencil(() => _DrawPolylines(A_1, A_2), false);
         try
         {
             var rt = new RotatedRect2D(A_1, A_2);
             var br = rt.Bounds;
-            ᜂ(A_0, br);
+            FillBounds(A_0, br);
         }
         finally
         {
-            ᜍ();
+            EndStencil();
         }
     }
 
-    void IGeometryDrawer3.ᜀ(
+    void IGeometryDrawer3.Draw(
         ElementBrushDirect3D112D A_0, Rect2D A_1)
     {
         _DrawDot(A_0, A_1, 0);
     }
 
-    void IGeometryDrawer3.ᜀ(
+    void IGeometryDrawer3.Draw(
         ElementPenDirect3D112D A_0, Rect2D A_1, double A_2)
     {
         _DrawPrimitive(A_0, A_1, A_2);
     }
 
-    void IGeometryDrawer3.ᜀ(
+    void IGeometryDrawer3.Draw(
         ElementBrushDirect3D112D A_0, Rect2D A_1, double A_2)
     {
         _DrawPrimitive(A_0, A_1, A_2);
     }
 
-    void IGeometryDrawer3.ᜀ(ElementBrushAndPenDirect3D112D A_0, Rect2D A_1, double A_2)
+    void IGeometryDrawer3.Draw(ElementBrushAndPenDirect3D112D A_0, Rect2D A_1, double A_2)
     {
         if (A_0.Brush != null)
         {

@@ -6,6 +6,9 @@ using CyteNo.TrendX.Graphics.Direct3D11;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
 using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
 using Microsoft.WindowsAPICodePack.DirectX.Graphics;
+using Microsoft.WindowsAPICodePack.DirectX.Direct3D;
+
+namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
 
 
 
@@ -32,7 +35,7 @@ abstract class GeometryRenderer
         if (renderContext.FeatureLevel >= FeatureLevel.Ten)
             return new ModernGeometryRenderer(rt, buffer);
 
-        return new cm(rt, buffer);
+        return new LegacyGeometryRenderer(rt, buffer);
     }
 
     protected D3DDevice Device

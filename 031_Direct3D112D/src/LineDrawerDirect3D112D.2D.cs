@@ -213,7 +213,7 @@ internal sealed class Direct3D11GeometryDrawer2 : GeometryDrawerBase2, BezierDra
 
         var context = this.FragmentContext.D3d11Context;
 
-        this.InitializePenParam(pen);
+        this.SetBlendMode(pen);
 
         if (this.ChangeStage(RenderStage.BezierLine, true, null))
         {
@@ -234,7 +234,7 @@ internal sealed class Direct3D11GeometryDrawer2 : GeometryDrawerBase2, BezierDra
         int bezierCount;
         int strokeParameter;
 
-        this.GetBezierParameters(bezier, out bezierCount, out strokeParameter);
+        this.CalculateVertexInfo(bezier, out bezierCount, out strokeParameter);
 
         // 背景色が不透明でなければ背景の線分も描画します。
         bool hasBackground = (pen.BackgroundColor & 0xFF000000u) != 0u;
@@ -250,7 +250,7 @@ internal sealed class Direct3D11GeometryDrawer2 : GeometryDrawerBase2, BezierDra
         {
             uint segmentsInPass = Math.Min(bezierCountU - fromIndex, segmentsPerPass);
             uint vertexCount = verticesPerSegment * segmentsInPass;
-            var v = (LineVertex*)this.ResourceBuffer<LineVertex>(vertexCount).ToPointer();
+            var v = (LineVertex*)this.MapVertices<LineVertex>(vertexCount).ToPointer();
 
             for (int i = 0; i < segmentsInPass; i++)
             {
@@ -294,7 +294,7 @@ internal sealed class Direct3D11GeometryDrawer2 : GeometryDrawerBase2, BezierDra
                 v++;
             }
 
-            uint startVertex = this.CommitResourceBuffer();
+            uint startVertex = this.UnmapVertices();
             context.Draw(vertexCount, startVertex);
 
             fromIndex += segmentsInPass;
@@ -326,7 +326,7 @@ internal sealed class Direct3D11GeometryDrawer2 : GeometryDrawerBase2, BezierDra
         int bezierCount;
         int strokeParameter;
 
-        this.GetBezierParameters(bezier, out bezierCount, out strokeParameter);
+        this.CalculateVertexInfo(bezier, out bezierCount, out strokeParameter);
 
         // バッファーが最大パスごとの頂点制限よりも大きい場合には
         // バッファーを分割する必要があります。
@@ -339,7 +339,7 @@ internal sealed class Direct3D11GeometryDrawer2 : GeometryDrawerBase2, BezierDra
         while (fromIndex < bezierCountU)
         {
             uint vertexCount = Math.Min(bezierCountU - fromIndex, verticesPerPass);
-            var v = (BezierVertex*)this.ResourceBuffer<BezierVertex>(vertexCount).ToPointer();
+            var v = (BezierVertex*)this.MapVertices<BezierVertex>(vertexCount).ToPointer();
 
             for (int i = 0; i < vertexCount; i++)
             {
@@ -361,7 +361,7 @@ internal sealed class Direct3D11GeometryDrawer2 : GeometryDrawerBase2, BezierDra
                     vertices.Add(start);
             }
 
-            uint startVertex = this.CommitResourceBuffer();
+            uint startVertex = this.UnmapVertices();
             context.Draw(vertexCount, startVertex);
 
             fromIndex += vertexCount;

@@ -30,8 +30,8 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
         if (this.effect != null)
             return;
 
-        var control = this.control;
-        var device = this.ModelViewControl.D3d11Device;
+        var control = this.RenderContext;
+        var device = this.FragmentContext.D3d11Device;
 
         this.effect = ShaderUtility.CreateEffect(device, GetType(), Resources.TrendXModel2D, EffectFlags.None);
         this.passForColoredGeometryBatching = this.effect.Techniques[0].Passes[0];
@@ -39,7 +39,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
         this.passForBrushDrawWithTextureCoordinates = this.effect.Techniques[0].Passes[2];
         var parameter = this.effect.ConstantBuffers[Resources.ConstantBufferMatrices];
         var shaderResourceVariable = this.effect.Variables[Resources.DashStyleTextureShaderResource].AsShaderResource;
-        parameter.ConstantBuffer = this.constantBuffer;
+        parameter.ConstantBuffer = this.ConstantBuffer;
         shaderResourceVariable.Resource = control.DashStyleTexture;
 
         this.effect.Optimize();
@@ -51,7 +51,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
 
         this.CreateEffect();
 
-        var device = this.ModelViewControl.D3d11Device;
+        var device = this.FragmentContext.D3d11Device;
         var inputElements = new[]
         {
             new InputElementDescription()
@@ -110,7 +110,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
 
         this.CreateEffect();
 
-        var device = this.ModelViewControl.D3d11Device;
+        var device = this.FragmentContext.D3d11Device;
         var inputElements = new[]
         {
             new InputElementDescription()
@@ -156,7 +156,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
     }
     #endregion // CreateGeometryLayout
 
-    public override void ReleaseDeviceResources()
+    public override void ReleaseResources()
     {
         if (this.effect != null)
         {
@@ -178,10 +178,10 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
     private void DrawSolid(ElementBrushDirect3D112D brush, Ellipse2D ellipse)
     {
         this.CreateGeometryLayoutForDash();
-        var deviceContext = this.ModelViewControl.D3d11Context;
-        this.Prepare(true);
+        var deviceContext = this.FragmentContext.D3d11Context;
+        this.SetBlendMode(true);
 
-        if (this.SetRenderStage(RenderStage.SolidEllipse, true, null))
+        if (this.ChangeStage(RenderStage.SolidEllipse, true, null))
         {
             deviceContext.IA.InputLayout = this.inputLayoutForDash;
             deviceContext.IA.PrimitiveTopology = PrimitiveTopology.PointList;
@@ -190,7 +190,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
 
         uint[] colors = brush.SolidColors.ToArray();
         int totalLength, dashAlignedLength;
-        this.CalculateDashPattern(ellipse, true, out totalLength, out dashAlignedLength);
+        this.CalculateVertexInfo(ellipse, true, out totalLength, out dashAlignedLength);
 
         var numberOfPatterns = (uint)colors.Length;
         var numberOfElements = (uint)totalLength;
@@ -204,7 +204,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
         {
             var numberOfElementsInThisLoop = Math.Min(numberOfElements - drawnElements, maxNumberOfElementsPerDraw);
             var numberOfVertices = (numberOfPatterns * numberOfElementsInThisLoop);
-            var pointer = GetBufferOf<EllipseVertex>(numberOfVertices);
+            var pointer = MapVertices<EllipseVertex>(numberOfVertices);
             unsafe
             {
                 var p = (EllipseVertex*)pointer.ToPointer();
@@ -230,7 +230,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
                 }
             }
 
-            deviceContext.Draw(numberOfVertices, this.GetCurrentBufferOffset());
+            deviceContext.Draw(numberOfVertices, this.UnmapVertices());
             drawnElements += numberOfElementsInThisLoop;
         }
     }
@@ -239,9 +239,9 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
     {
         this.CreateGeometryLayoutForDash();
 
-        var deviceContext = this.ModelViewControl.D3d11Context;
+        var deviceContext = this.FragmentContext.D3d11Context;
 
-        if (this.SetRenderStage(RenderStage.TexturedEllipse, true, null))
+        if (this.ChangeStage(RenderStage.TexturedEllipse, true, null))
         {
             deviceContext.IA.InputLayout = this.inputLayoutForDash;
             deviceContext.IA.PrimitiveTopology = PrimitiveTopology.PointList;
@@ -249,7 +249,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
         }
 
         int totalLength, dashAlignedLength;
-        this.CalculateDashPattern(ellipse, true, out totalLength, out dashAlignedLength);
+        this.CalculateVertexInfo(ellipse, true, out totalLength, out dashAlignedLength);
 
         var numberOfElements = (uint)totalLength;
         var maxNumberOfElementsPerDraw = System.Math.Min(numberOfElements, 1000U);
@@ -261,7 +261,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
         {
             var numberOfElementsInThisLoop = System.Math.Min(numberOfElements - drawnElements, maxNumberOfElementsPerDraw);
             var numberOfVertices = (uint)(numberOfElementsInThisLoop);
-            var pointer = GetBufferOf<EllipseVertex>(numberOfVertices);
+            var pointer = MapVertices<EllipseVertex>(numberOfVertices);
             {
                 unsafe
                 {
@@ -285,7 +285,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
                 }
             }
 
-            deviceContext.Draw(numberOfVertices, this.GetCurrentBufferOffset());
+            deviceContext.Draw(numberOfVertices, this.UnmapVertices());
             drawnElements += numberOfElementsInThisLoop;
         }
     }
@@ -296,10 +296,10 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
     {
         this.CreateGeometryLayout();
 
-        var deviceContext = this.ModelViewControl.D3d11Context;
-        this.Prepare(pen);
+        var deviceContext = this.FragmentContext.D3d11Context;
+        this.SetBlendMode(pen);
 
-        if (this.SetRenderStage(RenderStage.EllipticalArcStroke, true, null))
+        if (this.ChangeStage(RenderStage.EllipticalArcStroke, true, null))
         {
             deviceContext.IA.InputLayout = this.inputLayout;
             deviceContext.IA.PrimitiveTopology = PrimitiveTopology.LineList;
@@ -307,7 +307,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
         }
 
         var origin = Vector2.Zero;
-        var p = pen.GetCachedStrokeStyle(this.ModelViewControl);
+        var p = pen.GetCachedStrokeStyle(this.FragmentContext);
         var penShape = (p == null ? origin : new Vector2(p.OriginX, p.OriginY));
 
         int exchangePoints, flags;
@@ -318,7 +318,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
         backgroundColor = pen.BackgroundColor;
         foregroundColor = pen.ForegroundColor;
         adjusted = shape;
-        this.CalculateExchangePoints(adjusted, out exchangePoints, out flags);
+        this.CalculateVertexInfo(adjusted, out exchangePoints, out flags);
 
         bool draw_gap = ((pen.BackgroundColor & 0xFF000000u) != 0);
         numberOfPatterns = draw_gap ? 4u : 2u;
@@ -334,7 +334,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
         {
             var numberOfElementsInThisLoop = Math.Min(numberOfElements - drawnElements, maxNumberOfElementsPerDraw);
             var numberOfVertices = numberOfPatterns * numberOfElementsInThisLoop;
-            var pointer = GetBufferOf<ArcVertex>(numberOfVertices);
+            var pointer = MapVertices<ArcVertex>(numberOfVertices);
             unsafe
             {
                 var p_1 = (ArcVertex*)pointer.ToPointer();
@@ -390,7 +390,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
                 }
             }
 
-            deviceContext.Draw(numberOfVertices, this.GetCurrentBufferOffset());
+            deviceContext.Draw(numberOfVertices, this.UnmapVertices());
             drawnElements += numberOfElementsInThisLoop;
         }
     }
@@ -398,9 +398,9 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
     {
         this.CreateGeometryLayoutForDash();
 
-        var deviceContext = this.ModelViewControl.D3d11Context;
+        var deviceContext = this.FragmentContext.D3d11Context;
 
-        if (this.SetRenderStage(RenderStage.TexturedEllipse, true, null))
+        if (this.ChangeStage(RenderStage.TexturedEllipse, true, null))
         {
             deviceContext.IA.InputLayout = this.inputLayoutForDash;
             deviceContext.IA.PrimitiveTopology = PrimitiveTopology.PointList;
@@ -411,7 +411,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
 
         int exchangePoints;
         int flags;
-        this.CalculateExchangePoints(adjusted, out exchangePoints, out flags);
+        this.CalculateVertexInfo(adjusted, out exchangePoints, out flags);
 
         var numberOfElements = (uint)exchangePoints;
         var maxNumberOfElementsPerDraw = Math.Min(numberOfElements, 1000U);
@@ -424,7 +424,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
         {
             var numberOfElementsInThisLoop = Math.Min(numberOfElements - drawnElements, maxNumberOfElementsPerDraw);
             var numberOfVertices = numberOfElementsInThisLoop;
-            var pointer = GetBufferOf<EllipseVertex>(numberOfVertices);
+            var pointer = MapVertices<EllipseVertex>(numberOfVertices);
             {
                 unsafe
                 {
@@ -448,7 +448,7 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
                 }
             }
 
-            deviceContext.Draw(numberOfVertices, this.GetCurrentBufferOffset());
+            deviceContext.Draw(numberOfVertices, this.UnmapVertices());
             drawnElements += numberOfElementsInThisLoop;
         }
 
@@ -469,15 +469,15 @@ internal sealed class Direct3DEllipseRenderer : GeometryDrawerBase2, EllipseEdge
             return;
         }
         var drawMethod = new Action(() => this.Draw(ellipse));
-        this.CreateTransformedRegionLayout(drawMethod, false);
+        this.BeginStencil(drawMethod, false);
         try
         {
             var rect2D = ellipse.RoughBounds;
-            PrepareRegion(brush, rect2D);
+            FillBounds(brush, rect2D);
         }
         finally
         {
-            ResetInterpolationRegion();
+            EndStencil();
         }
     }
 

@@ -11,6 +11,8 @@ using DirectnD = CyteNo.TrendX.Graphics.Direct3D;
 using Direct2D1 = CyteNo.TrendX.Graphics.Direct2D1;
 using Wpf2D = CyteNo.TrendX.VisualModel.Devices.Wpf2D;
 
+namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
+
 /// <summary>
 /// 포인트 스프라이트로 Direct3D 11 를 이용해서 텍스처를 렌더링 하기 위한 드로어입니다.
 /// </summary>
@@ -49,7 +51,7 @@ internal sealed class PointSpriteDrawer : SharedTextureRenderer
 			return;
 		}
 
-		var d3d11Device = SharedResource.D3d11Device;
+		var d3d11Device = FragmentContext.D3d11Device;
 
 		// Effect 를 초기화합니다.
 		var effectType = GetType();
@@ -111,9 +113,9 @@ internal sealed class PointSpriteDrawer : SharedTextureRenderer
 	{
 		InitializeEffect(shaderResourceView);
 
-		var d3d11DeviceContext = SharedResource.D3d11Context;
+		var d3d11DeviceContext = FragmentContext.D3d11Context;
 		SetBlendMode(BlendMode.PremultipliedAlpha);
-		bool calledBeginOnCachedAttributes = StartOnCachedAttributes(RenderStage.Default, true);
+		bool calledBeginOnCachedAttributes = ChangeStage(RenderStage.Default, true);
 
 		if (calledBeginOnCachedAttributes)
 		{
@@ -135,14 +137,14 @@ internal sealed class PointSpriteDrawer : SharedTextureRenderer
 		#region 사각형을 그림
 
 		const uint vertexCount = 1u;
-		var drawVertices = (SpriteData*)MapToCachedVertices<SpriteData>(vertexCount).ToPointer();
+		var drawVertices = (SpriteData*)MapVertices<SpriteData>(vertexCount).ToPointer();
 
 		drawVertices->Position = boundPoint0;
 		drawVertices->Size = boundSize;
 		drawVertices->TexCoordOrigin = textureCorner1;
 		drawVertices->TexCoordSize = textureCorner2;
 
-		uint vertexStartOffset = UnmapFromCachedVertices();
+		uint vertexStartOffset = UnmapVertices();
 		d3d11DeviceContext.Draw((uint)vertexCount, vertexStartOffset);
 		#endregion
 	}

@@ -25,7 +25,7 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
    {
       var positions = from point in points
          select point.Position;
-      DrawerSet.PolylineDrawer.DrawPolylineOnRefresh(pen, positions.ToArray(), closed);
+      DrawerSet.PolylineDrawer.Draw(pen, positions.ToArray(), closed);
    }
 
    private void DrawPolyCurveOnRefreshWithDedicatedDrawers(
@@ -38,7 +38,7 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
          where points[index].GeometryType == PolyCurvePointType2D.Linear
          select (Line2D) PolyCurve2D.GetEdge(points, index);
       // Straight edges are drawn together in one call; curved edges are drawn one at a time.
-      DrawerSet.LineDrawer.DrawLinesOnRefresh(pen, lines.ToArray(), true);
+      DrawerSet.LineDrawer.Draw(pen, lines.ToArray(), true);
       var arcs = from index in edgeIndices
          where points[index].GeometryType == PolyCurvePointType2D.Arc
                || points[index].GeometryType == PolyCurvePointType2D.ReverseArc
@@ -47,7 +47,7 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
       var circleDrawer = DrawerSet.CircleDrawer;
       foreach (Arc2D arc in arcArray)
       {
-         circleDrawer.DrawClosedArcOnRefresh(pen, arc);
+         circleDrawer.Draw(pen, arc);
       }
       var ellipses = from index in edgeIndices
          where points[index].GeometryType == PolyCurvePointType2D.Ellipse
@@ -57,7 +57,7 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
       var ellipseDrawer = DrawerSet.EllipseDrawer;
       foreach (EllipticalArc2D ellipse in ellipseArray)
       {
-         ellipseDrawer.DrawClosedEllipseOnRefresh(pen, ellipse);
+         ellipseDrawer.Draw(pen, ellipse);
       }
       var beziers = from index in edgeIndices
          where points[index].GeometryType == PolyCurvePointType2D.Bezier
@@ -66,7 +66,7 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
       var bezierDrawer = DrawerSet.BezierDrawer;
       foreach (Bezier2D bezier in bezierArray)
       {
-         bezierDrawer.DrawClosedBezierCurveOnRefresh(pen, bezier);
+         bezierDrawer.Draw(pen, bezier);
       }
    }
 
@@ -93,7 +93,7 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
    {
       var positions = from point in points
          select point.Position;
-      DrawerSet.PolylineDrawer.DrawOpenPolylineOnRefreshWithoutInternalGeometry(positions.ToArray());
+      DrawerSet.PolylineDrawer.Draw(positions.ToArray());
    }
 
    /// <summary>
@@ -128,7 +128,7 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
             {
                circleDrawer = DrawerSet.CircleDrawer;
             }
-            circleDrawer.DrawSemiopenArcOnRefreshWithInternalGeometry(arc, positions);
+            circleDrawer.Draw(arc, positions);
             positions.Add(arc.End);
             continue;
          }
@@ -140,7 +140,7 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
             {
                ellipseDrawer = DrawerSet.EllipseDrawer;
             }
-            ellipseDrawer.DrawSemiopenEllipseOnRefreshWithInternalGeometry(ellipse, positions);
+            ellipseDrawer.Draw(ellipse, positions);
             positions.Add(ellipse.End);
             continue;
          }
@@ -152,7 +152,7 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
             {
                bezierDrawer = DrawerSet.BezierDrawer;
             }
-            bezierDrawer.DrawSemiopenBezierCurveOnRefreshWithInternalGeometry(bezier, positions);
+            bezierDrawer.Draw(bezier, positions);
             positions.Add(bezier.End);
             continue;
          }
@@ -177,13 +177,13 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
                // point is added once after the loop, since each inner end is the next segment's
                // start.
                positions.Add(bezierEdge.Start);
-               bezierDrawer.DrawSemiopenBezierCurveOnRefreshWithInternalGeometry(bezierEdge, positions);
+               bezierDrawer.Draw(bezierEdge, positions);
             }
             var lastPoint = polyBezier.Points[polyBezier.Points.Length - 1];
             positions.Add(lastPoint);
          }
       }
-      DrawerSet.PolylineDrawer.DrawOpenPolylineOnRefreshWithoutInternalGeometry(positions.ToArray());
+      DrawerSet.PolylineDrawer.Draw(positions.ToArray());
    }
 
    private void DrawPolyCurveArea(PolyCurvePoint2D[] points)
@@ -218,7 +218,7 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
    /// <param name="pen">The <see cref="ElementPenDirect3D112D" /> that specifies how to draw the boundary.</param>
    /// <param name="points">The bounds of <see cref="PolyCurve2D" /> to be drawn as an array of points.</param>
    /// <param name="closed">True to draw a closed shape; and false to draw an opened shape.</param>
-   void IPolyCurveDrawer.GDIPlusUpdateSurface(ElementPenDirect3D112D pen, PolyCurvePoint2D[] points, bool closed)
+   void IPolyCurveDrawer.Draw(ElementPenDirect3D112D pen, PolyCurvePoint2D[] points, bool closed)
    {
       // At least two points are needed for one edge; shorter input draws nothing.
       if (points.Length < 2)
@@ -233,7 +233,7 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
    /// </summary>
    /// <param name="brush">The <see cref="ElementBrushDirect3D112D" /> that specifies how to fill a shape.</param>
    /// <param name="area">The <see cref="PolyCurveArea2D" /> to be drawn.</param>
-   void IPolyCurveDrawer.GDIPlusUpdateSurface(ElementBrushDirect3D112D brush, PolyCurveArea2D area)
+   void IPolyCurveDrawer.DrawArea(ElementBrushDirect3D112D brush, PolyCurveArea2D area)
    {
       // At least three points are needed to enclose an area; shorter input draws nothing.
       if (area.Points.Length < 3)
@@ -242,15 +242,15 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
       }
       // The geometry is built first, and the brush then paints over the rough bounds, so the fill
       // is limited to the built shape.
-      base.BuildGeometry(() => DrawPolyCurveArea(area.Points), false);
+      base.BeginStencil(() => DrawPolyCurveArea(area.Points), false);
       try
       {
          var bounds = area.RoughBounds;
-         UpdateSurfaceWithGDIPlus(brush, bounds);
+         FillBounds(brush, bounds);
       }
       finally
       {
-         ReleaseGeometry();
+         EndStencil();
       }
    }
 
@@ -261,7 +261,7 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
    /// <param name="area">
    /// The <see cref="HoledPolyCurveArea2D" /> that specifies the coordinates of a shape to be drawn.
    /// </param>
-   void IPolyCurveDrawer.GDIPlusUpdateSurface(ElementBrushDirect3D112D brush, HoledPolyCurveArea2D area)
+   void IPolyCurveDrawer.DrawHoledArea(ElementBrushDirect3D112D brush, HoledPolyCurveArea2D area)
    {
       // Nothing is drawn only when every loop is too short to enclose an area; if one loop is long
       // enough, all loops, short ones included, are passed on.
@@ -271,15 +271,15 @@ internal sealed class PolyCurvePenRenderer : GeometryDrawerBase2, IPolyCurveDraw
       }
       // This query runs lazily, so the loops are read during the build call rather than here.
       var loops = area.Loops.Select(loop => loop.Points);
-      base.BuildGeometry(() => DrawPolyCurveAreaLoops(loops), false);
+      base.BeginStencil(() => DrawPolyCurveAreaLoops(loops), false);
       try
       {
          var bounds = area.RoughBounds;
-         UpdateSurfaceWithGDIPlus(brush, bounds);
+         FillBounds(brush, bounds);
       }
       finally
       {
-         ReleaseGeometry();
+         EndStencil();
       }
    }
 }

@@ -49,7 +49,7 @@ internal sealed class QuadDrawer : SharedTextureRenderer
 			return;
 		}
 
-		var d3d11Device = SharedResource.D3d11Device;
+		var d3d11Device = FragmentContext.D3d11Device;
 
 		// Effect 를 초기화합니다.
 		var effectType = GetType();
@@ -111,9 +111,9 @@ internal sealed class QuadDrawer : SharedTextureRenderer
 	{
 		InitializeEffect(shaderResourceView);
 
-		var d3d11DeviceContext = SharedResource.D3d11Context;
+		var d3d11DeviceContext = FragmentContext.D3d11Context;
 		SetBlendMode(BlendMode.PremultipliedAlpha);
-		bool calledBeginOnCachedAttributes = StartOnCachedAttributes(RenderStage.Default, true);
+		bool calledBeginOnCachedAttributes = ChangeStage(RenderStage.Default, true);
 
 		if (calledBeginOnCachedAttributes)
 		{
@@ -135,7 +135,7 @@ internal sealed class QuadDrawer : SharedTextureRenderer
 		#region 사각형을 그림
 
 		const uint vertexCount = 4u;
-		var drawVertices = (QuadVertex*)MapToCachedVertices<QuadVertex>(vertexCount).ToPointer();
+		var drawVertices = (QuadVertex*)MapVertices<QuadVertex>(vertexCount).ToPointer();
 
 		drawVertices->Position = boundPoint2;
 		drawVertices->TexCoord = textureCorner1;
@@ -152,7 +152,7 @@ internal sealed class QuadDrawer : SharedTextureRenderer
 		drawVertices->Position = boundPoint3;
 		drawVertices->TexCoord = textureCorner2;
 
-		uint vertexStartOffset = UnmapFromCachedVertices();
+		uint vertexStartOffset = UnmapVertices();
 		d3d11DeviceContext.Draw((uint)vertexCount, vertexStartOffset);
 		#endregion
 	}

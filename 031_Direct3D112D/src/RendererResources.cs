@@ -38,7 +38,7 @@ abstract class ElementHostBase
         if (Element == null)
             return;
 
-        Element.mb();
+        Element.Release();
         Element = null;
     }
 }

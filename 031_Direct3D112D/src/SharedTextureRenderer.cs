@@ -14,6 +14,9 @@ using Microsoft.WindowsAPICodePack.DirectX.Graphics;
 using D3D10 = Microsoft.WindowsAPICodePack.DirectX.Direct3D10;
 using Vector2 = CyteNo.TrendX.Graphics.Direct3D.Vector2;
 using GeometryVector2 = CyteNo.TrendX.Math.Geometry.Vector2;
+using ColorConverter = CyteNo.TrendX.Graphics.Direct2D1.ColorConverter;
+using GeometryConverter = CyteNo.TrendX.Graphics.Direct2D1.GeometryConverter;
+using RenderTarget = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.RenderTarget;
 
 
 /// <summary>
@@ -130,12 +133,12 @@ internal abstract class SharedTextureRenderer : GeometryDrawerBase2, GlyphRunGeo
 			return;
 		}
 
-		DeviceRenderContext profile = Drawers.RenderContext;
+		DeviceRenderContext profile = FragmentContext.RenderContext;
 
 		var adapter = profile.Adapter;
 		
-		var d3dDevice = Drawers.D3d11Device;
-		var d2dFactory = Drawers.D2dFactory;
+		var d3dDevice = FragmentContext.D3d11Device;
+		var d2dFactory = FragmentContext.D2dFactory;
 		
 		bool support10dot1 = true;
 
@@ -307,7 +310,7 @@ internal abstract class SharedTextureRenderer : GeometryDrawerBase2, GlyphRunGeo
 	/// <summary>
 	/// 文字列を描画します。
 	/// </summary>
-	void GlyphRunGeometryDrawer.DrawText(
+	void GlyphRunGeometryDrawer.Draw(
 		uint color,
 		Font font,
 		Font.Typefaces depthStencilMode,
@@ -368,7 +371,7 @@ internal abstract class SharedTextureRenderer : GeometryDrawerBase2, GlyphRunGeo
 					// Translation is removed from the camera so that only its scale and rotation
 					// apply. Position comes from the viewport origin and the atlas offset.
 					matrix = Camera; matrix.M31 = matrix.M32 = 0;
-					var angle = Drawers.ViewportRect.Angle;
+					var angle = FragmentContext.ViewportRect.Angle;
 					
 					var inverseOrigin = new GeometryVector2(-viewportRect.Origin.X, viewportRect.Origin.Y);
 					var targetOrigin = new GeometryVector2(startX, startY);
@@ -388,7 +391,7 @@ internal abstract class SharedTextureRenderer : GeometryDrawerBase2, GlyphRunGeo
 
 					using (SolidColorBrush brush = renderTarget.CreateSolidColorBrush(color24))
 					{
-						DrawerSet.Direct2DDrawer.DrawText(renderTarget, brush, font, depthStencilMode, renderMode, fontSize, glyphs, transform, viewportRect, width, height);
+						DrawerSet.Direct2DDrawer.DrawGlyphRun(renderTarget, brush, font, depthStencilMode, renderMode, fontSize, glyphs, transform, viewportRect, width, height);
 					}
 				}
 			}
@@ -415,7 +418,7 @@ internal abstract class SharedTextureRenderer : GeometryDrawerBase2, GlyphRunGeo
 		// before the same area is sampled from Direct3D 11.
 		profile.FlushAndWaitForQuery();
 
-		this.SetTransform(TextUtility.GetGlyphRunTransform(font, layoutRect, false));
+		this.PushTransform(TextUtility.GetGlyphRunTransform(font, layoutRect, false));
 
 		try
 		{
@@ -431,7 +434,7 @@ internal abstract class SharedTextureRenderer : GeometryDrawerBase2, GlyphRunGeo
 		}
 		finally
 		{
-			this.Update();
+			this.PopTransform();
 		}
 	}
 

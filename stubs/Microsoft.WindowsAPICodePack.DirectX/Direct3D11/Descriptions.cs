@@ -6,7 +6,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 	using Microsoft.WindowsAPICodePack.DirectX.Graphics;
 
 	public enum Usage { Default = 0, Immutable = 1, Dynamic = 2 }
-	[Flags] public enum BindingOptions { None = 0, VertexBuffer = 0x1, IndexBuffer = 0x2, ConstantBuffer = 0x4, ShaderResource = 0x8, RenderTarget = 0x20 }
+	[Flags] public enum BindingOptions { None = 0, VertexBuffer = 0x1, IndexBuffer = 0x2, ConstantBuffer = 0x4, ShaderResource = 0x8, RenderTarget = 0x20, DepthStencil = 0x40 }
 	[Flags] public enum CpuAccessOptions { None = 0, Write = 0x10000 }
 	[Flags] public enum MiscellaneousResourceOptions { None = 0, Shared = 0x2, SharedKeyedMutex = 0x100 }
 	public enum Map { WriteDiscard = 4, WriteNoOverwrite = 5 }
@@ -20,6 +20,10 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 	public enum Blend { One = 2, SourceAlpha = 5, InverseSourceAlpha = 6 }
 	public enum BlendOperation { Add = 1 }
 	[Flags] public enum ColorWriteEnableComponents { None = 0, All = 0xf }
+	public enum ComparisonFunction { Never = 1, Less = 2, Equal = 3, LessEqual = 4, Greater = 5, NotEqual = 6, GreaterEqual = 7, Always = 8 }
+	public enum StencilOperation { Keep = 1, Invert = 6 }
+	public enum DepthWriteMask { Zero = 0, All = 1 }
+	[Flags] public enum ClearOptions { Depth = 0x1, Stencil = 0x2 }
 
 	public struct BufferDescription
 	{
@@ -92,6 +96,28 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 		}
 	}
 
+	public struct DepthStencilOperationDescription
+	{
+		public StencilOperation StencilFailOperation, StencilDepthFailOperation, StencilPassOperation;
+		public ComparisonFunction StencilFunction;
+	}
+
+	public struct DepthStencilDescription
+	{
+		public bool DepthEnable;
+		public DepthWriteMask DepthWriteMask;
+		public ComparisonFunction DepthFunction;
+		public bool StencilEnable;
+		public byte StencilReadMask, StencilWriteMask;
+		public DepthStencilOperationDescription FrontFace, BackFace;
+	}
+
+	/// <summary>The area of the render target that clip space maps to.</summary>
+	public struct Viewport
+	{
+		public float TopLeftX, TopLeftY, Width, Height, MinDepth, MaxDepth;
+	}
+
 	public struct QueryDescription
 	{
 		public Query Query;
@@ -135,6 +161,27 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 	{
 		public RenderTargetView[] RenderTargetViews;
 
-		public OutputMergerRenderTargets(RenderTargetView[] renderTargetViews) { this.RenderTargetViews = renderTargetViews; }
+		public DepthStencilView DepthStencilView;
+
+		public OutputMergerRenderTargets(RenderTargetView[] renderTargetViews) { this.RenderTargetViews = renderTargetViews; this.DepthStencilView = null; }
+
+		public OutputMergerRenderTargets(RenderTargetView[] renderTargetViews, DepthStencilView depthStencilView) { this.RenderTargetViews = renderTargetViews; this.DepthStencilView = depthStencilView; }
+	}
+
+	/// <summary>The blend state bound to the output merger.</summary>
+	public struct OutputMergerBlendState
+	{
+		public BlendState BlendState;
+
+		public OutputMergerBlendState(BlendState blendState) { this.BlendState = blendState; }
+	}
+
+	/// <summary>The depth-stencil state bound to the output merger and the stencil reference value it tests and writes.</summary>
+	public struct OutputMergerDepthStencilState
+	{
+		public DepthStencilState DepthStencilState;
+		public uint StencilReference;
+
+		public OutputMergerDepthStencilState(DepthStencilState depthStencilState, uint stencilReference) { this.DepthStencilState = depthStencilState; this.StencilReference = stencilReference; }
 	}
 }

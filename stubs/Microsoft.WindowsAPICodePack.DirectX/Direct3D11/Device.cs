@@ -46,6 +46,12 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 
 		public BlendState CreateBlendState(BlendDescription description) { return new BlendState(description); }
 
+		public DepthStencilState CreateDepthStencilState(DepthStencilDescription description) { return new DepthStencilState(description); }
+
+		public RenderTargetView CreateRenderTargetView(D3DResource resource) { return new RenderTargetView(resource); }
+
+		public DepthStencilView CreateDepthStencilView(D3DResource resource) { return new DepthStencilView(resource); }
+
 		public D3DQuery CreateQuery(QueryDescription description) { return new D3DQuery(description); }
 
 		/// <summary>An input layout of the elements, for a shader whose input signature is given.</summary>
@@ -75,11 +81,14 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 		{
 			this.IA = new InputAssemblerStage();
 			this.OM = new OutputMergerStage();
+			this.RS = new RasterizerStage();
 		}
 
 		public InputAssemblerStage IA { get; private set; }
 
 		public OutputMergerStage OM { get; private set; }
+
+		public RasterizerStage RS { get; private set; }
 
 		public void Draw(uint vertexCount, uint startVertexLocation) { }
 
@@ -89,11 +98,14 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 		{
 			this.IA = new InputAssemblerStage();
 			this.OM = new OutputMergerStage();
+			this.RS = new RasterizerStage();
 		}
 
 		public void Flush() { }
 
 		public void ClearRenderTargetView(RenderTargetView renderTargetView, ColorRgba colorRgba) { }
+
+		public void ClearDepthStencilView(DepthStencilView depthStencilView, ClearOptions clearOptions, float depth, byte stencil) { }
 
 		/// <summary>The subresource's bytes in place: what is written stays, whichever way it is mapped.</summary>
 		public MappedSubresource Map(D3DResource resource, uint subresource, Map mapType, MapOptions mapFlags)
@@ -148,6 +160,18 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 		internal OutputMergerStage() { }
 
 		public OutputMergerRenderTargets RenderTargets { get; set; }
+
+		public OutputMergerBlendState BlendState { get; set; }
+
+		public OutputMergerDepthStencilState DepthStencilState { get; set; }
+	}
+
+	/// <summary>The rasterizer's viewports, kept as set.</summary>
+	public sealed class RasterizerStage
+	{
+		internal RasterizerStage() { }
+
+		public Viewport[] Viewports { get; set; }
 	}
 
 	public sealed class InputLayout : DirectObject
@@ -173,6 +197,13 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 		}
 
 		internal BlendDescription Description { get; private set; }
+	}
+
+	public sealed class DepthStencilState : DirectObject
+	{
+		internal DepthStencilState(DepthStencilDescription description) { this.Description = description; }
+
+		internal DepthStencilDescription Description { get; private set; }
 	}
 
 	/// <summary>A query; with no device work pending, an event has always happened.</summary>

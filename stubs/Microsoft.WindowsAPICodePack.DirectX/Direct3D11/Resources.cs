@@ -75,4 +75,12 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 
 		internal D3DResource Resource { get; private set; }
 	}
+
+	/// <summary>A view of a resource as a depth-stencil buffer; it keeps the resource.</summary>
+	public sealed class DepthStencilView : DirectObject
+	{
+		internal DepthStencilView(D3DResource resource) { this.Resource = resource; }
+
+		internal D3DResource Resource { get; private set; }
+	}
 }

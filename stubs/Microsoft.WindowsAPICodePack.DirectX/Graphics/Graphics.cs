@@ -17,6 +17,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Graphics
 		R8G8B8A8UniformNormalized = 28, R8G8B8A8_UNORM = R8G8B8A8UniformNormalized,
 		R8G8B8A8UInt = 30,
 		R32Float = 41,
+		D24UNormS8UInt = 45,
 		R32UInt = 42,
 		R16UniformNormalized = 56,
 		R16UInt = 57,

@@ -6,6 +6,7 @@ using CyteNo.TrendX.VisualModel.Devices.Direct2D1;
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 using Microsoft.WindowsAPICodePack.DirectX.WindowsImagingComponent;
 using System.Windows.Media.Imaging;
+using BitmapSource = System.Windows.Media.Imaging.BitmapSource;
 using CyteNo.TrendX.Graphics.Direct2D1;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Threading;
 using System.Windows.Media.Imaging;
+using BitmapSource = System.Windows.Media.Imaging.BitmapSource;
 
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 using Microsoft.WindowsAPICodePack.DirectX.WindowsImagingComponent;

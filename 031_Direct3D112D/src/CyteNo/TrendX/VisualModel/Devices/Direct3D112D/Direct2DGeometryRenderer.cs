@@ -26,8 +26,8 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             Vector2 vector2 = line.End;
             MicrosoftWinAPI_Direct2D1.Point2F start = GeometryConverter.ToDirect2D(vector);
             MicrosoftWinAPI_Direct2D1.Point2F end = GeometryConverter.ToDirect2D(vector2);
-            MicrosoftWinAPI_Direct2D1.RenderTarget rt = this.base_drawer.D2dRenderTarget;
-            pen.DrawWithStroke(this.base_drawer, delegate(MicrosoftWinAPI_Direct2D1.SolidColorBrush brush, float width, MicrosoftWinAPI_Direct2D1.StrokeStyle style)
+            MicrosoftWinAPI_Direct2D1.RenderTarget rt = this.FragmentContext.D2dRenderTarget;
+            pen.DrawWithStroke(this.FragmentContext, delegate(MicrosoftWinAPI_Direct2D1.SolidColorBrush brush, float width, MicrosoftWinAPI_Direct2D1.StrokeStyle style)
             {
                 rt.DrawLine(start, end, brush, width, style);
             });
@@ -43,8 +43,8 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             else
             {
                 this.EnsureDxInitialized();
-                MicrosoftWinAPI_Direct2D1.RenderTarget rt = this.base_drawer.D2dRenderTarget;
-                pen.DrawWithStroke(this.base_drawer, delegate(MicrosoftWinAPI_Direct2D1.SolidColorBrush brush, float width, MicrosoftWinAPI_Direct2D1.StrokeStyle style)
+                MicrosoftWinAPI_Direct2D1.RenderTarget rt = this.FragmentContext.D2dRenderTarget;
+                pen.DrawWithStroke(this.FragmentContext, delegate(MicrosoftWinAPI_Direct2D1.SolidColorBrush brush, float width, MicrosoftWinAPI_Direct2D1.StrokeStyle style)
                 {
                     Line2D[] lineArray = lines_Ex;
                     for (int i = 0; i < lineArray.Length; i++)
@@ -62,8 +62,8 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
         {
             this.EnsureDxInitialized();
             MicrosoftWinAPI_Direct2D1.RectF rectf = GeometryConverter.ToDirect2D(rect);
-            MicrosoftWinAPI_Direct2D1.RenderTarget rt = this.base_drawer.D2dRenderTarget;
-            pen.DrawWithStroke(this.base_drawer, delegate(MicrosoftWinAPI_Direct2D1.SolidColorBrush brush, float width, MicrosoftWinAPI_Direct2D1.StrokeStyle style)
+            MicrosoftWinAPI_Direct2D1.RenderTarget rt = this.FragmentContext.D2dRenderTarget;
+            pen.DrawWithStroke(this.FragmentContext, delegate(MicrosoftWinAPI_Direct2D1.SolidColorBrush brush, float width, MicrosoftWinAPI_Direct2D1.StrokeStyle style)
             {
                 rt.DrawRectangle(rectf, brush, width, style);
             });
@@ -80,14 +80,14 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             float num = (float)AngleType.ToDegree(angle);
             MicrosoftWinAPI_Direct2D1.Matrix3x2F trans = MicrosoftWinAPI_Direct2D1.Matrix3x2F.Rotation(num, origin);
             this.EnsureDxInitialized();
-            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.base_drawer.D2dFactory;
+            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.FragmentContext.D2dFactory;
             // Both geometries are disposed once the pen has drawn, so each call creates and
             // releases its own pair.
             using (MicrosoftWinAPI_Direct2D1.RectangleGeometry original = factory.CreateRectangleGeometry(rect_local))
             {
                 using (MicrosoftWinAPI_Direct2D1.TransformedGeometry geometry = factory.CreateTransformedGeometry(original, trans))
                 {
-                    pen.Draw(this.base_drawer, geometry);
+                    pen.Draw(this.FragmentContext, geometry);
                 }
             }
         }
@@ -96,8 +96,8 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
         {
             this.EnsureDxInitialized();
             MicrosoftWinAPI_Direct2D1.RectF rect_local = GeometryConverter.ToDirect2D(rect);
-            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.base_drawer.D2dFactory;
-            MicrosoftWinAPI_Direct2D1.RenderTarget rt = this.base_drawer.D2dRenderTarget;
+            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.FragmentContext.D2dFactory;
+            MicrosoftWinAPI_Direct2D1.RenderTarget rt = this.FragmentContext.D2dRenderTarget;
             // The geometry is only created if the brush asks for it through the factory callback.
             // It stays null when FillRectangle is enough, and the finally block skips it in that
             // case.
@@ -106,7 +106,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             {
                 // The first callback fills directly on the render target. The second supplies a
                 // geometry for brushes that need a shape rather than a rectangle.
-                brush.Draw(this.base_drawer, delegate(MicrosoftWinAPI_Direct2D1.Brush fillBrush)
+                brush.Draw(this.FragmentContext, delegate(MicrosoftWinAPI_Direct2D1.Brush fillBrush)
                 {
                     rt.FillRectangle(rect_local, fillBrush);
                 }, delegate()
@@ -133,12 +133,12 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             float num2 = (float)AngleType.ToDegree(angle);
             MicrosoftWinAPI_Direct2D1.Matrix3x2F trans = MicrosoftWinAPI_Direct2D1.Matrix3x2F.Rotation(num2, origin);
             this.EnsureDxInitialized();
-            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.base_drawer.D2dFactory;
+            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.FragmentContext.D2dFactory;
             using (MicrosoftWinAPI_Direct2D1.RectangleGeometry original = factory.CreateRectangleGeometry(rectf))
             {
                 using (MicrosoftWinAPI_Direct2D1.TransformedGeometry geometry = factory.CreateTransformedGeometry(original, trans))
                 {
-                    brush.Draw(this.base_drawer, geometry);
+                    brush.Draw(this.FragmentContext, geometry);
                 }
             }
         }
@@ -147,8 +147,8 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
         {
             this.EnsureDxInitialized();
             MicrosoftWinAPI_Direct2D1.RectF rect_local = GeometryConverter.ToDirect2D(rect);
-            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.base_drawer.D2dFactory;
-            MicrosoftWinAPI_Direct2D1.RenderTarget rt = this.base_drawer.D2dRenderTarget;
+            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.FragmentContext.D2dFactory;
+            MicrosoftWinAPI_Direct2D1.RenderTarget rt = this.FragmentContext.D2dRenderTarget;
             // This works like the fill-only overload. The geometry is made lazily through the
             // third callback and released in finally whether or not it was requested.
             MicrosoftWinAPI_Direct2D1.Geometry original = null;
@@ -156,7 +156,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             {
                 // The fill callback, the stroke callback and the geometry factory all share the
                 // same rect_local, so fill and outline cover the same area.
-                brushAndPen.Draw(this.base_drawer, delegate(MicrosoftWinAPI_Direct2D1.Brush fillBrush)
+                brushAndPen.Draw(this.FragmentContext, delegate(MicrosoftWinAPI_Direct2D1.Brush fillBrush)
                 {
                     rt.FillRectangle(rect_local, fillBrush);
                 }, delegate(MicrosoftWinAPI_Direct2D1.SolidColorBrush brush, float width, MicrosoftWinAPI_Direct2D1.StrokeStyle style)
@@ -184,12 +184,12 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             float num2 = (float)AngleType.ToDegree(angle);
             MicrosoftWinAPI_Direct2D1.Matrix3x2F trans = MicrosoftWinAPI_Direct2D1.Matrix3x2F.Rotation(num2, origin);
             this.EnsureDxInitialized();
-            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.base_drawer.D2dFactory;
+            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.FragmentContext.D2dFactory;
             using (MicrosoftWinAPI_Direct2D1.RectangleGeometry original = factory.CreateRectangleGeometry(rectf))
             {
                 using (MicrosoftWinAPI_Direct2D1.TransformedGeometry geometry = factory.CreateTransformedGeometry(original, trans))
                 {
-                    brushAndPen.Draw(this.base_drawer, geometry);
+                    brushAndPen.Draw(this.FragmentContext, geometry);
                 }
             }
         }
@@ -303,7 +303,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             {
                 next = EnumerableUtility.Append<MicrosoftWinAPI_Direct2D1.Point2F>(next, first);
             }
-            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.base_drawer.D2dFactory;
+            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.FragmentContext.D2dFactory;
             using (MicrosoftWinAPI_Direct2D1.PathGeometry pathGeometry = factory.CreatePathGeometry())
             {
                 using (MicrosoftWinAPI_Direct2D1.GeometrySink sink = pathGeometry.Open())
@@ -317,7 +317,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
                     // inside the sink's using block and ahead of pen.Draw.
                     sink.Close();
                 }
-                pen.Draw(this.base_drawer, pathGeometry);
+                pen.Draw(this.FragmentContext, pathGeometry);
             }
         }
 
@@ -326,7 +326,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             MicrosoftWinAPI_Direct2D1.Point2F first = GeometryConverter.ToDirect2D(vertices[0]);
             IEnumerable<MicrosoftWinAPI_Direct2D1.Point2F> next = from point in vertices.Skip<Vector2>(1)
                                                                   select GeometryConverter.ToDirect2D(point);
-            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.base_drawer.D2dFactory;
+            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.FragmentContext.D2dFactory;
             using (MicrosoftWinAPI_Direct2D1.PathGeometry pathGeometry = factory.CreatePathGeometry())
             {
                 using (MicrosoftWinAPI_Direct2D1.GeometrySink sink = pathGeometry.Open())
@@ -339,7 +339,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
                     sink.EndFigure(MicrosoftWinAPI_Direct2D1.FigureEnd.Closed);
                     sink.Close();
                 }
-                brushAndPen.Draw(this.base_drawer, pathGeometry);
+                brushAndPen.Draw(this.FragmentContext, pathGeometry);
             }
         }
 
@@ -355,7 +355,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             this.HandleLineString(pen, vertices, loop);
         }
 
-        void IBezierGeometryDrawer.Draw(ElementPenDirect3D112D pen, Vector2[] vertices, bool loop)
+        void IBezierGeometryDrawer.DrawOutline(ElementPenDirect3D112D pen, Vector2[] vertices, bool loop)
         {
             // A single cubic Bézier needs four control points. Fewer than four draws nothing.
             if (vertices.Length < 4)
@@ -370,7 +370,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             IEnumerable<IEnumerable<MicrosoftWinAPI_Direct2D1.Point2F>> edges = from edge in PolyBezier2D.GetEdges(vertices, loop)
                                                                                 select from point in this.GetVertices(edge).Skip<Vector2>(1)
                                                                                        select GeometryConverter.ToDirect2D(point);
-            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.base_drawer.D2dFactory;
+            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.FragmentContext.D2dFactory;
             using (MicrosoftWinAPI_Direct2D1.PathGeometry pathGeometry = factory.CreatePathGeometry())
             {
                 using (MicrosoftWinAPI_Direct2D1.GeometrySink sink = pathGeometry.Open())
@@ -385,11 +385,11 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
                     sink.EndFigure(MicrosoftWinAPI_Direct2D1.FigureEnd.Open);
                     sink.Close();
                 }
-                pen.Draw(this.base_drawer, pathGeometry);
+                pen.Draw(this.FragmentContext, pathGeometry);
             }
         }
 
-        void IBezierGeometryDrawer.Draw(ElementBrushDirect3D112D brush, PolyBezierArea2D area)
+        void IBezierGeometryDrawer.DrawArea(ElementBrushDirect3D112D brush, PolyBezierArea2D area)
         {
             throw new NotSupportedException();
         }
@@ -424,7 +424,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             IEnumerable<IEnumerable<MicrosoftWinAPI_Direct2D1.Point2F>> edges = from edge in area.Edges
                                                                                 select from point in this.GetVertices(edge).Skip<Vector2>(1)
                                                                                        select GeometryConverter.ToDirect2D(point);
-            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.base_drawer.D2dFactory;
+            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.FragmentContext.D2dFactory;
             using (MicrosoftWinAPI_Direct2D1.PathGeometry pathGeometry = factory.CreatePathGeometry())
             {
                 using (MicrosoftWinAPI_Direct2D1.GeometrySink sink = pathGeometry.Open())
@@ -437,7 +437,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
                     sink.EndFigure(MicrosoftWinAPI_Direct2D1.FigureEnd.Closed);
                     sink.Close();
                 }
-                brushAndPen.Draw(this.base_drawer, pathGeometry);
+                brushAndPen.Draw(this.FragmentContext, pathGeometry);
             }
         }
 
@@ -449,7 +449,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             {
                 return null;
             }
-            DeviceRenderContext context = this.device_context;
+            DeviceRenderContext context = this.RenderContext;
             // Bit 1 of the style marks bold and bit 2 marks italic. A style of 3 gives a Bold,
             // Italic face.
             bool bold = ((int)font.Style & 1) != 0;
@@ -472,8 +472,8 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             try
             {
                 this.EnsureDxInitialized();
-                DeviceRenderTargetContext context = this.target_context;
-                MicrosoftWinAPI_Direct2D1.RenderTarget rt = this.base_drawer.D2dRenderTarget;
+                DeviceRenderTargetContext context = this.RenderTargetContext;
+                MicrosoftWinAPI_Direct2D1.RenderTarget rt = this.FragmentContext.D2dRenderTarget;
                 // The solid brush lives only for this one glyph run and is disposed right after it
                 // is drawn.
                 using (SolidColorBrushValue brush = context.CreateSolidColorBrush(color))
@@ -581,7 +581,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             }
             this.EnsureDxInitialized();
             MicrosoftWinAPI_Direct2D1.Point2F start = GeometryConverter.ToDirect2D(points[0].Position);
-            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.base_drawer.D2dFactory;
+            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.FragmentContext.D2dFactory;
 
             using (MicrosoftWinAPI_Direct2D1.PathGeometry path_local = factory.CreatePathGeometry())
             {
@@ -594,16 +594,16 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
                     sink.EndFigure(MicrosoftWinAPI_Direct2D1.FigureEnd.Open);
                     sink.Close();
                 }
-                pen.Draw(this.base_drawer, path_local);
+                pen.Draw(this.FragmentContext, path_local);
             }
         }
 
-        void IPolyCurveDrawer.Draw(ElementBrushDirect3D112D brush, PolyCurveArea2D polyCurveArea)
+        void IPolyCurveDrawer.DrawArea(ElementBrushDirect3D112D brush, PolyCurveArea2D polyCurveArea)
         {
             throw new NotSupportedException();
         }
 
-        void IPolyCurveDrawer.Draw(ElementBrushDirect3D112D brush, HoledPolyCurveArea2D holedPolyCurveArea)
+        void IPolyCurveDrawer.DrawHoledArea(ElementBrushDirect3D112D brush, HoledPolyCurveArea2D holedPolyCurveArea)
         {
             throw new NotSupportedException();
         }
@@ -617,7 +617,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             {
                 this.EnsureDxInitialized();
                 MicrosoftWinAPI_Direct2D1.Point2F start = GeometryConverter.ToDirect2D(area.Points[0].Position);
-                MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.base_drawer.D2dFactory;
+                MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.FragmentContext.D2dFactory;
 
                 using (MicrosoftWinAPI_Direct2D1.PathGeometry path_local = factory.CreatePathGeometry())
                 {
@@ -630,7 +630,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
                         sink.EndFigure(MicrosoftWinAPI_Direct2D1.FigureEnd.Closed);
                         sink.Close();
                     }
-                    brushAndPen.Draw(this.base_drawer, path_local);
+                    brushAndPen.Draw(this.FragmentContext, path_local);
                 }
             }
         }
@@ -647,7 +647,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
                 return;
             }
             this.EnsureDxInitialized();
-            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.base_drawer.D2dFactory;
+            MicrosoftWinAPI_Direct2D1.D2DFactory factory = this.FragmentContext.D2dFactory;
             using (MicrosoftWinAPI_Direct2D1.PathGeometry localPathGeometry = factory.CreatePathGeometry())
             {
                 using (MicrosoftWinAPI_Direct2D1.GeometrySink localGeometrySink = localPathGeometry.Open())
@@ -675,7 +675,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
                     // accepts no further figures.
                     localGeometrySink.Close();
                 }
-                brushAndPen.Draw(this.base_drawer, localPathGeometry);
+                brushAndPen.Draw(this.FragmentContext, localPathGeometry);
             }
         }
     }

@@ -7,6 +7,7 @@ using Microsoft.WindowsAPICodePack.DirectX.WindowsImagingComponent;
 using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D {
+	using RenderTarget = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.RenderTarget;
 	/// <summary>
 	/// Represents the context of which the dumb device render target refers.
 	/// </summary>

@@ -10,6 +10,8 @@ using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 {
+    using RenderTarget = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.RenderTarget;
+
     /// <summary>
     /// Paints an element as background colour, then its own brush or custom content, then the state
     /// colour, each over the last.

@@ -7,6 +7,7 @@ using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
 using Microsoft.WindowsAPICodePack.DirectX.WindowsImagingComponent;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D {
+	using RenderTarget = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.RenderTarget;
 	/// <summary>
 	/// Provides a mechanism to draw a series of element.
 	/// </summary>
@@ -92,7 +93,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D {
 			}
 			// When materials are shown only as state colors, no material brush is made here, and
 			// null leaves the fill to the caller.
-			if(this.View.MaterialRepresentation == MaterialRepresentation.StateColor) {
+			if(this.View.MaterialRepresentation == MaterialRepresentation.None) {
 				return null;
 			}
 			if(material == null) {

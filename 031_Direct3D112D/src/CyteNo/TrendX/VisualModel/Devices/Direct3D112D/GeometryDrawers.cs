@@ -8,6 +8,7 @@ using CyteNo.TrendX.Graphics.Direct3D11;
 using CyteNo.TrendX.VisualModel.Devices.Wpf2D;
 using CyteNo.TrendX.Graphics.Direct2D1;
 using CyteNo.TrendX.Graphics.Direct3D;
+using Vector2 = CyteNo.TrendX.Math.Geometry.Vector2;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 {
@@ -386,7 +387,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			// The buffer is mapped without overwrite, so data already written before the offset
 			// stays valid for draws still pending. The returned pointer is already advanced to the
 			// free region.
-			IntPtr ptr = this.CommonVertexBuffer.Map(context, overwrite: false);
+			IntPtr ptr = this.CommonVertexBuffer.Map(context, keeps: false);
 
 			long address = ptr.ToInt64();
 			// The byte offset is the size of T times the vertex offset. For example, a 36-byte T
@@ -775,7 +776,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			if (this.DrawsNatively)
 				this.LineDrawer.Draw(pen, line);
 			else
-				this.Direct2DDrawer.Draw(pen, line);
+				((IGeometryDrawer)this.Direct2DDrawer).Draw(pen, line);
 		}
 
 		public void DrawLines(ElementPenDirect3D112D pen, Line2D[] lines)
@@ -783,7 +784,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			if (this.DrawsNatively)
 				this.LineDrawer.Draw(pen, lines, loops: false);
 			else
-				this.Direct2DDrawer.Draw(pen, lines, loops: false);
+				((IGeometryDrawer)this.Direct2DDrawer).Draw(pen, lines, loops: false);
 		}
 
 		private void DrawRectCore(ElementPenDirect3D112D pen, Rect2D rect, double angle)
@@ -791,7 +792,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			if (this.DrawsNatively)
 				this.RectDrawer.Draw(pen, rect, angle);
 			else
-				this.Direct2DDrawer.Draw(pen, rect, angle);
+				((IGeometryDrawer3)this.Direct2DDrawer).Draw(pen, rect, angle);
 		}
 
 		private void FillRectCore(ElementBrushDirect3D112D brush, Rect2D rect, double angle)
@@ -799,7 +800,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			if (this.DrawsNatively)
 				this.RectDrawer.Draw(brush, rect, angle);
 			else
-				this.Direct2DDrawer.Draw(brush, rect, angle);
+				((IGeometryDrawer3)this.Direct2DDrawer).Draw(brush, rect, angle);
 		}
 
 		private void DrawRectCore(ElementBrushAndPenDirect3D112D brushPen, Rect2D rect, double angle)
@@ -845,7 +846,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			if (this.DrawsNatively)
 				this.CircleDrawer.Draw(pen, arc);
 			else
-				this.Direct2DDrawer.Draw(pen, arc);
+				((CircleEdgeDrawer)this.Direct2DDrawer).Draw(pen, arc);
 		}
 
 		public void DrawEllipticalArc(ElementPenDirect3D112D pen, EllipticalArc2D ellipticalArc)
@@ -853,7 +854,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			if (this.DrawsNatively)
 				this.EllipseDrawer.Draw(pen, ellipticalArc);
 			else
-				this.Direct2DDrawer.Draw(pen, ellipticalArc);
+				((EllipseEdgeDrawer)this.Direct2DDrawer).Draw(pen, ellipticalArc);
 		}
 
 		public void DrawCircle(ElementBrushAndPenDirect3D112D brushPen, Circle2D circle)
@@ -873,7 +874,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			if (this.DrawsNatively)
 				this.BezierDrawer.Draw(pen, bezier);
 			else
-				this.Direct2DDrawer.Draw(pen, bezier);
+				((BezierDrawer)this.Direct2DDrawer).Draw(pen, bezier);
 		}
 
 		public void DrawPolyline(ElementPenDirect3D112D pen, Vector2[] points, bool closes)
@@ -881,7 +882,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			if (this.DrawsNatively)
 				this.PolylineDrawer.Draw(pen, points, closes);
 			else
-				this.Direct2DDrawer.Draw(pen, points, closes);
+				((IGeometryDrawer2)this.Direct2DDrawer).Draw(pen, points, closes);
 		}
 
 		public void DrawPolyBezier(ElementPenDirect3D112D pen, Vector2[] points, bool closes)
@@ -889,7 +890,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			if (this.DrawsNatively)
 				this.PolyBezierDrawer.DrawOutline(pen, points, closes);
 			else
-				this.Direct2DDrawer.DrawOutline(pen, points, closes);
+				((IBezierGeometryDrawer)this.Direct2DDrawer).DrawOutline(pen, points, closes);
 		}
 
 		public void DrawPolyCurve(ElementPenDirect3D112D pen, PolyCurvePoint2D[] points, bool closes)
@@ -897,7 +898,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			if (this.DrawsNatively)
 				this.PolyCurveDrawer.Draw(pen, points, closes);
 			else
-				this.Direct2DDrawer.Draw(pen, points, closes);
+				((IPolyCurveDrawer)this.Direct2DDrawer).Draw(pen, points, closes);
 		}
 
 		public void DrawPolygon(ElementBrushAndPenDirect3D112D brushPen, Polygon2D polygon)
@@ -905,7 +906,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			if (this.DrawsNatively && ElementBrushDirect3D112D.IsDrawableSolid(brushPen.Brush))
 				this.PolylineDrawer.Draw(brushPen, polygon.Points);
 			else
-				this.Direct2DDrawer.Draw(brushPen, polygon.Points);
+				((IGeometryDrawer2)this.Direct2DDrawer).Draw(brushPen, polygon.Points);
 		}
 
 		public void DrawPolyBezierArea(ElementBrushAndPenDirect3D112D brushPen, PolyBezierArea2D polyBezierArea)

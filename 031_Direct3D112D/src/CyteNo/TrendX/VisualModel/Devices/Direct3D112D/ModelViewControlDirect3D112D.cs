@@ -5,7 +5,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 	/// <summary>
 	/// Model 및 ViewControlDirect3D112D가 포함된 모델의 View 컨트롤입니다.
 	/// </summary>
-    public class ModelViewControlDirect3D112D : ViewControlDirect3D112D
+    public partial class ModelViewControlDirect3D112D : ViewControlDirect3D112D
 	{
 		/// <summary>
         /// 모델을 가져옵니다.

@@ -49,8 +49,8 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 		{
 			if (m_Effect != null)
 				return;
-			var context = m_RenderContext;
-			var d3d11Device = m_DeviceManager.D3d11Device;
+			var context = RenderContext;
+			var d3d11Device = FragmentContext.D3d11Device;
 			var thisType = GetType();
 			var header = ModelViewControlDirect3D112D.ConvertCharacters("", 4);
 			m_Effect = ShaderUtility.CreateEffect(d3d11Device, thisType, header, EffectFlags.None);
@@ -60,7 +60,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 
 			var cbuffer = m_Effect.ConstantBuffers[ModelViewControlDirect3D112D.ConvertCharacters("", 4)];
 			var dashStyleTexture = m_Effect.Variables[ModelViewControlDirect3D112D.ConvertCharacters("", 4)].AsShaderResource;
-			cbuffer.ConstantBuffer = m_CBuffer;
+			cbuffer.ConstantBuffer = ConstantBuffer;
 			dashStyleTexture.Resource = context.DashStyleTexture;
 			m_Effect.Optimize();
 		}
@@ -74,7 +74,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 				return;
 			m_InitializeEffect();
 
-			var device = m_DeviceManager.D3d11Device;
+			var device = FragmentContext.D3d11Device;
 			var elements = new[]
 			{
 				new InputElementDescription
@@ -125,7 +125,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 				return;
 			m_InitializeEffect();
 
-			var device = m_DeviceManager.D3d11Device;
+			var device = FragmentContext.D3d11Device;
 			var elements = new[]
 			{
 				new InputElementDescription
@@ -183,9 +183,9 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 		private unsafe void m_StrokeCircle(ElementBrushDirect3D112D brush, Circle2D circle)
 		{
 			m_InitializeInstancingInputLayout();
-			var deviceContext = m_DeviceManager.D3d11Context;
-			m_SetSolidColorMode(true);
-			if (m_ChangeStage(RenderStage.SolidColorCircleStroke, true, null))
+			var deviceContext = FragmentContext.D3d11Context;
+			SetBlendMode(true);
+			if (ChangeStage(RenderStage.SolidColorCircleStroke, true, null))
 			{
 				deviceContext.IA.InputLayout = m_Instancing_InputLayout;
 				deviceContext.IA.PrimitiveTopology = PrimitiveTopology.PointList;
@@ -194,7 +194,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			var colors = brush.SolidColors.ToArray();
 			int vertexCount;
 			int vertexInfo;
-			m_CalcVertexInfo(circle, true, out vertexCount, out vertexInfo);
+			CalculateVertexInfo(circle, true, out vertexCount, out vertexInfo);
 			var colorCount = (uint) colors.Length;
 			var vertexCountPerArc = (uint) vertexCount;
 			var actualVertexCountPerInstancing = System.Math.Min(vertexCountPerArc, 1000U / colorCount);
@@ -205,7 +205,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			{
 				var n = System.Math.Min(vertexCountPerArc - st, actualVertexCountPerInstancing);
 				var dataLength = colorCount * n;
-				var pVerticesRaw = m_DynamicVertexBuffer<CircleVertex>(dataLength);
+				var pVerticesRaw = MapVertices<CircleVertex>(dataLength);
 				var pVertices = (CircleVertex*) pVerticesRaw.ToPointer();
 				for (var st2 = 0; st2 < n; st2++)
 				{
@@ -221,7 +221,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 					}
 					trim.Origin = trim.Origin + trim.Size;
 				}
-				var startVertex = m_UnmapDynamicVertexBuffer();
+				var startVertex = UnmapVertices();
 				deviceContext.Draw(dataLength, startVertex);
 			}
 		}
@@ -229,8 +229,8 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 		private unsafe void m_StrokeCircle(Circle2D circle)
 		{
 			m_InitializeInstancingInputLayout();
-			var deviceContext = m_DeviceManager.D3d11Context;
-			if (m_ChangeStage(RenderStage.CircleStroke, true, null))
+			var deviceContext = FragmentContext.D3d11Context;
+			if (ChangeStage(RenderStage.CircleStroke, true, null))
 			{
 				deviceContext.IA.InputLayout = m_Instancing_InputLayout;
 				deviceContext.IA.PrimitiveTopology = PrimitiveTopology.PointList;
@@ -238,7 +238,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			}
 			int vertexCount;
 			int vertexInfo;
-			m_CalcVertexInfo(circle, true, out vertexCount, out vertexInfo);
+			CalculateVertexInfo(circle, true, out vertexCount, out vertexInfo);
 			var vertexCountPerArc = (uint) vertexCount;
 			var vertexCountPerInstancing = System.Math.Min(vertexCountPerArc, 1000U);
 			var center = GeometryConverter.ToDirect3D(circle.Center);
@@ -247,7 +247,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			for (var st = 0U; st < vertexCountPerArc; st += vertexCountPerInstancing)
 			{
 				var n = System.Math.Min(vertexCountPerArc - st, vertexCountPerInstancing);
-				var pVerticesRaw = m_DynamicVertexBuffer<CircleVertex>(n);
+				var pVerticesRaw = MapVertices<CircleVertex>(n);
 				var pVertices = (CircleVertex*) pVerticesRaw.ToPointer();
 				for (var st2 = 0; st2 < n; st2++)
 				{
@@ -260,7 +260,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 					pVertices++;
 					trim.Origin = trim.Origin + trim.Size;
 				}
-				var startVertex = m_UnmapDynamicVertexBuffer();
+				var startVertex = UnmapVertices();
 				deviceContext.Draw(n, startVertex);
 			}
 		}
@@ -268,16 +268,16 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 		private unsafe void m_StrokeArc(ElementPenDirect3D112D pen, Arc2D arc)
 		{
 			m_InitializeStandardInputLayout();
-			var deviceContext = m_DeviceManager.D3d11Context;
-			m_StrokeCommandTargetSizeViewport(pen);
-			if (m_ChangeStage(RenderStage.ArcStroke, true, null))
+			var deviceContext = FragmentContext.D3d11Context;
+			SetBlendMode(pen);
+			if (ChangeStage(RenderStage.ArcStroke, true, null))
 			{
 				deviceContext.IA.InputLayout = m_Standard_InputLayout;
 				deviceContext.IA.PrimitiveTopology = PrimitiveTopology.PointList;
 				m_StandardPass.Apply(0, deviceContext);
 			}
 			var zeroOrigin = Vector2.Zero;
-			var strokeStyle = pen.GetCachedStrokeStyle(m_DeviceManager);
+			var strokeStyle = pen.GetCachedStrokeStyle(FragmentContext);
 			Vector2 strokeOrigin;
 			if (strokeStyle != null)
 				strokeOrigin = new Vector2(strokeStyle.OriginX, strokeStyle.OriginY);
@@ -287,7 +287,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			var foregroundColor = pen.ForegroundColor;
 			int vertexCount;
 			int vertexInfo;
-			m_CalcVertexInfo(arc, out vertexCount, out vertexInfo);
+			CalculateVertexInfo(arc, out vertexCount, out vertexInfo);
 			var hasBackground = (pen.BackgroundColor & 0xFF000000u) != 0u;
 			var vertexCountPerArc = hasBackground ? 2U : 1U;
 			var segmentCount = (uint) vertexCount;
@@ -299,7 +299,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			{
 				var n = System.Math.Min(segmentCount - st, segmentCountPerInstancing);
 				var dataLength = vertexCountPerArc * n;
-				var pVerticesRaw = m_DynamicVertexBuffer<ArcVertex>(dataLength);
+				var pVerticesRaw = MapVertices<ArcVertex>(dataLength);
 				var pVertices = (ArcVertex*) pVerticesRaw.ToPointer();
 				for (var st2 = 0; st2 < n; st2++)
 				{
@@ -323,7 +323,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 					pVertices++;
 					arc.Trim.Origin = arc.Trim.Origin + arc.Trim.Size;
 				}
-				var startVertex = m_UnmapDynamicVertexBuffer();
+				var startVertex = UnmapVertices();
 				deviceContext.Draw(dataLength, startVertex);
 			}
 		}
@@ -331,8 +331,8 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 		private unsafe void m_StrokeArc(Arc2D arc, ICollection<GeometryVector2> points)
 		{
 			m_InitializeInstancingInputLayout();
-			var deviceContext = m_DeviceManager.D3d11Context;
-			if (m_ChangeStage(RenderStage.CircleStroke, true, null))
+			var deviceContext = FragmentContext.D3d11Context;
+			if (ChangeStage(RenderStage.CircleStroke, true, null))
 			{
 				deviceContext.IA.InputLayout = m_Instancing_InputLayout;
 				deviceContext.IA.PrimitiveTopology = PrimitiveTopology.PointList;
@@ -340,7 +340,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			}
 			int vertexCount;
 			int vertexInfo;
-			m_CalcVertexInfo(arc, out vertexCount, out vertexInfo);
+			CalculateVertexInfo(arc, out vertexCount, out vertexInfo);
 			var n = (uint) vertexCount;
 			var vertexCountPerInstancing = System.Math.Min(n, 1000U);
 			var center = GeometryConverter.ToDirect3D(arc.Center);
@@ -349,7 +349,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			for (var st = 0U; st < n; st += vertexCountPerInstancing)
 			{
 				var m = System.Math.Min(n - st, vertexCountPerInstancing);
-				var pVerticesRaw = m_DynamicVertexBuffer<CircleVertex>(m);
+				var pVerticesRaw = MapVertices<CircleVertex>(m);
 				var pVertices = (CircleVertex*) pVerticesRaw.ToPointer();
 				for (var cst = 0; cst < m; cst++)
 				{
@@ -362,7 +362,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 					pVertices++;
 					arc.Trim.Origin = arc.Trim.Origin + arc.Trim.Size;
 				}
-				var startVertex = m_UnmapDynamicVertexBuffer();
+				var startVertex = UnmapVertices();
 				deviceContext.Draw(m, startVertex);
 			}
 
@@ -383,29 +383,29 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 				return;
 			}
 			var action = new Action(() => m_StrokeCircle(circle));
-			m_RunWithMultiSampling(action, false);
+			BeginStencil(action, false);
 			try
 			{
 				var bounds = circle.RoughBounds;
-				Stroke(brush, bounds);
+				FillBounds(brush, bounds);
 			}
 			finally
 			{
-				m_EndMultiSampling();
+				EndStencil();
 			}
 		}
 
-		void CircleEdgeDrawer.StrokeArc(ElementPenDirect3D112D pen, Arc2D arc)
+		void CircleEdgeDrawer.Draw(ElementPenDirect3D112D pen, Arc2D arc)
 		{
 			m_StrokeArc(pen, arc);
 		}
 
-		void CircleEdgeDrawer.StrokePolyline(Arc2D arc, ICollection<GeometryVector2> points)
+		void CircleEdgeDrawer.Draw(Arc2D arc, ICollection<GeometryVector2> points)
 		{
 			m_StrokeArc(arc, points);
 		}
 
-		void CircleEdgeDrawer.Stroke(ElementBrushAndPenDirect3D112D brushAndPen, Circle2D circle)
+		void CircleEdgeDrawer.Draw(ElementBrushAndPenDirect3D112D brushAndPen, Circle2D circle)
 		{
 			if (brushAndPen.Brush != null)
 				m_Stroke(brushAndPen.Brush, circle);

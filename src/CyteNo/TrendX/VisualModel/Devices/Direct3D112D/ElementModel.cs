@@ -1,0 +1,4 @@
+namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
+{
+	internal class ElementModel { }
+}
