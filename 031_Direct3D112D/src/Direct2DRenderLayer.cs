@@ -23,7 +23,7 @@ internal sealed class Direct2DRenderLayer : BlockDrawContext
     {
         get 
         {
-            return this.Model.renderTargetDirect2D.renderTarget;
+            return this.Model.D2dRenderTarget;
         }
     }
 

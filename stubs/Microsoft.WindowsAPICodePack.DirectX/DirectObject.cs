@@ -5,8 +5,14 @@ namespace Microsoft.WindowsAPICodePack.DirectX
 	using System;
 	using System.Collections.Generic;
 
+	/// <summary>The root of the library's objects under the name the callers cast to: it is released by Dispose.</summary>
+	public abstract class DirectUnknown : IDisposable
+	{
+		public abstract void Dispose();
+	}
+
 	/// <summary>The base of every object that the library creates: it is released by Dispose.</summary>
-	public abstract class DirectObject : IDisposable
+	public abstract class DirectObject : DirectUnknown
 	{
 		static readonly Dictionary<IntPtr, DirectObject> shared = new Dictionary<IntPtr, DirectObject>();
 		static long nextHandle = 0x1000;
@@ -48,7 +54,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX
 			}
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			if (this.IsDisposed) return;
 			this.IsDisposed = true;

@@ -80,13 +80,13 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 		internal DeviceContext()
 		{
 			this.IA = new InputAssemblerStage();
-			this.OM = new OutputMergerStage();
+			this.OM = new OutputMerger();
 			this.RS = new RasterizerStage();
 		}
 
 		public InputAssemblerStage IA { get; private set; }
 
-		public OutputMergerStage OM { get; private set; }
+		public OutputMerger OM { get; private set; }
 
 		public RasterizerStage RS { get; private set; }
 
@@ -97,7 +97,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 		public void ClearState()
 		{
 			this.IA = new InputAssemblerStage();
-			this.OM = new OutputMergerStage();
+			this.OM = new OutputMerger();
 			this.RS = new RasterizerStage();
 		}
 
@@ -155,9 +155,9 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 	}
 
 	/// <summary>The output merger's bindings, kept as set.</summary>
-	public sealed class OutputMergerStage
+	public sealed class OutputMerger
 	{
-		internal OutputMergerStage() { }
+		internal OutputMerger() { }
 
 		public OutputMergerRenderTargets RenderTargets { get; set; }
 

@@ -38,7 +38,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 		private Stack<Matrix2D> transformStack;
 		private Matrix2D transform = Matrix2D.Identity;
 		private DeviceRenderTargetContext renderTargetContext;
-		private ConstantBuffer<CommonConstants> commonConstantBuffer;
+		private ConstantBuffer<CommonParameter> commonConstantBuffer;
 
 		/// <summary>新しい描画断片コンテキストを初期化します。</summary>
 		/// <param name="drawsDumbly">ダムな描画モード（切り抜かず、すべてを Direct2D で描く）かどうか。</param>
@@ -245,7 +245,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			// Device pixels (y down) map to clip space (y up): (0, 0) goes to (-1, 1) and (width,
 			// height) to (1, -1).
 			var deviceToClip = new Matrix2D(2d / width, 0d, 0d, -2d / height, -1d, 1d);
-			var constants = new CommonConstants
+			var constants = new CommonParameter
 			{
 				SectionToClip = Direct3DGeometryConverter.ToDirect3D(this.transform * deviceToClip),
 				DeviceSize = new D3DVector2((float)width, (float)height),
@@ -254,12 +254,12 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			this.CommonConstantBufferCore.SetData(context, constants);
 		}
 
-		private ConstantBuffer<CommonConstants> CommonConstantBufferCore
+		private ConstantBuffer<CommonParameter> CommonConstantBufferCore
 		{
 			get
 			{
 				if (this.commonConstantBuffer == null)
-					this.commonConstantBuffer = new ConstantBuffer<CommonConstants>(this.D3d11Device, true);
+					this.commonConstantBuffer = new ConstantBuffer<CommonParameter>(this.D3d11Device, true);
 
 				return this.commonConstantBuffer;
 			}
@@ -282,7 +282,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 		/// <param name="setsCommonVertex0">スロット 0 に共通の頂点バッファを結び付けるかどうか。</param>
 		/// <param name="setsCommonVertex1">スロット 1 に共通の頂点バッファを結び付けるかどうか。</param>
 		/// <returns>描画状態を組み立て直す必要がある場合は <see langword="true"/>。</returns>
-		public bool SetGeometryMode(Type type, uint tag, bool? setsCommonVertex0, bool? setsCommonVertex1)
+		public bool SetGeometryMode(Type type, uint tag, bool? setsCommonVertex0 = null, bool? setsCommonVertex1 = null)
 		{
 			return this.drawers.SetCustomGeometryMode(type, tag, setsCommonVertex0, setsCommonVertex1);
 		}
@@ -305,10 +305,22 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			this.drawers.SetBlendMode(blends);
 		}
 
+		/// <summary>ペンの色と点線に合う合成方法を設定します。</summary>
+		public void SetBlendMode(ElementPenDirect3D112D pen)
+		{
+			this.drawers.SetBlendMode(pen);
+		}
+
 		/// <summary>合成方法の設定を忘れ、次の設定を必ずデバイスへ送ります。</summary>
 		public void ResetBlendMode()
 		{
 			this.drawers.ResetBlendMode();
+		}
+
+		/// <summary>共通の頂点バッファが一度に持てる頂点の数を取得します。一回の書き込みはこれを超えられません。</summary>
+		public uint CommonVertexMaxCount
+		{
+			get { return GeometryDrawers.CommonVertexMaxCount; }
 		}
 
 		/// <summary>共通の頂点バッファの空いた領域へ頂点を書き込むためのポインタを取得します。</summary>
@@ -430,6 +442,16 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 				return new ElementPenDirect3D112D(null, penFragment.BackgroundColor, penFragment.ForegroundColor);
 
 			return penFragment.CreatePen();
+		}
+
+		/// <summary>単色の実線のペンを作成します。色が透明なら <see langword="null"/> を返します。</summary>
+		/// <param name="color">色（ARGB）。</param>
+		public ElementPenDirect3D112D CreatePen(uint color)
+		{
+			if ((color & 0xFF000000u) == 0u)
+				return null;
+
+			return new ElementPenDirect3D112D(color);
 		}
 
 		/// <summary>ペンの情報から、制限なしでペンを作成します。</summary>
@@ -678,9 +700,9 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 
 		#endregion
 
-		/// <summary>共通の定数バッファの内容です。</summary>
+		/// <summary>共通の定数バッファの内容です。エフェクトの定数バッファは、この型の名前で結び付けます。</summary>
 		[StructLayout(LayoutKind.Sequential)]
-		private struct CommonConstants
+		internal struct CommonParameter
 		{
 			public D3DMatrix SectionToClip;
 			public D3DVector2 DeviceSize;

@@ -45,7 +45,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			this.strokePass = this.effect.Techniques[0].Passes[0];
 			this.brushPass = this.effect.Techniques[0].Passes[1];
 			this.fillPass = this.effect.Techniques[0].Passes[2];
-			this.effect.ConstantBuffers["ElementConstants"].ConstantBuffer = this.ConstantBuffer;
+			this.effect.ConstantBuffers[typeof(ElementDrawFragmentContextDirect3D112D.CommonParameter).Name].ConstantBuffer = this.ConstantBuffer;
 			this.effect.Variables["PatternTexture"].AsShaderResource.Resource = this.RenderContext.DashStyleTexture;
 			this.effect.Optimize();
 

@@ -9,7 +9,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 		public const string TrendXModel2D = "TrendXModel2D.fxo";
 
 		/// <summary>座標変換を持つ共通の定数バッファの名前。</summary>
-		public const string ConstantBufferMatrices = "ElementConstants";
+		public const string ConstantBufferMatrices = "CommonParameter";
 
 		/// <summary>点線の模様のテクスチャの変数の名前。</summary>
 		public const string DashStyleTextureShaderResource = "PatternTexture";

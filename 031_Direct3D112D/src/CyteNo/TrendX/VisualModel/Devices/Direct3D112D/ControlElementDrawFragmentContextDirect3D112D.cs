@@ -8,7 +8,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D {
 	/// <summary>
 	/// Represents the context of control element draw fragment referred at the time of fragment creation.
 	/// </summary>
-	public sealed class ControlElementDrawFragmentContextDirect3D112D : ElementDrawFragmentContextDirect3D112D {
+	public sealed partial class ControlElementDrawFragmentContextDirect3D112D : ElementDrawFragmentContextDirect3D112D {
 		/// <summary>
 		/// Creates the instance.
 		/// </summary>

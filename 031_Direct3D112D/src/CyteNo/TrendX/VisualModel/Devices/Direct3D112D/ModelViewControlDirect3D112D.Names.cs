@@ -57,7 +57,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 				/// <summary>共通の定数バッファの名前。</summary>
 				public string ConstantData
 				{
-					get { return "ElementConstants"; }
+					get { return typeof(ElementDrawFragmentContextDirect3D112D.CommonParameter).Name; }
 				}
 
 				/// <summary>文字のテクスチャの変数の名前。</summary>
