@@ -139,7 +139,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D {
 			if((model.Behavior & ViewBehavior.FitGridArea) == 0) {
 				return null;
 			}
-			if((modal.SnapType & SnapType2D.GridArea) == 0) {
+			if((modal.SnapType2D & SnapType2D.GridArea) == 0) {
 				return null;
 			}
 

@@ -34,5 +34,13 @@ namespace CyteNo.TrendX.VisualModel
 				return Color.FromArgb(color.A, (byte)(255 - color.R), (byte)(255 - color.G), (byte)(255 - color.B));
 			return color;
 		}
+
+		/// <summary>指定された色の上で目立つ色（明るい色には黒、暗い色には白）を返します。</summary>
+		/// <param name="color">下になる色。</param>
+		public Color RepelColor(Color color)
+		{
+			var luminance = 0.299 * color.R + 0.587 * color.G + 0.114 * color.B;
+			return luminance >= 128 ? Colors.Black : Colors.White;
+		}
 	}
 }

@@ -68,6 +68,12 @@ namespace CyteNo.TrendX.VisualModel
 			return this.manager.GetSupport<T>();
 		}
 
+		/// <summary>コマンドを作った命令を取得します。命令から作られていない場合は <see langword="null"/>。</summary>
+		public CommandFactory Factory { get; internal set; }
+
+		/// <summary>コマンドを作った命令のパラメータを取得します。</summary>
+		public object FactoryParameter { get; internal set; }
+
 		/// <summary>コマンドがモデルへ変更を加えるための効果を取得します。</summary>
 		public CommandEffect Effect
 		{

@@ -4,6 +4,7 @@ using System.Linq;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Base2D;
+using CyteNo.TrendX.VisualModel.UI;
 
 namespace CyteNo.TrendX.VisualModel
 {
@@ -46,6 +47,49 @@ namespace CyteNo.TrendX.VisualModel
 
 		/// <summary>標準のメッセージが変わったときに発生します。</summary>
 		public event EventHandler StandardErrorMessageChanged;
+
+		#endregion
+
+		#region UI
+
+		readonly Dictionary<string, CommandSet> commandSets = new Dictionary<string, CommandSet>();
+		readonly RecentCommandList recentCommandList = new RecentCommandList(10);
+
+		/// <summary>コマンドの UI を表示する場所を取得または設定します。<see langword="null"/> なら UI を表示しません。</summary>
+		public ICommandUIOwner UIOwner { get; set; }
+
+		/// <summary>名前で引けるコマンドの組を取得します。プログラムが組を登録します。</summary>
+		public IDictionary<string, CommandSet> CommandSets
+		{
+			get { return this.commandSets; }
+		}
+
+		/// <summary>名前のコマンドの組を取得します。</summary>
+		/// <param name="name">組の名前。</param>
+		/// <returns>コマンドの組。ない場合は <see langword="null"/>。</returns>
+		public CommandSet GetCommandSet(string name)
+		{
+			CommandSet set;
+			return name != null && this.commandSets.TryGetValue(name, out set) ? set : null;
+		}
+
+		/// <summary>最近使った命令の一覧を取得します。</summary>
+		public RecentCommandList RecentCommandList
+		{
+			get { return this.recentCommandList; }
+		}
+
+		/// <summary>要素からレイヤーを取る命令を取得または設定します。ない場合は <see langword="null"/>。</summary>
+		public CommandFactory GetLayerFromElementCommandFactory { get; set; }
+
+		/// <summary>要素から図形を取る命令を取得または設定します。ない場合は <see langword="null"/>。</summary>
+		public CommandFactory GetFigureFromElementCommandFactory { get; set; }
+
+		/// <summary>スナップの補助要素を挿入する命令を取得または設定します。ない場合は <see langword="null"/>。</summary>
+		public CommandFactory InsertSnapAssistantCommandFactory { get; set; }
+
+		/// <summary>入力位置を補正する補正器を取得または設定します。ない場合は <see langword="null"/>。</summary>
+		public Corrector Corrector { get; set; }
 
 		#endregion
 
@@ -154,14 +198,39 @@ namespace CyteNo.TrendX.VisualModel
 		/// <typeparam name="T">設定の型。</typeparam>
 		public T GetParameter<T>() where T : CommandParameter
 		{
+			return (T)this.GetParameter(typeof(T));
+		}
+
+		/// <summary>コマンドの設定を型で取得します。初めて求められたときに作成されます。</summary>
+		/// <param name="type">設定の型（<see cref="CommandParameter"/> の派生クラス）。</param>
+		public CommandParameter GetParameter(Type type)
+		{
+			if (!typeof(CommandParameter).IsAssignableFrom(type))
+				throw new ArgumentException("type");
+
 			CommandParameter parameter;
-			if (!this.parameters.TryGetValue(typeof(T), out parameter))
+			if (!this.parameters.TryGetValue(type, out parameter))
 			{
-				parameter = (CommandParameter)Activator.CreateInstance(typeof(T), new object[] { this });
+				parameter = (CommandParameter)Activator.CreateInstance(type, new object[] { this });
 				parameter.Manager = this;
-				this.parameters.Add(typeof(T), parameter);
+				this.parameters.Add(type, parameter);
 			}
-			return (T)parameter;
+			return parameter;
+		}
+
+		/// <summary>補助機能が示す、入力に使う 2D 座標系を求めます。</summary>
+		/// <param name="usesCursorPosition">入力補正のカーソルの位置での座標系を求める場合は <see langword="true"/>、位置によらない座標系なら <see langword="false"/>。</param>
+		/// <returns>座標系。どの補助機能も座標系を示さない場合は <see langword="null"/>。</returns>
+		public CoordinateSystem2D? GetActiveCoordinateSystem2D(bool usesCursorPosition)
+		{
+			Vector2? point = null;
+			if (usesCursorPosition && this.Corrector != null)
+			{
+				var cursor = this.Corrector.CursorPosition;
+				if (cursor.HasValue)
+					point = (Vector2)cursor.Value;
+			}
+			return this.GetActiveCoordinateSystem2D(point);
 		}
 
 		/// <summary>補助機能が示す、入力に使う 2D 座標系を求めます。</summary>

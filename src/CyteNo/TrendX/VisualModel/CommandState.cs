@@ -11,6 +11,9 @@ namespace CyteNo.TrendX.VisualModel
 			this.IsFirstAction = true;
 		}
 
+		/// <summary>コマンドの表示名を取得または設定します。</summary>
+		public string Label { get; set; }
+
 		/// <summary>入力位置を求める対象を取得または設定します。</summary>
 		public InputTarget InputTarget { get; set; }
 

@@ -15,13 +15,125 @@ namespace CyteNo.TrendX.VisualModel
 		public CommandSupport()
 		{
 			this.PointHitTestRangeInDevice = 4.0;
+			this.MasterSnapType0 = SnapType.Free | SnapType.Ruler | SnapType.RulerGrid | SnapType.GridBase | SnapType.PointGroup;
+			this.MasterSnapType2 = SnapType.Element | SnapType.ElementTerminal | SnapType.ElementCenter | SnapType.ElementDivision
+				| SnapType.ElementEdge | SnapType.ElementFace | SnapType.ElementIntersection | SnapType.ElementGroup;
+			this.MasterSnapType = this.MasterSnapType0 | this.MasterSnapType2;
+			this.SnapType = this.MasterSnapType;
 		}
 
 		/// <summary>点によるヒットテストの範囲（デバイスのピクセル）を取得または設定します。</summary>
 		public double PointHitTestRangeInDevice { get; set; }
 
 		/// <summary>入力位置を合わせる（スナップする）対象を取得または設定します。</summary>
-		public SnapType2D SnapType { get; set; }
+		public SnapType SnapType { get; set; }
+
+		/// <summary>2D の入力位置を合わせる対象（グリッド領域など）を取得または設定します。</summary>
+		public SnapType2D SnapType2D { get; set; }
+
+		/// <summary>スナップの対象の全体の設定（グループのボタンが選ぶ対象の元）を取得または設定します。</summary>
+		public SnapType MasterSnapType { get; set; }
+
+		/// <summary>位置のスナップの組の設定を取得または設定します。</summary>
+		public SnapType MasterSnapType0 { get; set; }
+
+		/// <summary>要素のスナップの組の設定を取得または設定します。</summary>
+		public SnapType MasterSnapType2 { get; set; }
+
+		/// <summary>挿入する要素のレイヤーとペンの設定を取得します。</summary>
+		public ElementCommandParameter ElementParameter
+		{
+			get { return this.GetParameter<ElementCommandParameter>(); }
+		}
+
+		/// <summary>挿入する要素の素材の設定を取得します。</summary>
+		public MaterialCommandParameter MaterialParameter
+		{
+			get { return this.GetParameter<MaterialCommandParameter>(); }
+		}
+
+		/// <summary>選択された要素のレイヤーを取得します。</summary>
+		public UniformValue<uint> SelectedLayer
+		{
+			get
+			{
+				var result = new UniformValue<uint>();
+				foreach (var element in this.GetSelectedElements())
+					result.Add(element.Header.Layer);
+				return result;
+			}
+		}
+
+		/// <summary>選択された要素のレイヤーの用途を取得します。</summary>
+		public UniformValue<LayerPurpose> SelectedLayerPurpose
+		{
+			get
+			{
+				var result = new UniformValue<LayerPurpose>();
+				foreach (var element in this.GetSelectedElements())
+				{
+					var item = this.Model.LayerMap[element.Header.Layer];
+					result.Add(item != null ? item.Purpose : LayerPurpose.Normal);
+				}
+				return result;
+			}
+		}
+
+		IEnumerable<Element> GetSelectedElements()
+		{
+			var model = this.Model;
+			if (model == null)
+				yield break;
+
+			var iterator = new ElementIterator(model.ElementBlocks.Main);
+			iterator.Filter = ElementIteratorFilter.Selected;
+			while (iterator.SeekNext())
+				yield return iterator.Element;
+		}
+
+		/// <summary>
+		/// コマンドの UI 項目の組の名前を取得します。コマンドを始めた命令を持つコマンドの組の名前で、ない場合は <see langword="null"/> です。
+		/// </summary>
+		/// <param name="command">コマンド。</param>
+		public string GetActiveSetName(Command command)
+		{
+			if (command == null || command.Factory == null)
+				return null;
+
+			foreach (var pair in this.Manager.CommandSets)
+				foreach (var item in pair.Value.Items)
+					if (item.Command == command.Factory && Equals(item.CommandParameter, command.FactoryParameter))
+						return pair.Key;
+			return null;
+		}
+
+		/// <summary>派生クラスで、選択のコマンドの UI 項目を作成します。既定では項目を持ちません。</summary>
+		/// <param name="setName">UI 項目の組の名前。</param>
+		public virtual ICommandUIItem[] CreateSelectUIItems(string setName)
+		{
+			return null;
+		}
+
+		/// <summary>派生クラスで、編集のコマンドの UI 項目を作成します。既定では項目を持ちません。</summary>
+		/// <param name="setName">UI 項目の組の名前。</param>
+		public virtual ICommandUIItem[] CreateEditUIItems(string setName)
+		{
+			return null;
+		}
+
+		/// <summary>派生クラスで、属性のコマンドの UI 項目を作成します。既定では項目を持ちません。</summary>
+		/// <param name="setName">UI 項目の組の名前。</param>
+		public virtual ICommandUIItem[] CreatePropertyUIItems(string setName)
+		{
+			return null;
+		}
+
+		/// <summary>派生クラスで、確認のコマンドの UI 項目を作成します。既定では項目を持ちません。</summary>
+		/// <param name="setName">UI 項目の組の名前。</param>
+		public virtual ICommandUIItem[] CreateReviewUIItems(string setName)
+		{
+			return null;
+		}
 
 		/// <summary>入力の向きを決まった角度に合わせるかどうかを取得または設定します。</summary>
 		public bool SnapsToAngle { get; set; }

@@ -1,3 +1,4 @@
+using System;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
 
@@ -38,6 +39,13 @@ namespace CyteNo.TrendX.VisualModel
 		public T GetParameter<T>() where T : CommandParameter
 		{
 			return this.manager.GetParameter<T>();
+		}
+
+		/// <summary>コマンドマネージャが持つ設定を型で取得します。</summary>
+		/// <param name="type">設定の型（<see cref="CommandParameter"/> の派生クラス）。</param>
+		public CommandParameter GetParameter(Type type)
+		{
+			return this.manager.GetParameter(type);
 		}
 
 		/// <summary>派生クラスで、入力に使う 2D 座標系を求めます。既定では座標系を持ちません。</summary>

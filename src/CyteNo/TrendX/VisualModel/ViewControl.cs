@@ -15,10 +15,14 @@ namespace CyteNo.TrendX.VisualModel
 	{
 		readonly ReadOnlyCollection<RenderTarget> renderTargets;
 		View view;
+		bool captionIsVisible = true;
 		Point? dragStart;
 		Point dragLast;
 		CameraOperation dragOperation;
 		bool isDisposed;
+
+		/// <summary>最後にキーボードのフォーカスかマウスの操作を受けたコントロールを取得します。</summary>
+		internal static ViewControl LastActive { get; private set; }
 
 		/// <summary>描画先を指定して、新しいコントロールのインスタンスを初期化します。</summary>
 		/// <param name="renderTargets">コントロールが持つ描画先。最初の描画先がビューの描画先になります。</param>
@@ -67,6 +71,44 @@ namespace CyteNo.TrendX.VisualModel
 				this.view = null;
 		}
 
+		/// <summary>ビューの見出し（断面の番号）を左上に表示するかどうかを取得または設定します。</summary>
+		public bool CaptionIsVisible
+		{
+			get { return this.captionIsVisible; }
+			set
+			{
+				if (this.captionIsVisible == value)
+					return;
+				this.captionIsVisible = value;
+				this.InvalidateVisual();
+			}
+		}
+
+		/// <summary>右クリックで開くコンテキスト メニューを取得または設定します。<see langword="null"/> ならメニューを開きません。</summary>
+		public System.Windows.Controls.ContextMenu ContextMenuTemplate
+		{
+			get { return this.ContextMenu; }
+			set { this.ContextMenu = value; }
+		}
+
+		/// <summary>入力位置を補正する操作を今行えるかどうか（補正器と実行中のコマンドがあるかどうか）を取得します。</summary>
+		/// <param name="type">補正の種類。</param>
+		public bool CanInvokeDirectAction(CorrectionType type)
+		{
+			var manager = this.CommandManager;
+			return manager != null && manager.Corrector != null && manager.ActiveCommand != null;
+		}
+
+		/// <summary>コマンドマネージャの補正器で入力位置を補正します。</summary>
+		/// <param name="type">補正の種類。</param>
+		/// <returns>補正の結果。補正できない場合は取り消し。</returns>
+		public CorrectionResult InvokeDirectAction(CorrectionType type)
+		{
+			if (!this.CanInvokeDirectAction(type))
+				return CorrectionResult.Cancel;
+			return this.CommandManager.Corrector.Act(this.CommandManager, type);
+		}
+
 		/// <summary>表示しているビューを再描画します。</summary>
 		/// <param name="content">再描画する内容。</param>
 		public void UpdateRender(UpdateRenderContent content)
@@ -111,6 +153,14 @@ namespace CyteNo.TrendX.VisualModel
 				if (drawing != null)
 					drawingContext.DrawDrawing(drawing);
 			}
+
+			var section = this.view != null ? this.view.Section : null;
+			if (this.captionIsVisible && section != null)
+			{
+				var text = new FormattedText(section.Key.ToString(System.Globalization.CultureInfo.CurrentCulture), System.Globalization.CultureInfo.CurrentCulture,
+					FlowDirection.LeftToRight, new Typeface("Segoe UI"), 12, Brushes.Gray);
+				drawingContext.DrawText(text, new Point(4, 2));
+			}
 		}
 
 		#endregion
@@ -135,6 +185,28 @@ namespace CyteNo.TrendX.VisualModel
 			if ((this.view.Behavior & ViewBehavior.Movable) == 0)
 				return false;
 			return this.view.Camera.Operate(operation, point, vector, ratio);
+		}
+
+		void Activate()
+		{
+			LastActive = this;
+			var manager = this.CommandManager;
+			if (manager != null && manager.Views.Contains(this.view))
+				manager.ActiveView = this.view;
+		}
+
+		/// <summary>フォーカスを受けたとき、このコントロールのビューを入力を受けるビューにします。</summary>
+		protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
+		{
+			base.OnGotKeyboardFocus(e);
+			this.Activate();
+		}
+
+		/// <summary>マウスのボタンが押されたとき、このコントロールのビューを入力を受けるビューにします。</summary>
+		protected override void OnPreviewMouseDown(MouseButtonEventArgs e)
+		{
+			base.OnPreviewMouseDown(e);
+			this.Activate();
 		}
 
 		/// <summary>大きさが変わったとき、ビューのデバイスの大きさを合わせます。</summary>
@@ -244,6 +316,8 @@ namespace CyteNo.TrendX.VisualModel
 			if (!disposing)
 				return;
 
+			if (LastActive == this)
+				LastActive = null;
 			if (this.view != null)
 				this.view.Control = null;
 			foreach (var target in this.renderTargets)
