@@ -25,13 +25,13 @@ internal sealed class ElementRenderTarget : ElementRenderTargetBase, IDisposable
     private const int DeviceNotResetError = -2005530519;
 
     private DispatcherOperation uploadOperation;
-    private SheetRenderer sheetRenderer;
+    private SheetRendererDirect3D9 sheetRenderer;
     private WireframeBoxRenderer homeAreaRenderer;
     private GraduationRenderer gridRenderer;
     private EditToolRenderer editToolRenderer;
     private Direct3DSceneRenderer snapRenderer;
     private uint backgroundColor;
-    private SheetRenderer.RenderParams sheetParams;
+    private SheetRendererDirect3D9.RenderParams sheetParams;
     private WireframeBoxRenderer.RenderParameters homeAreaParams;
     private GraduationRenderer.GridLayoutState gridState;
     private EditToolRenderer.EditToolData editToolData;
@@ -201,7 +201,7 @@ internal sealed class ElementRenderTarget : ElementRenderTargetBase, IDisposable
         {
             return;
         }
-        SheetRenderer.RenderParams renderParams = new SheetRenderer.RenderParams();
+        SheetRendererDirect3D9.RenderParams renderParams = new SheetRendererDirect3D9.RenderParams();
         sheetParams = renderParams;
         renderParams.IsEnabled = sheet.IsVisible;
         renderParams.FillRect = sheet.ContentSheetRect;
@@ -428,7 +428,7 @@ internal sealed class ElementRenderTarget : ElementRenderTargetBase, IDisposable
 
     private void RenderScene()
     {
-        SheetRenderer.RenderParams sheet = null;
+        SheetRendererDirect3D9.RenderParams sheet = null;
         WireframeBoxRenderer.RenderParameters homeArea = null;
         GraduationRenderer.GridLayoutState grid = null;
         EditToolRenderer.EditToolData editTool = null;
@@ -464,7 +464,7 @@ internal sealed class ElementRenderTarget : ElementRenderTargetBase, IDisposable
         {
             if (sheetRenderer == null)
             {
-                sheetRenderer = new SheetRenderer();
+                sheetRenderer = new SheetRendererDirect3D9();
             }
             sheetRenderer.Render(context, sheet, worldRenderMatrix);
         }

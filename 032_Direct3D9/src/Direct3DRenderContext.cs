@@ -376,7 +376,7 @@ internal sealed class Direct3DRenderContext : DeviceRenderContextBase
 		Monitor.Exit(this.syncRoot);
 	}
 
-	public override void ReleaseDevice()
+	public override void DestroyResources()
 	{
 		// Resources are released before the device that owns them, and the device before its
 		// window and Direct3D object.
@@ -398,7 +398,7 @@ internal sealed class Direct3DRenderContext : DeviceRenderContextBase
 		}
 	}
 
-	public override void CreateDevice()
+	public override void CreateResources()
 	{
 		if (CyteNo.TrendX.VisualModel.Devices.Direct3D9.RenderTargetDirect3D9.EnablesEx)
 		{

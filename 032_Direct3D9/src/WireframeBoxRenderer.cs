@@ -3,6 +3,7 @@ using CyteNo.TrendX.Graphics.Direct3D;
 using CyteNo.TrendX.Graphics.Direct3D9;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry3D;
+using Vector3 = CyteNo.TrendX.Graphics.Direct3D.Vector3;
 
 sealed class WireframeBoxRenderer : IDisposable
 {

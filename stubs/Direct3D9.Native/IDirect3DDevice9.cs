@@ -188,6 +188,16 @@ public unsafe struct IDirect3DDevice9
 		return NativeObject.Ok;
 	}
 
+	public int SetClipPlane(uint index, float* plane)
+	{
+		return NativeObject.Ok;
+	}
+
+	public int SetRenderState(uint state, uint value)
+	{
+		return NativeObject.Ok;
+	}
+
 	public int SetIndices(IDirect3DIndexBuffer9* indices)
 	{
 		return NativeObject.Ok;

@@ -5,6 +5,7 @@ using System.Windows.Interop;
 using System.Windows;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry3D;
+using Rect = System.Windows.Rect;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct3D11 {
     /// <summary>

@@ -14,7 +14,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D9
             }
         }
         public Graphics.Direct3D9.Device Device
-        { get { return RenderTarget.RenderContext.Device; } }
+        { get { return RenderTarget.RenderContext.ActiveDevice; } }
         public SolidElementBrushFragmentDirect3D9 CreateSolidBrush(MaterialFeel feel, System.Windows.Media.Color color)
         {
             // Callers must handle null when the block is hidden or the colour is transparent.
