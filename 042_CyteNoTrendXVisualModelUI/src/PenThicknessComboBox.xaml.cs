@@ -270,10 +270,10 @@ namespace CyteNo.TrendX.VisualModel.UI
 		{
 			ToolTip = new SuperToolTip()
 			{
-				Title = Resources.PenColorComboBox_Title,
+				Title = Properties.Resources.PenColorComboBox_Title,
 				Image = ResourceAccessHelper.GetResourceImageSource(
-					GetType(), Resources.ButtonImage_PenColorComboBox),
-				Content = Resources.PenColorComboBox_Content,
+					GetType(), Properties.Resources.ButtonImage_PenColorComboBox),
+				Content = Properties.Resources.PenColorComboBox_Content,
 			};
 			this.SelectionChanged += this_SelectionChanged;
 		}
@@ -304,7 +304,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 				return;
 			}
 
-			Model.BeginEdit(Resources.PenColorComboBox_Edit);
+			Model.BeginEdit(Properties.Resources.PenColorComboBox_Edit);
 			try
 			{
 				try
@@ -333,11 +333,11 @@ namespace CyteNo.TrendX.VisualModel.UI
 	{
 		protected PenColorRibbonBar()
 		{
-			Header = Resources.ColorPalette_Header;
+			Header = Properties.Resources.ColorPalette_Header;
 			CollapsedImage = new System.Windows.Controls.Image()
 			{
 				Source = ResourceAccessHelper.GetResourceImageSource(
-					typeof(PenColorRibbonBar), Resources.ButtonImage_PenColorRibbonBar),
+					typeof(PenColorRibbonBar), Properties.Resources.ButtonImage_PenColorRibbonBar),
 			};
 			DialogLauncherClick += this_DialogLauncherClick;
 		}
@@ -357,10 +357,10 @@ namespace CyteNo.TrendX.VisualModel.UI
 		{
 			ToolTip = new SuperToolTip()
 			{
-				Title = Resources.PenDashStyleComboBox_Title,
+				Title = Properties.Resources.PenDashStyleComboBox_Title,
 				Image = ResourceAccessHelper.GetResourceImageSource(
-					GetType(), Resources.ButtonImage_PenDashStyleComboBox),
-				Content = Resources.PenDashStyleComboBox_Content,
+					GetType(), Properties.Resources.ButtonImage_PenDashStyleComboBox),
+				Content = Properties.Resources.PenDashStyleComboBox_Content,
 			};
 			this.SelectionChanged += this_SelectionChanged;
 		}
@@ -391,7 +391,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 				return;
 			}
 
-			Model.BeginEdit(Resources.PenDashStyleComboBox_Edit);
+			Model.BeginEdit(Properties.Resources.PenDashStyleComboBox_Edit);
 			try
 			{
 				try

@@ -43,7 +43,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             if (string.IsNullOrEmpty(text))
                 return;
 
-            this.Model.BeginEdit(Resources.EmptyTextElementName);
+            this.Model.BeginEdit(Properties.Resources.EmptyTextElementName);
             try
             {
                 try
@@ -91,7 +91,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 
         void detailButton_Click(object sender, RoutedEventArgs e)
         {
-            TextEditDetail textEditDetail = new TextEditDetail(this.CommandManager, true, this.IsMultiline);
+            TextCreationDialog textEditDetail = new TextCreationDialog(this.CommandManager, true, this.IsMultiline);
             textEditDetail.Owner = global::CyteNo.TrendX.Framework.WindowUtility.GetWindowFromVisual(this);
             textEditDetail.ShowDialog();
         }

@@ -126,7 +126,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
         void this_DialogLauncherClick(object sender, EventArgs e)
         {
             var owner = WindowUtility.GetWindowFromVisual(this);
-            var dialog = new EditTextDialog(
+            var dialog = new TextCreationDialog(
                 CommandManager, EnablesFitsAlignmentRect, IsMultiline);
             dialog.Owner = owner;
 

@@ -95,7 +95,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
         private void this_DialogLauncherClick(object sender, EventArgs e)
         {
             Text2DCommandParameter parameter = CommandSupport2D.TextParameter;
-            InternalDialog dialog = new InternalDialog(this.Model, parameter, this.IsMultiline);
+            TextFontDialog dialog = new TextFontDialog(this.Model, parameter, this.IsMultiline);
             dialog.Owner = WindowUtility.GetWindowFromVisual(this);
             dialog.ShowDialog();
         }

@@ -34,7 +34,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
         {
             var owner = CyteNo.TrendX.Framework.WindowUtility.
                 GetWindowFromVisual(this);
-            var dialog = new InputTextDialog(this.CommandManager, IsMultiline);
+            var dialog = new ModelessTextDialog(this.CommandManager, IsMultiline);
             dialog.Owner = owner;
 
             dialog.ShowDialog();

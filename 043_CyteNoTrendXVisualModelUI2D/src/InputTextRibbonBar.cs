@@ -81,7 +81,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
         void this_DialogLauncherClick(object sender, EventArgs e)
         {
             var owner = WindowUtility.GetWindowFromVisual(this);
-            var dialog = new InputTextDialog(CommandManager, IsMultiline);
+            var dialog = new ModelessTextDialog(CommandManager, IsMultiline);
             dialog.Owner = owner;
 
             dialog.ShowDialog();
