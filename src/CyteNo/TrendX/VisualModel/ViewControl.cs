@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using CyteNo.TrendX.Controls;
 using CyteNo.TrendX.Math.Geometry;
 
 namespace CyteNo.TrendX.VisualModel
@@ -16,6 +17,9 @@ namespace CyteNo.TrendX.VisualModel
 		readonly ReadOnlyCollection<RenderTarget> renderTargets;
 		View view;
 		bool captionIsVisible = true;
+		UIContents uiContents;
+		UIState uiState;
+		CommandManager watchedManager;
 		Point? dragStart;
 		Point dragLast;
 		CameraOperation dragOperation;
@@ -56,19 +60,69 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.view != null ? this.view.CommandManager : null; }
 		}
 
+		/// <summary>このコントロールのビューの内容を表示する UI 要素の組（<see cref="IStateUI.UpdateContents"/> で更新されます）を取得します。</summary>
+		public UIContents UIContents
+		{
+			get { return this.uiContents ?? (this.uiContents = new UIContents(e => ((IStateUI)e).UpdateContents(this))); }
+		}
+
+		/// <summary>このコントロールのビューとコマンドの状態を表示する UI 要素の組（<see cref="IStateUI.UpdateState"/> で更新されます）を取得します。</summary>
+		public UIState UIState
+		{
+			get { return this.uiState ?? (this.uiState = new UIState(e => ((IStateUI)e).UpdateState(this))); }
+		}
+
 		internal void AttachView(View view)
 		{
 			if (this.view != null && this.view != view)
 				this.view.Control = null;
 
 			this.view = view;
+			view.CommandManagerAttached += this.view_CommandManagerChanged;
+			view.CommandManagerDetaching += this.view_CommandManagerChanged;
+			this.WatchManager(view.CommandManager);
 			this.UpdateDeviceSize();
+			this.UpdateUI();
 		}
 
 		internal void DetachView(View view)
 		{
-			if (this.view == view)
-				this.view = null;
+			if (this.view != view)
+				return;
+
+			view.CommandManagerAttached -= this.view_CommandManagerChanged;
+			view.CommandManagerDetaching -= this.view_CommandManagerChanged;
+			this.WatchManager(null);
+			this.view = null;
+			this.UpdateUI();
+		}
+
+		void view_CommandManagerChanged(object sender, EventArgs e)
+		{
+			// 切り離しの通知はまだ古いマネージャを持つので、その場合は監視をやめる。
+			var manager = this.view != null ? this.view.CommandManager : null;
+			this.WatchManager(manager == this.watchedManager ? null : manager);
+			this.UpdateUI();
+		}
+
+		void WatchManager(CommandManager manager)
+		{
+			if (this.watchedManager != null)
+				this.watchedManager.ActiveCommandChanged -= this.manager_StateChanged;
+			this.watchedManager = manager;
+			if (manager != null)
+				manager.ActiveCommandChanged += this.manager_StateChanged;
+		}
+
+		void manager_StateChanged(object sender, EventArgs e)
+		{
+			this.UIState.UpdateElements();
+		}
+
+		void UpdateUI()
+		{
+			UIContentsManager.UpdateElementsFromContents(this.UIContents);
+			this.UIState.UpdateElements();
 		}
 
 		/// <summary>ビューの見出し（断面の番号）を左上に表示するかどうかを取得または設定します。</summary>
