@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using CyteNo.TrendX.Controls;
 using CyteNo.TrendX.Math.Geometry;
 
 namespace CyteNo.TrendX.VisualModel
@@ -15,10 +16,17 @@ namespace CyteNo.TrendX.VisualModel
 	{
 		readonly ReadOnlyCollection<RenderTarget> renderTargets;
 		View view;
+		bool captionIsVisible = true;
+		UIContents uiContents;
+		UIState uiState;
+		CommandManager watchedManager;
 		Point? dragStart;
 		Point dragLast;
 		CameraOperation dragOperation;
 		bool isDisposed;
+
+		/// <summary>最後にキーボードのフォーカスかマウスの操作を受けたコントロールを取得します。</summary>
+		internal static ViewControl LastActive { get; private set; }
 
 		/// <summary>描画先を指定して、新しいコントロールのインスタンスを初期化します。</summary>
 		/// <param name="renderTargets">コントロールが持つ描画先。最初の描画先がビューの描画先になります。</param>
@@ -52,19 +60,107 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.view != null ? this.view.CommandManager : null; }
 		}
 
+		/// <summary>このコントロールのビューの内容を表示する UI 要素の組（<see cref="IStateUI.UpdateContents"/> で更新されます）を取得します。</summary>
+		public UIContents UIContents
+		{
+			get { return this.uiContents ?? (this.uiContents = new UIContents(e => ((IStateUI)e).UpdateContents(this))); }
+		}
+
+		/// <summary>このコントロールのビューとコマンドの状態を表示する UI 要素の組（<see cref="IStateUI.UpdateState"/> で更新されます）を取得します。</summary>
+		public UIState UIState
+		{
+			get { return this.uiState ?? (this.uiState = new UIState(e => ((IStateUI)e).UpdateState(this))); }
+		}
+
 		internal void AttachView(View view)
 		{
 			if (this.view != null && this.view != view)
 				this.view.Control = null;
 
 			this.view = view;
+			view.CommandManagerAttached += this.view_CommandManagerChanged;
+			view.CommandManagerDetaching += this.view_CommandManagerChanged;
+			this.WatchManager(view.CommandManager);
 			this.UpdateDeviceSize();
+			this.UpdateUI();
 		}
 
 		internal void DetachView(View view)
 		{
-			if (this.view == view)
-				this.view = null;
+			if (this.view != view)
+				return;
+
+			view.CommandManagerAttached -= this.view_CommandManagerChanged;
+			view.CommandManagerDetaching -= this.view_CommandManagerChanged;
+			this.WatchManager(null);
+			this.view = null;
+			this.UpdateUI();
+		}
+
+		void view_CommandManagerChanged(object sender, EventArgs e)
+		{
+			// 切り離しの通知はまだ古いマネージャを持つので、その場合は監視をやめる。
+			var manager = this.view != null ? this.view.CommandManager : null;
+			this.WatchManager(manager == this.watchedManager ? null : manager);
+			this.UpdateUI();
+		}
+
+		void WatchManager(CommandManager manager)
+		{
+			if (this.watchedManager != null)
+				this.watchedManager.ActiveCommandChanged -= this.manager_StateChanged;
+			this.watchedManager = manager;
+			if (manager != null)
+				manager.ActiveCommandChanged += this.manager_StateChanged;
+		}
+
+		void manager_StateChanged(object sender, EventArgs e)
+		{
+			this.UIState.UpdateElements();
+		}
+
+		void UpdateUI()
+		{
+			UIContentsManager.UpdateElementsFromContents(this.UIContents);
+			this.UIState.UpdateElements();
+		}
+
+		/// <summary>ビューの見出し（断面の番号）を左上に表示するかどうかを取得または設定します。</summary>
+		public bool CaptionIsVisible
+		{
+			get { return this.captionIsVisible; }
+			set
+			{
+				if (this.captionIsVisible == value)
+					return;
+				this.captionIsVisible = value;
+				this.InvalidateVisual();
+			}
+		}
+
+		/// <summary>右クリックで開くコンテキスト メニューを取得または設定します。<see langword="null"/> ならメニューを開きません。</summary>
+		public System.Windows.Controls.ContextMenu ContextMenuTemplate
+		{
+			get { return this.ContextMenu; }
+			set { this.ContextMenu = value; }
+		}
+
+		/// <summary>入力位置を補正する操作を今行えるかどうか（補正器と実行中のコマンドがあるかどうか）を取得します。</summary>
+		/// <param name="type">補正の種類。</param>
+		public bool CanInvokeDirectAction(CorrectionType type)
+		{
+			var manager = this.CommandManager;
+			return manager != null && manager.Corrector != null && manager.ActiveCommand != null;
+		}
+
+		/// <summary>コマンドマネージャの補正器で入力位置を補正します。</summary>
+		/// <param name="type">補正の種類。</param>
+		/// <returns>補正の結果。補正できない場合は取り消し。</returns>
+		public CorrectionResult InvokeDirectAction(CorrectionType type)
+		{
+			if (!this.CanInvokeDirectAction(type))
+				return CorrectionResult.Cancel;
+			return this.CommandManager.Corrector.Act(this.CommandManager, type);
 		}
 
 		/// <summary>表示しているビューを再描画します。</summary>
@@ -111,6 +207,14 @@ namespace CyteNo.TrendX.VisualModel
 				if (drawing != null)
 					drawingContext.DrawDrawing(drawing);
 			}
+
+			var section = this.view != null ? this.view.Section : null;
+			if (this.captionIsVisible && section != null)
+			{
+				var text = new FormattedText(section.Key.ToString(System.Globalization.CultureInfo.CurrentCulture), System.Globalization.CultureInfo.CurrentCulture,
+					FlowDirection.LeftToRight, new Typeface("Segoe UI"), 12, Brushes.Gray);
+				drawingContext.DrawText(text, new Point(4, 2));
+			}
 		}
 
 		#endregion
@@ -135,6 +239,28 @@ namespace CyteNo.TrendX.VisualModel
 			if ((this.view.Behavior & ViewBehavior.Movable) == 0)
 				return false;
 			return this.view.Camera.Operate(operation, point, vector, ratio);
+		}
+
+		void Activate()
+		{
+			LastActive = this;
+			var manager = this.CommandManager;
+			if (manager != null && manager.Views.Contains(this.view))
+				manager.ActiveView = this.view;
+		}
+
+		/// <summary>フォーカスを受けたとき、このコントロールのビューを入力を受けるビューにします。</summary>
+		protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
+		{
+			base.OnGotKeyboardFocus(e);
+			this.Activate();
+		}
+
+		/// <summary>マウスのボタンが押されたとき、このコントロールのビューを入力を受けるビューにします。</summary>
+		protected override void OnPreviewMouseDown(MouseButtonEventArgs e)
+		{
+			base.OnPreviewMouseDown(e);
+			this.Activate();
 		}
 
 		/// <summary>大きさが変わったとき、ビューのデバイスの大きさを合わせます。</summary>
@@ -244,6 +370,8 @@ namespace CyteNo.TrendX.VisualModel
 			if (!disposing)
 				return;
 
+			if (LastActive == this)
+				LastActive = null;
 			if (this.view != null)
 				this.view.Control = null;
 			foreach (var target in this.renderTargets)
