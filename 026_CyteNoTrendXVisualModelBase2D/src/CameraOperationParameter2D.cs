@@ -61,7 +61,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D
         private Double dragShiftRatio   = 0.1;
         private Double zoomRatio        = 1.25;
 
-        internal void ToDebugDocument( DebuggeeDocumentator documentator )
+        internal void OutputDebugDocument( DebuggeeDocumentator documentator )
         {
             documentator.AddParagraph( "NR", normalShiftRatio, dragShiftRatio );
             documentator.AddParagraph( "ZR", zoomRatio );

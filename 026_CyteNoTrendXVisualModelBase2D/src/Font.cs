@@ -16,6 +16,8 @@ namespace CyteNo.TrendX.VisualModel.Base2D
     {
         public static readonly string DefaultFamilyName;
 
+        public const double DefaultStretch = 1.0;
+
         private static object sync;
 
         private static Dictionary<string, string> fontNameDictionary;

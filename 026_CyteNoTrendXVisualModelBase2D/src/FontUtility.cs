@@ -5,6 +5,7 @@ using CyteNo.TrendX.Math.Geometry;
 using static CyteNo.TrendX.VisualModel.Base2D.TextUtility;
 using System.Globalization;
 using NumberStyles = System.Globalization.NumberStyles;
+using FontStyles = CyteNo.TrendX.VisualModel.Base2D.FontStyle;
 using System.Collections;
 using CyteNo.TrendX.Framework;
 

@@ -3,13 +3,14 @@ using System.Linq;
 using CyteNo.TrendX.Collections.Extended;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
-using Media = System.Windows.Media;
 using Point = System.Windows.Point;
 using Rect = System.Windows.Rect;
 using Size = System.Windows.Size;
 
 namespace CyteNo.TrendX.VisualModel.Base2D
 {
+	using Media = System.Windows.Media;
+
 	public sealed class GridRenderer2D
 	{
 		readonly RenderTarget renderTarget;

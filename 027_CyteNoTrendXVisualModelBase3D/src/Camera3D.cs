@@ -274,7 +274,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 			return this.View.GetDepthBounds(matrix);
 		}
 
-		public Rect3D GetHomeAreaBounds(Matrix4? matrix)
+		public Rect3D GetHomeAreaBounds(Matrix4? matrix = null)
 		{
 			Rect3D bounds =
 				this.View.EnabledHomeArea.Rect;

@@ -17,6 +17,15 @@ namespace CyteNo.TrendX.VisualModel.Base3D
       ureContent = content ?? UpdateRenderContent.All;
     }
 
+    /// <summary>
+    /// Hidden-string helper of 027: hands back the text it is given and decodes nothing.
+    /// </summary>
+    internal static string
+    b( string text, int key )
+    {
+      return text;
+    }
+
     public UpdateRenderContent
     Content
     {

@@ -80,7 +80,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
         if (!this.duration.HasValue)
           this.duration = this.Sequences == null
             ? 0
-            : this.Sequences.Max(seq => seq.GetDuration());
+            : this.Sequences.Max(seq => seq.GetEndTime());
         return this.duration.Value;
       }
     }
@@ -112,6 +112,15 @@ namespace CyteNo.TrendX.VisualModel.Base3D
     {
       get { return this.sequences; }
       private set { this.sequences = value; }
+    }
+
+    internal Motion3D Clone()
+    {
+      var sequences = this.Sequences == null ? null : this
+        .Sequences
+        .Select(seq => seq.Clone())
+        .ToArray();
+      return new Motion3D(this.TargetId, this.IsRoundTrip, this.RepeatCount, sequences);
     }
 
     internal Motion3D Reverse()
@@ -147,7 +156,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
       else if (time > period)
         time %= period;
 
-      var options = new MotionSequence3D.CalcurationOptions();
+      var options = new MotionSequence3D.Entry();
       foreach (var seq in this.Sequences)
         seq.Apply(options, time);
 
@@ -157,24 +166,24 @@ namespace CyteNo.TrendX.VisualModel.Base3D
       var transform = Matrix4.Identity;
 
       // visibility
-      if (options.VisibilityKind == 1)
+      if (options.VisibilityMode == 1)
       {
-        isVisible = options.IsVisible;
+        isVisible = options.Visible;
         isVisibilitySpecified = true;
       }
 
       // scale
-      if (options.ScaleKind == 1)
+      if (options.ScalingMode == 1)
       {
-        var axis = options.ScaleAxis;
+        var axis = options.ScalingRotationAxis;
         if (axis.IsTiny)
           axis = Vector3.UnitZ;
-        var scale = options.ScaleFrom;
-        if (options.ScaleStartTime != options.ScaleEndTime)
-          scale = Vector3.Lerp(scale, options.ScaleTo,
-            CalcRatio(time, options.ScaleStartTime, options.ScaleEndTime));
-        var center = options.ScaleCenter;
-        var rotation = Quaternion.Rotation(axis, options.ScaleAngle);
+        var scale = options.ScalingBegin;
+        if (options.ScalingBeginTime != options.ScalingEndTime)
+          scale = Vector3.Lerp(scale, options.ScalingEnd,
+            CalcRatio(time, options.ScalingBeginTime, options.ScalingEndTime));
+        var center = options.ScalingCenter;
+        var rotation = Quaternion.Rotation(axis, options.ScalingRotationAngle);
         transform *= Matrix4.Translation(-center);
         transform *= Matrix4.Rotation(-rotation);
         transform *= Matrix4.Scaling(scale);
@@ -184,17 +193,17 @@ namespace CyteNo.TrendX.VisualModel.Base3D
       }
 
       // rotate
-      switch (options.RotationKind)
+      switch (options.RotationMode)
       {
         case 1:
           {
-            var axis = options.RotationAxisFrom;
+            var axis = options.RotationAxis;
             if (axis.IsTiny)
               axis = Vector3.UnitZ;
-            var angle = options.RotationAngleFrom;
-            if (options.RotationStartTime != options.RotationEndTime)
-              angle = RealType.Lerp(angle, options.RotationAngleTo,
-                CalcRatio(time, options.RotationStartTime, options.RotationEndTime));
+            var angle = options.RotationBeginAngle;
+            if (options.RotationBeginTime != options.RotationEndTime)
+              angle = RealType.Lerp(angle, options.RotationEndAngle,
+                CalcRatio(time, options.RotationBeginTime, options.RotationEndTime));
             var center = options.RotationCenter;
             var rotation = Quaternion.Rotation(axis, angle);
             transform *= Matrix4.Translation(-center);
@@ -205,17 +214,17 @@ namespace CyteNo.TrendX.VisualModel.Base3D
           }
         case 2:
           {
-            var fromAxis = options.RotationAxisFrom;
-            var toAxis = options.RotationAxisTo;
+            var fromAxis = options.RotationAxis;
+            var toAxis = options.RotationEndAxis;
             if (fromAxis.IsTiny)
               fromAxis = Vector3.UnitZ;
             if (toAxis.IsTiny)
               toAxis = Vector3.UnitZ;
-            var rotation = Quaternion.Rotation(fromAxis, options.RotationAngleFrom);
-            if (options.RotationStartTime != options.RotationEndTime)
+            var rotation = Quaternion.Rotation(fromAxis, options.RotationBeginAngle);
+            if (options.RotationBeginTime != options.RotationEndTime)
             {
-              var ratio = CalcRatio(time, options.RotationStartTime, options.RotationEndTime);
-              var target = Quaternion.Rotation(toAxis, options.RotationAngleTo);
+              var ratio = CalcRatio(time, options.RotationBeginTime, options.RotationEndTime);
+              var target = Quaternion.Rotation(toAxis, options.RotationEndAngle);
               rotation = Quaternion.Slerp(rotation, target, ratio);
             }
             var center = options.RotationCenter;
@@ -228,23 +237,23 @@ namespace CyteNo.TrendX.VisualModel.Base3D
       }
 
       // translate
-      if (options.TranslationKind == 1)
+      if (options.TranslationMode == 1)
       {
-        var translation = options.TranslationFrom;
-        if (options.TranslationStartTime != options.TranslationEndTime)
-          translation = Vector3.Lerp(translation, options.TranslationTo,
-            CalcRatio(time, options.TranslationStartTime, options.TranslationEndTime));
+        var translation = options.TranslationBegin;
+        if (options.TranslationBeginTime != options.TranslationEndTime)
+          translation = Vector3.Lerp(translation, options.TranslationEnd,
+            CalcRatio(time, options.TranslationBeginTime, options.TranslationEndTime));
         transform *= Matrix4.Translation(translation);
         isTransformed = true;
       }
 
       // euler rotate
-      if (options.EulerKind == 1)
+      if (options.DirectionSplineMode == 1)
       {
-        var angles = options.EulerFrom;
-        if (options.EulerStartTime != options.EulerEndTime)
-          angles = Vector3.CatmullRom(options.EulerPrevious, angles, options.EulerTo, options.EulerNext,
-            CalcRatio(time, options.EulerStartTime, options.EulerEndTime));
+        var angles = options.DirectionSplineBegin;
+        if (options.DirectionSplineBeginTime != options.DirectionSplineEndTime)
+          angles = Vector3.CatmullRom(options.DirectionSplinePrevious, angles, options.DirectionSplineEnd, options.DirectionSplineNext,
+            CalcRatio(time, options.DirectionSplineBeginTime, options.DirectionSplineEndTime));
         transform *= Matrix4.RotationX(angles.Z)
                    * Matrix4.RotationY(-angles.Y)
                    * Matrix4.RotationZ(angles.X);
@@ -252,12 +261,12 @@ namespace CyteNo.TrendX.VisualModel.Base3D
       }
 
       // path
-      if (options.PathKind == 1)
+      if (options.PositionSplineMode == 1)
       {
-        var position = options.PathFrom;
-        if (options.PathStartTime != options.PathEndTime)
-          position = Vector3.CatmullRom(options.PathPrevious, position, options.PathTo, options.PathNext,
-            CalcRatio(time, options.PathStartTime, options.PathEndTime));
+        var position = options.PositionSplineBegin;
+        if (options.PositionSplineBeginTime != options.PositionSplineEndTime)
+          position = Vector3.CatmullRom(options.PositionSplinePrevious, position, options.PositionSplineEnd, options.PositionSplineNext,
+            CalcRatio(time, options.PositionSplineBeginTime, options.PositionSplineEndTime));
         transform *= Matrix4.Translation(position);
         isTransformed = true;
       }
@@ -271,7 +280,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
     /// <summary>
     /// デバッグ用の文書にモーションの内容を出力します。
     /// </summary>
-    internal void Describe(DebuggeeDocumentator documentator)
+    internal void OutputDebugDocument(DebuggeeDocumentator documentator)
     {
       documentator.AddParagraph("", new object[] { this.TargetId });
       documentator.AddParagraph("", new object[] { this.IsRoundTrip, this.RepeatCount });
@@ -280,7 +289,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
       foreach (var seq in this.Sequences)
       {
         documentator.BeginSection("");
-        seq.Describe(documentator);
+        seq.Dump(documentator);
         documentator.EndSection();
       }
     }
@@ -288,7 +297,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
     /// <summary>
     /// モーションを XML 要素として保存します。
     /// </summary>
-    internal void Store(DocumentStorer storer, XmlElement parent, string name)
+    internal void Save(DocumentStorer storer, XmlElement parent, string name)
     {
       var document = storer.Document;
       var element = document.CreateElement(name);
@@ -304,7 +313,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
       if (this.Sequences == null)
         return;
       foreach (var seq in this.Sequences)
-        seq.Store(storer, element, "");
+        seq.Save(storer, element, "");
     }
 
     void Read(DocumentLoader loader, XmlElement element)

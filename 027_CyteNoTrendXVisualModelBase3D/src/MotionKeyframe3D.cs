@@ -122,12 +122,12 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 			return new MotionKeyframe3D(this.Time, value);
 		}
 
-		internal double GetTime()
+		internal double GetEndTime()
 		{
 			return this.Time;
 		}
 
-		internal void Print(DebuggeeDocumentator p)
+		internal void Dump(DebuggeeDocumentator p)
 		{
 			p.AddParagraph(DepthBoundsChangedEventArgs.b("NNPJDNPPLNPM", 5), Time);
 			if (Value == null)
@@ -137,7 +137,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 			p.AddParagraph(DepthBoundsChangedEventArgs.b("NNPJEOPMONPM", 5), DoubleCollectionType.ToString(Value));
 		}
 
-		internal void Serialize(DocumentStorer p, XmlElement parent, string name)
+		internal void Save(DocumentStorer p, XmlElement parent, string name)
 		{
 			XmlElement xmlElement = p.Document.CreateElement(name);
 			parent.AppendChild(xmlElement);

@@ -37,6 +37,18 @@ namespace CyteNo.TrendX.VisualModel.Base3D {
 			return new MotionSequence3D(Type, keyframes);
 		}
 
+		/// <summary>
+		/// Returns the sequence played backwards: the keyframes in reverse order, each at the time
+		/// left until the end of the sequence.
+		/// </summary>
+		internal MotionSequence3D Reverse() {
+			if (Keyframes == null) return new MotionSequence3D(Type, null);
+
+			var end = GetEndTime();
+
+			return new MotionSequence3D(Type, Enumerable.Reverse(Keyframes).Select(kfm=>new MotionKeyframe3D(end - kfm.Time, kfm.Value == null ? null : (double[])kfm.Value.Clone())).ToArray());
+		}
+
 		internal double GetEndTime() {
 			if (Keyframes == null) return 0;
 

@@ -58,7 +58,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 			{
 				this._DefaultScreenSize = value;
 
-				this.RaiseChanged();
+				this.RaiseChanged(null);
 			}
 		}
 

@@ -194,7 +194,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
             documentator.EndSection();
         }
 
-        internal void Export(DocumentStorer storer, XmlElement node, string name, uint key)
+        internal void Save(DocumentStorer storer, XmlElement node, string name, uint key)
         {
             var document = storer.Document;
             XmlElement map;
@@ -228,7 +228,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
         }
 
         [SuppressMessage("Microsoft.Usage", "CA2201:DoNotRaiseReservedExceptionTypes")]
-        internal UInt32 Import(DocumentLoader loader, XmlElement node)
+        internal UInt32 Load(DocumentLoader loader, XmlElement node)
         {
             var key = default(UInt32);
 

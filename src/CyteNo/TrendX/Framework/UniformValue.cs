@@ -76,7 +76,7 @@ namespace CyteNo.TrendX.Framework
 		}
 
 		/// <summary>値のない状態に戻します。</summary>
-		public void Clear()
+		public void Reset()
 		{
 			this.count = 0;
 			this.isPlural = false;

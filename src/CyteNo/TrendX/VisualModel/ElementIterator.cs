@@ -134,10 +134,16 @@ namespace CyteNo.TrendX.VisualModel
 			if ((this.Filter & ByPartOnly) != 0 && this.Node.Depth != 0 && this.Node != this.scopeNode && !this.Node.IsRemoved && this.Accepts(this.Node))
 				this.SeekLastDescendant();
 			while (base.SeekNext()) {
-				if (!this.Node.IsRemoved && this.Accepts(this.Node))
+				if (!this.Node.IsRemoved && this.Accepts(this.Node) && !this.IsOutOfGeometryQuery(this.Node))
 					return true;
 			}
 			return false;
+		}
+
+		private bool IsOutOfGeometryQuery(TreeItemNode<Element> node)
+		{
+			Model model = this.block.Model;
+			return model != null && model.IsOutOfGeometryQuery(this.block, this.Section, node);
 		}
 
 		private const ElementIteratorFilter ByPartOnly = ElementIteratorFilter.ByPart & ~ElementIteratorFilter.Tracked;
@@ -333,12 +339,19 @@ namespace CyteNo.TrendX.VisualModel
 			for (TreeItemNode<Element> n = node.Parent; n != null && n.Depth != 0; n = n.Parent)
 				ancestors.Push(n);
 			OperationElementModifier modifier = this.GetSectionModifier();
-			foreach (TreeItemNode<Element> ancestor in ancestors) {
-				var coordinateSystem = ancestor.Item as ICoordinateSystemElement;
-				if (coordinateSystem != null)
-					modifier = modifier.Combine(coordinateSystem);
-			}
+			foreach (TreeItemNode<Element> ancestor in ancestors)
+				modifier = Enter(modifier, ancestor.Item);
 			return modifier;
+		}
+
+		// 子の要素の修正: 座標系を持つ要素の行列を合成し、図形の要素ならその番号を持たせます。
+		private static OperationElementModifier Enter(OperationElementModifier modifier, Element element)
+		{
+			var coordinateSystem = element as ICoordinateSystemElement;
+			if (coordinateSystem != null)
+				modifier = modifier.Combine(coordinateSystem);
+			var figure = element as IFigureElement;
+			return figure != null ? modifier.WithFigure(figure.Key) : modifier;
 		}
 
 		/// <summary>
@@ -371,10 +384,11 @@ namespace CyteNo.TrendX.VisualModel
 				this.Tree.RecordOperation(TreeUndoEvent.Replaced, node);
 			operation.SkipsChildren = false;
 			bool operated = node.Item.Operate(operation, modifier);
+			if (operation.OperatesDatum && operated && this.block.Model != null)
+				this.block.Model.NotifyElementsChanged();
 			if (!descends || operation.SkipsChildren)
 				return operated;
-			var coordinateSystem = node.Item as ICoordinateSystemElement;
-			OperationElementModifier childModifier = coordinateSystem != null ? modifier.Combine(coordinateSystem) : modifier;
+			OperationElementModifier childModifier = Enter(modifier, node.Item);
 			for (TreeItemNode<Element> child = this.FirstChildNode(node); child != null && !operation.Aborts; child = child.NextSibling) {
 				if (!child.IsRemoved)
 					operated |= this.OperateNode(child, operation, childModifier, true);

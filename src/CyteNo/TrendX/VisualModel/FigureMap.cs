@@ -17,7 +17,7 @@ namespace CyteNo.TrendX.VisualModel
 			this.model = model;
 		}
 
-		/// <summary>根の図形の縮尺 (図面の縮尺の分母) を取得または設定します。既定は 1 です。</summary>
+		/// <summary>根の図形の縮尺 (用紙の上の長さ / 実際の長さ。1:100 なら 0.01) を取得または設定します。既定は 1 です。</summary>
 		public double RootScale
 		{
 			get { return this.root.Scale; }

@@ -18,5 +18,23 @@ namespace CyteNo.TrendX.VisualModel
 
 		/// <summary>派生クラスで、範囲を面の後ろと前に分けます。</summary>
 		protected abstract void Section(GeometryQueryPartition partition, out GeometryQueryRange back, out GeometryQueryRange front);
+
+		/// <summary>要素の範囲が検索する範囲とまったく重ならないかどうかを返します。</summary>
+		internal bool IsApartFrom(GeometryQueryBounds bounds)
+		{
+			return this.CheckIntersectsWith(bounds, false);
+		}
+
+		/// <summary>要素の範囲が検索する範囲にすべて収まるかどうかを返します。</summary>
+		internal bool Encloses(GeometryQueryBounds bounds)
+		{
+			return !this.CheckContains(bounds, false);
+		}
+
+		/// <summary>範囲を面の後ろと前に分けます。その側に範囲がなければ null です。</summary>
+		internal void Split(GeometryQueryPartition partition, out GeometryQueryRange back, out GeometryQueryRange front)
+		{
+			this.Section(partition, out back, out front);
+		}
 	}
 }

@@ -18,6 +18,7 @@ namespace CyteNo.TrendX.VisualModel
 		private readonly MatrixPair4? matrix3D;
 		private readonly MatrixPair2D? matrix2D;
 		private readonly bool isOrigin;
+		private uint? figureKey;
 
 		/// <summary>
 		/// 修正を初期化します。
@@ -48,6 +49,18 @@ namespace CyteNo.TrendX.VisualModel
 		public bool IsOrigin
 		{
 			get { return this.isOrigin; }
+		}
+
+		/// <summary>要素の属する (最も内側の) 図形の番号を取得します。図形に属さなければ null。</summary>
+		public uint? FigureKey
+		{
+			get { return this.figureKey; }
+		}
+
+		/// <summary>要素が指定した番号の図形に属するものとした修正を返します。</summary>
+		internal OperationElementModifier WithFigure(uint figureKey)
+		{
+			return new OperationElementModifier(this.matrix3D, this.matrix2D, this.isOrigin) { figureKey = figureKey };
 		}
 
 		/// <summary>要素からセクションへの二次元の行列を取得します。</summary>
@@ -106,7 +119,7 @@ namespace CyteNo.TrendX.VisualModel
 					? MatrixPair4.FromLocalToWorld(inner3D.Value.LocalToWorld * this.matrix3D.Value.LocalToWorld)
 					: inner3D;
 			}
-			return new OperationElementModifier(combined3D, combined2D, this.isOrigin);
+			return new OperationElementModifier(combined3D, combined2D, this.isOrigin) { figureKey = this.figureKey };
 		}
 
 		/// <summary>要素からセクションへの二次元の行列を取得します。修正が null なら null。</summary>

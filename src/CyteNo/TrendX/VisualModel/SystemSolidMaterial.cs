@@ -39,6 +39,13 @@ namespace CyteNo.TrendX.VisualModel
 			return null;
 		}
 
+		/// <summary>色が不透明 (アルファが 0xFF) なら不透明、そうでなければ透けるものとして描きます。</summary>
+		public override MaterialDrawCondition3D GetDrawCondition3D()
+		{
+			bool opaque = (this.Color & 0xFF000000) == 0xFF000000;
+			return new MaterialDrawCondition3D(opaque, !opaque);
+		}
+
 		/// <summary>色で塗る見本のブラシを作ります。</summary>
 		public override ElementPreviewBrush CreatePreviewBrush(Model model, System.Windows.Size size)
 		{

@@ -1,0 +1,9 @@
+namespace CyteNo.TrendX.VisualModel.Base3D.Document
+{
+	/// <summary>
+	/// 027 (Camera3D) import this namespace but take no type from it; this marker makes it exist.
+	/// </summary>
+	internal static class NamespaceMarker
+	{
+	}
+}

@@ -1,0 +1,18 @@
+namespace CyteNo.TrendX.VisualModel
+{
+	using System;
+
+	/// <summary>
+	/// 要素の3D三次元のマテリアルを変える操作です。
+	/// </summary>
+	public sealed class SetMaterial3DElementOperation : SetMaterialElementOperation
+	{
+		/// <summary>新しいマテリアルの型と変える値を指定して操作を初期化します。</summary>
+		/// <param name="materialType">マテリアルの型。マテリアルを取り除くときは null。</param>
+		/// <param name="content">変える値。型のほかに変えないときは null。</param>
+		public SetMaterial3DElementOperation(Type materialType, SetMaterialElementOperationContent content)
+			: base(materialType, content)
+		{
+		}
+	}
+}
