@@ -69,7 +69,7 @@ internal sealed class RectBrushPenFragmentDirect2D1 :
         }
     }
 
-    public override void Render(ElementDrawFragmentContextDirect2D1 _context) {
+    public override void Draw(ElementDrawFragmentContextDirect2D1 _context) {
 
         Vector2 center = this.rect.Center;
         // A null result means no shift is needed and the rectangle is drawn at its own
@@ -211,7 +211,7 @@ internal sealed class MarkerLineFragmentDirect2D1 :
         }
     }
 
-    public override void Render(ElementDrawFragmentContextDirect2D1 _context) {
+    public override void Draw(ElementDrawFragmentContextDirect2D1 _context) {
 
         // Either array may be null, and each is then skipped on its own.
         if (this.lines != null) {

@@ -2,6 +2,7 @@ using System.Linq;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
+using CyteNo.TrendX.VisualModel.Elements.Standard;
 
 /// <summary>
 /// ペンで描く線とトラッカーの図形フラグメント（Direct3D11.1/Direct2D1.1）
@@ -148,7 +149,7 @@ internal sealed class PenPathFragment : ElementDrawFragmentDirect3D112D
     /// フラグメントを描く
     /// </summary>
     /// <param name="context">フラグメントコンテキスト</param>
-    public override void Render(ElementDrawFragmentContextDirect3D112D context)
+    public override void Draw(ElementDrawFragmentContextDirect3D112D context)
     {
         // 線群があるとき
         if (lines != null)

@@ -1,4 +1,5 @@
 using CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
+using CyteNo.TrendX.VisualModel.Elements.Standard;
 
 /// <summary>
 /// Direct3D11.1/Direct2D1.1向けの点の描画機能を提供する抽象クラス

@@ -1,4 +1,5 @@
 using CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
+using CyteNo.TrendX.VisualModel.Elements.Standard;
 
 /// <summary>
 /// Direct3D11.1/Direct2D1.1向けの点の描画機能を機能レベルに応じて選ぶリソース
@@ -36,7 +37,7 @@ internal sealed class PenRendererResource : ElementDrawFragmentTypeResourceDirec
                 }
                 else
                 {
-                    created = new PointSpriteDrawer(Context);
+                    created = new TrackerPointSpriteDrawer(Context);
                 }
                 // Assigned only after construction finishes, so a throwing constructor leaves the
                 // field null and the next access tries again.

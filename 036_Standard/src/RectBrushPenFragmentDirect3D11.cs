@@ -25,7 +25,7 @@ internal sealed class RectBrushPenFragmentDirect3D11 :
         this.rect = _rect;
     }
 
-    public override void Render(ElementDrawFragmentContextDirect3D112D _context) {
+    public override void Draw(ElementDrawFragmentContextDirect3D112D _context) {
 
         Rect2D rect = this.rect;
         Vector2 center = rect.Center;

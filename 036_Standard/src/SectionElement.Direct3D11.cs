@@ -2,6 +2,7 @@ using System;
 using CyteNo.TrendX.Graphics.Direct3D;
 using CyteNo.TrendX.Graphics.Direct3D11;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D11;
+using CyteNo.TrendX.VisualModel.Elements.Standard;
 using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
 using Microsoft.WindowsAPICodePack.DirectX.Graphics;
 using Device = Microsoft.WindowsAPICodePack.DirectX.Direct3D11.D3DDevice;

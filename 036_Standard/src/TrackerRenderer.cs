@@ -10,6 +10,8 @@ using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
 using D3D11 = Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
 using D3D = Microsoft.WindowsAPICodePack.DirectX.Direct3D;
 using Format = Microsoft.WindowsAPICodePack.DirectX.Graphics.Format;
+using DeviceRenderContext = CyteNo.TrendX.VisualModel.Devices.Direct3D11.DeviceRenderContext;
+using DeviceRenderTargetContext = CyteNo.TrendX.VisualModel.Devices.Direct3D11.DeviceRenderTargetContext;
 
 internal sealed class SpriteQuadDrawer : PenRendererBase
 {
@@ -139,7 +141,7 @@ internal sealed class SpriteQuadDrawer : PenRendererBase
     }
 }
 
-internal sealed class PointSpriteDrawer : PenRendererBase
+internal sealed class TrackerPointSpriteDrawer : PenRendererBase
 {
     private D3D11.InputLayout inputLayout;
 
@@ -147,7 +149,7 @@ internal sealed class PointSpriteDrawer : PenRendererBase
 
     private EffectPass pass;
 
-    public PointSpriteDrawer(ElementDrawFragmentContextDirect3D112D context) : base(context)
+    public TrackerPointSpriteDrawer(ElementDrawFragmentContextDirect3D112D context) : base(context)
     {
     }
 

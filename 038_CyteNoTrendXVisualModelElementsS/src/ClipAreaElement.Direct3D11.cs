@@ -68,7 +68,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 		private void CreateConstants()
 		{
 			var device = this.Context.D3d11Device;
-			this.constantBuffer = new D3D11.ConstantBuffer<Constant>(device, immutable: true);
+			this.constantBuffer = new D3D11.ConstantBuffer<Constant>(device, true);
 		}
 
 		private void DisposeConstants()
@@ -211,7 +211,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 		private void CreateConstants()
 		{
 			var device = this.Context.D3d11Device;
-			this.constantBuffer = new D3D11.ConstantBuffer<Constant>(device, immutable: true);
+			this.constantBuffer = new D3D11.ConstantBuffer<Constant>(device, true);
 		}
 
 		private void DisposeConstants()

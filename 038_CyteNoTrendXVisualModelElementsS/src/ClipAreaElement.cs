@@ -10,7 +10,6 @@ using CyteNo.TrendX.Graphics.Direct3D9.Interop;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry3D;
 using CyteNo.TrendX.VisualModel.Base3D;
-using CyteNo.TrendX.VisualModel.Base.Resources;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D11;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D9;
 using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;

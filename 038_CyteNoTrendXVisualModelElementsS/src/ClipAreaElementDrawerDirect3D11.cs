@@ -7,10 +7,10 @@ using Microsoft.WindowsAPICodePack.DirectX.Graphics;
 using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
 using CyteNo.TrendX.VisualModel.Base3D;
 using CyteNo.TrendX.Math.Geometry;
-using CyteNo.TrendX.VisualModel.Elements.Geometry3D;
 using CyteNo.TrendX.Graphics.Direct3D;
 using CyteNo.TrendX.VisualModel.Elements.Materials;
 using CyteNo.TrendX.VisualModel.Elements.Standard;
+using D3DFeatureLevel = Microsoft.WindowsAPICodePack.DirectX.Direct3D.FeatureLevel;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 {

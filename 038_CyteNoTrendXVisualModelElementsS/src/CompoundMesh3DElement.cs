@@ -8,6 +8,7 @@ using CyteNo.TrendX.Math.Geometry3D;
 using CyteNo.TrendX.VisualModel.Base3D;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D11;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D9;
+using Vector3 = CyteNo.TrendX.Math.Geometry.Vector3;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 {

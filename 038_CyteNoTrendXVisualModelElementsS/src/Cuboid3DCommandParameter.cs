@@ -1,5 +1,4 @@
 using CyteNo.TrendX.VisualModel.Elements.Materials;
-using CyteNo.TrendX.VisualModel.Elements.Standard.Materials;
 using CyteNo.TrendX.Framework;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard3D

@@ -2,6 +2,7 @@ using CyteNo.TrendX.Graphics.Direct3D;
 using CyteNo.TrendX.Math.Geometry3D;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D11;
 using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
+using Microsoft.WindowsAPICodePack.DirectX.Direct3D;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 {

@@ -23,7 +23,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 		public static Lines3DElementDrawerDirect3D11 Create(ElementDrawFragmentContextDirect3D11 context)
 		{
 			var renderContext = context.RenderContext;
-			return renderContext.FeatureLevel < Dx11.FeatureLevel.Level_11_0
+			return renderContext.FeatureLevel < Dx.Direct3D.FeatureLevel.Level_11_0
 				? (Lines3DElementDrawerDirect3D11)new Lines3DElementDrawerDirect3D119(context)
 				: new Lines3DElementDrawerDirect3D1111(context);
 		}
@@ -73,7 +73,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 				return;
 
 			var device = this.Context.D3d11Device;
-			this.constant = new D3D11.ConstantBuffer<Constant>(device, immutable: true);
+			this.constant = new D3D11.ConstantBuffer<Constant>(device, true);
 			var type = this.GetType();
 			const string effectPath = "FragmentsDirect3D11.Lines3DElementDrawerDirect3D1111.fxo";
 			this.effect = D3D11.ShaderUtility.CreateEffect(device, type, effectPath);
@@ -180,7 +180,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 				return;
 
 			var device = this.Context.D3d11Device;
-			this.constant = new D3D11.ConstantBuffer<Constant>(device, immutable: true);
+			this.constant = new D3D11.ConstantBuffer<Constant>(device, true);
 			var type = this.GetType();
 			const string effectPath = "FragmentsDirect3D11.Lines3DElementDrawerDirect3D119.fxo";
 			this.effect = D3D11.ShaderUtility.CreateEffect(device, type, effectPath);

@@ -1,5 +1,6 @@
 using CyteNo.TrendX.Graphics.Direct3D11;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D11;
+using Microsoft.WindowsAPICodePack.DirectX.Direct3D;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard3D {
 	internal abstract class Mesh3DElementDrawerDirect3D11: ElementDrawerDirect3D11 {

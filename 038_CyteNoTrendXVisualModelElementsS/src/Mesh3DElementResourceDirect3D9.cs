@@ -4,13 +4,11 @@ using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry3D;
 using CyteNo.TrendX.Graphics.Direct3D;
 using CyteNo.TrendX.Graphics.Direct3D9;
-using CyteNo.TrendX.VisualModel.Devices.Direct3D;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D9;
 using CyteNo.TrendX.VisualModel.UI;
 using CyteNo.TrendX.VisualModel.UI3D;
-using CyteNo.TrendX.VisualModel.UI.Frameworks.Direct3D;
-using CyteNo.TrendX.VisualModel.UI.Interop.Direct3D;
-using CyteNo.TrendX.VisualModel.UI.Interop.Direct3D9;
+using Vector2 = CyteNo.TrendX.Graphics.Direct3D.Vector2;
+using Vector3 = CyteNo.TrendX.Graphics.Direct3D.Vector3;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 {

@@ -4,6 +4,9 @@ using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D11;
 using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
+using Microsoft.WindowsAPICodePack.DirectX.Direct3D;
+using Vector2 = CyteNo.TrendX.Graphics.Direct3D.Vector2;
+using Vector3 = CyteNo.TrendX.Graphics.Direct3D.Vector3;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 {

@@ -10,7 +10,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D
 		NineThree = 0x9300, Level_9_3 = NineThree,
 		Ten = 0xa000, TenPointZero = Ten, Level_10_0 = Ten,
 		TenOne = 0xa100, TenPointOne = TenOne, Level_10_1 = TenOne,
-		Eleven = 0xb000, Level_11_0 = Eleven,
+		Eleven = 0xb000, Level_11_0 = Eleven, Feature_11_0 = Eleven,
 		Level_11_1 = 0xb100,
 	}
 }

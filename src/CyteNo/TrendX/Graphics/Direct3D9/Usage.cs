@@ -6,6 +6,7 @@ namespace CyteNo.TrendX.Graphics.Direct3D9
     [System.Flags]
     public enum Usage : uint
     {
+        None = 0,
         RenderTarget = 0x1,
         WriteOnly = 0x8,
         Dynamic = 0x200,
