@@ -77,7 +77,7 @@ internal abstract class ControlRenderBase
         
         // The fragment is handed to fs before the reference is cleared, so the next GetFragment on
         // a derived handle builds a new fragment rather than reusing this one.
-        this.Fragment.fs();
+        this.Fragment.Release();
         this.Fragment = null;
     }
     #endregion

@@ -102,7 +102,7 @@ sealed class D3DImageRenderContext : DeviceRenderTargetContext
 	/// position back to the unshifted one. Example: X=10, Width=100, offsetX=20 gives overlap x
 	/// 30..110, width 80, srcX 0, dstX 20.
 	/// </summary>
-	public void CopyDirtyRect(RenderTargetHolder source, RenderTargetHolder destination, Int32Rect rect, int offsetX, int offsetY, bool clear)
+	public void CopyDirtyRect(CyteNo.TrendX.VisualModel.Devices.Direct2D1.RenderTargetHolder source, CyteNo.TrendX.VisualModel.Devices.Direct2D1.RenderTargetHolder destination, Int32Rect rect, int offsetX, int offsetY, bool clear)
 	{
 		var left = rect.X + offsetX;
 		var top = rect.Y + offsetY;

@@ -4,7 +4,7 @@ using CyteNo.TrendX.VisualModel.Devices.Direct2D1;
 using D3DDevice1 = Microsoft.WindowsAPICodePack.DirectX.Direct3D10.D3DDevice1;
 using D3DResource = Microsoft.WindowsAPICodePack.DirectX.Direct3D10.D3DResource;
 
-internal sealed class SharedSurfaceContext : RenderTargetHolder
+internal sealed class SharedSurfaceContext : CyteNo.TrendX.VisualModel.Devices.Direct2D1.RenderTargetHolder
 {
     public SharedSurfaceContext(DeviceRenderTargetContext deviceRenderTargetContext, int pixelWidth, int pixelHeight)
         : base(deviceRenderTargetContext, pixelWidth, pixelHeight)
@@ -38,7 +38,7 @@ internal sealed class SharedSurfaceContext : RenderTargetHolder
     }
     private DeviceEx D3d9Device
     {
-        get { return DeviceRenderTargetContext.D3d9Device; }
+        get { return Context.D3d9Device; }
     }
     public Surface Surface { get; private set; }
     /// <summary>

@@ -25,7 +25,7 @@ internal sealed class Direct2DElementTarget : FragmentDrawContext
         {
             // This cast needs the fragment's RenderContext to be a RenderTargetHolder, or an
             // InvalidCastException is thrown.
-            return ((RenderTargetHolder)base.Fragment.RenderContext).D2dRenderTarget;
+            return ((CyteNo.TrendX.VisualModel.Devices.Direct2D1.RenderTargetHolder)base.Fragment.RenderContext).D2dRenderTarget;
         }
     }
     protected override void Clip(Rect2D rect)

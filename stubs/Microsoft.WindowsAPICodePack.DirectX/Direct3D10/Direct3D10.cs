@@ -10,6 +10,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D10
 	public enum DriverType { Hardware = 1 }
 	[Flags] public enum CreateDeviceOptions { None = 0, PreventInternalThreadingOptimizations = 0x8, SupportBgra = 0x20 }
 	[Flags] public enum BindingOptions { None = 0, ShaderResource = 0x8, RenderTarget = 0x20 }
+	[Flags] public enum MiscellaneousResourceOptions { None = 0, Shared = 0x2 }
 	public enum Query { Event = 0 }
 	[Flags] public enum AsyncGetDataOptions { None = 0 }
 
@@ -30,6 +31,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D10
 		public Format Format;
 		public SampleDescription SampleDescription;
 		public BindingOptions BindingOptions;
+		public MiscellaneousResourceOptions MiscellaneousResourceOptions;
 	}
 
 	public sealed class D3DDevice1 : DirectObject
@@ -42,6 +44,8 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D10
 		}
 
 		public Texture2D CreateTexture2D(Texture2DDescription description) { return new Texture2D(description); }
+
+		public RenderTargetView CreateRenderTargetView(D3DResource resource) { return new RenderTargetView(); }
 
 		public D3DQuery CreateQuery(QueryDescription description) { return new D3DQuery(); }
 

@@ -3,6 +3,7 @@ using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 {
+	using Geometry = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry;
 	/// <summary>
 	/// Owns the brush and the pen. Either may be null, and Dispose releases both.
 	/// </summary>

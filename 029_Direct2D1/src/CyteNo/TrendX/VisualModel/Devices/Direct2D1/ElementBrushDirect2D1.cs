@@ -1,5 +1,7 @@
 namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 {
+    using Geometry = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry;
+    using RenderTarget = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.RenderTarget;
   using System;
   using System.Linq;
   using D2DL = Microsoft.WindowsAPICodePack.DirectX.Direct2D1;

@@ -13,6 +13,7 @@ using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 {
+	using RenderTarget = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.RenderTarget;
 	public abstract class ElementDrawFragmentContextDirect2D1 : ElementDrawFragmentContext2D
 	{
 		private const double MaximumOperationalSize = 1e7;

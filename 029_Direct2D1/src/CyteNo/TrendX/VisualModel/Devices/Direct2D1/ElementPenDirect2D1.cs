@@ -5,6 +5,8 @@ using CyteNo.TrendX.VisualModel.Devices.Wpf2D;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 {
+	using Geometry = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry;
+	using RenderTarget = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.RenderTarget;
 	/// <summary>
 	/// Represents a pen with a background and a foreground stroke for Direct2D drawing.
 	/// </summary>

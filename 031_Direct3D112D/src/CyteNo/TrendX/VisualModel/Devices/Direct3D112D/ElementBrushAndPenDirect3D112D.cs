@@ -2,6 +2,7 @@ using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 {
+    using Geometry = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry;
     /// <summary>
     /// Pairs an optional fill with an optional outline. Either part may be null, and a null part is
     /// skipped.

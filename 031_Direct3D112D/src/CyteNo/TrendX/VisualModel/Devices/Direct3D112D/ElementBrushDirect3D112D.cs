@@ -10,6 +10,7 @@ using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 {
+    using Geometry = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry;
     using RenderTarget = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.RenderTarget;
 
     /// <summary>

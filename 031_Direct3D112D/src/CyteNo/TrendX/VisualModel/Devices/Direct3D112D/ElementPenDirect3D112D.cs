@@ -4,6 +4,7 @@ using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 {
+    using Geometry = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry;
     /// <summary>
     /// Stroke and fill resources for one element outline. Brushes and the cached stroke style are
     /// created on first use and kept until Dispose.
