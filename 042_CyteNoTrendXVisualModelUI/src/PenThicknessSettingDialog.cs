@@ -11,7 +11,6 @@ namespace CyteNo.TrendX.VisualModel.UI
     using CyteNo.TrendX.Collections.Extended;
     using CyteNo.TrendX.ApplicationFramework;
     using CyteNo.TrendX.Controls;
-    using CyteNo.TrendX.Resources;
     using CyteNo.TrendX.Data.NotationManager.UI;
     using CyteNo.TrendX.Data.NotationManager;
 

@@ -9,6 +9,8 @@ using System.Windows.Markup;
 
 namespace CyteNo.TrendX.VisualModel.UI2D
 {
+    using Geometry = System.Windows.Media.Geometry;
+
     internal class BothTerminalTypeImage : FrameworkElement
     {
         #region Constructors

@@ -1,0 +1,9 @@
+namespace CyteNo.TrendX.VisualModel.Elements.Materials.Composes
+{
+	/// <summary>
+	/// 043 (DimensionReferencePenControl) import this namespace but take no type from it; this marker makes it exist.
+	/// </summary>
+	internal static class NamespaceMarker
+	{
+	}
+}
