@@ -63,8 +63,25 @@ namespace CyteNo.TrendX.VisualModel
 			internal set { this.referentialBlock = value; }
 		}
 
+		Rect3D? clipRect;
+
 		/// <summary>描画の範囲（断面座標系）を取得します。範囲がない場合は <see langword="null"/>（ビュー全体）。</summary>
-		public Rect3D? ClipRect { get; protected internal set; }
+		public Rect3D? ClipRect
+		{
+			get { return this.clipRect; }
+			protected internal set
+			{
+				this.clipRect = value;
+				if (value.HasValue)
+					this.ApplyClip(value.Value);
+			}
+		}
+
+		/// <summary>派生クラスで、描画の範囲が決まったときに、描画をその範囲に限ります。既定では何もしません。</summary>
+		/// <param name="clipRect">描画の範囲（断面座標系）。</param>
+		protected virtual void ApplyClip(Rect3D clipRect)
+		{
+		}
 
 		/// <summary>プレビューのための描画かどうかを取得します。</summary>
 		public bool IsPreview { get; protected internal set; }

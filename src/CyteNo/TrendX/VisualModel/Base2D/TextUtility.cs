@@ -362,6 +362,64 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 
 		#endregion
 
+		#region グリフ ラン
+
+		static GlyphTypeface GetPrimaryTypeface(Font font)
+		{
+			var typefaces = font.GetTypefaces() ?? font.GetDefaultTypefaces();
+			return typefaces != null ? typefaces.GlyphTypeface : null;
+		}
+
+		/// <summary>
+		/// グリフ ランの座標系から断面座標系への変換行列を求めます。グリフ ランの座標系は、原点がテキストの始まりのベースライン上にあり、
+		/// X がテキストの向き、Y が下向きで、単位は断面の単位（フォントの大きさの em で並べたもの）です。文字の幅の比率は X に掛かります。
+		/// </summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="textRect">テキスト矩形。</param>
+		/// <param name="native">デバイスの描画（GDI など）のためなら <see langword="true"/>。座標系は同じです。</param>
+		public static Matrix2D GetGlyphRunTransform(Font font, RotatedRect2D textRect, bool native)
+		{
+			var typeface = GetPrimaryTypeface(font);
+			var baseline = typeface != null ? typeface.Baseline : 1.0;
+			var descent = font.Size * (1 - baseline);
+			return Matrix2D.Scaling(new Vector2(font.ActualStretch, -1))
+				* Matrix2D.Translation(new Vector2(0, descent))
+				* Matrix2D.Rotation(textRect.Angle)
+				* Matrix2D.Translation(textRect.Origin);
+		}
+
+		/// <summary>
+		/// グリフの墨付きの範囲を、黒枠の座標系（原点がベースラインの始まり、Y が下向き、単位が em）で求めます。
+		/// 横は送り幅と文字間隔の和、縦は書体の上端から下端です。
+		/// </summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="spacing">文字間隔（断面の単位）。</param>
+		/// <param name="glyphs">グリフの並び。</param>
+		/// <param name="native">デバイスの描画のためなら <see langword="true"/>。範囲は同じです。</param>
+		public static Rect2D GetGlyphRunBlackBox(Font font, double spacing, IEnumerable<Glyph> glyphs, bool native)
+		{
+			var list = glyphs.ToList();
+			var italic = (font.Style & FontStyle.Italic) != 0;
+			var width = list.Sum(glyph => italic ? 1.0 : glyph.Width);
+			if (list.Count >= 2 && font.Size != 0)
+				width += spacing / (font.Size * font.ActualStretch) * (list.Count - 1);
+
+			var typeface = GetPrimaryTypeface(font);
+			var ascent = typeface != null ? typeface.Baseline : 1.0;
+			var height = typeface != null ? typeface.Height : 1.0;
+			return new Rect2D(0, -ascent, width, height);
+		}
+
+		/// <summary>黒枠の座標系（単位が em）からグリフ ランの座標系への変換行列を求めます。</summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="native">デバイスの描画のためなら <see langword="true"/>。変換は同じです。</param>
+		public static Matrix2D GetGlyphRunBlackBoxTransform(Font font, bool native)
+		{
+			return Matrix2D.Scaling(font.Size);
+		}
+
+		#endregion
+
 		#region 描画
 
 		/// <summary>
@@ -403,9 +461,8 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 				var italic = (font.Style & FontStyle.Italic) != 0;
 				var spacing = GetActualSpacing(font, list, textRect, alignment);
 
-				// グリフは Y 下向きで並べ、文字の幅の比率で X を伸ばし、Y を反転してテキスト矩形へ写す。
-				var transform = Matrix2D.Scaling(new Vector2(stretch, -1)) * Matrix2D.Rotation(textRect.Angle) * Matrix2D.Translation(textRect.Origin);
-				var runs = new DrawingGroup { Transform = new MatrixTransform((Matrix)transform) };
+				// グリフはグリフ ランの座標系（Y 下向き、原点はベースラインの始まり）で並べる。
+				var runs = new DrawingGroup { Transform = new MatrixTransform((Matrix)GetGlyphRunTransform(font, textRect, false)) };
 
 				var x = 0.0;
 				var start = 0;
@@ -425,8 +482,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 
 					if (glyphTypeface != null)
 					{
-						var baseline = -emSize * (1 - glyphTypeface.Baseline);
-						var run = new GlyphRun(glyphTypeface, 0, false, emSize, indices, new Point(x, baseline), advances, null, null, null, null, null, null);
+						var run = new GlyphRun(glyphTypeface, 0, false, emSize, indices, new Point(x, 0), advances, null, null, null, null, null, null);
 						runs.Children.Add(new GlyphRunDrawing(fgBrush, run));
 					}
 
