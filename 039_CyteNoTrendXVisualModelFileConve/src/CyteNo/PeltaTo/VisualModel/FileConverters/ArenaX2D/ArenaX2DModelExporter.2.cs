@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CyteNo.PeltaTo.VisualModel.Base2D;
-using CyteNo.PeltaTo.VisualModel.Elements.Materials;
+using CyteNo.TrendX.VisualModel.Base2D;
+using CyteNo.TrendX.VisualModel.Elements.Materials;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
-using CyteNo.PeltaTo.VisualModel.Elements.Standard2D;
+using CyteNo.TrendX.VisualModel.Elements.Standard2D;
 
-namespace CyteNo.PeltaTo.VisualModel.FileConverters.ArenaX2D
+namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 {
     /// <summary>
     /// Exports a model into A2D.

@@ -1,14 +1,14 @@
 using System.Linq;
 using System.Collections.Generic;
 using CyteNo.TrendX.Math.Geometry2D;
-using CyteNo.PeltaTo.VisualModel.Elements.Standard2D;
+using CyteNo.TrendX.VisualModel.Elements.Standard2D;
 
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Framework;
-using CyteNo.PeltaTo.VisualModel.Base2D;
-using CyteNo.PeltaTo.VisualModel.Elements.Materials;
+using CyteNo.TrendX.VisualModel.Base2D;
+using CyteNo.TrendX.VisualModel.Elements.Materials;
 
-namespace CyteNo.PeltaTo.VisualModel.FileConverters.ArenaX2D {
+namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D {
 	public sealed partial class ArenaX2DModelExporter {
 		///<summary>図形要素(閉領域)</summary>
 		private ExportResult? ExportPolyCurveArea(Element element) {
