@@ -1,3 +1,4 @@
+using System.Linq;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.VisualModel;
 using CyteNo.TrendX.VisualModel.UI;
@@ -7,7 +8,7 @@ namespace CyteNo.TrendX.Tests.UI
 {
 	/// <summary>
 	/// The command UI's own rules: the items that the command support adds go ahead of the UI's own,
-	/// and a corrector shows its position to the running command while it corrects.
+	/// the recent commands, and a corrector shows its position to the running command while it corrects.
 	/// </summary>
 	public class CommandUITests
 	{
@@ -32,6 +33,30 @@ namespace CyteNo.TrendX.Tests.UI
 			items.InsertRange(0, new ICommandUIItem[] { first, second });
 
 			Assert.Equal(new ICommandUIItem[] { first, second, own }, items);
+		}
+
+		sealed class Factory : CommandFactory
+		{
+			protected override Command CreateCommand(CommandManager manager, object parameter) { return null; }
+		}
+
+		[Fact]
+		public void RecentCommandsAreNewestFirstWithoutRepeatsUpToTheCapacity()
+		{
+			var line = new Factory();
+			var circle = new Factory();
+			var list = new RecentCommandList(2);
+
+			list.Add(line, 1);
+			list.Add(circle, null);
+			list.Add(line, 2);
+			list.Add(circle, null);
+
+			Assert.Equal(2, list.Count);
+			Assert.Same(circle, list.First().Factory);
+			Assert.Null(list.First().Parameter);
+			Assert.Same(line, list.Last().Factory);
+			Assert.Equal(2, list.Last().Parameter);
 		}
 
 		// A command that keeps where the corrector's cursor was each time its input position changed.
