@@ -91,7 +91,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
         /// ãƒªã‚½ãƒ¼ã‚¹ã‚’ç ´æ£„ã—ã¾ã™ã€‚
         /// </summary>
         /// <param name="context">ãƒªã‚½ãƒ¼ã‚¹ç ´æ£„ã®çŠ¶æ³ã‚’æä¾›ã™ã‚‹ <see cref="ResourceDisposeContext"/>ã€‚</param>
-        protected override void DisposeResource(ResourceDisposeContext context)
+        protected override void OnResourceDispose(ResourceDisposeContext context)
         {
             // The texture belongs to one device, so it is dropped only when a Direct3D 11 render
             // target is disposed and is rebuilt on the next GetTexture.

@@ -1,4 +1,5 @@
 using CyteNo.TrendX.VisualModel.Elements.Standard;
+using CyteNo.TrendX.VisualModel.UI;
 using CyteNo.TrendX.VisualModel.UI3D;
 using System.Windows.Media.Media3D;
 using CyteNo.TrendX.Math.Geometry3D;

@@ -8,6 +8,7 @@ using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D11;
 using CyteNo.TrendX.Framework;
 using CyteNo.TrendX.Math.Geometry;
+using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.Math.Geometry3D;
 using CyteNo.TrendX.VisualModel.Base;
 
