@@ -76,12 +76,14 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			}
 		}
 
-		/// <summary>集めた描画断片を、描く範囲で切り抜いて描きます。</summary>
+		/// <summary>集めた描画断片を描きます。描く範囲があれば、その長方形の形で切り抜いて（ステンシルで）描きます。</summary>
 		/// <param name="context">描画断片コンテキスト。</param>
 		public void Draw(ElementDrawFragmentContextDirect3D112D context)
 		{
-			foreach (Rect2D rect in this.drawingRects)
-				context.D2dRenderTarget.PushAxisAlignedClip(CyteNo.TrendX.Graphics.Direct2D1.GeometryConverter.ToDirect2D(rect), Microsoft.WindowsAPICodePack.DirectX.Direct2D1.AntiAliasMode.Aliased);
+			Rect2D[] rects = this.drawingRects.ToArray();
+			this.drawingRects.Clear();
+			if (rects.Length != 0)
+				context.PushClip(() => { foreach (Rect2D rect in rects) context.Drawers.PolylineDrawer.Draw(rect.Points); }, false);
 			try
 			{
 				foreach (ElementDrawFragmentDirect3D112D fragment in this.fragments)
@@ -89,9 +91,8 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			}
 			finally
 			{
-				foreach (Rect2D rect in this.drawingRects)
-					context.D2dRenderTarget.PopAxisAlignedClip();
-				this.drawingRects.Clear();
+				if (rects.Length != 0)
+					context.PopClip();
 			}
 		}
 
