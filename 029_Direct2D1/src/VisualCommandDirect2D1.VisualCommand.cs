@@ -28,7 +28,7 @@ internal sealed class Direct2DElementTarget : FragmentDrawContext
             return ((CyteNo.TrendX.VisualModel.Devices.Direct2D1.RenderTargetHolder)base.Fragment.RenderContext).D2dRenderTarget;
         }
     }
-    protected override void Clip(Rect2D rect)
+    protected override void ApplyClip(Rect2D rect)
     {
         // Clipping is expressed as a transform set on the fragment from the clip rectangle.
         base.Fragment.SetTransform(rect);
