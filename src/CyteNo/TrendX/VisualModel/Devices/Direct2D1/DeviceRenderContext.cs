@@ -174,6 +174,18 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 			}
 		}
 
+		/// <summary>両端が平らで角がとがった、点線の模様のストローク スタイルを取得します。</summary>
+		public StrokeStyleValue CreateStrokeStyle(float[] dashes)
+		{
+			return this.CreateStrokeStyle(CapStyle.Flat, CapStyle.Flat, LineJoin.Miter, dashes);
+		}
+
+		/// <summary>両端が同じ形で角がとがった、点線の模様のストローク スタイルを取得します。</summary>
+		public StrokeStyleValue CreateStrokeStyle(CapStyle cap, float[] dashes)
+		{
+			return this.CreateStrokeStyle(cap, cap, LineJoin.Miter, dashes);
+		}
+
 		private StrokeStyleValue CreateStrokeStyleCore(StrokeStyle2 key)
 		{
 			// Dashes end with flat caps; a custom pattern starts half a dash early so that the
