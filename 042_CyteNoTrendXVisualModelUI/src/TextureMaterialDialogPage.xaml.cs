@@ -12,6 +12,7 @@ using CyteNo.TrendX.Framework;
 using CyteNo.TrendX.Controls;
 
 using CyteNo.TrendX.VisualModel.Elements.Materials;
+using Image = CyteNo.TrendX.VisualModel.Elements.Materials.Image;
 using CyteNo.TrendX.Data.NotationManager;
 using CyteNo.TrendX.Data.NotationManager.UI;
 
