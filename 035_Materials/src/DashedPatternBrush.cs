@@ -13,7 +13,7 @@ using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Base2D;
 using CyteNo.TrendX.VisualModel.Devices.Gdi2D;
 using CyteNo.TrendX.VisualModel.Elements.Materials;
-using CyteNo.TrendX.VisualModel.Material;
+using static CyteNo.TrendX.VisualModel.Material;
 using ColorConverter = CyteNo.TrendX.Graphics.Gdi.ColorConverter;
 using LineCap = System.Drawing.Drawing2D.LineCap;
 

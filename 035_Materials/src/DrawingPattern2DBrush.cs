@@ -9,7 +9,7 @@ using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Base2D;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
 using CyteNo.TrendX.VisualModel.Elements.Materials;
-using CyteNo.TrendX.VisualModel.Material;
+using static CyteNo.TrendX.VisualModel.Material;
 using CyteNo.TrendX.Graphics.Direct2D1;
 
 /// <summary>
@@ -423,7 +423,7 @@ internal sealed class DrawingPattern2DBrush : ElementBrushFragmentDirect3D112D
 	/// Drawing waits until the geometry to fill is known; position and offset are captured for that
 	/// later call.
 	/// </summary>
-	public override ElementBrushDirect3D112D CreateElementBrush(ElementDrawFragmentContextDirect3D112D context, Vector2 position, Vector2? offset)
+	public override ElementBrushDirect3D112D CreateBrush(ElementDrawFragmentContextDirect3D112D context, Vector2 position, Vector2? offset)
 	{
 		return new ElementBrushDirect3D112D(this, null, delegate(Geometry geometry)
 		{

@@ -203,7 +203,7 @@ internal sealed partial class GeometryDrawFragmentDirect3D11
         DrawContext.SetBlendMode(true);
 
         if (DrawContext.SetGeometryMode(
-                GetType(), 0, useWvpC: true))
+                GetType(), 0, true))
         {
             context.IA.InputLayout = _shaderInputSignature0;
             context.IA.PrimitiveTopology =
@@ -269,7 +269,7 @@ internal sealed partial class GeometryDrawFragmentDirect3D11
         DrawContext.SetBlendMode(true);
 
         if (DrawContext.SetGeometryMode(
-                GetType(), 1, useWvpC: true))
+                GetType(), 1, true))
         {
             context.IA.InputLayout = _shaderInputSignature1;
             context.IA.PrimitiveTopology =

@@ -86,7 +86,7 @@ sealed class LinePatternFragmentWpf2D: ElementBrushFragmentWpf2D {
 				sp.TransformPoint( matrix );
 			}
 		}
-		Rect viewport	= new Rect( line.Position );
+		Rect viewport	= new Rect( (Size)line.Position );
 		Rect viewbox	= viewport;
 		viewport.X		= sp.X;
 		// Moves the tile up by half its height so the centred line passes through sp.

@@ -7,7 +7,7 @@ using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Devices.Direct2D1;
 using CyteNo.TrendX.VisualModel.Elements.Materials;
-using CyteNo.TrendX.VisualModel.Material;
+using static CyteNo.TrendX.VisualModel.Material;
 
 sealed class PatternBrush : ElementBrushFragmentDirect2D1
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CyteNo.TrendX.VisualModel.Material;
+using static CyteNo.TrendX.VisualModel.Material;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
 

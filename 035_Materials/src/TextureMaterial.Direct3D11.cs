@@ -33,7 +33,7 @@ internal sealed class FeatureLevelDrawFragment
     {
         if (fragmentInstance != null)
         {
-            fragmentInstance.ReleaseSamplers();
+            fragmentInstance.Reset();
             fragmentInstance = null;
         }
     }

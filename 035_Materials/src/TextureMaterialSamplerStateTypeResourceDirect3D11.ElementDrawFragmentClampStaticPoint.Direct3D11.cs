@@ -34,7 +34,7 @@ internal sealed class TexturedQuadFragment : TileRendererBase
             return;
         }
 
-        D3DDevice device = this.Context.D3d11Device;
+        D3DDevice device = this.DrawContext.D3d11Device;
         this.effect = ShaderUtility.CreateEffect(device, this.GetType(), vertexShaderCodeClampStaticPoint, EffectFlags.None);
         {
             {
@@ -42,7 +42,7 @@ internal sealed class TexturedQuadFragment : TileRendererBase
 
                 {
                     EffectConstantBuffer varCBuffer = this.effect.ConstantBuffers[vertexShaderCodeClampStaticPoint];
-                    varCBuffer.ConstantBuffer = this.Context.CommonConstantBuffer;
+                    varCBuffer.ConstantBuffer = this.DrawContext.CommonConstantBuffer;
 
                     this.textureVar = this.effect.Variables[vertexShaderCodeClampStaticPoint].AsShaderResource;
                     this.transformVar = this.effect.Variables[vertexShaderCodeClampStaticPoint].AsMatrix;
@@ -80,7 +80,7 @@ internal sealed class TexturedQuadFragment : TileRendererBase
         }
     }
 
-    public override void ReleaseSamplers()
+    public override void Reset()
     {
         if (this.effect != null)
         {
@@ -94,7 +94,7 @@ internal sealed class TexturedQuadFragment : TileRendererBase
             this.inputLayout = null;
         }
 
-        base.ReleaseSamplers();
+        base.Reset();
     }
 
 
@@ -137,10 +137,10 @@ internal sealed class TexturedQuadFragment : TileRendererBase
             };
             #endregion <<< Matrix Calculating
 
-            context = this.Context.D3d11Context;
-            this.Context.SetBlendMode(true);
+            context = this.DrawContext.D3d11Context;
+            this.DrawContext.SetBlendMode(true);
 
-            if (this.Context.SetGeometryMode(this.GetType(), 0, true, null))
+            if (this.DrawContext.SetGeometryMode(this.GetType(), 0, true, null))
             {
                 context.IA.InputLayout = this.inputLayout;
                 context.IA.PrimitiveTopology = PrimitiveTopology.TriangleStrip;
@@ -175,12 +175,12 @@ internal sealed class TexturedQuadFragment : TileRendererBase
         spRight += textureUseRect_Size;
 
         uint vertexCount = 4;
-        IntPtr mappedPtr = this.Context.MapCommonVertexBuffer<Vertex>(vertexCount);
+        IntPtr mappedPtr = this.DrawContext.MapCommonVertexBuffer<Vertex>(vertexCount);
         {
             Vertex* vertices = (Vertex*)(mappedPtr.ToPointer());
             Vertex vertex = new Vertex();
             {
-                vertex.flags = unchecked((uint)((tileType == TextureTileType.Wrap) ? 1 : 0));
+                vertex.flags = unchecked((uint)((tileType == TextureTileType.Tile) ? 1 : 0));
                 vertex.scale = unchecked((float)opacity);
 
                 vertex.Position = stLeft;
@@ -196,7 +196,7 @@ internal sealed class TexturedQuadFragment : TileRendererBase
                 *vertices = vertex;
             }
         }
-        uint resultVertexCount = this.Context.UnmapCommonVertexBuffer();
+        uint resultVertexCount = this.DrawContext.UnmapCommonVertexBuffer();
 
         context.Draw(vertexCount, resultVertexCount);
         #endregion <<< Draw

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
-using CyteNo.TrendX.VisualModel.Material;
+using static CyteNo.TrendX.VisualModel.Material;
 
 internal static class TileGrid
 {

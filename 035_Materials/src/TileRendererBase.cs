@@ -72,7 +72,7 @@ internal abstract class TileRendererBase
 		};
 
 		switch( drawContentType ){
-			case TextureTileType.Stretching:
+			case TextureTileType.None:
 				// Direct3D 10.0 未満の機能レベルでは境界色を使わない。
 				if( (int)base.FeatureLevel < 0xA000 ){
 					description.AddressU	= TextureAddressMode.Clamp;
@@ -84,22 +84,22 @@ internal abstract class TileRendererBase
 				}
 				break;
 
-			case TextureTileType.RepeatBoth:
+			case TextureTileType.Tile:
 				description.AddressU	= TextureAddressMode.Wrap;
 				description.AddressV	= TextureAddressMode.Wrap;
 				break;
 
-			case TextureTileType.RepeatLeftRight:
+			case TextureTileType.FlipX:
 				description.AddressU	= TextureAddressMode.Mirror;
 				description.AddressV	= TextureAddressMode.Wrap;
 				break;
 
-			case TextureTileType.RepeatUpDown:
+			case TextureTileType.FlipY:
 				description.AddressU	= TextureAddressMode.Wrap;
 				description.AddressV	= TextureAddressMode.Mirror;
 				break;
 
-			case TextureTileType.CenterDot:
+			case TextureTileType.FlipXY:
 				description.AddressU	= TextureAddressMode.Mirror;
 				description.AddressV	= TextureAddressMode.Mirror;
 				break;
@@ -120,7 +120,7 @@ internal abstract class TileRendererBase
 
 		int typeIndex = (int)drawContentType;
 		if( typeIndex < 0 || samplerStateArray.Length <= typeIndex ){
-			return FetchSamplerState( TextureTileType.RepeatBoth );
+			return FetchSamplerState( TextureTileType.Tile );
 		}
 
 		return FetchSamplerState( drawContentType );

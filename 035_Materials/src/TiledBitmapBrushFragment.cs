@@ -132,7 +132,7 @@ sealed class TiledBitmapBrushFragment : ElementBrushFragmentDirect2D1
     /// <summary>
     /// Reports whether the image resource could be held.
     /// </summary>
-    public override bool KeepImage()
+    public override bool KeepResources()
     {
         if (resource.Keep())
         {
@@ -141,12 +141,12 @@ sealed class TiledBitmapBrushFragment : ElementBrushFragmentDirect2D1
         return false;
     }
 
-    public override void UnkeepImage()
+    public override void UnkeepResources()
     {
         resource.Unkeep();
     }
 
-    public override ElementBrushDirect2D1 CreateElementBrush(ElementDrawFragmentContextDirect2D1 context, Vector2 offset, Vector2? offsetDif)
+    public override ElementBrushDirect2D1 CreateBrush(ElementDrawFragmentContextDirect2D1 context, Vector2 offset, Vector2? offsetDif)
     {
         // A near-zero spacing would give a zero scale and a modulo by zero, so no brush is made.
         if (RealType.IsTiny(spacing.X) || RealType.IsTiny(spacing.Y))

@@ -145,19 +145,19 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			var _parameter = FillKind.None;
 			switch (tileType)
 			{
-				case TextureTileType.Repeat:
+				case TextureTileType.Tile:
 				_parameter = FillKind.Solid;
 				break;
 
-				case TextureTileType.Flip:
+				case TextureTileType.FlipX:
 				_parameter = FillKind.Hatched;
 				break;
 
-				case TextureTileType.Clamping:
+				case TextureTileType.FlipY:
 				_parameter = FillKind.Gradient;
 				break;
 
-				case TextureTileType.Stretch:
+				case TextureTileType.FlipXY:
 				_parameter = FillKind.Image;
 				break;
 			}
@@ -182,7 +182,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			_direction += materialMap2.Direction;
 
 			Vector2 _center, _squareSize;
-			if (materialMap2.SizeUnits != MaterialUnits.Pixel || materialMap2.OriginUnits != MaterialUnits.Pixel)
+			if (materialMap2.SizeUnits != MaterialUnits.World || materialMap2.OriginUnits != MaterialUnits.World)
 			{
 				var _rotationMatrix = Matrix2D.Rotation(-_direction);
 				var _rect = getBounds(_rotationMatrix);
@@ -198,7 +198,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 
 			var origin = materialMap2.Origin;
 			var originType = materialMap2.OriginUnits;
-			if (originType != MaterialUnits.Pixel)
+			if (originType != MaterialUnits.World)
 			{
 				origin.X = _center.X + _squareSize.X * origin.X;
 				origin.Y = _center.Y + _squareSize.Y * origin.Y;
@@ -219,7 +219,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			}
 
 			Vector2 _factor;
-			if (materialMap2.SizeUnits != MaterialUnits.Pixel) _factor = _squareSize;
+			if (materialMap2.SizeUnits != MaterialUnits.World) _factor = _squareSize;
 			else _factor = new Vector2(1d, 1d);
 
 			if (materialMap2.SizeBase == TextureMaterialSizeBase.Width) _factor.Y = _factor.X * _bitmap.SourceSize.Y / _bitmap.SourceSize.X;
@@ -227,7 +227,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 
 			_size.X = _size.X * _factor.X;
 			_size.Y = _size.Y * _factor.Y;
-			if (materialMap2.SizeUnits == MaterialUnits.Pixel) _size *= _scale;
+			if (materialMap2.SizeUnits == MaterialUnits.World) _size *= _scale;
 
 			var _textureMaterial = default(DashRecord);
 			_textureMaterial.Start = ToPoint(origin);

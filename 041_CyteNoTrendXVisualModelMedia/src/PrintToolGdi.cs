@@ -357,7 +357,7 @@ System.Drawing.Bitmap bmp = null;
 var oldInterpMode = graphics.InterpolationMode;
 try
 {
-bmp = BitmapUtility.CreateBitmap((RenderTargetBitmap) rtb);
+bmp = Graphics.Gdi.BitmapUtility.CreateBitmap((RenderTargetBitmap) rtb);
 // Interpolation
 graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
 var sheetRect2 = sheetRect;

@@ -103,7 +103,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 
             // 単位に応じた名称を設定
             NotationPurpose sizeXTextBoxPurpose
-                = (unit == MaterialUnits.Pixels) ?
+                = (unit == MaterialUnits.World) ?
                 NotationPurpose.Length
                 : NotationPurpose.Scale;
 
@@ -126,7 +126,7 @@ namespace CyteNo.TrendX.VisualModel.UI
         {
             // 原点入力の名称を設定
             NotationPurpose extentLengthNotationPurpose
-                = (this.material.OriginUnits == MaterialUnits.Pixels) ?
+                = (this.material.OriginUnits == MaterialUnits.World) ?
                 NotationPurpose.None : NotationPurpose.Scale;
 
             this.originYTextBox.NotationPurpose

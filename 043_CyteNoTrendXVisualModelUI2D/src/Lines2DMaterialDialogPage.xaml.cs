@@ -55,7 +55,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             NotationPurpose purpose;
             switch(this.MaterialCore.OriginUnits)
             {
-                case MaterialUnits.Physical: purpose = NotationPurpose.WidthNormal; break;
+                case MaterialUnits.World: purpose = NotationPurpose.WidthNormal; break;
                 default: purpose = NotationPurpose.WidthLogical; break;
             }
 

@@ -509,7 +509,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 
 
 
-			if (originUnit == MaterialUnits.Length)
+			if (originUnit == MaterialUnits.World)
 			{
 				value = NotationPurpose.Normal;
 			}

@@ -169,11 +169,11 @@ public sealed class BitmapImage : Image {
 
 		this.Bits = null;
 
-		string Bits = loader.GetAtomizedName(Properties.Resources.Bits);
+		object Bits = loader.GetAtomizedName(Properties.Resources.Bits);
 		foreach (XmlNode node in element.ChildNodes) {
 			if (node.NodeType == XmlNodeType.Element) {
 				XmlElement childElement = (XmlElement)node;
-				string childName = childElement.Name;
+				object childName = childElement.Name;
 				if (childName == Bits) {
 					this.Bits = Convert.FromBase64String(childElement.InnerText);
 				}

@@ -10,8 +10,6 @@ using CyteNo.TrendX.Math.Geometry3D;
 using CyteNo.TrendX.VisualModel.Devices;
 using CyteNo.TrendX.VisualModel.Devices.Direct2D1;
 using CyteNo.TrendX.VisualModel.Elements.Materials;
-using CyteNo.TrendX.VisualModel.Elements.Sections;
-using CyteNo.TrendX.VisualModel.Resources.Drawing;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Materials
 {

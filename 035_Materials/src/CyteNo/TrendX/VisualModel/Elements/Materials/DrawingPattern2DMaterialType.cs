@@ -18,6 +18,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials {
 public abstract class DrawingPattern2DMaterialType : Pattern2DMaterialType {
 // このクラスは、指定されたインスタンスで初期化します。
 protected DrawingPattern2DMaterialType(string name, string label) : base(name, label) {}
+// 名前と表示名は Pattern2DMaterialTypes が設定します。
+protected DrawingPattern2DMaterialType() {}
 
 
 // ブラシ作成に使用するスケールを取得します。
@@ -48,7 +50,7 @@ Vector2 scale = this.GetBrushScale(material);
 angle += material.Direction + angle0;
 scale *= drawScale * lengthScale;
 
-if (material.OriginUnits != MaterialUnits.Absolute) {
+if (material.OriginUnits != MaterialUnits.World) {
 Rect2D rectBounds = parameter.GetElementBounds(null);
 Vector2 dimen = rectBounds.Size * boundsScale;
 // A relative origin is a fraction of the scaled bounds size measured from the bounds centre. For
@@ -157,7 +159,7 @@ double basePitch = this.GetBasePitch(material);
 double m1 = dashStyleLength / basePitch;
 Vector2 param01 = material.Origin;
 // An absolute origin is placed at the sample centre so the pattern is centred in the preview.
-if (material.OriginUnits == MaterialUnits.Absolute) {
+if (material.OriginUnits == MaterialUnits.World) {
 param01.X = size.Width / 2.0;
 param01.Y = size.Height / 2.0;
 }

@@ -458,9 +458,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
                 }
                 else if(name==name_BaseColor)
                 {
-                    uint color;
+                    uint color=0;
 
-                    if(!ColorType.ArgbTryParse(input,out color))
+                    if(!ColorType.ArgbTryParse(input,ref color))
                     {
                         continue;
                     }
@@ -469,9 +469,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
                 }
                 else if(name==name_PeakColor)
                 {
-                    uint color;
+                    uint color=0;
 
-                    if(!ColorType.ArgbTryParse(input,out color))
+                    if(!ColorType.ArgbTryParse(input,ref color))
                     {
                         continue;
                     }

@@ -13,6 +13,7 @@ using Geometry = CyteNo.TrendX.Math.Geometry;
 using Geometry2D = CyteNo.TrendX.Math.Geometry2D;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Materials {
+  using Geometry = CyteNo.TrendX.Math.Geometry;
   public sealed class Symbol2DMaterial : Material {
     static readonly uint _shapeSize = 1082163328u;
     bool _isWorldScale;
@@ -340,8 +341,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials {
       var deviceSize = new Geometry.Vector2(1, 1);
       view.DeviceSize = deviceSize;
       view.Camera = new Base2D.Camera2D(Geometry.Vector2.Zero, 0, deviceSize);
-      view.PenThicknessRepresentation = Base2D.PenThicknessRepresentation.Device;
-      view.PenDashStyleRepresentation = Base2D.PenDashStyleRepresentation.Device;
+      view.PenThicknessRepresentation = Base2D.PenThicknessRepresentation.Print;
+      view.PenDashStyleRepresentation = Base2D.PenDashStyleRepresentation.Print;
       var originPoint = this.Origin;
       double zoomFactor;
       if( size.Height >= size.Width ) {

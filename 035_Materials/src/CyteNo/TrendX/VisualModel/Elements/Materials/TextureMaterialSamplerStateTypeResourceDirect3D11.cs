@@ -83,6 +83,24 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
             return CreateSamplerState(tileType);
         }
 
+        /// <summary>
+        /// Hands back the text it is given: the part's attribute names and labels are hidden strings, and
+        /// nothing here decodes them.
+        /// </summary>
+        internal static string TransformString(string text, int key)
+        {
+            return text;
+        }
+
+        /// <summary>
+        /// Hands back no name: the effect and semantic names of the renderers are hidden strings, and nothing
+        /// here decodes them.
+        /// </summary>
+        internal static string GetResourceName<T>()
+        {
+            return string.Empty;
+        }
+
         protected override void DestroyResource()
         {
             if (samplerStates == null)

@@ -253,7 +253,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard
             var source = TrackerImages.GetImage(t);
             // A missing source image stores null, so later calls try to create it again rather
             // than caching a miss.
-            image = source is null ? null : BitmapUtility.CreateBitmap(source);
+            image = source is null ? null : Graphics.Gdi.BitmapUtility.CreateBitmap(source);
             // The array is sized by TrackerImages.ItemCount, so t must be below that count.
             if (_hTrackerImages is null) _hTrackerImages = new Bitmap[TrackerImages.ItemCount];
             _hTrackerImages[(int)t] = image;
