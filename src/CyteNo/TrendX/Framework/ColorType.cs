@@ -32,7 +32,7 @@ namespace CyteNo.TrendX.Framework
 
 		/// <summary>色を 0xAARRGGBB 形式の整数に変換します。</summary>
 		/// <param name="color">色。</param>
-		public static uint ToArgb(Color color)
+		public static uint ToArgb(this Color color)
 		{
 			return ((uint)color.A << 24) | ((uint)color.R << 16) | ((uint)color.G << 8) | color.B;
 		}

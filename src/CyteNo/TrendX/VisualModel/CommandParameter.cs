@@ -24,6 +24,12 @@ namespace CyteNo.TrendX.VisualModel
 			internal set { this.manager = value; }
 		}
 
+		/// <summary>コマンドマネージャのモデルを取得します。マネージャがない場合は <see langword="null"/>。</summary>
+		public Model Model
+		{
+			get { return this.manager != null ? this.manager.Model : null; }
+		}
+
 		/// <summary>設定の値が変わったときに発生します。</summary>
 		public event PropertyChangedEventHandler PropertyChanged;
 

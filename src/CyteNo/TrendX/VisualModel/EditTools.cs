@@ -7,6 +7,9 @@ namespace CyteNo.TrendX.VisualModel
 	/// </summary>
 	public class EditTools
 	{
+		/// <summary>補助要素の塗りが、ペンの色に付ける不透明度です。</summary>
+		public const byte AssistantElementBrushColorAlpha = 0x40;
+
 		/// <summary>印刷のために、編集のための表示をすべて隠す設定です。</summary>
 		public static readonly EditTools Hidden = new EditTools { IsEnabled = false, SelectionIsVisible = false, UnderlayIsVisible = false };
 
@@ -19,7 +22,7 @@ namespace CyteNo.TrendX.VisualModel
 			this.SelectionColor = Color.FromArgb(0xFF, 0x00, 0x78, 0xD7);
 			this.HighlightedElementPenColor = Color.FromArgb(0xFF, 0xFF, 0x8C, 0x00);
 			this.AssistantElementPenColor = Color.FromArgb(0xFF, 0x00, 0x99, 0x99);
-			this.AssistantElementBrushColor = Color.FromArgb(0x40, 0x00, 0x99, 0x99);
+			this.AssistantElementBrushColor = Color.FromArgb(AssistantElementBrushColorAlpha, 0x00, 0x99, 0x99);
 			this.SystemCursorColor = Color.FromArgb(0xFF, 0xFF, 0x00, 0xFF);
 			this.UnderlayColor = Color.FromArgb(0xFF, 0xC0, 0xC0, 0xC0);
 			this.DisabledOpacity = 0.5;

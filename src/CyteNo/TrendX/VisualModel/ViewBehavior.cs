@@ -10,7 +10,7 @@ namespace CyteNo.TrendX.VisualModel
 	{
 		/// <summary>指定なし。</summary>
 		None = 0,
-		/// <summary>論理ビュー（編集用の表示）です。</summary>
+		/// <summary>2D の論理ビュー（断面を平面として描く編集用の表示）です。2D の要素は 2D の範囲を答えます。</summary>
 		LogicalView = 0x1,
 		/// <summary>カメラを動かせます。</summary>
 		Movable = 0x2,
@@ -24,15 +24,11 @@ namespace CyteNo.TrendX.VisualModel
 		UnderlayContents = 0x20,
 		/// <summary>3D の描画内容をキャッシュします。</summary>
 		Cached3D = 0x40,
-		/// <summary>2D の線分だけを扱います。</summary>
-		IsItOnlyLine2D = 0x80,
-		/// <summary>トラッカーを表示します。</summary>
-		Show = 0x100,
-		/// <summary>トラッカーを隠します。</summary>
-		Hide = 0x200,
+		/// <summary>選択された要素の輪郭だけを描きます。</summary>
+		ShowSelectionOutline = 0x80,
 		/// <summary>要素を表示しません。</summary>
 		PreventElementsShowing = 0x400,
-		/// <summary>補助要素を描画しません。</summary>
+		/// <summary>補助要素（補助線、補助の範囲）を描画しません（図として見せるだけのビュー）。</summary>
 		SkipAssistants = 0x800,
 		/// <summary>論理デバイスを使用して印刷します。</summary>
 		UseLogDevice = 0x1000,

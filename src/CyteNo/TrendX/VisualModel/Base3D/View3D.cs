@@ -17,7 +17,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 	public class View3D : View
 	{
 		/// <summary>3D ビューの既定の振る舞いです。</summary>
-		public static readonly ViewBehavior DefaultBehavior = ViewBehavior.LogicalView | ViewBehavior.Movable | ViewBehavior.Intensive;
+		public static readonly ViewBehavior DefaultBehavior = ViewBehavior.Movable | ViewBehavior.Intensive;
 
 		readonly DepthBounds depthBounds;
 		Snapper snapper;
