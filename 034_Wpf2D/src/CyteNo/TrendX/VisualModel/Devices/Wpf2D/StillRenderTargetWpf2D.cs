@@ -28,12 +28,12 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 
 		
 		/// <summary>
-		/// Draws one element block in batches; an underlay view draws nothing while the edit tools
-		/// hide the underlay.
+		/// Draws one element block in batches; returns without drawing anything when the selection
+		/// outline behavior is set and the underlay is hidden.
 		/// </summary>
 		private void RenderElementBlock( DrawingContext context, ElementBlock elementBlock)
 		{
-			if( (View.Behavior & ViewBehavior.Underlay) != 0 && View.EnabledEditTools.UnderlayIsVisible == false)
+			if( (View.Behavior & ViewBehavior.ShowSelectionOutline) != 0 && View.EnabledEditTools.UnderlayIsVisible == false)
 				return;
 			ViewFragmentContextWpf2D fragmentContext = new ViewFragmentContextWpf2D( this.View);
 			using( fragmentContext)
