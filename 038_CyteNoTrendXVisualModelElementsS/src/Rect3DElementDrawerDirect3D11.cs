@@ -4,6 +4,9 @@ using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D11;
 using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
+using Microsoft.WindowsAPICodePack.DirectX.Direct3D;
+using Vector2 = CyteNo.TrendX.Graphics.Direct3D.Vector2;
+using Vector3 = CyteNo.TrendX.Graphics.Direct3D.Vector3;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 {
@@ -188,7 +191,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
                 ssVariable.SetSampler( 0, samplerState );
                 // Image tile type selects the imaged passes; every other tile type selects the
                 // tiled passes; transparency then picks between each pair.
-                pass = ( textureBrush.TileType == TextureTileType.Image ) ? ( brush.DrawsTransparent ) ? imagedTransPass : imagedOpaqPass : ( brush.DrawsTransparent ) ? tiledTransPass : tiledOpaqPass;
+                pass = ( textureBrush.TileType == TextureTileType.None ) ? ( brush.DrawsTransparent ) ? imagedTransPass : imagedOpaqPass : ( brush.DrawsTransparent ) ? tiledTransPass : tiledOpaqPass;
             }
             else
             {
@@ -351,7 +354,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
                 texturedConstant.SetData( context, constant );
                 textureVariable.Resource = textureBrush.Texture;
                 ssVariable.SetSampler( 0, samplerState );
-                pass = ( textureBrush.TileType == TextureTileType.Image ) ? ( brush.DrawsTransparent ) ? imagedTransPass : imagedOpaqPass : ( brush.DrawsTransparent ) ? tiledTransPass : tiledOpaqPass;
+                pass = ( textureBrush.TileType == TextureTileType.None ) ? ( brush.DrawsTransparent ) ? imagedTransPass : imagedOpaqPass : ( brush.DrawsTransparent ) ? tiledTransPass : tiledOpaqPass;
             }
             else
             {

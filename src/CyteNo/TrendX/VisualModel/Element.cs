@@ -67,10 +67,13 @@ namespace CyteNo.TrendX.VisualModel
 		/// 派生クラスで、操作をその型に合う <c>OperateCore</c> の多重定義に振り分けます。派生クラスが扱わない
 		/// 操作は基底クラスに渡され、最後にここへ届きます。
 		/// </summary>
-		/// <returns>要素が操作を受け付けたとき true。ここでは受け付けず false。</returns>
+		/// <returns>
+		/// 要素が操作を受け付けたとき true。ここでは <see cref="ActionElementOperation"/> だけを受け、その動作の答えを返します。
+		/// </returns>
 		protected virtual bool OperateCore(ElementOperation operation, OperationElementModifier modifier)
 		{
-			return false;
+			var action = operation as ActionElementOperation;
+			return action != null && action.Act(this, modifier);
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 namespace CyteNo.TrendX.VisualModel
 {
+	using CyteNo.TrendX.VisualModel.Elements.Materials;
 	using System;
 	using System.Collections.Generic;
 	using CyteNo.TrendX.Framework;
@@ -24,6 +25,12 @@ namespace CyteNo.TrendX.VisualModel
 		{
 			this.materials = materials;
 			this.includesNone = includesNone;
+		}
+
+		/// <summary>集めたマテリアルを加える集まりを取得します。ない場合は null。</summary>
+		public ICollection<Material> Materials
+		{
+			get { return this.materials; }
 		}
 
 		/// <summary>マテリアルの型 (マテリアルがなければ null) を取得します。</summary>

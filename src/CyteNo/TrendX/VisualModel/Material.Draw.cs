@@ -1,5 +1,6 @@
 namespace CyteNo.TrendX.VisualModel
 {
+	using CyteNo.TrendX.VisualModel.Elements.Materials;
 	using CyteNo.TrendX.Math.Geometry;
 
 	public abstract partial class Material

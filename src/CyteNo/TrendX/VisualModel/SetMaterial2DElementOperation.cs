@@ -1,6 +1,7 @@
 namespace CyteNo.TrendX.VisualModel
 {
 	using System;
+	using CyteNo.TrendX.VisualModel.Elements.Materials;
 
 	/// <summary>
 	/// 要素の二次元2Dのマテリアルを変える操作です。

@@ -1,6 +1,7 @@
 namespace CyteNo.TrendX.VisualModel
 {
 	using System;
+	using CyteNo.TrendX.VisualModel.Elements.Materials;
 
 	/// <summary>
 	/// 要素の3D三次元のマテリアルを変える操作です。

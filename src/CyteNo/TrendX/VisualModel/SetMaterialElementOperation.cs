@@ -1,5 +1,6 @@
 namespace CyteNo.TrendX.VisualModel
 {
+	using CyteNo.TrendX.VisualModel.Elements.Materials;
 	using System;
 
 	/// <summary>

@@ -62,6 +62,12 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 			return this.Act(modifier, null, new LineEnumeratedPrimitive3D(line));
 		}
 
+		/// <summary>線分の集まりを渡します。</summary>
+		public bool Act(OperationElementModifier modifier, Line3D[] lines)
+		{
+			return this.Act(modifier, null, new LinesEnumeratedPrimitive3D(lines));
+		}
+
 		/// <summary>
 		/// 底面が矩形で、高さが <paramref name="height"/> の直方体 (Z が 0 から高さまで) を渡します。
 		/// </summary>
