@@ -7,6 +7,7 @@ using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D11;
 using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
 using Microsoft.WindowsAPICodePack.DirectX.Graphics;
+using Resources = CyteNo.TrendX.VisualModel.Elements.Standard2D.Resources;
 
 internal sealed class CircleDrawer : CircleRenderer
 {

@@ -13,7 +13,7 @@ internal abstract class CircleRenderer : ElementDrawFragmentBase
 	{
 		var rc = c.RenderContext;
 
-		if (rc.FeatureLevel < FeatureLevel.Direct3D10_0)
+		if (rc.FeatureLevel < Microsoft.WindowsAPICodePack.DirectX.Direct3D.FeatureLevel.Level_10_0)
 			return new CircleDrawer(c);
 		else
 			return new Direct3D11CircleRenderer(c);

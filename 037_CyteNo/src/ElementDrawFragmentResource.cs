@@ -46,7 +46,7 @@ internal sealed class ElementDrawFragmentResource :
                     // GeometryRenderer. Both are still cached as the native drawer.
                     if ((int)base.FeatureLevel >= FeatureLevel10_0)
                     {
-                        c_NativeDrawer = new MarkerRenderer(base.Context);
+                        c_NativeDrawer = new CyteNo.TrendX.VisualModel.Elements.Standard2D.MarkerRenderer(base.Context);
                     }
                     else
                     {

@@ -2,6 +2,7 @@ using System;
 
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 
+using CyteNo.TrendX.VisualModel.Base2D;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
 
 using Vector2 = CyteNo.TrendX.Graphics.Direct3D.Vector2;
@@ -46,6 +47,40 @@ internal sealed class GeometryCacheFragment : MarkerDrawer
                 entry.Dispose2();
             }
             m_rgEntries = null;
+        }
+    }
+
+    /// <summary>
+    /// Dessine le marqueur par sa géométrie Direct2D, mise en cache par type.
+    /// </summary>
+    /// <param name="pen">pinceau du marqueur .</param>
+    /// <param name="type">type de marqueur .</param>
+    /// <param name="position">centre du marqueur .</param>
+    /// <param name="width">largeur du marqueur .</param>
+    /// <param name="height">hauteur du marqueur .</param>
+    public override void DrawMarker(ElementPenDirect3D112D pen, MarkerType type, CyteNo.TrendX.Math.Geometry.Vector2 position, Double width, Double height)
+    {
+        FragmentContext.SetDirect2DGeometryMode();
+        D2DFactory d2dFactory = FragmentContext.D2dFactory;
+        if (m_rgEntries == null)
+        {
+            m_rgEntries = new GeometryEntry[MarkerShapes.ShapeCount];
+        }
+        Int32 index = (Int32)type;
+        if (index >= m_rgEntries.Length)
+        {
+            return;
+        }
+        Geometry geometry = m_rgEntries[index].Build(MarkerShapes.GetShape(type), d2dFactory);
+        if (geometry == null)
+        {
+            return;
+        }
+        CyteNo.TrendX.Math.Geometry.Matrix2D matrix = CyteNo.TrendX.Math.Geometry.Matrix2D.Scaling(width, height)
+            * CyteNo.TrendX.Math.Geometry.Matrix2D.Translation(position);
+        using (Geometry transformed = d2dFactory.CreateTransformedGeometry(geometry, CyteNo.TrendX.Graphics.Direct2D1.GeometryConverter.ToDirect2D(matrix)))
+        {
+            pen.DrawSolid(FragmentContext, transformed);
         }
     }
 

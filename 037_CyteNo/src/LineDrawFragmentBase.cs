@@ -23,7 +23,7 @@ public static LineDrawFragmentBase Create(
 	ElementDrawFragmentContextDirect3D11 context )
 {
 	var r = context.RenderContext;
-	if ( r.FeatureLevel < FeatureLevel.Level_10_0 ) {
+	if ( r.FeatureLevel < Microsoft.WindowsAPICodePack.DirectX.Direct3D.FeatureLevel.Level_10_0 ) {
 		return new Direct3D11LineDrawer( context );
 	}
 	return new LineDrawFragment( context );

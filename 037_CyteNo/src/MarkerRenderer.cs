@@ -6,6 +6,8 @@ using CyteNo.TrendX.VisualModel.Base2D;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
 using d3d = CyteNo.TrendX.Graphics.Direct3D;
 
+namespace CyteNo.TrendX.VisualModel.Elements.Standard2D;
+
 /// <summary>
 /// 頂点を1つずつ送ってマーカーを描画するネイティブ描画フラグメントを表します。
 /// </summary>

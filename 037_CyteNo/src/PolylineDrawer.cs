@@ -5,6 +5,7 @@ using CyteNo.TrendX.Graphics.Direct3D11;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D11;
 using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
 using Microsoft.WindowsAPICodePack.DirectX.Graphics;
+using Resources = CyteNo.TrendX.VisualModel.Elements.Standard2D.Resources;
 using GeometryVector2 = CyteNo.TrendX.Math.Geometry.Vector2;
 
 internal sealed class PolylineDrawer : ElementDrawFragmentBase

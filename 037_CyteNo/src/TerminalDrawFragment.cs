@@ -34,6 +34,44 @@ internal abstract class TerminalDrawFragment :
         Vector2 edgePt,
         Double strokeWidth,
         Double length);
+
+    /// <summary>
+    /// Symbolise la surface de la borne en 2D, sans couleur (dessin natif seulement) .
+    /// </summary>
+    /// <param name="terminalType">
+    /// type de borne .
+    /// </param>
+    /// <param name="edgePt">
+    /// point d’extrémité de la borne .
+    /// </param>
+    /// <param name="strokeWidth">
+    /// épaisseur de trait de la borne .
+    /// </param>
+    /// <param name="length">
+    /// taille de la borne .
+    /// </param>
+    public virtual void DrawTerminal(
+        TerminalType terminalType,
+        Vector2 edgePt,
+        Double strokeWidth,
+        Double length)
+    {
+    }
+
+    /// <summary>
+    /// Crée la géométrie Direct2D de la borne (dessin par géométries seulement) .
+    /// </summary>
+    /// <returns>
+    /// la géométrie transformée, ou null quand la borne n’a pas de forme .
+    /// </returns>
+    public virtual Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry CreateTerminalGeometry(
+        TerminalType terminalType,
+        Vector2 edgePt,
+        Double strokeWidth,
+        Double length)
+    {
+        return null;
+    }
     #endregion Méthodes
     #region Constructeurs
 

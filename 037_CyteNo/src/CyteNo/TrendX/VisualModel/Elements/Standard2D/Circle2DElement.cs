@@ -14,7 +14,6 @@ using CyteNo.TrendX.VisualModel.Devices.Gdi2D;
 using CyteNo.TrendX.VisualModel.Devices.Wpf2D;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
-using CyteNo.TrendX.VisualModel.UI.TrackableView;
 using CyteNo.TrendX.VisualModel.UI;
 using CyteNo.TrendX.Math.Geometry3D;
 
@@ -349,7 +348,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             OperationElementModifier modifier)
         {
             if (operation.View != null &&
-                (operation.View.Behavior & (TrackableViewBehavior.Show | TrackableViewBehavior.Hide)) == 0)
+                (operation.View.Behavior & (ViewBehavior.Show | ViewBehavior.Hide)) == 0)
             {
                 Rect3D rect3D = (Rect3D)this.Circle.Bounds;
                 Matrix4? matrix3D = operation.GetMatrix3D(modifier);

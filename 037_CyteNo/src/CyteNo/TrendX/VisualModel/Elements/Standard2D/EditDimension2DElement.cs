@@ -455,7 +455,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         {
             base.Draw(context, modifier);
 
-            if ((context.View.Behavior & Base.ViewBehavior.SkipAssistants) != Base.ViewBehavior.None)
+            if ((context.View.Behavior & ViewBehavior.SkipAssistants) != ViewBehavior.None)
                 return;
 
             if (context is ElementDrawContextDirect3D112D)

@@ -72,7 +72,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				this.CommandManager.StandardErrorMessage = StandardCommandErrorMessage.Uneditable;
 				return;
 			}
-			this.Model.BeginEdit(Resources.EPart2DRibbonBar_EditPartRibbonBar + commandName);
+			this.Model.BeginEdit(Properties.Resources.EPart2DRibbonBar_EditPartRibbonBar + commandName);
 			Part2DElement p = null;
 
 			try
@@ -138,7 +138,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			if (!d.SelectedKey.HasValue)
 				return;
 			this.selectedKey = d.SelectedKey;
-			this.editPartRibbonBar(Resources.EPart2DRibbonBar_AboutCommandMessage, this.selectedKey, null, null, null, null);
+			this.editPartRibbonBar(Properties.Resources.EPart2DRibbonBar_AboutCommandMessage, this.selectedKey, null, null, null, null);
 		}
 		private void layerIsEnabledButton_Click(Object sender, RoutedEventArgs e)
 		{
@@ -147,7 +147,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			Boolean? enabled = this.ModeToggleButton.IsChecked;
 			if (!enabled.HasValue)
 				return;
-			this.editPartRibbonBar(Resources.EPart2DRibbonBar_EditPart2DCommandMessage, null, enabled, null, null, null);
+			this.editPartRibbonBar(Properties.Resources.EPart2DRibbonBar_EditPart2DCommandMessage, null, enabled, null, null, null);
 		}
 		private void scaleTextBox_InputCompleted(Object sender, InputCompleteEventArgs e)
 		{
@@ -157,7 +157,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			Double? y = this.SecondaryValueTextBox.Value;
 			if (!x.HasValue && !y.HasValue)
 				return;
-			this.editPartRibbonBar(Resources.EPart2DRibbonBar_EditPart2DCommandMessage, null, null, x, y, null);
+			this.editPartRibbonBar(Properties.Resources.EPart2DRibbonBar_EditPart2DCommandMessage, null, null, x, y, null);
 		}
 		private void angleTextBox_InputCompleted(Object sender, InputCompleteEventArgs e)
 		{
@@ -166,7 +166,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			Double? angle = this.TertiaryValueTextBox.Value;
 			if (!angle.HasValue)
 				return;
-			this.editPartRibbonBar(Resources.EPart2DRibbonBar_EditPart2DCommandMessage, null, null, null, null, angle);
+			this.editPartRibbonBar(Properties.Resources.EPart2DRibbonBar_EditPart2DCommandMessage, null, null, null, null, angle);
 		}
 
 		#endregion

@@ -71,7 +71,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			else
 			{
 				this.ModeToggleButton.Visibility = this.SecondaryValueTextBox.Visibility = this.CaptionTextBlock.Visibility = this.TertiaryValueTextBox.Visibility = Visibility.Collapsed;
-				this.PrimaryValueTextBox.ToolTip = new SuperToolTip { Title = Resources.InputPart2DRibbonBar_UpdateState, Content = Resources.InputPart2DRibbonBar_UpdateState};
+				this.PrimaryValueTextBox.ToolTip = new SuperToolTip { Title = Properties.Resources.InputPart2DRibbonBar_UpdateState, Content = Properties.Resources.InputPart2DRibbonBar_UpdateState};
 			}
 			if (!this.ModeToggleButton.IsKeyboardFocusWithin)
 				this.ModeToggleButton.IsChecked = false;

@@ -67,10 +67,17 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 return;
             }
             line = safeLine.Value;
-            LineElementDrawFragmentDirect2D1.DrawLineSnapped(
-                context,
-                pen,
-                line);
+            using (var sizedPen = context.CreatePen(pen, context.GetDrawRestriction(pen)))
+            {
+                if (sizedPen == null)
+                {
+                    return;
+                }
+                LineElementDrawFragmentDirect2D1.DrawLineSnapped(
+                    context,
+                    sizedPen,
+                    line);
+            }
         }
 
         public override void Draw(ElementDrawFragmentContextDirect2D1 context)

@@ -54,7 +54,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 			// The line is translated before its bounds are measured; translation does not change
 			// the size.
 			var restriction = context.GetDrawRestriction(line.RoughBounds.Size);
-			restriction &= ~DrawRestrictionGdi2D.RequiredRect;
+			restriction &= ~DrawRestrictionGdi2D.SolidPen;
 			using (var pen = context.CreatePen(this.pen, restriction)) {
 				if (pen == null) {
 					return;

@@ -1,5 +1,4 @@
 using CyteNo.TrendX.Graphics.Direct2D1;
-using CyteNo.TrendX.Graphics.Direct3D;
 using CyteNo.TrendX.Graphics.Direct3D11;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
@@ -49,11 +48,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             if (offset.HasValue)
                 line.Origin += offset.Value;
 
-            // Center alignment is masked out of the restriction the context suggests for this
-            // size, so the pen never receives it.
+            // The solid-pen restriction is masked out of the restriction the context suggests
+            // for this size, so the pen keeps its dashes.
             var restriction =
                 context.GetDrawRestriction(line.RoughBounds.Size)
-                & ~DrawRestrictionWpf2D.AlignCenter;
+                & ~DrawRestrictionWpf2D.SolidPen;
 
             var pen = context.CreatePen(this.pen, restriction);
 
