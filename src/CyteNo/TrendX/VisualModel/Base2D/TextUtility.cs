@@ -335,6 +335,48 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 			return size * scaleY;
 		}
 
+		/// <summary>テキストの向きの角度で、行列で変換した後の実際のフォントの大きさを求めます。</summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="textAngle">テキストの向きの角度。</param>
+		/// <param name="matrix">変換行列。<see langword="null"/> なら変換しません。</param>
+		public static double GetActualFontSize(Font font, double textAngle, Matrix2D? matrix)
+		{
+			return TransformFontSize(font.Size, textAngle, matrix);
+		}
+
+		/// <summary>
+		/// テキストが読める向きを保つように、向きが範囲の外にある配置矩形を半回転させ、配置を反対側に付け替えます。配置の基準点は動きません。
+		/// </summary>
+		/// <param name="alignmentRect">配置矩形。</param>
+		/// <param name="alignment">配置。</param>
+		/// <param name="range">読める向きの角度の範囲。</param>
+		public static void AdjustDirection(ref RotatedRect2D alignmentRect, ref TextAlignment alignment, AngleRange range)
+		{
+			if (range.Contains(AngleType.Regulate(alignmentRect.Angle)))
+				return;
+
+			// 反対の隅を原点にして半回転させると、同じ矩形を逆向きに表す。
+			var rotated = new RotatedRect2D();
+			rotated.Origin = ToWorld(alignmentRect, alignmentRect.Size);
+			rotated.Size = alignmentRect.Size;
+			rotated.Angle = AngleType.Regulate(alignmentRect.Angle + AngleType.Pi);
+			alignmentRect = rotated;
+
+			var horizontal = alignment & TextAlignment.HorizontalMask;
+			if (horizontal == TextAlignment.Left)
+				horizontal = TextAlignment.Right;
+			else if (horizontal == TextAlignment.Right)
+				horizontal = TextAlignment.Left;
+
+			var vertical = alignment & TextAlignment.VerticalMask;
+			if (vertical == TextAlignment.Bottom)
+				vertical = TextAlignment.Top;
+			else if (vertical == TextAlignment.Top)
+				vertical = TextAlignment.Bottom;
+
+			alignment = horizontal | vertical;
+		}
+
 		/// <summary>
 		/// テキストの向きの角度のフォントを行列で変換します。大きさと行間は高さの倍率で、文字間隔は幅の倍率で変わり、
 		/// 幅と高さの倍率の違いは文字の幅の比率に加わります。

@@ -13,6 +13,8 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 	{
 		private string _name;
 		private Rect2D _bounds;
+		// BitmapImageData は WPF の画像を持つので、WPF のない環境でも階を読み込めるように object で持つ。
+		private object _imageData;
 
 		/// <summary>階の名前を取得または設定します。</summary>
 		public string Name
@@ -55,12 +57,33 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 			}
 		}
 
+		/// <summary>階の平面図の画像を取得または設定します。画像がない場合は <see langword="null"/>。</summary>
+		public BitmapImageData ImageData
+		{
+			get { return (BitmapImageData)this._imageData; }
+			set
+			{
+				if (this._imageData == value) { return; }
+
+				this.BeginChange(null, true);
+				try
+				{
+					this._imageData = value;
+				}
+				finally
+				{
+					this.EndChange();
+				}
+			}
+		}
+
 		bool ISimpleUndoItem.Backup(object id, bool reserved, List<object> data)
 		{
 			if (id == null)
 			{
 				data.Add(this._name);
 				data.Add(this._bounds);
+				data.Add(this._imageData);
 				return true;
 			}
 			return false;
@@ -72,6 +95,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 			{
 				this.Name = (string)data[index++];
 				this.Bounds = (Rect2D)data[index++];
+				this.ImageData = (BitmapImageData)data[index++];
 				return true;
 			}
 			return false;
@@ -96,6 +120,11 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 				map.SetAttribute("name", this._name);
 			}
 			map.SetAttribute("bounds", this._bounds.ToString());
+			var image = this.ImageData;
+			if (image != null && image.Bits != null)
+			{
+				map.SetAttribute("image", Convert.ToBase64String(image.Bits));
+			}
 		}
 
 		internal uint Import(DocumentLoader loader, XmlElement node)
@@ -104,10 +133,12 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 
 			this.Name = null;
 			this.Bounds = default(Rect2D);
+			this.ImageData = null;
 
 			var attribute_key = loader.GetAtomizedName("key");
 			var attribute_name = loader.GetAtomizedName("name");
 			var attribute_bounds = loader.GetAtomizedName("bounds");
+			var attribute_image = loader.GetAtomizedName("image");
 
 			foreach (XmlAttribute attribute in node.Attributes)
 			{
@@ -127,6 +158,16 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 				{
 					Rect2D rect;
 					if (Rect2D.TryParse(value, out rect)) { this.Bounds = rect; }
+				}
+				else if (name == attribute_image)
+				{
+					try
+					{
+						this.ImageData = new BitmapImageData(Convert.FromBase64String(value));
+					}
+					catch (FormatException)
+					{
+					}
 				}
 			}
 
