@@ -34,7 +34,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 		{
 			ColorRecord _header = default(ColorRecord);
 			writer2.Seek(0, SeekOrigin.Begin);
-			WriteStruct(writer2, _header);
+			Write(writer2, _header);
 			writer2.Flush();
 
 			var position = materialStream.Position;
@@ -48,12 +48,12 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 
 			var newPosition = materialStream.Position;
 			long textureSize = newPosition - position;
-			if (textureSize > uint.MaxValue) ReportWarning("Material materialMap too large.", material);
+			if (textureSize > uint.MaxValue) ThrowFormatError("Material materialMap too large.", material);
 
 			_header.Color = (uint)textureSize;
 			_header.Brush = _kind;
 			writer2.Seek(0, SeekOrigin.Begin);
-			WriteStruct(writer2, _header);
+			Write(writer2, _header);
 			writer2.Flush();
 			byte[] data1 = materialStream.GetBuffer();
 			textureSize += (uint)Marshal.SizeOf(_header);
@@ -72,7 +72,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			if ((_color & 0xFF000000u) == 0u) return EdgeKind.None;
 			var _colorMaterial = default(SolidColorRecord);
 			_colorMaterial.Value = _color;
-			WriteStruct(writer2, _colorMaterial);
+			Write(writer2, _colorMaterial);
 			return EdgeKind.Single;
 		}
 
@@ -131,12 +131,12 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			}
 
 			var _gradientMaterial2 = default(GradientRecord2);
-			_gradientMaterial2.Origin = ToPoint(_v1);
-			_gradientMaterial2.Size = ToPoint(_d1X);
+			_gradientMaterial2.Origin = ToArenaPoint(_v1);
+			_gradientMaterial2.Size = ToArenaPoint(_d1X);
 			_gradientMaterial2.Start = _baseColor;
 			_gradientMaterial2.Length = _peakColor;
 			_gradientMaterial2.Kind = _gradientType;
-			WriteStruct(writer2, _gradientMaterial2);
+			Write(writer2, _gradientMaterial2);
 			return EdgeKind.SingleAlt;
 		}
 
@@ -230,13 +230,13 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			if (materialMap2.SizeUnits == MaterialUnits.Pixel) _size *= _scale;
 
 			var _textureMaterial = default(DashRecord);
-			_textureMaterial.Start = ToPoint(origin);
-			_textureMaterial.End = ToPoint(_size);
-			_textureMaterial.Length = ToFloatAngle(_direction);
+			_textureMaterial.Start = ToArenaPoint(origin);
+			_textureMaterial.End = ToArenaPoint(_size);
+			_textureMaterial.Length = ToFloat(_direction);
 			_textureMaterial.Count = _key;
 			_textureMaterial.Kind = _alpha;
 			_textureMaterial.Flags = _tileType;
-			WriteStruct(writer2, _textureMaterial);
+			Write(writer2, _textureMaterial);
 			return EdgeKind.Double;
 		}
 

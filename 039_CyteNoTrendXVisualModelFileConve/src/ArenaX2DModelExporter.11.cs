@@ -90,7 +90,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             record.Anchor = ToArenaPoint(pitch);
             record.Angle = ToFloat(shiftRatio);
             record.Kind = symbolIndex;
-            WriteStruct(writer2, record);
+            Write(writer2, record);
             return EdgeKind.Triple;
         }
 
@@ -158,7 +158,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             record.Layer = pen1DashStyle;
             record.Group = pen1Color;
             record.Flags = code.Value;
-            WriteStruct(writer2, record);
+            Write(writer2, record);
             return EdgeKind.DoubleAlt;
         }
 
@@ -266,13 +266,13 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             // six arrays written after the header each hold exactly this many entries, in record
             // order.
             header.Mode = (byte)records.Count;
-            WriteStruct(writer2, header);
-            WriteStructArray(writer2, starts);
-            WriteStructArray(writer2, directions);
-            WriteStructArray(writer2, pitches);
-            WriteStructArray(writer2, thicknesses);
-            WriteStructArray(writer2, dashStyles);
-            WriteStructArray(writer2, colors);
+            Write(writer2, header);
+            Write(writer2, starts);
+            Write(writer2, directions);
+            Write(writer2, pitches);
+            Write(writer2, thicknesses);
+            Write(writer2, dashStyles);
+            Write(writer2, colors);
             return EdgeKind.Quad;
         }
 

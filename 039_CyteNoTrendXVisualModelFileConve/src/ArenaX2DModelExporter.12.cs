@@ -50,7 +50,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         ushort[] array1 = Enumerable.ToArray(Enumerable.Where(ordered, ItemSet.hasIndex ?? (ItemSet.hasIndex = new Func<ushort, bool>(ItemSet.HasIndex))));
         if (array1.Length == 0)
           return (ItemSet) null;
-        string str = ArenaX2DModelExporter.ResolveName(layerSet.Name, "Selection");
+        string str = ArenaX2DModelExporter.ToText(layerSet.Name, "Selection");
         ItemSet itemSet = new ItemSet();
         itemSet.name = str;
         itemSet.indices = array1;
@@ -61,7 +61,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
       {
         if (A_1.Length == 0)
           return (ItemSet) null;
-        string str = ArenaX2DModelExporter.ResolveName(A_0, "Selection");
+        string str = ArenaX2DModelExporter.ToText(A_0, "Selection");
         ItemSet itemSet = new ItemSet();
         itemSet.name = str;
         itemSet.indices = A_1;
@@ -94,7 +94,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         if (layerItem1 == null)
           layerItem1 = new LayerItem();
         string str = string.Format("{0:x2} {1}", (object) (1U + A_0), (object) layerItem1.Name);
-        str = ArenaX2DModelExporter.ResolveName(str, "Layer");
+        str = ArenaX2DModelExporter.ToText(str, "Layer");
         LayerFlags flags = layerItem1.IsVisible ? LayerFlags.Visible : LayerFlags.None;
         LayerInfo layerInfo = new LayerInfo();
         layerInfo.layerId = A_0;

@@ -64,7 +64,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			/// </summary>
 			public string GetRangeText(TextUtility.GlyphRange range)
 			{
-				return ArenaX2DModelExporter.GetGlyphText(Glyphs, range);
+				return ArenaX2DModelExporter.GlyphsToText(Glyphs, range);
 			}
 		}
 
@@ -1252,7 +1252,13 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 
 			Flat = 128,
 
-			Tapered = 160
+			Tapered = 160,
+
+			Line = Dotted,
+
+			Bezier = DottedAlt,
+
+			Polyline = Hatch
 		}
 
 		[Flags]
@@ -1572,7 +1578,7 @@ internal sealed class ElementOperationRunner
 	{
 		// A modifier is requested from the iterator on each call, and only when useModifier is
 		// true. Otherwise Operate receives null.
-		OperationElementModifier modifier = useModifier ? Iterator.GetOperationModifier(false) : null;
+		OperationElementModifier modifier = useModifier ? Iterator.GetOperationModifier() : null;
 		return CurrentElement.Operate(operation, modifier);
 	}
 }

@@ -100,7 +100,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 				}
 			}
 			if (imageValueMap.Count >= 65535)
-				ReportError("", null);
+				ThrowFormatError("", null);
 
 			this.shortIndexByInt = imageValueMap.Select(CreateIndexedPair).ToDictionary(GetIndexedPairKey, GetIndexedPairIndex);
 
@@ -121,7 +121,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			{
 				Value = (ushort)imageCount,
 			};
-			WriteStruct(writer, imageTable);
+			Write(writer, imageTable);
 			writer.Flush();
 			var arrayPosition = writer.BaseStream.Position;
 			var oftTableSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(UInt32));
@@ -131,13 +131,13 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			var currentOffset = (uint)0;
 			foreach (var byteArray in imageValues)
 			{
-				currentOffset += WriteStruct<byte>(writer, byteArray);
+				currentOffset += Write<byte>(writer, byteArray);
 				imageOfts[imageIndex++] = currentOffset;
 			}
 			writer.Flush();
 			var currentPos = writer.BaseStream.Position;
 			writer.Seek((int)arrayPosition, SeekOrigin.Begin);
-			WriteStruct<uint>(writer, imageOfts);
+			Write<uint>(writer, imageOfts);
 			writer.Seek((int)currentPos, SeekOrigin.Begin);
 
 			#endregion

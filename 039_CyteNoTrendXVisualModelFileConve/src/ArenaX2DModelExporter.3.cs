@@ -17,7 +17,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             layers = one.Select(GetElementLayer).Distinct().Select(id => LayerInfo.Build(id, Model)).Where(HasLayer).OrderBy(LayerId).ToArray();
             if (layers.Length > 1023)
             {
-                RaiseErrorMessage(lay, null);
+                ThrowFormatError(lay, null);
             }
             Dictionary<UInt32, UInt16> measured = layers.Select(CreateLayerEntry).ToDictionary(GetEntryKey, GetEntryIndex);
             context = new ColorIndexMap(measured);
@@ -39,13 +39,13 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 
             if (sets.Length > 1023 || ((Array)setIndices).LongLength > UInt32.MaxValue)
             {
-                RaiseErrorMessage(lay, null);
+                ThrowFormatError(lay, null);
             }
 
             var datapropset = sets.Select(GetSetName).Concat(layers.Select(GetLayerName)).Where(HasName).Distinct().Select(CreateNameEntry).ToDictionary(GetNameEntryName, GetNameEntryIndex);
             if (datapropset.Count > 65535 - 1)
             {
-                RaiseErrorMessage(lay, null);
+                ThrowFormatError(lay, null);
             }
             foreach (var set in sets)
             {
@@ -72,7 +72,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             mmm.Face = (UInt16)layers.Length;
             mmm.Id = (UInt32)setIndices.Length;
             mmm.Kind = (UInt16)names.Length;
-            WriteStructure<FileHeader2>(writer3, mmm);
+            Write<FileHeader2>(writer3, mmm);
 
             UInt32 dum = 0;
             foreach (var set in sets)
@@ -82,7 +82,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 op.Row = set.unassignedIndex;
                 op.Id = dum;
                 op.Column = count;
-                WriteStructure<ItemRange>(writer3, op);
+                Write<ItemRange>(writer3, op);
                 dum += count;
             }
             foreach (var layer in layers)
@@ -90,9 +90,9 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 var record = default(ClassRecord);
                 record.Id = layer.NoIndex;
                 record.Kind = layer.visibility;
-                WriteStructure<ClassRecord>(writer3, record);
+                Write<ClassRecord>(writer3, record);
             }
-            WriteArray<UInt16>(writer3, setIndices);
+            Write<UInt16>(writer3, setIndices);
             writer3.Flush();
             long position = writer3.BaseStream.Position;
             Int32 val = names.Length;
@@ -110,7 +110,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             writer3.Flush();
             long num8 = writer3.BaseStream.Position;
             writer3.Seek((Int32)position, SeekOrigin.Begin);
-            WriteArray<UInt32>(writer3, bbbn);
+            Write<UInt32>(writer3, bbbn);
             writer3.Seek((Int32)num8, SeekOrigin.Begin);
         }
 
@@ -172,7 +172,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             mapper.colorIndices = colorMap.Values.Distinct().Select(CreateSymbolKeyIndex).ToDictionary(GetSymbolKey, GetSymbolIndex);
             if (mapper.colorIndices.Count > 1024 - 1)
             {
-                RaiseErrorMessage("淺淾滈滅滐", null);
+                ThrowFormatError("淺淾滈滅滐", null);
             }
 
             penColorIndices = colorMap.ToDictionary(GetColorPairKey, mapper.GetColorIndex);
@@ -185,8 +185,8 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             BuildColorTable(out color);
             var cons = default(IndexRecord);
             cons.Index = (UInt16)color.Length;
-            WriteStructure<IndexRecord>(writer3, cons);
-            WriteArray<UInt32>(writer3, color);
+            Write<IndexRecord>(writer3, cons);
+            Write<UInt32>(writer3, color);
         }
 
         private UInt16 ResolveColorIndexFromCache(UInt32 color, Material material)
@@ -196,7 +196,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 return UInt16.MaxValue;
             }
             UInt16 correct;
-            if (cachedColorIndices.TryGetValue(color, out correct))
+            if (diagramPenIndicesDictionary.TryGetValue(color, out correct))
             {
                 return correct;
             }

@@ -100,7 +100,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 				writer.Flush();
 				byte[] data = stream.ToArray();
 
-				offset = WriteArray(this.writer3, data);
+				offset = Write(this.writer3, data);
 			}
 			return offset;
 		}
@@ -125,8 +125,8 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			{
 				Index = (ushort)sizes.Length
 			};
-			WriteStruct(this.writer3, ds);
-			WriteArray(this.writer3, sizes);
+			Write(this.writer3, ds);
+			Write(this.writer3, sizes);
 
 			this.writer3.Flush();
 
@@ -163,7 +163,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			long position2 = this.writer3.BaseStream.Position;
 
 			this.writer3.Seek((int)position, SeekOrigin.Begin);
-			WriteArray(this.writer3, offsets);
+			Write(this.writer3, offsets);
 
 			this.writer3.Seek((int)position2, SeekOrigin.Begin);
 		}
@@ -303,7 +303,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			byte[] bytes = Encoding.UTF8.GetBytes(value);
 			Array.Resize(ref bytes, bytes.Length + 1);
 
-			return WriteArray(this.writer3, bytes);
+			return Write(this.writer3, bytes);
 		}
 
 		private void WriteTexts()
@@ -318,7 +318,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			{
 				Start = (ushort)texts.Length
 			};
-			WriteStruct(this.writer3, header);
+			Write(this.writer3, header);
 
 			this.writer3.Flush();
 			long pos1 = this.writer3.BaseStream.Position;
@@ -342,7 +342,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			long pos2 = this.writer3.BaseStream.Position;
 
 			this.writer3.Seek((int)pos1, SeekOrigin.Begin);
-			WriteArray(this.writer3, offsets);
+			Write(this.writer3, offsets);
 
 			this.writer3.Seek((int)pos2, SeekOrigin.Begin);
 		}

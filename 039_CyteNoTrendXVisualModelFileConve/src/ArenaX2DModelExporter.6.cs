@@ -87,7 +87,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             }
             catch (Exception exception)
             {
-                ReportError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.invalid_file", exception);
+                ThrowFormatError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.invalid_file", exception);
             }
         }
 
@@ -144,11 +144,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             HeaderFormat header = new HeaderFormat();
             Type headerType = header.GetType();
 
-            LookupField("Tag", headerType, "Tag", out header.Tag);
+            ConvertStringToByteArray("Tag", headerType, "Tag", out header.Tag);
             header.FormatVersion = formatVersion;
             header.FormatVersion01000103 = 0;
 
-            WriteStructure<HeaderFormat>(writer3, header);
+            Write<HeaderFormat>(writer3, header);
         }
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             block.C = locationNext01000700;
             block.D = locationNextData;
             block.E = locationInsideNext;
-            WriteStructure<HeaderBlock>(writer3, block);
+            Write<HeaderBlock>(writer3, block);
 
             return position;
         }
@@ -309,7 +309,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             lineFormat.Top = dash;
             lineFormat.Right = color;
 
-            WriteStructure<GradientRecord>(writer, lineFormat);
+            Write<GradientRecord>(writer, lineFormat);
 
             return ExportResult.Line;
         }
@@ -342,7 +342,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             bezierFormat.Flags2 = dash;
             bezierFormat.Flags3 = color;
 
-            WriteStructure<QuadRecord>(writer, bezierFormat);
+            Write<QuadRecord>(writer, bezierFormat);
 
             return ExportResult.Bezier;
 
@@ -398,7 +398,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (polyline.Points.Length < 2)
                 return false;
             if (polyline.Points.Length > ushort.MaxValue)
-                ReportError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.Ignored", element);
+                ThrowFormatError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.Ignored", element);
 
             return true;
         }
@@ -434,9 +434,9 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             polylineFormat.C = dash;
             polylineFormat.D = color;
 
-            WriteStructure<UShortQuad>(writer, polylineFormat);
+            Write<UShortQuad>(writer, polylineFormat);
 
-            WriteStructure<ArenaPoint>(writer, positions);
+            Write<ArenaPoint>(writer, positions);
 
             return ExportResult.Polyline;
         }
@@ -513,7 +513,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (polygon.Points.Length < 2) return false;
 
             if (polygon.Points.Length > ushort.MaxValue)
-                ReportError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.Ignored", element);
+                ThrowFormatError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.Ignored", element);
 
             return true;
         }

@@ -28,7 +28,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             Material material;
 
             PolygonBoundsSource source = new PolygonBoundsSource();
-            Nullable<bool> decision = this.ExtractPolygon(element, out source.Polygon, out thickness, out dashStyle, out color, out material);
+            Nullable<bool> decision = this.TryGetPolygon(element, out source.Polygon, out thickness, out dashStyle, out color, out material);
             // Null means the element is not a polygon, so the next writer in the chain gets a
             // turn. False means it is a polygon but writes nothing and returns None.
             if (decision == null)
@@ -218,8 +218,8 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             }
 
             CircleRecord record = new CircleRecord();
-            record.Origin = ToPoint(source.Circle.Center);
-            record.Scale = ToSingle(source.Circle.Radius);
+            record.Origin = ToArenaPoint(source.Circle.Center);
+            record.Scale = ToFloat(source.Circle.Radius);
             record.Left = penThickness;
             record.Top = penDashStyle;
             record.Right = penColor;
@@ -260,11 +260,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             }
 
             ArcRecord record = new ArcRecord();
-            record.Center = ToPoint(arc.Center);
-            record.Radius = ToSingle(arc.Radius);
+            record.Center = ToArenaPoint(arc.Center);
+            record.Radius = ToFloat(arc.Radius);
             // The trim goes into End, while Start, Sweep and Flags hold the three pen indices, not
             // angles.
-            record.End = ToPoint(arc.Trim);
+            record.End = ToArenaPoint(arc.Trim);
             record.Start = penThickness;
             record.Sweep = penDashStyle;
             record.Flags = penColor;
@@ -299,10 +299,10 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             }
 
             EllipseRecord record = new EllipseRecord();
-            record.Origin = ToPoint(source.Ellipse.Ellipse.Center);
+            record.Origin = ToArenaPoint(source.Ellipse.Ellipse.Center);
             // Size holds the two radii as a point, not a diameter.
-            record.Size = ToPoint(source.Ellipse.Ellipse.Radius);
-            record.Angle = ToSingle(source.Ellipse.Ellipse.Angle);
+            record.Size = ToArenaPoint(source.Ellipse.Ellipse.Radius);
+            record.Angle = ToFloat(source.Ellipse.Ellipse.Angle);
             record.Kind = penThickness;
             record.Layer = penDashStyle;
             record.Group = penColor;
@@ -338,12 +338,12 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             }
 
             CurveRecord record = new CurveRecord();
-            record.Start = ToPoint(arcElement.EllipticalArc.Center);
+            record.Start = ToArenaPoint(arcElement.EllipticalArc.Center);
             // The record fields are used positionally. End holds the radii, Weight holds the
             // rotation angle, and Control holds the trim.
-            record.End = ToPoint(arcElement.EllipticalArc.Radius);
-            record.Weight = ToSingle(arcElement.EllipticalArc.Angle);
-            record.Control = ToPoint(arcElement.EllipticalArc.Trim);
+            record.End = ToArenaPoint(arcElement.EllipticalArc.Radius);
+            record.Weight = ToFloat(arcElement.EllipticalArc.Angle);
+            record.Control = ToArenaPoint(arcElement.EllipticalArc.Trim);
             record.Left = penThickness;
             record.Right = penDashStyle;
             record.Top = penColor;
@@ -364,15 +364,15 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             // ExportArc before ExportEllipticalArc.
             return ExportDot(element)
                 ?? ExportMarker(element)
-                ?? ExportLine(element)
-                ?? ExportLines(element)
+                ?? GetLine(element)
+                ?? GetBezier(element)
                 ?? WriteRectangle(element)
                 ?? WriteRotatedRectangle(element)
                 ?? ExportCircle(element)
                 ?? ExportArc(element)
                 ?? ExportEllipse(element)
                 ?? ExportEllipticalArc(element)
-                ?? ExportPolyline(element)
+                ?? GetPolyline(element)
                 ?? ExportPolygon(element)
                 ?? ExportPolyBezier(element)
                 ?? ExportPolyBezierArea(element)
@@ -381,12 +381,12 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 ?? ExportHoledPolyCurveArea(element)
                 ?? WriteText(element)
                 ?? ExportText(element)
-                ?? ExportTable(element)
+                ?? WriteTable(element)
                 ?? WriteLineDimension(element)
                 ?? WriteArcDimension(element)
-                ?? ExportDimension(element)
+                ?? WriteLeaderDimension(element)
                 ?? WriteImage(element)
-                ?? ExportGroup(element)
+                ?? WriteSymbol(element)
                 ?? ExportResult.None;
         }
         #endregion

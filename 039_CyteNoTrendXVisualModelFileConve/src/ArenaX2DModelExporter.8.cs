@@ -17,11 +17,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             Int32 depth = iterator.Depth - 1;
             if (depth > 255)
             {
-                this.ReportWarning(global::Module.DecryptString("@AP@@d", 5), null);
+                ThrowFormatError(global::Module.DecryptString("@AP@@d", 5), null);
             }
 
             Element target = element;
-            OperationElementModifier modifier = iterator.GetOperationModifier(false);
+            OperationElementModifier modifier = iterator.GetOperationModifier();
             if (this.changeCoordinateSystemOperation != null)
             {
                 target = target.Clone();
@@ -46,7 +46,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 }
             }
 
-            if (!target.Operate(this.boundsOperation))
+            if (!target.Operate(this.boundsOperation, null))
             {
                 return;
             }
@@ -69,7 +69,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             Int64 length = this.buffer.Position;
             if (length > UInt32.MaxValue)
             {
-                this.ReportWarning(global::Module.DecryptString("@AP@@d", 5), element);
+                ThrowFormatError(global::Module.DecryptString("@AP@@d", 5), element);
             }
 
             ArenaX2DModelExporter.ElementRecord record = new ArenaX2DModelExporter.ElementRecord();
@@ -78,7 +78,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             record.Pen = kind;
             record.Count = layerIndex;
             record.Brush = this.ConvertRect(elementBounds);
-            this.WriteRecord<ArenaX2DModelExporter.ElementRecord>(output, record);
+            Write<ArenaX2DModelExporter.ElementRecord>(output, record);
 
             this.writer.Flush();
             Byte[] data = this.buffer.GetBuffer();
@@ -150,8 +150,8 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             record.Left = penIndex;
             record.Top = dashIndex;
             record.Right = colorIndex;
-            this.WriteRecord<ArenaX2DModelExporter.RectRecord2>(this.writer, record);
-            this.WriteRecord<Byte>(this.writer, materialBytes);
+            Write<ArenaX2DModelExporter.RectRecord2>(this.writer, record);
+            Write<Byte>(this.writer, materialBytes);
             return (ArenaX2DModelExporter.ExportResult)48;
         }
 
@@ -176,12 +176,12 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 
             ArenaX2DModelExporter.RotatedRectRecord record = new ArenaX2DModelExporter.RotatedRectRecord();
             record.Brush = this.ConvertRect(source.RotatedRect.RotatedRect.GetRect());
-            record.Size = this.ConvertAngle(source.RotatedRect.RotatedRect.Angle);
+            record.Size = ToFloat(source.RotatedRect.RotatedRect.Angle);
             record.Left = penIndex;
             record.Top = dashIndex;
             record.Right = colorIndex;
-            this.WriteRecord<ArenaX2DModelExporter.RotatedRectRecord>(this.writer, record);
-            this.WriteRecord<Byte>(this.writer, materialBytes);
+            Write<ArenaX2DModelExporter.RotatedRectRecord>(this.writer, record);
+            Write<Byte>(this.writer, materialBytes);
             return (ArenaX2DModelExporter.ExportResult)49;
         }
 
@@ -210,10 +210,10 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 
             ArenaX2DModelExporter.GlyphRecord record = new ArenaX2DModelExporter.GlyphRecord();
             record.Brush = this.ConvertRect(imageRect.GetRect());
-            record.Size = this.ConvertAngle(imageRect.Angle);
+            record.Size = ToFloat(imageRect.Angle);
             record.Index = imageIndex;
             record.Style = flags;
-            this.WriteRecord<ArenaX2DModelExporter.GlyphRecord>(this.writer, record);
+            Write<ArenaX2DModelExporter.GlyphRecord>(this.writer, record);
             return (ArenaX2DModelExporter.ExportResult)128;
         }
 
@@ -330,7 +330,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (colorIndex != 65535)
             {
                 TextUtility.Glyph[] glyphs = text.GetGlyphs();
-                glyphIndex = this.GetGlyphIndex(glyphs, null);
+                glyphIndex = this.GetTextIndex(glyphs, null);
             }
             if (glyphIndex == 65535 && (font.Style & (FontStyle)128) == 0)
             {
@@ -342,14 +342,14 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             ArenaX2DModelExporter.AlignmentCode styleFlags = GetTextStyleFlags(font.Style, text.Alignment);
             ArenaX2DModelExporter.PathRecord record = new ArenaX2DModelExporter.PathRecord();
             record.Start = this.ConvertRect(text.AlignmentRect.GetRect());
-            record.Length = this.ConvertAngle(text.AlignmentRect.Angle);
-            record.Anchor = this.ConvertSize(size);
+            record.Length = ToFloat(text.AlignmentRect.Angle);
+            record.Anchor = ToArenaPoint(size);
             record.Kind = stretch;
             record.Closed = slant;
             record.Count = colorIndex;
             record.Extra = glyphIndex;
             record.Flags = styleFlags;
-            this.WriteRecord<ArenaX2DModelExporter.PathRecord>(this.writer, record);
+            Write<ArenaX2DModelExporter.PathRecord>(this.writer, record);
 
             return (ArenaX2DModelExporter.ExportResult)96;
         }

@@ -35,7 +35,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                     if (rows.Length != 0)
                     {
                         if (rows.Length > 65535)
-                            ReportWarning("", element);
+                            ThrowFormatError("", element);
                         rowPoints = rows.Select(GetRowSize).ToArray();
                         rowIndices = rows.Select(rowIndexSource.GetRowIndex).ToArray();
                     }
@@ -50,16 +50,16 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             AlignmentCode styleFlags = GetTextStyleFlags(font.Style, text.Alignment);
             LabelRecord record = new LabelRecord();
             record.Brush = ConvertRect(text.AlignmentRect.GetRect());
-            record.Size = ConvertAngle(text.AlignmentRect.Angle);
-            record.Origin = ConvertSize(size);
+            record.Size = ToFloat(text.AlignmentRect.Angle);
+            record.Origin = ToArenaPoint(size);
             record.Align = stretch;
             record.Valign = orientation;
             record.Left = colorIndex;
             record.Top = (ushort)rowIndices.Length;
             record.Flags = styleFlags;
-            WriteStruct(writer, record);
-            WriteArray(writer, rowPoints);
-            WriteArray(writer, rowIndices);
+            Write(writer, record);
+            Write(writer, rowPoints);
+            Write(writer, rowIndices);
             return (ExportResult)97;
         }
 
@@ -95,7 +95,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (polyBezier.Points == null || polyBezier.Points.Length < 4)
                 return false;
             if (polyBezier.Points.Length > 65535)
-                ReportWarning("", element);
+                ThrowFormatError("", element);
             return true;
         }
 
@@ -148,7 +148,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (polyBezierArea.Points == null || polyBezierArea.Points.Length < 3)
                 return false;
             if (polyBezierArea.Points.Length > 65535)
-                ReportWarning("", element);
+                ThrowFormatError("", element);
             return true;
         }
 
@@ -174,8 +174,8 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             record.Second = penIndex;
             record.Third = dashIndex;
             record.Fourth = colorIndex;
-            WriteStruct(writer, record);
-            WriteArray(writer, points);
+            Write(writer, record);
+            Write(writer, points);
             return (ExportResult)82;
         }
 
@@ -203,9 +203,9 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             record.Second = penIndex;
             record.Third = dashIndex;
             record.Fourth = colorIndex;
-            WriteStruct(writer, record);
-            WriteArray(writer, points);
-            WriteArray(writer, materialBytes);
+            Write(writer, record);
+            Write(writer, points);
+            Write(writer, materialBytes);
             return (ExportResult)83;
         }
 
@@ -260,7 +260,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             PolyCurve2D polyCurve = curveElement.PolyCurve;
             ArenaPoint[] points;
             byte[] pointTypes;
-            if (!TryConvertPolyCurvePoints(element, polyCurve.Points, out points, out pointTypes))
+            if (!ConvertCurvePoints(element, polyCurve.Points, out points, out pointTypes))
                 return (ExportResult)0;
 
             ushort penIndex = GetPenIndex(curveElement.PenThickness, null);
@@ -274,9 +274,9 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             record.Second = penIndex;
             record.Third = dashIndex;
             record.Fourth = colorIndex;
-            WriteStruct(writer, record);
-            WriteArray(writer, points);
-            WriteArray(writer, pointTypes);
+            Write(writer, record);
+            Write(writer, points);
+            Write(writer, pointTypes);
             return (ExportResult)84;
         }
     }

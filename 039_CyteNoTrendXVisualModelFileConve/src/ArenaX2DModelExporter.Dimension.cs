@@ -152,7 +152,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (textFontColorIndex != UInt16.MaxValue)
             {
                 glyphs = _element.Text.GetGlyphs();
-                textGlyphsIndex = GetGlyphsIndex(glyphs, null);
+                textGlyphsIndex = GetTextIndex(glyphs, null);
             }
 
             // Nothing is written when there is no pen colour entry, no glyph entry and font style
@@ -197,10 +197,10 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             // The record starts zeroed. Any group whose flag is clear below stays zero in the
             // written record.
             lineElementRecord = default(LineDimensionRecord);
-            lineElementRecord.StartPoint = ToArenaX2DVector(line.Origin);
+            lineElementRecord.StartPoint = ToArenaPoint(line.Origin);
             // Terminal points below are computed as Origin + Vector * t, so this field receives
             // the vector itself, not Origin + Vector.
-            lineElementRecord.EndPoint = ToArenaX2DVector(line.Vector);
+            lineElementRecord.EndPoint = ToArenaPoint(line.Vector);
             lineElementRecord.Flags = penThicknessIndex;
             lineElementRecord.Width = penDashStyleIndex;
             lineElementRecord.Height = penColorIndex;
@@ -216,10 +216,10 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 // (0,0), vector (10,0) and position 0.1 give the point (1,0).
                 terminal0Point = line.Origin + line.Vector * terminal0Position;
 
-                lineElementRecord.Left = ToArenaX2DSingle(terminal0Position);
-                lineElementRecord.Top = ToArenaX2DSingle(terminal0Size);
-                lineElementRecord.Right = ToArenaX2DSingle(terminal0Angle);
-                lineElementRecord.Control1 = ToArenaX2DVector(terminal0Point);
+                lineElementRecord.Left = ToFloat(terminal0Position);
+                lineElementRecord.Top = ToFloat(terminal0Size);
+                lineElementRecord.Right = ToFloat(terminal0Angle);
+                lineElementRecord.Control1 = ToArenaPoint(terminal0Point);
             }
 
             if ((dimensionFlags & terminal1Flags) != 0)
@@ -231,35 +231,35 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 // this gives (9,0), and the angle is the unreversed line direction.
                 terminal1Point = line.Origin + line.Vector * (1 - terminal1Position);
 
-                lineElementRecord.Bottom = ToArenaX2DSingle(terminal1Position);
-                lineElementRecord.Rotation = ToArenaX2DSingle(terminal1Size);
-                lineElementRecord.Opacity = ToArenaX2DSingle(terminal1Angle);
-                lineElementRecord.Control2 = ToArenaX2DVector(terminal1Point);
+                lineElementRecord.Bottom = ToFloat(terminal1Position);
+                lineElementRecord.Rotation = ToFloat(terminal1Size);
+                lineElementRecord.Opacity = ToFloat(terminal1Angle);
+                lineElementRecord.Control2 = ToArenaPoint(terminal1Point);
             }
 
             // The Visible, Locked and Hidden flags gate reference 0, reference 1 and the text
             // block respectively. They come from component bits 0x0004, 0x0008 and 0x0200.
             if ((dimensionFlags & TerminalFlags.Visible) != 0)
             {
-                lineElementRecord.Control3 = ToArenaX2DVector(reference0Line.Origin);
-                lineElementRecord.Control4 = ToArenaX2DVector(reference0Line.Vector);
+                lineElementRecord.Control3 = ToArenaPoint(reference0Line.Origin);
+                lineElementRecord.Control4 = ToArenaPoint(reference0Line.Vector);
                 lineElementRecord.Depth = GetPenIndex(_element.Reference0.PenThickness, null);
                 lineElementRecord.Level = ResolveColorIndexFromCache(_element.Reference0.PenDashStyle, null);
             }
 
             if ((dimensionFlags & TerminalFlags.Locked) != 0)
             {
-                lineElementRecord.Handle1 = ToArenaX2DVector(reference1Line.Origin);
-                lineElementRecord.Handle2 = ToArenaX2DVector(reference1Line.Vector);
+                lineElementRecord.Handle1 = ToArenaPoint(reference1Line.Origin);
+                lineElementRecord.Handle2 = ToArenaPoint(reference1Line.Vector);
                 lineElementRecord.Order = GetPenIndex(_element.Reference1.PenThickness, null);
                 lineElementRecord.Index = ResolveColorIndexFromCache(_element.Reference1.PenDashStyle, null);
             }
 
             if ((dimensionFlags & TerminalFlags.Hidden) != 0)
             {
-                lineElementRecord.Outline = ToArenaX2DRect(_element.Text.AlignmentRect.GetRect());
-                lineElementRecord.Weight = ToArenaX2DSingle(_element.Text.AlignmentRect.Angle);
-                lineElementRecord.Anchor = ToArenaX2DVector(textSize);
+                lineElementRecord.Outline = ConvertRect(_element.Text.AlignmentRect.GetRect());
+                lineElementRecord.Weight = ToFloat(_element.Text.AlignmentRect.Angle);
+                lineElementRecord.Anchor = ToArenaPoint(textSize);
                 lineElementRecord.Kind = textStretch;
                 lineElementRecord.Style = textOrientation;
                 lineElementRecord.Count = textFontColorIndex;
@@ -319,7 +319,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (textFontColorIndex != UInt16.MaxValue)
             {
                 glyphs = _element.Text.GetGlyphs();
-                textGlyphsIndex = GetGlyphsIndex(glyphs, null);
+                textGlyphsIndex = GetTextIndex(glyphs, null);
             }
 
             if (penColorIndex == UInt16.MaxValue && textGlyphsIndex == UInt16.MaxValue && ((int)font.Style & 0x80) == 0)
@@ -350,12 +350,12 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             }
 
             arcElementRecord = default(ArcDimensionRecord);
-            arcElementRecord.Origin = ToArenaX2DVector(ellipticalArc.Center);
-            arcElementRecord.Size = ToArenaX2DVector(ellipticalArc.Radius);
-            arcElementRecord.Angle = ToArenaX2DSingle(ellipticalArc.Angle);
+            arcElementRecord.Origin = ToArenaPoint(ellipticalArc.Center);
+            arcElementRecord.Size = ToArenaPoint(ellipticalArc.Radius);
+            arcElementRecord.Angle = ToFloat(ellipticalArc.Angle);
             // The trim is written alongside the centre, radius and angle, so the record carries
             // the visible span of the arc and not the full ellipse.
-            arcElementRecord.Anchor = ToArenaX2DVector(ellipticalArc.Trim);
+            arcElementRecord.Anchor = ToArenaPoint(ellipticalArc.Trim);
             arcElementRecord.Cols = penThicknessIndex;
             arcElementRecord.Rows = penDashStyleIndex;
             arcElementRecord.Depth = penColorIndex;
@@ -373,10 +373,10 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 terminal0Angle = ellipticalArc.GetTangentDirection(terminal0Parameter) + AngleType.Pi;
                 terminal0Point = ellipticalArc.GetPoint(terminal0Parameter);
 
-                arcElementRecord.Left = ToArenaX2DSingle(terminal0Position);
-                arcElementRecord.Top = ToArenaX2DSingle(terminal0Size);
-                arcElementRecord.Right = ToArenaX2DSingle(terminal0Angle);
-                arcElementRecord.Corner = ToArenaX2DVector(terminal0Point);
+                arcElementRecord.Left = ToFloat(terminal0Position);
+                arcElementRecord.Top = ToFloat(terminal0Size);
+                arcElementRecord.Right = ToFloat(terminal0Angle);
+                arcElementRecord.Corner = ToArenaPoint(terminal0Point);
             }
 
             if ((dimensionFlags & terminal1Flags) != 0)
@@ -389,33 +389,33 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 terminal1Angle = ellipticalArc.GetTangentDirection(terminal1Parameter);
                 terminal1Point = ellipticalArc.GetPoint(terminal1Parameter);
 
-                arcElementRecord.Bottom = ToArenaX2DSingle(terminal1Position);
-                arcElementRecord.Margin = ToArenaX2DSingle(terminal1Size);
-                arcElementRecord.Padding = ToArenaX2DSingle(terminal1Angle);
-                arcElementRecord.Edge = ToArenaX2DVector(terminal1Point);
+                arcElementRecord.Bottom = ToFloat(terminal1Position);
+                arcElementRecord.Margin = ToFloat(terminal1Size);
+                arcElementRecord.Padding = ToFloat(terminal1Angle);
+                arcElementRecord.Edge = ToArenaPoint(terminal1Point);
             }
 
             if ((dimensionFlags & TerminalFlags.Visible) != 0)
             {
-                arcElementRecord.Inner = ToArenaX2DVector(reference0Line.Origin);
-                arcElementRecord.Outer = ToArenaX2DVector(reference0Line.Vector);
+                arcElementRecord.Inner = ToArenaPoint(reference0Line.Origin);
+                arcElementRecord.Outer = ToArenaPoint(reference0Line.Vector);
                 arcElementRecord.Level = GetPenIndex(_element.Reference0.PenThickness, null);
                 arcElementRecord.Order = ResolveColorIndexFromCache(_element.Reference0.PenDashStyle, null);
             }
 
             if ((dimensionFlags & TerminalFlags.Locked) != 0)
             {
-                arcElementRecord.Shadow = ToArenaX2DVector(reference1Line.Origin);
-                arcElementRecord.Glow = ToArenaX2DVector(reference1Line.Vector);
+                arcElementRecord.Shadow = ToArenaPoint(reference1Line.Origin);
+                arcElementRecord.Glow = ToArenaPoint(reference1Line.Vector);
                 arcElementRecord.Index = GetPenIndex(_element.Reference1.PenThickness, null);
                 arcElementRecord.Kind = ResolveColorIndexFromCache(_element.Reference1.PenDashStyle, null);
             }
 
             if ((dimensionFlags & TerminalFlags.Hidden) != 0)
             {
-                arcElementRecord.Mesh = ToArenaX2DRect(_element.Text.AlignmentRect.GetRect());
-                arcElementRecord.Weight = ToArenaX2DSingle(_element.Text.AlignmentRect.Angle);
-                arcElementRecord.Tint = ToArenaX2DVector(textSize);
+                arcElementRecord.Mesh = ConvertRect(_element.Text.AlignmentRect.GetRect());
+                arcElementRecord.Weight = ToFloat(_element.Text.AlignmentRect.Angle);
+                arcElementRecord.Tint = ToArenaPoint(textSize);
                 arcElementRecord.Style = textStretch;
                 arcElementRecord.Extra = textOrientation;
                 arcElementRecord.Count = textFontColorIndex;

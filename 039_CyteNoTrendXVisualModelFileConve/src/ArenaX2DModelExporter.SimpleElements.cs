@@ -28,7 +28,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			if (penColorFont != ushort.MaxValue)
 			{
 				TextUtility.Glyph[] glyphs = dimension.Text.GetGlyphs();
-				glyphIndex = GetGlyphIndex(glyphs, null);
+				glyphIndex = GetTextIndex(glyphs, null);
 			}
 
 			// Nothing visible to export
@@ -89,7 +89,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 
 			if ((flags & TerminalFlags.Hidden) != 0)
 			{
-				record.Brush = ToArenaRect(dimension.Text.AlignmentRect.GetRect());
+				record.Brush = ConvertRect(dimension.Text.AlignmentRect.GetRect());
 				record.Spacing = ToFloat(dimension.Text.AlignmentRect.Angle);
 				record.Origin = ToArenaPoint(textSize);
 				record.Kind = textStretch;
@@ -98,8 +98,8 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 				record.Offset = glyphIndex;
 			}
 
-			WriteStruct<FontRecord>(writer, record);
-			WriteArray<ArenaPoint>(writer, points);
+			Write<FontRecord>(writer, record);
+			Write<ArenaPoint>(writer, points);
 			return (ExportResult)114;
 		}
 
@@ -166,11 +166,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			int numberOfTexts = cellItems.Length;
 
 			if (numberOfRows > 65535)
-				AddWarning("{0} has too many rows.", element);
+				ThrowFormatError("{0} has too many rows.", element);
 			if (layout.ColumnCount > 65535)
-				AddWarning("{0} has too many columns.", element);
+				ThrowFormatError("{0} has too many columns.", element);
 			if (numberOfTexts > 65535)
-				AddWarning("{0} contains too many texts.", element);
+				ThrowFormatError("{0} contains too many texts.", element);
 
 			ushort penThickness = GetPenIndex(layout.Table.PenThickness, null);
 			ushort penDashStyle = ResolveColorIndexFromCache(layout.Table.PenDashStyle, null);
@@ -196,7 +196,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			{
 				glyphs = cellItems
 					.Select<Table2DElement.CellItem, TextUtility.Glyph[]>(layout.GetCellGlyphs)
-					.Select(cellGlyphs => GetGlyphIndex(cellGlyphs, null))
+					.Select(cellGlyphs => GetTextIndex(cellGlyphs, null))
 					.ToArray();
 			}
 			else
@@ -243,7 +243,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			FillFlags fontFlags = ToFillFlags(layout.Font.Style);
 
 			BrushRecord tableHeader = default(BrushRecord);
-			tableHeader.Brush = ToArenaRect(rect.GetRect());
+			tableHeader.Brush = ConvertRect(rect.GetRect());
 			tableHeader.Width = ToFloat(rect.Angle);
 			tableHeader.Height = ToFloat(layout.Table.Padding);
 			tableHeader.Left = penThickness;
@@ -257,15 +257,15 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			tableHeader.Pattern = (ushort)numberOfTexts;
 			tableHeader.Fill = fontFlags;
 
-			WriteStruct<BrushRecord>(writer, tableHeader);
-			WriteArray<float>(writer, rowHeights);
-			WriteArray<float>(writer, colWidths);
-			WriteArray<ushort>(writer, columnIndex);
-			WriteArray<ushort>(writer, rowIndex);
-			WriteArray<uint>(writer, cellColors);
-			WriteArray<ArenaPoint>(writer, cellItemRects);
-			WriteArray<ushort>(writer, glyphs);
-			WriteArray<byte>(writer, alignments);
+			Write<BrushRecord>(writer, tableHeader);
+			Write<float>(writer, rowHeights);
+			Write<float>(writer, colWidths);
+			Write<ushort>(writer, columnIndex);
+			Write<ushort>(writer, rowIndex);
+			Write<uint>(writer, cellColors);
+			Write<ArenaPoint>(writer, cellItemRects);
+			Write<ushort>(writer, glyphs);
+			Write<byte>(writer, alignments);
 			return (ExportResult)98;
 		}
 
@@ -292,7 +292,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			record.Height = ToFloat(symbol.Angle);
 			record.Kind = penColor;
 			record.Layer = symbolIndex;
-			WriteStruct<RectRecord>(writer, record);
+			Write<RectRecord>(writer, record);
 			return (ExportResult)160;
 		}
 	}

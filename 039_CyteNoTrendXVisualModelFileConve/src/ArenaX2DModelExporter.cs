@@ -58,7 +58,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			{
 				if (!BitmapUtility.SaveAsJpeg(bitmapSource, memoryStream) && !BitmapUtility.SaveAsPng(bitmapSource, memoryStream))
 				{
-					RaiseError(global::Module.DecryptString("", 10), null);
+					ThrowFormatError(global::Module.DecryptString("", 10), null);
 				}
 				return memoryStream.ToArray();
 			}
@@ -83,7 +83,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			ConvertStringToByteArray(this.author, type, global::Module.DecryptString("", 19), out contents2.Author);
 			ConvertStringToByteArray(this.organization, type, global::Module.DecryptString("", 19), out contents2.Organization);
 			contents2.Contents = contents;
-			WriteContents(writer3, contents2);
+			Write(writer3, contents2);
 			this.WriteThumbnail();
 			return position;
 		}
@@ -119,9 +119,9 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			writer3.Flush();
 			ImagePreview contents = default(ImagePreview);
 			contents.Flags = num;
-			contents.Scale = ConvertDoubleToFloat(ratioOfHeightToWidth);
-			WriteContents(writer3, contents);
-			WriteBuffer(writer3, array);
+			contents.Scale = ToFloat(ratioOfHeightToWidth);
+			Write(writer3, contents);
+			Write(writer3, array);
 		}
 
 		private void ConfigureOperations(bool vertexColorEnabled, bool includeOutlineElement)
@@ -264,17 +264,17 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			Dictionary<ElementId, int> indices = Enumerable.ToDictionary(Enumerable.Select(elementIds, selectKeyFunc), keySelectorFunc, valueSelectorFunc);
 			ColorHeader header = default(ColorHeader);
 			header.Id = backgroundArgb;
-			header.Segment = EncodeBounds(bounds);
+			header.Segment = ConvertRect(bounds);
 			header.Mode = (byte)elementIds.Length;
-			WriteContents(writer3, header);
+			Write(writer3, header);
 			if (byteSelectorFunc == null)
 			{
 				byteSelectorFunc = new Func<ElementId, byte>(GetElementIdByte);
 			}
-			WriteBuffer(writer3, Enumerable.ToArray(Enumerable.Select(elementIds, byteSelectorFunc)));
+			Write(writer3, Enumerable.ToArray(Enumerable.Select(elementIds, byteSelectorFunc)));
 			writer3.Flush();
 			long tablePosition = writer3.BaseStream.Position;
-			WriteBuffer(writer3, sizes);
+			Write(writer3, sizes);
 			foreach (ElementId elementId in elementIds)
 			{
 				writer3.Flush();
@@ -294,13 +294,13 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 					WritePalette();
 					break;
 				case ElementId.Diamond:
-					WriteMaterialTable();
+					WriteTexts();
 					break;
 				case ElementId.Cross:
 					WriteArchive();
 					break;
 				case ElementId.Star:
-					WriteImageTable();
+					WriteSymbols();
 					break;
 				}
 				writer3.Flush();
@@ -310,7 +310,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			writer3.Flush();
 			long current = writer3.BaseStream.Position;
 			writer3.Seek((int)tablePosition, SeekOrigin.Begin);
-			WriteBuffer(writer3, sizes);
+			Write(writer3, sizes);
 			writer3.Seek((int)current, SeekOrigin.Begin);
 			return position;
 		}

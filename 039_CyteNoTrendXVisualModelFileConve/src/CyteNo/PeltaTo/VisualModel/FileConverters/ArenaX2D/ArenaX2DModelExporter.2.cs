@@ -558,7 +558,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         /// </summary>
         private static ArenaPoint ToSize2(Vector2 siz)
         {
-            return ConvertToOutputSize(siz);
+            return ToArenaPoint(siz);
         }
 
         /// <summary>
@@ -595,7 +595,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         private static string JoinGlyphs(TextUtility.Glyph[] glp)
         {
             // Passes null as the second argument to ConvertToString.
-            return ConvertToString(glp, null);
+            return GlyphsToText(glp, null);
         }
 
         /// <summary>
@@ -655,7 +655,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         {
             // ToPointA to ToPointE and ToSize2 all apply the same size conversion, so positions
             // and sizes are converted alike.
-            return ConvertToOutputSize(pnt);
+            return ToArenaPoint(pnt);
         }
 
         /// <summary>
@@ -663,7 +663,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         /// </summary>
         private static ArenaPoint ToPointB(Vector2 pnt)
         {
-            return ConvertToOutputSize(pnt);
+            return ToArenaPoint(pnt);
         }
 
         /// <summary>
@@ -680,7 +680,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         private static ArenaPoint GetRowSize(MultilineTextUtility.RowSource row)
         {
             // Uses the size of the row's text rectangle, not its position.
-            return ConvertToOutputSize(row.TextRect.Size);
+            return ToArenaPoint(row.TextRect.Size);
         }
 
         /// <summary>
@@ -688,7 +688,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         /// </summary>
         private static ArenaPoint ToPointC(Vector2 pnt)
         {
-            return ConvertToOutputSize(pnt);
+            return ToArenaPoint(pnt);
         }
 
         /// <summary>
@@ -696,7 +696,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         /// </summary>
         private static ArenaPoint ToPointD(Vector2 pnt)
         {
-            return ConvertToOutputSize(pnt);
+            return ToArenaPoint(pnt);
         }
 
         /// <summary>
@@ -706,7 +706,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         {
             // Position and type come from the same curve point, so index i in the point array and
             // the type array must refer to one point.
-            return ConvertToOutputSize(pnt.Position);
+            return ToArenaPoint(pnt.Position);
         }
 
         /// <summary>
@@ -759,7 +759,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         /// </summary>
         private static ArenaPoint ToPointE(Vector2 pnt)
         {
-            return ConvertToOutputSize(pnt);
+            return ToArenaPoint(pnt);
         }
 
         /// <summary>
@@ -797,7 +797,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         private static ArenaPoint GetRectSize(RotatedRect2D curRct)
         {
             // Only the size of the rotated rectangle is converted here.
-            return ConvertToOutputSize(curRct.Size);
+            return ToArenaPoint(curRct.Size);
         }
 
         /// <summary>
@@ -832,7 +832,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         private static float ToFloatHeight(double hei)
         {
             // Height and width go through the same coordinate conversion into float.
-            return ConvertToFormatCoordinates(hei);
+            return ToFloat(hei);
         }
 
         /// <summary>
@@ -840,7 +840,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         /// </summary>
         private static float ToFloatWidth(double wid)
         {
-            return ConvertToFormatCoordinates(wid);
+            return ToFloat(wid);
         }
 
         /// <summary>
@@ -867,7 +867,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         private static byte GetCellAlignment(Table2DElement.CellItem cel)
         {
             // The converted alignment is cut to one byte, so it must lie in 0..255.
-            return (byte)ConvertToOutputCellAlignment(cel.Cell.Alignment);
+            return (byte)ToTextAlignmentCode(cel.Cell.Alignment);
         }
 
         /// <summary>
