@@ -193,33 +193,33 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 			var bg = BackgroundFlags.None4;
 			var shape = background.ShapeType;
 
-			if (background.Type == Background3DType.グラデーション縦 && shape == Background3DShapeType.枠付きデータ用四角数表示)
-				shape = Background3DShapeType.床面データ用四角数表示;
+			if (background.Type == Background3DType.Texture && shape == Background3DShapeType.Linear)
+				shape = Background3DShapeType.Radial;
 
 			switch (background.Type)
 			{
 				default:
-				case Background3DType.レイアウト色:
+				case Background3DType.Solid:
 					break;
-				case Background3DType.グラデーション横:
+				case Background3DType.Gradient:
 					bg |= BackgroundFlags.Primary;
 					break;
-				case Background3DType.グラデーション縦:
+				case Background3DType.Texture:
 					bg |= BackgroundFlags.Secondary;
 					break;
-				case Background3DType.グラデーション道:
+				case (Background3DType)3:
 					bg |= BackgroundFlags.PrimaryAndSecondary;
 					break;
 			}
 
-			if (shape == Background3DShapeType.枠付きデータ用四角数表示)
+			if (shape == Background3DShapeType.Linear)
 				bg |= BackgroundFlags.Plain;
-			else if (shape == Background3DShapeType.床面データ用四角数表示)
+			else if (shape == Background3DShapeType.Radial)
 				bg |= BackgroundFlags.Compressed;
 
-			if (background.TileType == Background3DTileType.タイル繰返し)
+			if (background.TileType == Background3DTileType.Tile)
 				bg |= BackgroundFlags.Indexed;
-			else if (background.TileType == Background3DTileType.繰返しミラー)
+			else if (background.TileType == Background3DTileType.Mirror)
 				bg |= BackgroundFlags.Shared;
 
 			return bg;
@@ -242,7 +242,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 
 			if (Bg != null)
 			{
-				if (Bg.Type != Background3DType.レイアウト色)
+				if (Bg.Type != Background3DType.Solid)
 				{
 					c0 = ColorType.ToArgb(Bg.Color0);
 					c1 = ColorType.ToArgb(Bg.Color1);
@@ -254,7 +254,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 
 						dataSize = (uint)image.Length;
 
-						stretchRate = ((ImageData)Bg.ImageData).ImageSize.Y / ((ImageData)Bg.ImageData).ImageSize.X;
+						stretchRate = Bg.ImageData.ImageSize.Y / Bg.ImageData.ImageSize.X;
 					}
 				}
 				else

@@ -213,7 +213,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 
         static Byte[] EncodeImageData(FloorRecord x)
         {
-            var sourceBitmap = ((ImageData)x.ImageData).Image; if (sourceBitmap == null) { return null; }
+            var sourceBitmap = x.ImageData.Image; if (sourceBitmap == null) { return null; }
             return EncodeBitmap(sourceBitmap, false);
         }
     }
