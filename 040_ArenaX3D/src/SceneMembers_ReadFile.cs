@@ -11,7 +11,10 @@ internal enum OptionFlags : ushort
     Gamma = 1 << 3,
 
     Delta = 1 << 8,
-    Epsilon = 1 << 9
+    Epsilon = 1 << 9,
+
+    Readable = Delta,
+    NotReadable = Epsilon
 }
 
 [Flags]

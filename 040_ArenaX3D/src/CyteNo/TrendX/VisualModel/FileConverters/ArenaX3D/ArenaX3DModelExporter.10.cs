@@ -145,7 +145,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             {
                 return null;
             }
-            Rect3D bounds = opp.ResultBounds;
+            Rect3D bounds = opp.ResultBounds.Value;
             IAnimatable parent = part.Parent as IAnimatable;
             if (parent != null)
             {

@@ -37,11 +37,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		}
 		private static bool HasItems(AnimatedObject elm)
 		{
-			return !((object) elm.BuiltAnimations == null);
+			return !((object) elm.Animations == null);
 		}
 		private static IEnumerable<AnimationLabel<Animation3D, string>> SelectAnimationLabels(AnimatedObject elm)
 		{
-			Animation3D[] animations = elm.BuiltAnimations.Items;
+			Animation3D[] animations = elm.Animations.Items;
 			if (animationLabelSelector == null)
 			{
 				animationLabelSelector = new Func<Animation3D, AnimationLabel<Animation3D, string>>(CreateAnimationLabel);
@@ -54,7 +54,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		}
 		private static string GetLabelText(AnimationLabel<Animation3D, string> itm)
 		{
-			return itm.Text;
+			return itm.v_;
 		}
 		private static bool IsNamePresent(string nam)
 		{
@@ -155,7 +155,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		}
 		private static uint GetElementId(ModelPart elm)
 		{
-			return elm.DrawOrder;
+			return elm.LayerId;
 		}
 		private ImageEntry CreateLayer(uint lay)
 		{

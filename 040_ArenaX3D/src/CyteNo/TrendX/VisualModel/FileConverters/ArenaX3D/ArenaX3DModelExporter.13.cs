@@ -291,11 +291,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D {
         }
         private struct AffineTransform
         {
-            public float M11;
-            public float M12;
-            public float M21;
-            public float M22;
-            public float Dx;
+            public Quaternion M11;
+            public Quaternion M12;
+            public Quaternion M21;
+            public Quaternion M22;
+            public Quaternion Dx;
             public float Dy;
         }
         private struct CameraEntry

@@ -77,7 +77,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		{
 			uint length;
 			uint offset;
-			length = (uint)geometry.Data.Length;
+			length = (uint)geometry.Planes.Length;
 			this.ReserveOffset(length, out offset);
 			ByteRange range;
 			range = default(ByteRange);
@@ -283,7 +283,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		{
 			ModelPart[] shapes;
 			int index;
-			shapes = ExportState.Shapes;
+			shapes = ExportState.Parts;
 			index = 0;
 			while (index < shapes.Length)
 			{
@@ -346,15 +346,15 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 			offset = 0u;
 			foreach (ElementPartition<ModelNodeList<ModelPart>, int[], int[], int[]> partition in partitions)
 			{
-				uint firstCount = (uint)partition.FirstIndices.Length;
-				uint secondCount = (uint)partition.SecondIndices.Length;
-				uint thirdCount = (uint)partition.ThirdIndices.Length;
+				uint firstCount = (uint)partition.Visible.Length;
+				uint secondCount = (uint)partition.Selected.Length;
+				uint thirdCount = (uint)partition.Unselected.Length;
 				this.WriteMaterialEntry(partition.Group, offset, firstCount, secondCount, thirdCount);
 				offset += firstCount + secondCount + thirdCount;
 			}
 			WriteArray(writer, indices);
 			layout = default(ChunkLayout);
-			layout.Start = (uint)this.ExportState.Shapes.Length;
+			layout.Start = (uint)this.ExportState.Parts.Length;
 			layout.Length = (uint)shapesLength;
 			layout.Count = (uint)this.ExportState.ShapeCount;
 			layout.Stride = (uint)this.ExportState.ShapeStride;

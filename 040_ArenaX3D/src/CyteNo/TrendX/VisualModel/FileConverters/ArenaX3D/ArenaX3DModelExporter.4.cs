@@ -18,7 +18,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		/// </summary>
 		void CollectTables(out AnimationKey[] animationKeys, out MotionRecord[] motionRecords, out MotionKey[] motionKeys, out Keyframe[] keyframes, out string[] animationNames)
 		{
-			var animations = this.ExportState.ᜄ
+			var animations = this.ExportState.Parts
 				.Select(AsCompositeElement)
 				.Where(HasElement)
 				.Where(HasItems)

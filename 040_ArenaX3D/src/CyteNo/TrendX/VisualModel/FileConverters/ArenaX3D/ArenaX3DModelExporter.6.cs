@@ -55,7 +55,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 
             if (zeroKindPlans.Length > 0x100 || oneKindPlans.Length > 0x100)
             {
-                this.ThrowFormatError(Module.DecodeString("", 4), null);
+                ThrowFormatError(Module.DecodeString("", 4), null);
             }
 
             IEnumerable<CameraRecord> cameraSource = context.Extension.CameraMap.Keys.Select<uint, CameraRecord>(new Func<uint, CameraRecord>(context.CreateCamera));
@@ -81,7 +81,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             cameras = byY.ThenBy<CameraRecord, double>(cameraPitchKey).ToArray<CameraRecord>();
             if (cameras.Length > 0x100)
             {
-                this.ThrowFormatError(Module.DecodeString("", 4), null);
+                ThrowFormatError(Module.DecodeString("", 4), null);
             }
 
             if (cameraFloorSelector == null)
@@ -101,7 +101,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             floors = validFloors.OrderBy<FloorRecord, uint>(floorSortKey).ToArray<FloorRecord>();
             if (floors.Length > 0x100)
             {
-                this.ThrowFormatError(Module.DecodeString("", 4), null);
+                ThrowFormatError(Module.DecodeString("", 4), null);
             }
 
             foreach (FloorRecord floor in floors)
@@ -168,7 +168,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             Dictionary<string, ushort> labelIndices = indexedNames.ToDictionary<Couple<string, int>, string, ushort>(nameSelector, nameIndexValue);
             if (labelIndices.Count > 65534)
             {
-                this.ThrowFormatError(Module.DecodeString("", 4), null);
+                ThrowFormatError(Module.DecodeString("", 4), null);
             }
 
             foreach (PlanRecord plan in zeroKindPlans)
@@ -249,7 +249,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             foreach (FloorRecord floor in floors)
             {
                 CurveRecord record = new CurveRecord();
-                record.Pair = ToVector2F(floor.Bounds);
+                record.Pair = ToRectF2(floor.Bounds);
                 record.Id = floor.Depth;
                 record.Weight = ToSingle(floor.AspectRatio);
                 record.Kind = floor.Level;

@@ -42,7 +42,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 			var entry = new MaterialEntry();
 			entry.source = coil;
 			entry.owner = this;
-			return Enumerable.Range(0, entry.source.Coil.Points.Length)
+			return Enumerable.Range(0, entry.source.Lines.Points.Length)
 			                 .Select<int, FaceRecord2>(entry.CreatePolygon);
 		}
 
@@ -120,7 +120,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		private void AddMaterialChunks(VertexType vertexType, LineObject coil, List<List<FaceRecord2>> vertices,
 			out ushort index, out uint subItemIndex)
 		{
-			index = CountMatchingPrefix(vertexType, coil.Coil.Points.Length,
+			index = CountMatchingPrefix(vertexType, coil.Lines.Points.Length,
 				vertices.Select(_ => _.Count));
 			if (index >= vertices.Count)
 			{

@@ -45,7 +45,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             {
                 ArenaX3DModelExporter.FaceContext context = new ArenaX3DModelExporter.FaceContext();
                 context.Cursor = state;
-                ArenaX3DModelExporter.VertexType type = this.ChooseMeshVertexType(faceSet);
+                ArenaX3DModelExporter.VertexType type = ChooseMeshVertexType(faceSet);
                 UInt16 chunkCount;
                 switch (type)
                 {
@@ -74,7 +74,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
                     case ArenaX3DModelExporter.VertexType.Vertex2Index16:
                     case ArenaX3DModelExporter.VertexType.Vertex3Index16:
                         {
-                            UInt16[] shortIndices = Enumerable.ToArray<UInt16>(Enumerable.Select<uint, UInt16>(faceSet.Geometry.Indices, context.ResolveShort));
+                            UInt16[] shortIndices = Enumerable.ToArray<UInt16>(Enumerable.Select<uint, UInt16>(faceSet.Mesh.Indices, context.ResolveShort));
                             indexList16.AddRange(shortIndices);
                             indexLength = (uint)shortIndices.Length;
                             index16Total += indexLength;
@@ -82,7 +82,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
                         }
                     default:
                         {
-                            uint[] longIndices = Enumerable.ToArray<uint>(Enumerable.Select<uint, uint>(faceSet.Geometry.Indices, context.Resolve));
+                            uint[] longIndices = Enumerable.ToArray<uint>(Enumerable.Select<uint, uint>(faceSet.Mesh.Indices, context.Resolve));
                             indexList32.AddRange(longIndices);
                             indexLength = (uint)longIndices.Length;
                             index32Total += indexLength;
@@ -97,19 +97,19 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             {
                 ArenaX3DModelExporter.IndexOffset offset = new ArenaX3DModelExporter.IndexOffset();
                 offset.Cursor = state;
-                ArenaX3DModelExporter.VertexType lineType = this.ChooseLineVertexType(line);
+                ArenaX3DModelExporter.VertexType lineType = ChooseLineVertexType(line);
                 UInt16 lineChunkCount;
                 this.AddMaterialChunks(lineType, line, recordGroups, out lineChunkCount, out offset.Base);
                 uint lineIndexLength;
                 if (lineType == ArenaX3DModelExporter.VertexType.Vertex0Index16)
                 {
-                    UInt16[] shortIndices = Enumerable.ToArray<UInt16>(Enumerable.Select<uint, UInt16>(line.Geometry.Indices, offset.ResolveShort));
+                    UInt16[] shortIndices = Enumerable.ToArray<UInt16>(Enumerable.Select<uint, UInt16>(line.Lines.Indices, offset.ResolveShort));
                     indexList16.AddRange(shortIndices);
                     lineIndexLength = (uint)shortIndices.Length;
                 }
                 else
                 {
-                    uint[] longIndices = Enumerable.ToArray<uint>(Enumerable.Select<uint, uint>(line.Geometry.Indices, offset.Resolve));
+                    uint[] longIndices = Enumerable.ToArray<uint>(Enumerable.Select<uint, uint>(line.Lines.Indices, offset.Resolve));
                     indexList32.AddRange(longIndices);
                     lineIndexLength = (uint)longIndices.Length;
                 }
@@ -168,11 +168,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             indices16 = indexList16.ToArray();
             if (records.LongLength > 4294967295L || entries.LongLength > 4294967295L || edges.LongLength > 4294967295L || lights.LongLength > 4294967295L)
             {
-                this.ThrowFormatError("Unreachable.", (object)null);
+                ThrowFormatError("Unreachable.", (object)null);
             }
             if (indices32.LongLength > 4294967295L || indices16.LongLength > 4294967295L)
             {
-                this.ThrowFormatError("Unreachable.", (object)null);
+                ThrowFormatError("Unreachable.", (object)null);
             }
             this.baseIndexA = 0u;
             this.bufferLength = faceSetCount;
@@ -243,11 +243,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             long length = position2 - position;
             if (length > 4294967295L)
             {
-                this.ThrowFormatError("The size of the output data is invalid.", (object)item);
+                ThrowFormatError("The size of the output data is invalid.", (object)item);
             }
             header.Count = (uint)length;
             header.Wrap = format;
-            header.Range = item.SourceKey;
+            header.Range = item.Access;
             this.MaterialWriter.Seek(0, SeekOrigin.Begin);
             WriteStruct<ArenaX3DModelExporter.ChunkHeader>(this.MaterialWriter, header);
             this.MaterialWriter.Flush();
@@ -269,11 +269,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             long length = position2 - position;
             if (length > 4294967295L)
             {
-                this.ThrowFormatError("Unreachable.", (object)item);
+                ThrowFormatError("Unreachable.", (object)item);
             }
             chunk = default(ArenaX3DModelExporter.MeshChunk);
             chunk.Mode = format;
-            chunk.Range = item.SourceKey;
+            chunk.Range = item.Access;
             chunk.Count = offset;
             offset += (uint)length;
             byte[] array = this.MaterialBuffer.GetBuffer();
@@ -284,12 +284,12 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
         private void WriteAppearance(global::AppearanceSource source)
         {
             ArenaX3DModelExporter.AffineTransform appearance = default(ArenaX3DModelExporter.AffineTransform);
-            appearance.M11 = this.ToVector4F(source.Color);
-            appearance.M12 = this.ToVector4F(source.Ambient);
-            appearance.M21 = this.ToVector4F(source.Diffuse);
-            appearance.M22 = this.ToVector4F(source.Specular);
-            appearance.Dx = this.ToVector4F(source.Emissive);
-            appearance.Dy = this.ToSingle(source.Shininess);
+            appearance.M11 = ToVector4F(source.Color);
+            appearance.M12 = ToVector4F(source.Ambient);
+            appearance.M21 = ToVector4F(source.Diffuse);
+            appearance.M22 = ToVector4F(source.Specular);
+            appearance.Dx = ToVector4F(source.Emissive);
+            appearance.Dy = ToSingle(source.Shininess);
             WriteStruct<ArenaX3DModelExporter.AffineTransform>(this.MaterialWriter, appearance);
         }
         #endregion
