@@ -153,7 +153,7 @@ var resolution = settings.PrinterResolution;
 var resX = resolution.X;
 var resY = resolution.Y;
 var printOrigin = new Vector2(-settings.HardMarginX, -settings.HardMarginY);
-var printableSize = sheet.SheetSize;
+var printableSize = sheet.Size;
 // 1/100" and mm to 1 px unit.
 printOrigin.X *= resX / 100.0;
 printOrigin.Y *= resY / 100.0;
@@ -328,7 +328,7 @@ deviceSize = new Vector2(width, height);
 else // UseLogDevice
 {
 bmpTarget = new GraphicsRenderTargetGdi2D(graphics, sheetRect.Origin);
-((RenderTargetGdi2D) bmpTarget).Quality.TotalQuality = TotalRenderQualityGdi2D.Best;
+((RenderTargetGdi2D) bmpTarget).Quality.TotalQuality = TotalRenderQualityGdi2D.HighQuality;
 deviceSize = sheetRect.Size;
 }
 
