@@ -63,7 +63,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard
             ElementDrawContext context, OperationElementModifier modifier)
         {
             base.Draw(context, modifier);
-            if (!context.View.Behavior.HasFlag(ViewBehaviors.Illustrate))
+            if (!context.View.Behavior.HasFlag(ViewBehavior.SkipAssistants))
             {
                 #region 物件関連描画
                 if (context is CyteNo.TrendX.VisualModel.Devices.Direct3D112D.ElementDrawContextDirect3D112D)
