@@ -7,12 +7,15 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 	/// <summary>
 	/// The background of a three-dimensional model: a colour, a gradient or an image, laid on a shape
 	/// around the camera. The colours are kept as 0xAARRGGBB, so the background loads without
-	/// PresentationCore.
+	/// PresentationCore, and its image data as an object.
 	/// </summary>
 	public sealed class Background3D
 	{
 		private uint color0 = 0xFFFFFFFF;
 		private uint color1 = 0xFFFFFFFF;
+
+		// BitmapImageData holds a WPF image: kept as an object, so the background loads without WPF.
+		private object imageData;
 
 		/// <summary>Gets or sets what the background paints.</summary>
 		public Background3DType Type { get; set; }
@@ -41,7 +44,11 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 		public double Direction { get; set; }
 
 		/// <summary>Gets or sets the image's data; null when the background has no image.</summary>
-		public BitmapImageData ImageData { get; set; }
+		public BitmapImageData ImageData
+		{
+			get { return (BitmapImageData)this.imageData; }
+			set { this.imageData = value; }
+		}
 
 		/// <summary>Gets the image; null when the background has none.</summary>
 		public BitmapSource Image
