@@ -1,6 +1,6 @@
-using CyteNo.PeltaTo.Graphics.Gdi;
+using CyteNo.TrendX.Graphics.Gdi;
 
-namespace CyteNo.PeltaTo.VisualModel.Elements.Standard2D
+namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
 	using System.Collections.Generic;
 
@@ -492,9 +492,9 @@ namespace CyteNo.PeltaTo.VisualModel.Elements.Standard2D
 
 		void internal_DrawPolyCurve(ElementDrawFragmentContextGdi2D context, PolyCurve2D polyCurve, Vector2 delta, Vector2? translation)
 		{
-			// The line-limitation restriction is always removed for poly curves before the pen is
+			// The solid-pen restriction is always removed for poly curves before the pen is
 			// created.
-			var restriction = context.GetDrawRestriction(delta) & (~DrawRestrictionGdi2D.LineLimitation);
+			var restriction = context.GetDrawRestriction(delta) & (~DrawRestrictionGdi2D.SolidPen);
 			var drawPen = context.CreatePen(pen, restriction);
 			// With no pen, nothing is drawn and eraser mode is never entered.
 			if (drawPen == null)

@@ -135,8 +135,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				safeArc.Translate(offset.Value);
 			}
 			DrawRestrictionWpf2D restriction = context.GetDrawRestriction(size);
-			// The Center flag is always removed from the restriction before the pen is made.
-			restriction &= ~DrawRestrictionWpf2D.Center;
+			// The solid-pen flag is always removed from the restriction before the pen is made.
+			restriction &= ~DrawRestrictionWpf2D.SolidPen;
 			var pen = context.CreatePen(this.penFragment, restriction);
 			// A null pen means the restriction leaves nothing to draw.
 			if (null == pen)

@@ -118,7 +118,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             DrawRestrictionGdi2D restriction = context.GetDrawRestriction(thickness);
             // The size restriction is dropped so the pen is not refused because of the shape's
             // extent.
-            restriction &= ~DrawRestrictionGdi2D.Size;
+            restriction &= ~DrawRestrictionGdi2D.NoDraw;
             ElementPenGdi2D pen = context.CreatePen(this.pen, restriction);
             // A null pen means nothing is drawn at this restriction.
             if (pen == null)

@@ -26,9 +26,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         void Draw(ElementDrawFragmentContextWpf2D context, Bezier2D edit,
             Vector2 drawingLoss, Vector2? addedOrigin)
         {
-            // The Transform restriction is cleared because a translation may already be pushed on
-            // the context here.
-            var restriction = context.GetDrawRestriction(drawingLoss) & (~DrawRestrictionWpf2D.Transform);
+            // The solid-pen restriction is cleared, so the pen keeps its dashes.
+            var restriction = context.GetDrawRestriction(drawingLoss) & (~DrawRestrictionWpf2D.SolidPen);
             var elementPen = context.CreatePen(this.pen, restriction);
             if (elementPen == null)
                 return;

@@ -58,7 +58,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             Vector2 thickness, Vector2? pointShift)
         {
             DrawRestrictionGdi2D restriction = context.GetDrawRestriction(thickness);
-            restriction &= ~DrawRestrictionGdi2D.Size;
+            restriction &= ~DrawRestrictionGdi2D.NoDraw;
             ElementPenGdi2D pen = context.CreatePen(this.pen, restriction);
             if (pen == null)
             { return; }

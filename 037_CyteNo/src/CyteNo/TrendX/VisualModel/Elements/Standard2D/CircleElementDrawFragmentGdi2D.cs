@@ -142,8 +142,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         /// <param name="translation">描画のための平行移動</param>
         private void Draw(ElementDrawFragmentContextGdi2D context, ElementDrawFragmentContext2D.SafeArc safeArc, Vector2 size, Vector2? translation)
         {
-            // Primary is masked out of the restriction passed for this fragment.
-            var brushAndPen = context.CreateBrushAndPen(this.FBrush, this.FPen, safeArc.Arc.Center, (context.GetDrawRestriction(size) & ~DrawRestrictionGdi2D.Primary), translation);
+            // The solid-pen restriction is masked out, so the pen keeps its dashes.
+            var brushAndPen = context.CreateBrushAndPen(this.FBrush, this.FPen, safeArc.Arc.Center, (context.GetDrawRestriction(size) & ~DrawRestrictionGdi2D.SolidPen), translation);
             if (brushAndPen == null)
             {
                 return;

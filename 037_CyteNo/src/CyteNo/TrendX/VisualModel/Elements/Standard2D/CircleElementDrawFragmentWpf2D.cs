@@ -50,7 +50,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             ElementDrawFragmentContext2D.SafeArc safeArc, Vector2 drawingLoss, Vector2? addedOrigin)
         {
             var origin = safeArc.Arc.Center;
-            var restriction = context.GetDrawRestriction(drawingLoss) & (~DrawRestrictionWpf2D.Transform);
+            var restriction = context.GetDrawRestriction(drawingLoss) & (~DrawRestrictionWpf2D.SolidPen);
             var brushAndPen = context.CreateBrushAndPen(brush, pen, origin, restriction, addedOrigin);
             if (brushAndPen == null)
                 return;

@@ -337,7 +337,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 					{
 						DrawRestrictionGdi2D drawRestriction = context.GetDrawRestriction(this.imageRect.Size);
 
-						if ((drawRestriction & DrawRestrictionGdi2D.LimitDrawingPosition) != 0)
+						if ((drawRestriction & DrawRestrictionGdi2D.NoDraw) != 0)
 							return;
 
 						RotatedRect2D rect = this.imageRect;
@@ -481,7 +481,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 					{
 						DrawRestrictionWpf2D drawRestriction = context.GetDrawRestriction(this.imageRect.Size);
 
-						if ((drawRestriction & DrawRestrictionWpf2D.LimitDrawingPosition) != 0)
+						if ((drawRestriction & DrawRestrictionWpf2D.NoDraw) != 0)
 							return;
 
 						RotatedRect2D rect = this.imageRect;

@@ -98,7 +98,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			// ペン生成
 			var newRestriction =
 				context.GetDrawRestriction(suitableSize)
-				& ~Devices.Gdi2D.DrawRestrictionGdi2D.EtchedOut;
+				& ~Devices.Gdi2D.DrawRestrictionGdi2D.SolidPen;
 			var finalPen = context.CreatePen(this.pen, newRestriction);
 			if (finalPen == null) return;
 

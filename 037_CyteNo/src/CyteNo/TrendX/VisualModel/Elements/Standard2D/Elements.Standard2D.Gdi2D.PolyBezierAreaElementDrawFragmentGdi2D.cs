@@ -111,7 +111,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 		{
 			var DstOffset = boundsCenter;
 			var DstRestriction = context.GetDrawRestriction(boundsSize);
-			DstRestriction &= ~DrawRestrictionGdi2D.ClipPath;
+			DstRestriction &= ~DrawRestrictionGdi2D.SolidPen;
 			using (var DstBrushAndPen = context.CreateBrushAndPen(m_Brush, m_Pen, DstOffset, DstRestriction, translation))
 			{
 				if (DstBrushAndPen == null)

@@ -120,8 +120,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 			var center = ellipse.Center;
 			var drawSize = ellipse.Radius * 2.0;
 			var restriction = context.GetDrawRestriction(drawSize);
-			// RequiredRect is cleared because the ellipse is drawn from its own rectangle.
-			restriction &= ~DrawRestrictionGdi2D.RequiredRect;
+			// The solid-pen restriction is cleared, so the pen keeps its dashes.
+			restriction &= ~DrawRestrictionGdi2D.SolidPen;
 			using (var brushAndPen = context.CreateBrushAndPen(brush, pen, center, restriction, translation)) {
 				if (brushAndPen == null) {
 					return;

@@ -27,7 +27,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             // The loss is twice the radius, so it matches the full extent of the ellipse.
             var loss = edit.Radius * 2.0;
             var origin = edit.Center;
-            var restriction = context.GetDrawRestriction(loss) & (~DrawRestrictionWpf2D.Transform);
+            var restriction = context.GetDrawRestriction(loss) & (~DrawRestrictionWpf2D.SolidPen);
             // CreateBrushAndPen also receives addedOrigin, which lets brush placement follow the
             // shifted origin.
             var brushAndPen = context.CreateBrushAndPen(brush, pen, origin, restriction, addedOrigin);

@@ -71,9 +71,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			ElementPenGdi2D fragmentPen = null;
 			Vector2 size = arc.Radius * 2d;
 			DrawRestrictionGdi2D restriction = context.GetDrawRestriction(size);
-			// The translation restriction is cleared here because the shift is applied to the
-			// geometry instead.
-			restriction &= ~DrawRestrictionGdi2D.Translation;
+			// The solid-pen restriction is cleared, so the pen keeps its dashes.
+			restriction &= ~DrawRestrictionGdi2D.SolidPen;
 			fragmentPen = context.CreatePen(pen, restriction);
 			// No pen means nothing to draw, and eraser mode is never entered.
 			if (fragmentPen == null)

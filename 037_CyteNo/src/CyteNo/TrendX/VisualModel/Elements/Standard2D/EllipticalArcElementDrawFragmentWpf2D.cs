@@ -77,7 +77,7 @@ var size = ellipticalArc.Radius * 2d;
 var drawLinePenRestriction = context.GetDrawRestriction(size);
 
 //消除畫筆之渐变,影
-drawLinePenRestriction &= ~DrawRestrictionWpf2D.Brush;
+drawLinePenRestriction &= ~DrawRestrictionWpf2D.NullBrush;
 
 //建台新畫筆
 var pen = context.CreatePen(penFragment, drawLinePenRestriction);

@@ -173,9 +173,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             Vector2? matrix)
         {
             DrawRestrictionGdi2D drawRestriction = context.GetDrawRestriction(size);
-            // Clears the Pen flag from the size-based restriction, so outline and hole pens are
+            // Clears the no-draw flag from the size-based restriction, so outline and hole pens are
             // still created when the context would restrict pens at this size.
-            drawRestriction &= ~DrawRestrictionGdi2D.Pen;
+            drawRestriction &= ~DrawRestrictionGdi2D.NoDraw;
             ElementBrushAndPenGdi2D brushAndPen = context.CreateBrushAndPen(this.brush, this.pen, reference, drawRestriction, matrix);
 
             ElementPenGdi2D[] curHolePens = null;

@@ -49,9 +49,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         {
             DrawRestrictionWpf2D drawRestriction =
                 context.GetDrawRestriction(restrictionSize);
-            // The HugeSize restriction is cleared for this element, so the brush and pens are
+            // The no-draw restriction is cleared for this element, so the brush and pens are
             // created as if the size were not huge.
-            drawRestriction &= ~DrawRestrictionWpf2D.HugeSize;
+            drawRestriction &= ~DrawRestrictionWpf2D.NoDraw;
 
             ElementBrushAndPenWpf2D brushAndPen =
                 context.CreateBrushAndPen(this.brush, this.pen,

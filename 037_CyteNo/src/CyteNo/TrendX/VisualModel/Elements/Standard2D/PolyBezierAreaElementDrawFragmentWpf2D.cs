@@ -81,8 +81,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 			//描画文脈
 			var origin     = center;
 			var restriction = context.GetDrawRestriction(size);
-			// PenByPoints is cleared, so it never limits the pen here.
-			restriction &= ~DrawRestrictionWpf2D.PenByPoints;
+			// The solid-pen restriction is cleared, so the pen keeps its dashes.
+			restriction &= ~DrawRestrictionWpf2D.SolidPen;
 			// The brush gets the bounds center as its origin and the same offset, so the fill
 			// stays in place under the pushed transform.
 			var brushAndPen = context.CreateBrushAndPen(brush, pen, origin, restriction, offset);

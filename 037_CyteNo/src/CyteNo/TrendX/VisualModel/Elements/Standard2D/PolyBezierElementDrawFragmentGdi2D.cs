@@ -70,9 +70,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 			ElementPenGdi2D gdiPen = null;
 			try {
 				DrawRestrictionGdi2D restriction = context.GetDrawRestriction(size);
-				// Viewport clipping is always kept enabled, because the per-segment fallback
-				// relies on the clip rectangle to skip and clip oversized segments.
-				restriction &= ~DrawRestrictionGdi2D.SkipViewportClip;
+				// The solid-pen restriction is cleared, so the pen keeps its dashes.
+				restriction &= ~DrawRestrictionGdi2D.SolidPen;
 				gdiPen = context.CreatePen(this._pen, restriction);
 
 				// EndEraser runs in its own finally, so the eraser mode is reset even when drawing

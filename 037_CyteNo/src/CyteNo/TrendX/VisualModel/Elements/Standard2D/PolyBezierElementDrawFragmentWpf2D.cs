@@ -108,8 +108,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 		{
 			//描画文脈
 			var restriction = context.GetDrawRestriction(size);
-			// PenByPoints is cleared, so it never limits the pen on this path.
-			restriction &= ~DrawRestrictionWpf2D.PenByPoints;
+			// The solid-pen restriction is cleared, so the pen keeps its dashes on this path.
+			restriction &= ~DrawRestrictionWpf2D.SolidPen;
 			var pen = context.CreatePen(this.pen, restriction);
 			// Nothing is drawn when the context gives no pen for this restriction.
 			if(pen == null){

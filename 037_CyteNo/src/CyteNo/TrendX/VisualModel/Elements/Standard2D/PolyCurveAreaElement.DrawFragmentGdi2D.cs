@@ -88,9 +88,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			bool safeDrawing;
 			System.Drawing.Drawing2D.GraphicsPath path;
 			DrawRestrictionGdi2D restriction = context.GetDrawRestriction(size);
-			restriction &= ~DrawRestrictionGdi2D.Translation;
-			// The translation restriction is cleared so that the shift is passed to the brush and
-			// pen as a vector.
+			restriction &= ~DrawRestrictionGdi2D.SolidPen;
+			// The solid-pen restriction is cleared, so the pen keeps its dashes; the shift is passed to
+			// the brush and pen as a vector.
 			ElementBrushAndPenGdi2D fragmentBrushAndPen = context.CreateBrushAndPen(this.fragmentBrush, this.fragmentPen, offset, restriction, translation);
 			if (fragmentBrushAndPen != null)
 			{

@@ -120,7 +120,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			var dr = context.GetDrawRestriction(translation);
 
 			// The brush stays enabled whatever restriction the bounds size produces.
-			dr &= ~DrawRestrictionWpf2D.DisableBrush;
+			dr &= ~DrawRestrictionWpf2D.NullBrush;
 
 			var bucap = context.CreateBrushAndPen(
 				brush: this.brush,

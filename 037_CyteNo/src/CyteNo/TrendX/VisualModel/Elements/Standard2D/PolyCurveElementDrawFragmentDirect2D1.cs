@@ -51,40 +51,35 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       foreach (var polyEdge in
         PolyCurve2D.GetPolyEdges(points, closeFigure))
       {
-        var line2d = polyEdge as Line2D;
-        if (line2d != null)
+        if (polyEdge is Line2D line2d)
         {
           var line = Direct2DGeometryExtensions.GetEndPoint(line2d);
           geometrySink.AddLine(line);
         }
         else
         {
-          var arc2d = polyEdge as Arc2D;
-          if (arc2d != null)
+          if (polyEdge is Arc2D arc2d)
           {
             var arc = Direct2DGeometryExtensions.ToArcSegment(arc2d);
             geometrySink.AddArc(arc);
           }
           else
           {
-            var ellips2d = polyEdge as EllipticalArc2D;
-            if (ellips2d != null)
+            if (polyEdge is EllipticalArc2D ellips2d)
             {
               var arc = Direct2DGeometryExtensions.ToArcSegment(ellips2d);
               geometrySink.AddArc(arc);
             }
             else
             {
-              var bezier2d = polyEdge as Bezier2D;
-              if (bezier2d != null)
+              if (polyEdge is Bezier2D bezier2d)
               {
                 var bezier = Direct2DGeometryExtensions.ToBezierSegment(bezier2d);
                 geometrySink.AddBezier(bezier);
               }
               else
               {
-                var polyline2d = polyEdge as Polyline2D;
-                if (polyline2d != null)
+                if (polyEdge is Polyline2D polyline2d)
                 {
                   var points2 = Direct2DGeometryExtensions.ToPoints(polyline2d);
                   geometrySink.AddLines(
@@ -92,8 +87,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 }
                 else
                 {
-                  var polyBezier2d = polyEdge as PolyBezier2D;
-                  if (polyBezier2d != null)
+                  if (polyEdge is PolyBezier2D polyBezier2d)
                   {
                     var beziers = Direct2DGeometryExtensions.ToBezierSegments(polyBezier2d);
                     geometrySink.AddBeziers(
@@ -232,8 +226,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       var rect = context.GetViewportClipRect(pen);
       foreach (object edge in edges)
       {
-        var line2d = edge as Line2D;
-        if (line2d != null)
+        if (edge is Line2D line2d)
         {
           if (rect != null)
           {
@@ -248,8 +241,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         }
         else
         {
-          var arc2d = edge as Arc2D;
-          if (arc2d != null)
+          if (edge is Arc2D arc2d)
           {
             if (rect != null)
             {
@@ -263,8 +255,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
           }
           else
           {
-            var arcElips = edge as EllipticalArc2D;
-            if (arcElips != null)
+            if (edge is EllipticalArc2D arcElips)
             {
               if (rect != null)
               {
@@ -278,8 +269,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             }
             else
             {
-              var bezier = edge as Bezier2D;
-              if (bezier != null)
+              if (edge is Bezier2D bezier)
               {
                 if (rect != null)
                 {

@@ -181,10 +181,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             Vector2 size, 
             Vector2? translation)
         { 
-            // The Pen flag is cleared so the size-based restriction never suppresses the pen
+            // The no-draw flag is cleared so the size-based restriction never suppresses the pen
             // itself. Other restrictions still apply.
             var restriction = context.GetDrawRestriction(size);
-            restriction &= ~DrawRestrictionWpf2D.Pen;
+            restriction &= ~DrawRestrictionWpf2D.NoDraw;
             var pen = context.CreatePen(this.penFragment, restriction);
             // A null pen means the context will not draw this pen at this size, so nothing is
             // drawn.

@@ -106,13 +106,12 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         }
 
         /// <summary>
-        /// The local matrix restriction is cleared so brush and pen are made for coordinates
-        /// already in device space.
+        /// The solid-pen restriction is cleared, so the pen keeps its dashes.
         /// </summary>
         private static void Draw(ElementDrawFragmentContextGdi2D context, ElementBrushFragmentGdi2D brushFragment, ElementPenFragmentGdi2D penFragment, ElementDrawFragmentContext2D.SafePolyline safePolyline, Vector2 center, Vector2 size, Vector2? translation)
         {
             DrawRestrictionGdi2D restriction = context.GetDrawRestriction(size);
-            restriction &= ~DrawRestrictionGdi2D.UseLocalMatrix;
+            restriction &= ~DrawRestrictionGdi2D.SolidPen;
             ElementBrushAndPenGdi2D elementBrushAndPenGdi2D = context.CreateBrushAndPen(brushFragment, penFragment, center, restriction, translation);
             if (elementBrushAndPenGdi2D != null)
             {

@@ -118,7 +118,7 @@ var center = boundsCenter;
 var penRestriction = context.GetDrawRestriction(boundsSize);
 
 //消除畫筆之渐变,影
-penRestriction &= ~DrawRestrictionWpf2D.Brush;
+penRestriction &= ~DrawRestrictionWpf2D.NullBrush;
 
 //建台新畫刷及畫筆
 var brushAndPen = context.CreateBrushAndPen(brush, pen, center, penRestriction, translation);

@@ -58,7 +58,7 @@ public sealed class PolylineElementDrawFragmentGdi2D : ElementDrawFragmentGdi2D
             safePolyline.Translate(translation.Value);
 
         // できるだけ DC を使わない
-        using ElementPenGdi2D? pen = context.CreatePen(_pen, context.GetDrawRestriction(normalizedSize) & ~DrawRestrictionGdi2D.DC);
+        using ElementPenGdi2D? pen = context.CreatePen(_pen, context.GetDrawRestriction(normalizedSize) & ~DrawRestrictionGdi2D.SolidPen);
         if (pen == null)
             return;
 

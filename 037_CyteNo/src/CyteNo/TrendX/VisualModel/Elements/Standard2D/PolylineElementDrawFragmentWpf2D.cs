@@ -46,7 +46,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             }
 
             DrawRestrictionWpf2D restriction = context.GetDrawRestriction(size);
-            restriction &= ~DrawRestrictionWpf2D.UseLocalMatrix;
+            restriction &= ~DrawRestrictionWpf2D.SolidPen;
             ElementPenWpf2D elementPenWpf2D = context.CreatePen(pen, restriction);
 
             if (elementPenWpf2D != null)

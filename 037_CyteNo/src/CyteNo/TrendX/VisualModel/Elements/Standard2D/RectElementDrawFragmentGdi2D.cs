@@ -106,7 +106,7 @@ public sealed class RectElementDrawFragmentGdi2D : ElementDrawFragmentGdi2D
         Rect2D Rect, Vector2? translation)
     {
         Vector2 center = Rect.Center, size = Rect.Size;
-        DrawRestrictionGdi2D restriction = context.GetDrawRestriction(size) & ~DrawRestrictionGdi2D.DC; // できるだけ DC を使わない
+        DrawRestrictionGdi2D restriction = context.GetDrawRestriction(size) & ~DrawRestrictionGdi2D.SolidPen;
         using ElementBrushAndPenGdi2D? fragmentPair = context.CreateBrushAndPen(_brush, _pen, center, restriction, translation);
         if (fragmentPair == null)
             return;

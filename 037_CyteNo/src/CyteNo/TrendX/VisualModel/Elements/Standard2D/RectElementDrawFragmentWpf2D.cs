@@ -5,6 +5,7 @@ using System.Windows.Media;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
+	using Geometry = System.Windows.Media.Geometry;
 	public sealed class RectElementDrawFragmentWpf2D : ElementDrawFragmentWpf2D
 	{
 		private readonly ElementBrushFragmentWpf2D brush;
@@ -24,7 +25,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			Vector2 size = rect.Size;
 			Vector2 center = rect.Center;
 			DrawRestrictionWpf2D drawRestrictionWpf2D = context.GetDrawRestriction(size);
-			drawRestrictionWpf2D &= ~DrawRestrictionWpf2D.ExcludeFillOutsideViewport;
+			drawRestrictionWpf2D &= ~DrawRestrictionWpf2D.NullBrush;
 			ElementBrushAndPenWpf2D elementBrushAndPenWpf2D = context.CreateBrushAndPen(this.brush, this.pen, center, drawRestrictionWpf2D, offset);
 			if (elementBrushAndPenWpf2D == null)
 			{

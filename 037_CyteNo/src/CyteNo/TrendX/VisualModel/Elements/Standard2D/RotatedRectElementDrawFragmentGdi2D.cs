@@ -163,7 +163,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				DrawRestrictionGdi2D restriction = context.GetDrawRestriction(size);
 				// The pen is never restricted by size, so an oversized shape can still have its
 				// outline traced edge by edge in the branch below.
-				restriction &= ~DrawRestrictionGdi2D.Pen;
+				restriction &= ~DrawRestrictionGdi2D.NoDraw;
 				brushAndPen = context.CreateBrushAndPen(brush, pen, pos, restriction, translation);
 				// A null result means there is nothing to draw.
 				if (brushAndPen == null)

@@ -6,6 +6,7 @@ using System.Windows.Media;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
+	using Geometry = System.Windows.Media.Geometry;
 	public sealed class RotatedRectElementDrawFragmentWpf2D : ElementDrawFragmentWpf2D
 	{
 		private readonly ElementBrushFragmentWpf2D brush;
@@ -25,7 +26,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			Vector2 center = rotatedRect.Center;
 			Vector2 size = rotatedRect.Size;
 			DrawRestrictionWpf2D drawRestrictionWpf2D = context.GetDrawRestriction(size);
-			drawRestrictionWpf2D &= ~DrawRestrictionWpf2D.ExcludeFillOutsideViewport;
+			drawRestrictionWpf2D &= ~DrawRestrictionWpf2D.NullBrush;
 			ElementBrushAndPenWpf2D elementBrushAndPenWpf2D = context.CreateBrushAndPen(brush, pen, center, drawRestrictionWpf2D, offset);
 			if (elementBrushAndPenWpf2D == null)
 			{

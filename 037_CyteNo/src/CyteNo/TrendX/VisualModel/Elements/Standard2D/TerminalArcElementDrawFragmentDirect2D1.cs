@@ -6,6 +6,8 @@ using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
+	using Geometry = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry;
+	using RenderTarget = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.RenderTarget;
 	/// <summary>
 	/// Draws up to two trimmed parts of one ellipse, each with an end marker whose area is cut out
 	/// of the stroke.

@@ -16,6 +16,8 @@ using CyteNo.TrendX.VisualModel;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
+    using Geometry = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry;
+    using RenderTarget = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.RenderTarget;
     public abstract class TerminalElementDrawFragmentDirect2D1 : ElementDrawFragmentDirect2D1
     {
         protected static void GetAppearance(

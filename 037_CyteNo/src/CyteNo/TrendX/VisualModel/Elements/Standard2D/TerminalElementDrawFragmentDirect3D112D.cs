@@ -4,13 +4,14 @@ using System.Linq;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D112D;
 using CyteNo.TrendX.VisualModel.Base2D;
 using CyteNo.TrendX.Math.Geometry;
-using Geometry = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry;
 using Rect2D = CyteNo.TrendX.Math.Geometry2D.Rect2D;
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 using CyteNo.TrendX.Graphics.Direct2D1;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
+	using Geometry = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry;
+	using RenderTarget = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.RenderTarget;
 	public abstract class TerminalElementDrawFragmentDirect3D112D : ElementDrawFragmentDirect3D112D
 	{
 		/// <summary>

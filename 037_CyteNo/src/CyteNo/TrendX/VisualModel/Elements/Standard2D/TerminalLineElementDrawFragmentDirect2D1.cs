@@ -8,6 +8,8 @@ using CyteNo.TrendX.VisualModel.Devices.Direct2D1;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
+    using Geometry = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry;
+    using RenderTarget = Microsoft.WindowsAPICodePack.DirectX.Direct2D1.RenderTarget;
     /// <summary>
     /// Draws one or two line segments with a marker at each end. The line is clipped under markers
     /// that ask for it, and each marker is filled and outlined.

@@ -8,6 +8,7 @@ using CyteNo.TrendX.VisualModel.Devices.Gdi2D;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
+	using Graphics = System.Drawing.Graphics;
 	/// <summary>
 	/// 端子付きライン要素の<see cref="TerminalElementDrawFragmentGdi2D"/>の実装です。
 	/// </summary>
@@ -66,8 +67,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				point1 += offset.Value;
 			}
 			DrawRestrictionGdi2D restriction = context.GetDrawRestriction( size );
-			// The eraser-dependent restriction is removed before the pen is created.
-			restriction &= ~DrawRestrictionGdi2D.EraserDependent;
+			// The solid-pen restriction is removed before the pen is created.
+			restriction &= ~DrawRestrictionGdi2D.SolidPen;
 			ElementPenGdi2D elementPen = context.CreatePen( this.pen, restriction );
 			// With no pen nothing is drawn, and no path or region has been created yet.
 			if ( ( object )elementPen == null )

@@ -99,9 +99,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             }
 
             var restriction0 = context.GetDrawRestriction(bounds0);
-            // The X-translation restriction is always cleared for lines, whatever the bounds size
-            // would choose.
-            restriction0 &= ~DrawRestrictionWpf2D.TranslationX;
+            // The solid-pen restriction is always cleared for lines, whatever the bounds size would
+            // choose.
+            restriction0 &= ~DrawRestrictionWpf2D.SolidPen;
             var pen0 = context.CreatePen(this.pen, restriction0);
             if (pen0 == null)
             {

@@ -78,7 +78,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 point += value;
             }
             ElementPenWpf2D pen = context.CreatePen(penFragment,
-                context.GetDrawRestriction(size) & ~DrawRestrictionWpf2D.Translation);
+                context.GetDrawRestriction(size) & ~DrawRestrictionWpf2D.SolidPen);
             // With no pen nothing is drawn, neither the body nor the terminal.
             if (null == pen) return;
             DrawingGroup group = null;

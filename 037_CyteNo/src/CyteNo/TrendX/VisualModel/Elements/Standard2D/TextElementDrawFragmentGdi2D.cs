@@ -75,7 +75,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			var alignRectSize = alignRect.RoughBounds.Size;
 			var restriction = context.GetDrawRestriction(alignRectSize);
 
-			if ((restriction & DrawRestrictionGdi2D.Reject) != 0)
+			if ((restriction & DrawRestrictionGdi2D.NoDraw) != 0)
 				return;
 
 			var angle = textRect.Angle;
@@ -417,7 +417,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			var textRectSize = textRect.RoughBounds.Size;
 			var restriction = context.GetDrawRestriction(textRectSize);
 
-			if ((restriction & DrawRestrictionGdi2D.Reject) != 0)
+			if ((restriction & DrawRestrictionGdi2D.NoDraw) != 0)
 				return;
 
 			DrawText2(context, glyphsResource, glyphRangesResource, fgBrush, cache, textAlignment, alignRect, textRect);

@@ -103,9 +103,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 var size = alignRect.RoughBounds.Size;
                 var restriction = context.GetDrawRestriction(size);
                 // A colour is kept only when the restriction for its rectangle's size lacks the
-                // Translation flag; otherwise it stays 0 and that layer is skipped, which is how
-                // text too small to show is left out.
-                if (0 == (restriction & DrawRestrictionWpf2D.Translation))
+                // no-draw flag; otherwise it stays 0 and that layer is skipped, which is how text too
+                // large to show is left out.
+                if (0 == (restriction & DrawRestrictionWpf2D.NoDraw))
                     bgColor = this.backgroundColor;
             }
             if (0u != (foregroundColor & 0xFF000000u))
@@ -114,7 +114,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 // background, which uses the alignment rectangle.
                 var size = textRect.RoughBounds.Size;
                 var restriction = context.GetDrawRestriction(size);
-                if (0 == (restriction & DrawRestrictionWpf2D.Translation))
+                if (0 == (restriction & DrawRestrictionWpf2D.NoDraw))
                     fgColor = foregroundColor;
             }
             // The resource is rebuilt on every draw with the colours chosen above, so a skipped
