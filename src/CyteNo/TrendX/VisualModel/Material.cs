@@ -80,6 +80,12 @@ namespace CyteNo.TrendX.VisualModel
 			return Enumerable.Empty<uint>();
 		}
 
+		/// <summary>マテリアルが描くのに使うモデルの画像の番号を返します。既定ではありません。</summary>
+		public virtual IEnumerable<uint> GetImageKeys()
+		{
+			return Enumerable.Empty<uint>();
+		}
+
 		/// <summary>マテリアルが使う記号の番号を返します。既定ではありません。</summary>
 		public virtual IEnumerable<uint> GetSymbolKeys()
 		{
@@ -301,7 +307,7 @@ namespace CyteNo.TrendX.VisualModel
 			/// <param name="position">記号を置く位置。</param>
 			/// <param name="size">記号の大きさ。</param>
 			/// <param name="angle">記号の向き (ラジアン)。</param>
-			public DisassembledSymbol2D(uint? penColor, uint symbolKey, Vector2 position, Vector2 size, double angle)
+			public DisassembledSymbol2D(uint? penColor, uint symbolKey, Vector2 position, double size, double angle)
 			{
 				this.PenColor = penColor;
 				this.SymbolKey = symbolKey;
@@ -320,7 +326,7 @@ namespace CyteNo.TrendX.VisualModel
 			public Vector2 Position { get; private set; }
 
 			/// <summary>記号の大きさを取得します。</summary>
-			public Vector2 Size { get; private set; }
+			public double Size { get; private set; }
 
 			/// <summary>記号の向き (ラジアン) を取得します。</summary>
 			public double Angle { get; private set; }

@@ -8,7 +8,7 @@ namespace CyteNo.TrendX.VisualModel
 	/// <summary>
 	/// システムが描く (選択や入力中の表示など) 一色のマテリアルです。描画先は色でそのまま塗り、ブラシは作りません。
 	/// </summary>
-	public sealed class SystemSolidMaterial : Material
+	public class SystemSolidMaterial : Material
 	{
 		/// <summary>灰色のマテリアルを初期化します。</summary>
 		public SystemSolidMaterial()
@@ -19,7 +19,15 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>指定した色のマテリアルを初期化します。</summary>
 		/// <param name="color">色 (0xAARRGGBB)。</param>
 		public SystemSolidMaterial(uint color)
-			: base(true, true, null)
+			: this(true, color)
+		{
+		}
+
+		/// <summary>派生クラスで、システムのものか利用者のものかと色を指定してマテリアルを初期化します。</summary>
+		/// <param name="isSystem">システムが描くためのマテリアルのとき true。</param>
+		/// <param name="color">色 (0xAARRGGBB)。</param>
+		protected SystemSolidMaterial(bool isSystem, uint color)
+			: base(isSystem, true, null)
 		{
 			this.Color = color;
 		}
@@ -37,6 +45,13 @@ namespace CyteNo.TrendX.VisualModel
 		public override ElementBrush CreateBrush(ElementBrushParameter parameter)
 		{
 			return null;
+		}
+
+		/// <summary>色が不透明 (アルファが 0xFF) なら不透明、そうでなければ透けるものとして描きます。</summary>
+		public override MaterialDrawCondition3D GetDrawCondition3D()
+		{
+			bool opaque = (this.Color & 0xFF000000) == 0xFF000000;
+			return new MaterialDrawCondition3D(opaque, !opaque);
 		}
 
 		/// <summary>色で塗る見本のブラシを作ります。</summary>
