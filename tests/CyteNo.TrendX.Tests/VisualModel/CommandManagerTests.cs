@@ -47,13 +47,21 @@ namespace CyteNo.TrendX.Tests.VisualModel
 		[Fact]
 		public void CommandRunsThroughTheManagerUntilItsResultIsSet()
 		{
-			var manager = CreateManager();
+			var model = new Model();
+			var view = new View2D();
+			model.Views.Add(view);
+			view.SectionKey = 3;
+			var manager = new CommandManager(model);
+			view.CommandManager = manager;
 			var changes = 0;
 			manager.ActiveCommandChanged += (sender, e) => changes++;
 
 			var command = new CommitCommand(manager);
 			manager.Start(command);
 			Assert.Same(command, manager.ActiveCommand);
+			// The command takes its input from the manager's active view and that view's section.
+			Assert.Same(view, command.View);
+			Assert.Equal(3u, command.State.InputSection);
 			Assert.Equal(1, command.Updates);
 			Assert.NotNull(command.Support);
 

@@ -1,0 +1,73 @@
+using System.Windows;
+using CyteNo.TrendX.Math.Geometry;
+using CyteNo.TrendX.VisualModel;
+using CyteNo.TrendX.VisualModel.Base2D;
+using CyteNo.TrendX.VisualModel.Base3D;
+using Xunit;
+
+namespace CyteNo.TrendX.Tests.VisualModel
+{
+	public class CameraMappingTests
+	{
+		[Fact]
+		public void Camera2DMapsDevicePixelsToSectionAndBack()
+		{
+			var view = new View2D();
+			view.DeviceSize = new Vector2(200, 100);
+			view.Camera = new Camera2D(new Vector2(10, 20), 0, new Vector2(40, 20));
+
+			// The device centre is the camera origin; the top-left pixel is half a screen away, Y up.
+			var centre = view.TransformPositionDeviceToView(new Point(100, 50));
+			Assert.Equal(10, centre.Origin.X, 9);
+			Assert.Equal(20, centre.Origin.Y, 9);
+			var corner = view.TransformPositionDeviceToView(new Point(0, 0));
+			Assert.Equal(-10, corner.Origin.X, 9);
+			Assert.Equal(30, corner.Origin.Y, 9);
+
+			var back = view.TransformPositionViewToDevice(new Vector3(-10, 30, 0)).Value;
+			Assert.Equal(0, back.X, 9);
+			Assert.Equal(0, back.Y, 9);
+
+			// A device wider than the screen shows more of the section sideways, at the same scale.
+			view.DeviceSize = new Vector2(400, 100);
+			corner = view.TransformPositionDeviceToView(new Point(0, 0));
+			Assert.Equal(-30, corner.Origin.X, 9);
+			Assert.Equal(30, corner.Origin.Y, 9);
+
+			// A quarter turn of the camera turns the device's right into the section's up.
+			view.Camera.Angle = System.Math.PI / 2;
+			var right = view.TransformPositionDeviceToView(new Point(300, 50));
+			Assert.Equal(10, right.Origin.X, 9);
+			Assert.Equal(40, right.Origin.Y, 9);
+		}
+
+		[Fact]
+		public void Camera3DMapsDevicePixelsToRaysAndWorldPointsToPixels()
+		{
+			var view = new View3D();
+			view.DeviceSize = new Vector2(200, 100);
+			view.Camera = new OrthogonalCamera3D(new Vector3(0, 0, 0), 0, 0, new Vector2(40, 20));
+			var eye = view.Camera.EyeVector;
+			var rightVector = view.Camera.RightVector;
+
+			// The centre pixel looks along the eye vector through the camera origin.
+			var ray = view.TransformPositionDeviceToWorld(new Point(100, 50));
+			var vector = ray.Vector;
+			vector.Normalize();
+			Assert.Equal(1, vector.X * eye.X + vector.Y * eye.Y + vector.Z * eye.Z, 9);
+			var offset = ray.Origin;
+			Assert.Equal(0, offset.X * rightVector.X + offset.Y * rightVector.Y + offset.Z * rightVector.Z, 9);
+
+			// Half the device width to the right is half the screen (20 units) along the right vector.
+			ray = view.TransformPositionDeviceToWorld(new Point(200, 50));
+			offset = ray.Origin;
+			Assert.Equal(20, offset.X * rightVector.X + offset.Y * rightVector.Y + offset.Z * rightVector.Z, 9);
+
+			// A world point in front of the camera, 10 units right, lands a quarter of the width right of centre.
+			var point = eye * 5 + rightVector * 10;
+			var pixel = view.TransformPositionViewToDevice(point).Value;
+			Assert.Equal(150, pixel.X, 9);
+			Assert.Equal(50, pixel.Y, 9);
+		}
+	}
+}
