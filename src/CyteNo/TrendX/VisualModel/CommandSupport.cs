@@ -9,6 +9,8 @@ namespace CyteNo.TrendX.VisualModel
 	public class CommandSupport : CommandSupportBase
 	{
 		readonly List<double> snapAngles = new List<double>();
+		readonly SelectionWatcher pensWatcher = new SelectionWatcher(true);
+		GetPensElementOperation selectedPens;
 		UniformValue<uint> selectedFigure;
 
 		/// <summary>既定の設定で補助機能を初期化します。</summary>
@@ -77,6 +79,57 @@ namespace CyteNo.TrendX.VisualModel
 				}
 				return result;
 			}
+		}
+
+		GetPensElementOperation GetSelectedPens()
+		{
+			if (this.pensWatcher.IsChanged || this.selectedPens == null)
+			{
+				this.pensWatcher.IsChanged = false;
+				var operation = new GetPensElementOperation(null, null, null, false);
+				if (this.Model != null)
+					this.Model.OperateSelections(false, operation);
+				this.selectedPens = operation;
+			}
+			return this.selectedPens;
+		}
+
+		/// <summary>選択された要素のペンの色を取得します。</summary>
+		public UniformValue<uint> SelectedPenColor
+		{
+			get { return this.GetSelectedPens().Color; }
+		}
+
+		/// <summary>選択された要素のペンの線種を取得します。</summary>
+		public UniformValue<uint> SelectedPenDashStyle
+		{
+			get { return this.GetSelectedPens().DashStyle; }
+		}
+
+		/// <summary>選択された要素のペンの太さを取得します。</summary>
+		public UniformValue<uint> SelectedPenThickness
+		{
+			get { return this.GetSelectedPens().Thickness; }
+		}
+
+		/// <summary>選択された要素の 2D の素材（すべて同じ型の場合の最初の素材の複製）を取得します。そろわない場合は <see langword="null"/>。</summary>
+		public Material SelectedMaterial2D
+		{
+			get
+			{
+				var operation = new GetMaterial2DElementOperation(false);
+				if (this.Model == null)
+					return null;
+				this.Model.OperateSelections(false, operation);
+				return operation.CreateMaterial();
+			}
+		}
+
+		/// <summary>コマンドマネージャに加えられたとき、選択の変化を見張り始めます。</summary>
+		protected override void OnManagerAttached()
+		{
+			base.OnManagerAttached();
+			this.Model.AddSelectionWatcher(this.pensWatcher);
 		}
 
 		IEnumerable<Element> GetSelectedElements()
