@@ -1,6 +1,6 @@
 namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 {
-    public class ViewControlWpf2D : Base2D.ViewControl2D
+    public class ViewControlWpf2D : VisualModel.Base2D.ViewControl2D
     {
         public ViewControlWpf2D()
             : base(new RenderTarget[] { new ControlRenderTargetWpf2D() })
