@@ -4,7 +4,6 @@ using CyteNo.TrendX.Data.NotationManager.UI;
 using CyteNo.TrendX.Data.NotationManager;
 using CyteNo.TrendX.VisualModel.Elements;
 using CyteNo.TrendX.VisualModel.Elements.Standard2D;
-using CommandsNamespace = CyteNo.TrendX.VisualModel.UI2D.Standard2DCommands;
 using CyteNo.TrendX.Math.Geometry2D;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D

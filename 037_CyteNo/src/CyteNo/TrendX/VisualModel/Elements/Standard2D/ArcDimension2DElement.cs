@@ -239,7 +239,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             Model model = context.Model;
             Matrix2D? transform = modifier.GetElementToSectionMatrix2D();
 
-            if ((context.Condition & DrawElementCondition.NoFill) != 0) {
+            if ((context.Condition & ElementDrawCondition2D.Normal) != 0) {
                 // ペンを作成する。
                 ElementPenFragmentDirect3D112D pen = context.CreatePen(States, PenThickness, PenDashStyle, PenColor);
 
@@ -317,7 +317,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             }
 
             // 文字列を更新する。
-            if ((Component & DimensionComponents2D.Text0) != 0) {
+            if ((Component & DimensionComponents2D.Text) != 0) {
                 Text.Draw(context, modifier, States, true);
             }
         }
@@ -326,7 +326,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             Model model = context.Model;
             Matrix2D? transform = modifier.GetElementToSectionMatrix2D();
 
-            if ((context.Condition & DrawElementCondition.NoFill) != 0) {
+            if ((context.Condition & ElementDrawCondition2D.Normal) != 0) {
                 // ペンを作成する。
                 ElementPenFragmentDirect2D1 pen = context.CreatePen(States, PenThickness, PenDashStyle, PenColor);
 
@@ -404,7 +404,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             }
 
             // 文字列を更新する。
-            if ((Component & DimensionComponents2D.Text0) != 0) {
+            if ((Component & DimensionComponents2D.Text) != 0) {
                 Text.Draw(context, modifier, States, true);
             }
         }
@@ -413,7 +413,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             Model model = context.Model;
             Matrix2D? transform = modifier.GetElementToSectionMatrix2D();
 
-            if ((context.Condition & DrawElementCondition.NoFill) != 0) {
+            if ((context.Condition & ElementDrawCondition2D.Normal) != 0) {
                 // ペンを作成する。
                 ElementPenFragmentGdi2D pen = context.CreatePen(States, PenThickness, PenDashStyle, PenColor);
 
@@ -491,7 +491,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             }
 
             // 文字列を更新する。
-            if ((Component & DimensionComponents2D.Text0) != 0) {
+            if ((Component & DimensionComponents2D.Text) != 0) {
                 Text.Draw(context, modifier, States, true);
             }
         }
@@ -500,7 +500,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             Model model = context.Model;
             Matrix2D? transform = modifier.GetElementToSectionMatrix2D();
 
-            if ((context.Condition & DrawElementCondition.NoFill) != 0) {
+            if ((context.Condition & ElementDrawCondition2D.Normal) != 0) {
                 // ペンを作成する。
                 ElementPenFragmentWpf2D pen = context.CreatePen(States, PenThickness, PenDashStyle, PenColor);
 
@@ -578,7 +578,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             }
 
             // 文字列を更新する。
-            if ((Component & DimensionComponents2D.Text0) != 0) {
+            if ((Component & DimensionComponents2D.Text) != 0) {
                 Text.Draw(context, modifier, States, true);
             }
         }
@@ -615,7 +615,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
                 bounds.Unite(reference);
             }
 
-            if ((this.Component & DimensionComponents2D.Text0) != 0 && !String.IsNullOrEmpty(this.Text.Text)) {
+            if ((this.Component & DimensionComponents2D.Text) != 0 && !String.IsNullOrEmpty(this.Text.Text)) {
                 Rect2D text = this.Text.GetBounds(operation, modifier);
                 bounds.Unite(text);
             }
@@ -741,7 +741,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
         /// </summary>
         protected bool OperateCore(GetFontElementOperation operation, OperationElementModifier modifier) {
             // 構成要素を検査する。
-            if ((this.Component & DimensionComponents2D.Text0) == 0)
+            if ((this.Component & DimensionComponents2D.Text) == 0)
                 return false;
             operation.Add(Text.Font, modifier, Text.AlignmentRect.Angle, false);
             return true;
@@ -752,7 +752,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
         /// </summary>
         protected bool OperateCore(SetFontElementOperation operation, OperationElementModifier modifier) {
             // 構成要素を検査する。
-            if ((this.Component & DimensionComponents2D.Text0) == 0)
+            if ((this.Component & DimensionComponents2D.Text) == 0)
                 return false;
             return operation.Apply(ref this.Text.Font, modifier, this.Text.AlignmentRect.Angle, false);
         }
@@ -763,7 +763,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
         [SuppressMessage("Microsoft.Design", "CA1062:引数を検証します", Justification = "<保留中>")]
         protected bool OperateCore(GetTextElementOperation operation, OperationElementModifier modifier) {
             // 構成要素を検査する。
-            if ((this.Component & DimensionComponents2D.Text0) == 0)
+            if ((this.Component & DimensionComponents2D.Text) == 0)
                 return false;
             operation.Add(Text.Text, Text.Alignment, false);
             return true;
@@ -774,7 +774,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
         /// </summary>
         protected bool OperateCore(SetTextElementOperation operation, OperationElementModifier modifier) {
             // 構成要素を検査する。
-            if ((this.Component & DimensionComponents2D.Text0) == 0)
+            if ((this.Component & DimensionComponents2D.Text) == 0)
                 return false;
             return operation.Apply(ref this.Text.Text, ref this.Text.Alignment, false);
         }
@@ -785,7 +785,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
         [SuppressMessage("Microsoft.Design", "CA1062:引数を検証します", Justification = "<保留中>")]
         protected bool OperateCore(GetTextsElementOperation operation, OperationElementModifier modifier) {
             // 構成要素を検査する。
-            if ((this.Component & DimensionComponents2D.Text0) == 0)
+            if ((this.Component & DimensionComponents2D.Text) == 0)
                 return false;
             TextItem text = new TextItem(Text.Font, Text.Text, Text.Alignment, Text.AlignmentRect, false);
             operation.Texts.Add(text);
@@ -798,7 +798,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
         [SuppressMessage("Microsoft.Design", "CA1062:外部から入ってくる変数を検証します", MessageId = "0", Justification = "<保留中>")]
         protected bool OperateCore(SetTextsElementOperation operation, OperationElementModifier modifier) {
             // 構成要素を検査する。
-            if ((this.Component & DimensionComponents2D.Text0) == 0)
+            if ((this.Component & DimensionComponents2D.Text) == 0)
                 return false;
             TextItem text = operation.Texts[0];
             text.Apply(ref this.Text.Font, ref this.Text.Text, ref this.Text.Alignment, ref this.Text.AlignmentRect);
@@ -815,10 +815,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             bool requireTerminal1 = (this.Component & DimensionComponents2D.Terminal1) != 0;
             bool requireReference0 = false;
             bool requireReference1 = false;
-            bool requireText = (this.Component & DimensionComponents2D.Text0) != 0;
+            bool requireText = (this.Component & DimensionComponents2D.Text) != 0;
 
             switch (operation.Purpose) {
-                case EnumeratePrimitives2DPurpose.HitTest:
+                case EnumeratePrimitives2DPurpose.Select:
                 case EnumeratePrimitives2DPurpose.Snap:
                     // 参照線も列挙する。
                     requireReference0 = (this.Component & DimensionComponents2D.Reference0) != 0;
@@ -998,7 +998,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
                 operation.AddPenDashStyleInformation("XamlInternalTypeHelper.a", Reference1.PenDashStyle);
             }
 
-            if ((this.Component & DimensionComponents2D.Text0) != 0) {
+            if ((this.Component & DimensionComponents2D.Text) != 0) {
                 // 文字列の情報を取得する。
                 Text.GetInformation(operation, modifier);
             }
@@ -1346,7 +1346,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             }
 
             // 中止条件を検査する。
-            if ((this.Component & DimensionComponents2D.HiddenLine) != 0) {
+            if ((this.Component & DimensionComponents2D.ClippedLine) != 0) {
                 return null;
             }
 
@@ -1368,7 +1368,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             }
 
             // 中止条件を検査する。
-            if ((this.Component & DimensionComponents2D.HiddenLine) != 0) {
+            if ((this.Component & DimensionComponents2D.ClippedLine) != 0) {
                 return null;
             }
 
@@ -1379,7 +1379,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
         // トラックの基礎となる点を取得する。
         private Vector2? GetTrackingPoint2() {
             // 中止条件を検査する。
-            if ((this.Component & DimensionComponents2D.Text0) == 0) {
+            if ((this.Component & DimensionComponents2D.Text) == 0) {
                 return null;
             }
 
@@ -1555,7 +1555,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             Matrix2D? transform = modifier.GetElementToSectionMatrix2D();
 
             // 文字列原点のトラッカを追加する。
-            if ((this.Component & DimensionComponents2D.Text0) != 0 && !String.IsNullOrEmpty(Text.Text)) {
+            if ((this.Component & DimensionComponents2D.Text) != 0 && !String.IsNullOrEmpty(Text.Text)) {
                 Text.AddOriginTracker(operation, modifier, 0x80000000U);
             }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Media;
 using CyteNo.TrendX.Collections.Extended;
-using CyteNo.TrendX.ComponentModel;
 using CyteNo.TrendX.Controls;
 using CyteNo.TrendX.Framework;
 using CyteNo.TrendX.Math.Geometry;

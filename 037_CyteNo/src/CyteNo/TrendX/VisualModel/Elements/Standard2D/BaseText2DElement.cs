@@ -801,10 +801,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             Color bgColor;
             Color fgColor;
             GetColors(context, out bgColor, out fgColor);
-            if ((context.Condition & ElementDrawCondition.Background) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.High) == 0) {
                 bgColor.A = 0;
             }
-            if ((context.Condition & ElementDrawCondition.Foreground) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.Normal) == 0) {
                 fgColor.A = 0;
             }
             direct3D112DPenFragment = null;
@@ -844,10 +844,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             Color bgColor;
             Color fgColor;
             GetColors(context, out bgColor, out fgColor);
-            if ((context.Condition & ElementDrawCondition.Background) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.High) == 0) {
                 bgColor.A = 0;
             }
-            if ((context.Condition & ElementDrawCondition.Foreground) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.Normal) == 0) {
                 fgColor.A = 0;
             }
             direct2D1PenFragment = null;
@@ -889,7 +889,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             if (!context.NeedsUpdateRender()) {
                 return false;
             }
-            if ((context.Condition & ElementDrawCondition.Background) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.High) == 0) {
                 return true;
             }
             GetRects(modifier, out alignmentRect, out textRect);
@@ -918,7 +918,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             if (!context.NeedsUpdateRender()) {
                 return false;
             }
-            if ((context.Condition & ElementDrawCondition.Background) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.High) == 0) {
                 return true;
             }
             GetRects(modifier, out alignmentRect, out textRect);
@@ -944,10 +944,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             if (UpdateRender2D(context, modifier, !(bgColor.A == 0), !(fgColor.A == 0))) {
                 return;
             }
-            if ((context.Condition & ElementDrawCondition.Background) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.High) == 0) {
                 bgColor.A = 0;
             }
-            if ((context.Condition & ElementDrawCondition.Foreground) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.Normal) == 0) {
                 fgColor.A = 0;
             }
             gdi2DPenFragment = null;
@@ -1034,10 +1034,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             if (UpdateRender2D(context, modifier, !(bgColor.A == 0), !(fgColor.A == 0))) {
                 return;
             }
-            if ((context.Condition & ElementDrawCondition.Background) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.High) == 0) {
                 bgColor.A = 0;
             }
-            if ((context.Condition & ElementDrawCondition.Foreground) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.Normal) == 0) {
                 fgColor.A = 0;
             }
             penFragment = null;

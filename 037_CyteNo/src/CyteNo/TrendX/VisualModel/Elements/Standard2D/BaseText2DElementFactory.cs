@@ -6,7 +6,6 @@ using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.Math.Geometry3D;
 using CyteNo.TrendX.VisualModel.Base2D;
 using CyteNo.TrendX.VisualModel.Base3D;
-using CyteNo.TrendX.VisualModel.Identifiers;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
     /// <summary>文字系2Dエレメント用エレメントファクトリ。</summary>

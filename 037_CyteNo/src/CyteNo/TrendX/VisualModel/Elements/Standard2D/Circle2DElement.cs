@@ -348,7 +348,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             OperationElementModifier modifier)
         {
             if (operation.View != null &&
-                (operation.View.Behavior & (ViewBehavior.Show | ViewBehavior.Hide)) == 0)
+                (operation.View.Behavior & ViewBehavior.LogicalView) == 0)
             {
                 Rect3D rect3D = (Rect3D)this.Circle.Bounds;
                 Matrix4? matrix3D = operation.GetMatrix3D(modifier);

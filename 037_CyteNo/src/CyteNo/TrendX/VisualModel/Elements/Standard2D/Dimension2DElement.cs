@@ -50,15 +50,15 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 		{
 			position1 = position0 = null;
 
-			if ((Component & DimensionComponents2D.NoDimensionLine) != 0)
+			if ((Component & DimensionComponents2D.ClippedLine) != 0)
 			{
 				double start = 0;
 				double end = 1;
-				if ((Component & DimensionComponents2D.FlipHead) != 0)
+				if ((Component & DimensionComponents2D.Terminal0) != 0)
 				{
 					start = terminalPosition0;
 				}
-				if ((Component & DimensionComponents2D.FlipTail) != 0)
+				if ((Component & DimensionComponents2D.Terminal1) != 0)
 				{
 					end = 1 - terminalPosition1;
 				}

@@ -125,7 +125,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				return false;
 			case 0u:
 			{
-				Vector2 vector = operation.Vector;
+				Vector2 vector = (Vector2)operation.Vector;
 				Matrix2D? sectionToElementMatrix2D = OperationElementModifier.GetSectionToElementMatrix2D(modifier);
 				if (sectionToElementMatrix2D.HasValue)
 				{

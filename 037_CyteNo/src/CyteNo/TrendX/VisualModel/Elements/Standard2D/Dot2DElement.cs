@@ -84,7 +84,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
 			double result;
 
-			if ( this.MarkerType == MarkerType.None )
+			if ( this.MarkerType == MarkerType.Dot )
 			{
 				result = 0.5;
 			}
@@ -413,7 +413,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				ElementBoundsPurpose.Matrix |
 				ElementBoundsPurpose.View;
 
-			var purpose = ( ElementBoundsPurpose )( 0x1000F & ~( int )concerningPurpose );
+			var purpose = ( ElementBoundsPurpose )( 0x1000FL & ~( long )concerningPurpose );
 			var bounds = new Rect2D( point, Vector2.Zero );
 
 			operation.SetBounds( bounds, purpose, true, false );

@@ -210,6 +210,17 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         }
 
         /// <summary>
+        /// 寸法線の両端の終端記号を取得します。編集する寸法は両端とも塗りつぶした矢印で示します。
+        /// </summary>
+        /// <param name="startTerminal">始点側の終端記号を受け取る変数を指定します。</param>
+        /// <param name="endTerminal">終点側の終端記号を受け取る変数を指定します。</param>
+        protected void GetConnectionTerminals(out TerminalType startTerminal, out TerminalType endTerminal)
+        {
+            startTerminal = TerminalType.FilledArrow;
+            endTerminal = TerminalType.FilledArrow;
+        }
+
+        /// <summary>
         /// 指定した寸法オブジェクトからクラスの新しいインスタンスを作成します。
         /// </summary>
         /// <param name="dimension">寸法オブジェクトを指定します。</param>
@@ -274,8 +285,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         {
             if (ResourceDisposeContext.MatchesAll(context))
                 _textComponentAvailable = false;
-            if (_text != null)
-                _text.DisposeResource(context, completely);
+            _text.DisposeResource(context, completely);
         }
         /// <summary>
         /// テキストコンポーネントを取得します。

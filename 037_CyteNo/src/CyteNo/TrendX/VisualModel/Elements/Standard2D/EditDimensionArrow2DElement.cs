@@ -23,7 +23,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			var endColor = arrowColor;
 			arrowColor.A = 255;
 			endColor.A = 0;
-			var gradientMaterial = new Gradient2DMaterial(Gradient2DMaterialType.FromPointAngled, 
+			var gradientMaterial = new Gradient2DMaterial(Gradient2DMaterialType.Linear, 
 				arrowColor.ToArgb(),
 				endColor.ToArgb(),
 				1,
@@ -56,7 +56,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			var endColor = arrowColor;
 			arrowColor.A = 255;
 			endColor.A = 0;
-			var gradientMaterial = new Gradient2DMaterial(Gradient2DMaterialType.FromPointAngled,
+			var gradientMaterial = new Gradient2DMaterial(Gradient2DMaterialType.Linear,
 				arrowColor.ToArgb(),
 				endColor.ToArgb(),
 				1,
@@ -89,7 +89,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			var endColor = arrowColor;
 			arrowColor.A = 255;
 			endColor.A = 0;
-			var gradientMaterial = new Gradient2DMaterial(Gradient2DMaterialType.FromPointAngled,
+			var gradientMaterial = new Gradient2DMaterial(Gradient2DMaterialType.Linear,
 				arrowColor.ToArgb(),
 				endColor.ToArgb(),
 				1,
@@ -122,7 +122,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			var endColor = arrowColor;
 			arrowColor.A = 255;
 			endColor.A = 0;
-			var gradientMaterial = new Gradient2DMaterial(Gradient2DMaterialType.FromPointAngled,
+			var gradientMaterial = new Gradient2DMaterial(Gradient2DMaterialType.Linear,
 				arrowColor.ToArgb(),
 				endColor.ToArgb(),
 				1,

@@ -5,7 +5,6 @@ using CyteNo.TrendX.Controls;
 using CyteNo.TrendX.Framework;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.VisualModel.Base2D;
-using CyteNo.TrendX.VisualModel.Identifiers;
 using CyteNo.TrendX.VisualModel.UI;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {

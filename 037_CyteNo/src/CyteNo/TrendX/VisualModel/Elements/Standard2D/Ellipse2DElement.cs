@@ -227,8 +227,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         }
         protected bool OperateCore(TrackElementOperation operation, OperationElementModifier modifier)
         {
-            Vector2 trackPoint = operation.Tracker.Point;
-            Vector2 vector = operation.Vector;
+            Vector2 trackPoint = (Vector2)operation.Tracker.Point;
+            Vector2 vector = (Vector2)operation.Vector;
             Matrix2D? matrix = OperationElementModifier.GetSectionToElementMatrix2D(modifier);
             if (matrix != null)
             {

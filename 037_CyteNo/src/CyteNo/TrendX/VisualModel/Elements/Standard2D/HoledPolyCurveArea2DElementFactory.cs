@@ -4,7 +4,8 @@ using CyteNo.TrendX.Data.NotationManager;
 using CyteNo.TrendX.VisualModel.UI2D;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.Graphics.Direct3D11;
-using CommandsNamespace=CyteNo.TrendX.VisualModel.UI2D.Standard2DCommands;
+
+using CyteNo.TrendX.VisualModel.UI;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
@@ -37,7 +38,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         public override CommandUI[] CreateIndividualUIs()
         {
             return new CommandUI[]{
-                new Area2DSeriesElementToolBoxUI()
+                new PropertyCommandView14()
             };
         }
 

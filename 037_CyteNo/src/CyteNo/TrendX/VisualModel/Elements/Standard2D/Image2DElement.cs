@@ -19,6 +19,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 	using CyteNo.TrendX.VisualModel.Devices.Direct3D9;
 	using CyteNo.TrendX.VisualModel.Devices.Gdi2D;
 	using CyteNo.TrendX.VisualModel.Devices.Wpf2D;
+	using BitmapUtility = CyteNo.TrendX.Framework.BitmapUtility;
 	
 	public class Image2DElement : Element
 	{

@@ -2,6 +2,8 @@ using System.Windows.Input;
 using CyteNo.TrendX.VisualModel.Base2D;
 using CyteNo.TrendX.VisualModel.Devices.Wpf2D;
 
+using CyteNo.TrendX.VisualModel.UI;
+
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
     /// <summary>
@@ -48,7 +50,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         {
             return new CommandUI[]
             {
-                new Element2DCommandUI(Element2DCommandSupport2D.InsertImageElementCommand, TilerKeys2D.InsertElementCategory, Element2DCommandSupport2D.EditToolCategory, Key.I)
+                new PropertyCommandEditor()
             };
         }
     }

@@ -55,7 +55,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       Model model = context.Model;
       Matrix2D? matrix = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
       // 引出線
-      if ((context.Condition & ElementDrawCondition2D.TrackerSystem) != 0)
+      if ((context.Condition & ElementDrawCondition2D.Normal) != 0)
       {
         ElementPenFragmentDirect3D112D pen = context.CreatePen(States, PenThickness, PenDashStyle, PenColor);
         if (pen != null)
@@ -70,7 +70,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
           Vector2 position = Vector2.Zero;
           double size = 0d;
           double angle = 0d;
-          if ((Component & DimensionComponents2D.Terminal) != 0)
+          if ((Component & DimensionComponents2D.Terminal0) != 0)
           {
             Line2D? line = GetFirstLine(polyline);
             if (line != null)
@@ -91,7 +91,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       if ((Component & DimensionComponents2D.Text) != 0)
         Text.Draw(context, modifier, States, true);
       // 枠
-      if ((context.Condition & ElementDrawCondition2D.TrackerSystem) != 0)
+      if ((context.Condition & ElementDrawCondition2D.Normal) != 0)
       {
         if ((Component & DimensionComponents2D.TextFrame) != 0)
           TextFrame.Draw(context, States, PenColor, matrix);
@@ -229,7 +229,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
     /// <returns>端子位置。</returns>
     private Vector2? GetTerminalPosition()
     {
-      if ((Component & DimensionComponents2D.Terminal) == 0)
+      if ((Component & DimensionComponents2D.Terminal0) == 0)
         return null;
       Line2D? line = GetFirstLine();
       if (line == null)
@@ -350,7 +350,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       Model model = context.Model;
       Matrix2D? matrix = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
       // 引出線
-      if ((context.Condition & ElementDrawCondition2D.TrackerSystem) != 0)
+      if ((context.Condition & ElementDrawCondition2D.Normal) != 0)
       {
         ElementPenFragmentDirect2D1 pen = context.CreatePen(States, PenThickness, PenDashStyle, PenColor);
         if (pen != null)
@@ -365,7 +365,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
           Vector2 position = Vector2.Zero;
           double size = 0d;
           double angle = 0d;
-          if ((Component & DimensionComponents2D.Terminal) != 0)
+          if ((Component & DimensionComponents2D.Terminal0) != 0)
           {
             Line2D? line = GetFirstLine(polyline);
             if (line != null)
@@ -386,7 +386,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       if ((Component & DimensionComponents2D.Text) != 0)
         Text.Draw(context, modifier, States, true);
       // 枠
-      if ((context.Condition & ElementDrawCondition2D.TrackerSystem) != 0)
+      if ((context.Condition & ElementDrawCondition2D.Normal) != 0)
       {
         if ((Component & DimensionComponents2D.TextFrame) != 0)
           TextFrame.Draw(context, States, PenColor, matrix);
@@ -397,7 +397,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       Model model = context.Model;
       Matrix2D? matrix = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
       // 引出線
-      if ((context.Condition & ElementDrawCondition2D.TrackerSystem) != 0)
+      if ((context.Condition & ElementDrawCondition2D.Normal) != 0)
       {
         ElementPenFragmentGdi2D pen = context.CreatePen(States, PenThickness, PenDashStyle, PenColor);
         if (pen != null)
@@ -412,7 +412,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
           Vector2 position = Vector2.Zero;
           double size = 0d;
           double angle = 0d;
-          if ((Component & DimensionComponents2D.Terminal) != 0)
+          if ((Component & DimensionComponents2D.Terminal0) != 0)
           {
             Line2D? line = GetFirstLine(polyline);
             if (line != null)
@@ -433,7 +433,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       if ((Component & DimensionComponents2D.Text) != 0)
         Text.Draw(context, modifier, States, true);
       // 枠
-      if ((context.Condition & ElementDrawCondition2D.TrackerSystem) != 0)
+      if ((context.Condition & ElementDrawCondition2D.Normal) != 0)
       {
         if ((Component & DimensionComponents2D.TextFrame) != 0)
           TextFrame.Draw(context, States, PenColor, matrix);
@@ -444,7 +444,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       Model model = context.Model;
       Matrix2D? matrix = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
       // 引出線
-      if ((context.Condition & ElementDrawCondition2D.TrackerSystem) != 0)
+      if ((context.Condition & ElementDrawCondition2D.Normal) != 0)
       {
         ElementPenFragmentWpf2D pen = context.CreatePen(States, PenThickness, PenDashStyle, PenColor);
         if (pen != null)
@@ -459,7 +459,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
           Vector2 position = Vector2.Zero;
           double size = 0d;
           double angle = 0d;
-          if ((Component & DimensionComponents2D.Terminal) != 0)
+          if ((Component & DimensionComponents2D.Terminal0) != 0)
           {
             Line2D? line = GetFirstLine(polyline);
             if (line != null)
@@ -480,7 +480,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       if ((Component & DimensionComponents2D.Text) != 0)
         Text.Draw(context, modifier, States, true);
       // 枠
-      if ((context.Condition & ElementDrawCondition2D.TrackerSystem) != 0)
+      if ((context.Condition & ElementDrawCondition2D.Normal) != 0)
       {
         if ((Component & DimensionComponents2D.TextFrame) != 0)
           TextFrame.Draw(context, States, PenColor, matrix);
@@ -903,7 +903,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       Rect2D rectangleExact = rectangle;
       Rect2D rectangleRough = rectangle;
 
-      if ((Component & DimensionComponents2D.Terminal) != 0)
+      if ((Component & DimensionComponents2D.Terminal0) != 0)
       {
         Line2D? line = GetFirstLine();
         if (line != null)
@@ -1094,11 +1094,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
     /// </exception>
     protected bool OperateCore(EnumeratePrimitives2DElementOperation operation, OperationElementModifier modifier)
     {
-      bool isOutputTerminal = (Component & DimensionComponents2D.Terminal) != 0;
+      bool isOutputTerminal = (Component & DimensionComponents2D.Terminal0) != 0;
       bool isOutputOutline = false;
       bool isOutputText = (Component & DimensionComponents2D.Text) != 0;
       EnumeratePrimitives2DPurpose purpose = operation.Purpose;
-      if (purpose == EnumeratePrimitives2DPurpose.Division)
+      if (purpose == EnumeratePrimitives2DPurpose.Snap)
       {
         isOutputOutline = (Component & DimensionComponents2D.TextFrame) != 0;
       }
@@ -1115,7 +1115,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         }
       }
       if (isOutputOutline)
-        operation.Act(modifier, TextFrame.Ellipse, true, EnumeratedPrimitive2DArea.Curve);
+        operation.Act(modifier, TextFrame.Ellipse, true, EnumeratedPrimitive2DArea.None);
       if (isOutputText)
         Text.EnumeratePrimitives2D(operation, modifier);
 
@@ -1305,7 +1305,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
     /// </exception>
     protected bool OperateCore(GetTerminalTypeElementOperation operation, OperationElementModifier modifier)
     {
-      if ((Component & DimensionComponents2D.ExtensionLine) != 0)
+      if ((Component & DimensionComponents2D.Terminal0) != 0)
         operation.AddEndTerminalType(Terminal.Type);
       else
         operation.AddEndTerminalType(TerminalType.None);
@@ -1331,9 +1331,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       if (fixedEndTerminalType != null)
       {
         if (fixedEndTerminalType.Value != TerminalType.None)
-          Component |= DimensionComponents2D.ExtensionLine;
+          Component |= DimensionComponents2D.Terminal0;
         else
-          Component &= ~DimensionComponents2D.ExtensionLine;
+          Component &= ~DimensionComponents2D.Terminal0;
       }
       double? endTerminalSize = operation.EndTerminalSize;
       if (endTerminalSize != null)

@@ -203,7 +203,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 		
 		protected bool OperateCore(GetBoundsElementOperation operation, OperationElementModifier modifier)
 		{
-			if (operation.View != null && (operation.View.Behavior & ViewBehaviors.TwoDimensional) == 0)
+			if (operation.View != null && (operation.View.Behavior & ViewBehavior.LogicalView) == 0)
 			{
 				Rect3D rect3DForElementCoordinates = (Rect3D)this.Line.Bounds;
 				Matrix4? matrix3D = operation.GetMatrix3D(modifier);

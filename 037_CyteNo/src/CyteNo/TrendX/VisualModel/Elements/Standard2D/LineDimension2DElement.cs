@@ -29,7 +29,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             Model model = ((ElementDrawContext)context).Model;
             Matrix2D? elementToSectionMatrix2D = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
 
-            if ((((ElementDrawContext2D)context).Condition & ElementDrawCondition2D.Figure) != 0)
+            if ((((ElementDrawContext2D)context).Condition & ElementDrawCondition2D.Normal) != 0)
             {
                 ElementPenFragmentDirect3D112D elementPenFragment = context.CreatePen(this.States, this.PenThickness, this.PenDashStyle, this.PenColor);
                 if (elementPenFragment != null)
@@ -224,7 +224,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             Model model = ((ElementDrawContext)context).Model;
             Matrix2D? elementToSectionMatrix2D = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
 
-            if ((((ElementDrawContext2D)context).Condition & ElementDrawCondition2D.Figure) != 0)
+            if ((((ElementDrawContext2D)context).Condition & ElementDrawCondition2D.Normal) != 0)
             {
                 ElementPenFragmentGdi2D elementPenFragment = context.CreatePen(this.States, this.PenThickness, this.PenDashStyle, this.PenColor);
                 if (elementPenFragment != null)
@@ -298,7 +298,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             Model model = ((ElementDrawContext)context).Model;
             Matrix2D? elementToSectionMatrix2D = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
 
-            if ((((ElementDrawContext2D)context).Condition & ElementDrawCondition2D.Figure) != 0)
+            if ((((ElementDrawContext2D)context).Condition & ElementDrawCondition2D.Normal) != 0)
             {
                 ElementPenFragmentWpf2D elementPenFragment = context.CreatePen(this.States, this.PenThickness, this.PenDashStyle, this.PenColor);
                 if (elementPenFragment != null)
@@ -372,7 +372,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             Model model = ((ElementDrawContext)context).Model;
             Matrix2D? elementToSectionMatrix2D = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
 
-            if ((((ElementDrawContext2D)context).Condition & ElementDrawCondition2D.Figure) != 0)
+            if ((((ElementDrawContext2D)context).Condition & ElementDrawCondition2D.Normal) != 0)
             {
                 ElementPenFragmentDirect2D1 elementPenFragment = context.CreatePen(this.States, this.PenThickness, this.PenDashStyle, this.PenColor);
                 if (elementPenFragment != null)
@@ -759,8 +759,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             EnumeratePrimitives2DPurpose purpose = operation.Purpose;
             switch (purpose)
             {
-                case EnumeratePrimitives2DPurpose.Draw:
-                case EnumeratePrimitives2DPurpose.HitTest:
+                case EnumeratePrimitives2DPurpose.Snap:
+                case EnumeratePrimitives2DPurpose.Select:
                     guide0 = (Component & DimensionComponents2D.Reference0) != DimensionComponents2D.None;
                     guide1 = (Component & DimensionComponents2D.Reference1) != DimensionComponents2D.None;
                     break;
@@ -1240,7 +1240,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             {
                 return new Vector2?(this.Line.Start + this.Line.Vector * this.Terminal0.Position);
             }
-            if ((this.Component & DimensionComponents2D.NoLine) != DimensionComponents2D.None)
+            if ((this.Component & DimensionComponents2D.ClippedLine) != DimensionComponents2D.None)
             {
                 return null;
             }
@@ -1257,7 +1257,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             {
                 return new Vector2?(this.Line.End - this.Line.Vector * this.Terminal1.Position);
             }
-            if ((this.Component & DimensionComponents2D.NoLine) != DimensionComponents2D.None)
+            if ((this.Component & DimensionComponents2D.ClippedLine) != DimensionComponents2D.None)
             {
                 return null;
             }

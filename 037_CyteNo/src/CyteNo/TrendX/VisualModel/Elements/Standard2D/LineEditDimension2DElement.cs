@@ -243,7 +243,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			text.Font.Size=fontSize;
 			text.Text=dimension.GetValueText(model);
 			text.DrawsForciblyUpward=true;
-			text.Alignment=TextAlignment.Mirrored|TextAlignment.Center;
+			text.Alignment=TextAlignment.Center;
 			Line2D line=dimension.Line;
 			// The text is anchored at the midpoint of the measured line, shifted along the offset
 			// direction. The zero size is filled in by GetTextRect from the text.
@@ -261,10 +261,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 							 Vector2.Zero,
 							 dimension.Direction.Angle);
 				// Center is dropped here, so the text is not centred on the anchor past the end.
-				textRect=text.GetTextRect(null,textRect,TextAlignment.Mirrored);
+				textRect=text.GetTextRect(null,textRect,TextAlignment.BottomLeft);
 				text.AlignmentRect
 				=
-				EditDimension2DElement.GetTextAlignmentRect(view,textRect,TextAlignment.Mirrored);
+				EditDimension2DElement.GetTextAlignmentRect(view,textRect,TextAlignment.BottomLeft);
 			}
 			else
 			text.AlignmentRect

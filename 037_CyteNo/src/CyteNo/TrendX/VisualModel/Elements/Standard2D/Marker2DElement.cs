@@ -767,7 +767,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         /// <returns>マーカーの大きさ(mm)。</returns>
         public double GetSize(Model model, View view)
         {
-            if (this.MarkerType != MarkerType.None)
+            if (this.MarkerType != MarkerType.Dot)
             {
                 return Size / model.FigureMap.RootScale;
             }

@@ -1,5 +1,7 @@
 using CyteNo.TrendX.VisualModel.UI2D;
 
+using CyteNo.TrendX.VisualModel.UI;
+
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
     /// <summary>

@@ -3,7 +3,6 @@ using CyteNo.TrendX.Framework;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Base2D;
-using CyteNo.TrendX.VisualModel.Identifiers;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
     /// <summary>改行文字2Dエレメント。</summary>

@@ -1,6 +1,8 @@
 using CyteNo.TrendX.VisualModel.Elements;
 using CyteNo.TrendX.Collections;
 
+using CyteNo.TrendX.VisualModel.UI;
+
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
     /// <summary>

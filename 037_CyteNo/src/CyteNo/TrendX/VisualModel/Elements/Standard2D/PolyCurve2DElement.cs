@@ -783,6 +783,53 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             }
         }
 
+        // 円弧の点を移動する（頂点、中心の制御点、次の頂点の順）
+        private static bool TranslateArc(
+            PolyCurvePoint2D[] points, bool isClosed, int referenceIndex, int vertexIndex, Vector2 t)
+        {
+            int center = NormalizeIndex(points, isClosed, vertexIndex + 1);
+            if (center == -1)
+                return false;
+            switch (GetIndexOffset(points, referenceIndex, vertexIndex))
+            {
+                case 0:
+                    points[referenceIndex].Position += t;
+                    return true;
+                case 1:
+                    points[center].Position += t;
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        // 楕円弧の点を移動する（頂点、中心と共役点の制御点、次の頂点の順）
+        private static bool TranslateEllipticalArc(
+            PolyCurvePoint2D[] points, bool isClosed, int referenceIndex, int vertexIndex, Vector2 t)
+        {
+            int center = NormalizeIndex(points, isClosed, vertexIndex + 1);
+            int conjugate = NormalizeIndex(points, isClosed, vertexIndex + 2);
+            if (center == -1)
+                return false;
+            if (conjugate == -1)
+                return false;
+            switch (GetIndexOffset(points, referenceIndex, vertexIndex))
+            {
+                case 0:
+                    points[referenceIndex].Position += t;
+                    return true;
+                case 1:
+                    points[center].Position += t;
+                    points[conjugate].Position += t;
+                    return true;
+                case 2:
+                    points[conjugate].Position += t;
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
         // 辺の種類に応じて参照点を移動する
         private static bool TranslateSegment(
             PolyCurvePoint2D[] points, bool isClosed, int vertexIndex, int referenceIndex, Vector2 t)

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Media;
 using System.Xml;
 using CyteNo.TrendX.Data.NotationManager;
-using CyteNo.TrendX.Graphics.Direct3D;
 using CyteNo.TrendX.Graphics.Direct3D11;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
@@ -356,7 +355,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         {
             if(operation.View != null)
             {
-                if((((ElementOperationBehavior)operation.View.Behavior) & ElementOperationBehavior.AtNarrowerEdge) == ElementOperationBehavior.None)
+                if((operation.View.Behavior & ViewBehavior.LogicalView) == ViewBehavior.None)
                 {
                     Rect3D r3 = (Rect3D)Polygon.Bounds;
                     Matrix4? m3 = operation.GetMatrix3D(modifier);

@@ -3,6 +3,8 @@ using CyteNo.TrendX.VisualModel.UI2D;
 using System.Xaml;
 using CyteNo.TrendX.Collections;
 
+using CyteNo.TrendX.VisualModel.UI;
+
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
     /// <summary>

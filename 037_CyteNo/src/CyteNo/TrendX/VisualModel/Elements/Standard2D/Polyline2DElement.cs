@@ -313,7 +313,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             Rect3D bounds3D;
 
             if (operation.View != null &&
-                (operation.View.Behavior & ElementBehaviors.IgnoreAssistants) == ElementBehaviors.None)
+                (operation.View.Behavior & ViewBehavior.LogicalView) == ViewBehavior.None)
             {
                 // Three-dimensional bounds
                 bounds2D = Polyline.Bounds;

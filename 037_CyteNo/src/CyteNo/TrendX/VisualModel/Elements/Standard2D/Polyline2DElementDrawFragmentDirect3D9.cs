@@ -9,7 +9,6 @@ using VertexBuffer = global::CyteNo.TrendX.Graphics.Direct3D9.VertexBuffer;
 using VertexDeclaration = global::CyteNo.TrendX.Graphics.Direct3D9.VertexDeclaration;
 using VertexElement = global::CyteNo.TrendX.Graphics.Direct3D9.VertexElement;
 using CyteNo.TrendX.Framework;
-using CyteNo.TrendX.Framework.Extensions;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {

@@ -331,7 +331,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             Matrix4? matrix3D;
 
             // 3次元空間での境界を求める
-            if (operation.View !=null && (operation.View.Behavior & ViewBehavior.IsItOnlyLine2D) == 0)
+            if (operation.View !=null && (operation.View.Behavior & ViewBehavior.LogicalView) == 0)
             {
                 // 境界を3次元化する
                 var bounds = Rect.Bounds;

@@ -12,7 +12,6 @@ using DeclarationUsage = global::CyteNo.TrendX.Graphics.Direct3D9.DeclarationUsa
 using Usage = global::CyteNo.TrendX.Graphics.Direct3D9.Usage;
 using Pool = global::CyteNo.TrendX.Graphics.Direct3D9.Pool;
 using CyteNo.TrendX.Framework;
-using CyteNo.TrendX.Framework.Extensions;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {

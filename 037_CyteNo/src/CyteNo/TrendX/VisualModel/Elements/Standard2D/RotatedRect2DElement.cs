@@ -396,7 +396,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 
 		protected bool OperateCore( GetBoundsElementOperation operation, OperationElementModifier modifier ) {
 
-			if( operation.View != null && ( operation.View.Behavior & ViewBehaviors.DefaultBehavior ) == 0 ) {
+			if( operation.View != null && ( operation.View.Behavior & ViewBehavior.LogicalView ) == 0 ) {
 
 				Rect3D bounds3d = (Rect3D) this.RotatedRect.Bounds;
 				Matrix4? matrix = operation.GetMatrix3D( modifier );

@@ -1,5 +1,7 @@
 using CyteNo.TrendX.VisualModel.UI2D;
 
+using CyteNo.TrendX.VisualModel.UI;
+
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
     public class Symbol2DElementFactory 
@@ -26,7 +28,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         public override CommandUI[] CreateIndividualUIs()
         {
             return new CommandUI[]{
-                new PlacementUI()
+                new PropertyCommandView7()
             };
         }
     }    

@@ -10,6 +10,7 @@ using CyteNo.TrendX.VisualModel.UI;
 using CyteNo.TrendX.Framework;
 using CyteNo.TrendX.Collections.Extended;
 using CyteNo.TrendX.Math.Geometry;
+using TextAlignment = CyteNo.TrendX.VisualModel.Base2D.TextAlignment;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {

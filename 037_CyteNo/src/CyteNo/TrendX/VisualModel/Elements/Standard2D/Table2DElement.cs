@@ -548,12 +548,12 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				Table2DCell cell = item.Cell;
 				RotatedRect2D textRect = new RotatedRect2D( item.ContentRect, Angle );
 				double offset = 0d;
-				TextAlignment verticalAlignment = cell.Alignment & ( TextAlignment.Middle | TextAlignment.Bottom );
+				TextAlignment verticalAlignment = cell.Alignment & TextAlignment.VerticalMask;
 				if( verticalAlignment == TextAlignment.Top )
 				{
 					textRect.Origin.Y += textRect.Size.Y;
 				}
-				else if( verticalAlignment == TextAlignment.Middle )
+				else if( verticalAlignment == TextAlignment.VerticalCenter )
 				{
 					textRect.Origin.Y += textRect.Size.Y / 2d;
 					offset = textRect.Size.Y / 2d;
@@ -593,12 +593,12 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			bool includesLines = false;
 			switch( operation.Purpose )
 			{
-				case EnumeratePrimitives2DPurpose.Outline:
+				case EnumeratePrimitives2DPurpose.Snap:
 					includesLines = true;
 					break;
 
-				case EnumeratePrimitives2DPurpose.Area:
-					area = EnumeratedPrimitive2DArea.Inside;
+				case EnumeratePrimitives2DPurpose.Select:
+					area = EnumeratedPrimitive2DArea.Solid;
 					break;
 			}
 

@@ -1,3 +1,5 @@
+using CyteNo.TrendX.VisualModel.UI;
+
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
     public class Table2DElementFactory : ElementFactory

@@ -9,8 +9,6 @@ using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Base2D;
 using CyteNo.TrendX.VisualModel.Base3D;
-using CyteNo.TrendX.VisualModel.Identifiers;
-using CyteNo.TrendX.VisualModel.Loaders.Excel;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
     /// <summary>表(2Dエレメント)用GlyphsエレメントResourceの配列。</summary>
@@ -24,14 +22,14 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
         #region Constructor
 
         internal Table2DGlyphsElementResource(Font font, IEnumerable<Table2DElement.CellItem> cells) {
-            this.Items2 = cells.Select(x => string.IsNullOrEmpty(x.Cell.Text) ? null : new GlyphsElementResource(font, x.Cell.Text)).ToArray();
+            this.Items = cells.Select(x => string.IsNullOrEmpty(x.Cell.Text) ? null : new GlyphsElementResource(font, x.Cell.Text)).ToArray();
         }
 
         #endregion
 
         #region Property
 
-        internal GlyphsElementResource[] Items2 {
+        internal GlyphsElementResource[] Items {
             get { return this.items; }
             private set { this.items = value; }
         }

@@ -317,11 +317,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			}
 
 			if (separateDraw) {
-				if ((context2D.Condition & DrawCondition.Select) == 0) {
+				if ((context2D.Condition & ElementDrawCondition2D.High) == 0) {
 					outlineColor.A = 0;
 				}
 
-				if ((context2D.Condition & DrawCondition.Render) == 0) {
+				if ((context2D.Condition & ElementDrawCondition2D.Normal) == 0) {
 					fillColor.A = 0;
 				}
 
@@ -357,7 +357,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				return false;
 			}
 
-			if (separateDraw && (context.Condition & DrawCondition.Select) == 0) {
+			if (separateDraw && (context.Condition & ElementDrawCondition2D.High) == 0) {
 				return true;
 			}
 
@@ -409,11 +409,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			}
 
 			if (separateDraw) {
-				if ((context.Condition & DrawCondition.Select) == 0) {
+				if ((context.Condition & ElementDrawCondition2D.High) == 0) {
 					outlineColor.A = 0;
 				}
 
-				if ((context.Condition & DrawCondition.Render) == 0) {
+				if ((context.Condition & ElementDrawCondition2D.Normal) == 0) {
 					fillColor.A = 0;
 				}
 
@@ -489,7 +489,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				return false;
 			}
 
-			if (separateDraw && (context.Condition & DrawCondition.Select) == 0) {
+			if (separateDraw && (context.Condition & ElementDrawCondition2D.High) == 0) {
 				return true;
 			}
 
@@ -541,11 +541,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			}
 
 			if (separateDraw) {
-				if ((context.Condition & DrawCondition.Select) == 0) {
+				if ((context.Condition & ElementDrawCondition2D.High) == 0) {
 					outlineColor.A = 0;
 				}
 
-				if ((context.Condition & DrawCondition.Render) == 0) {
+				if ((context.Condition & ElementDrawCondition2D.Normal) == 0) {
 					fillColor.A = 0;
 				}
 
@@ -693,7 +693,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				node.SetAttribute("Text", this.Text);
 			}
 
-			if (this.Alignment != TextAlignment.LeftTop) {
+			if (this.Alignment != TextAlignment.TopLeft) {
 				node.SetAttribute("Alignment", this.Alignment.ToString());
 			}
 
@@ -708,7 +708,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 		public void Load(DocumentLoader loader, XmlElement element)
 		{
 			this.Text = null;
-			this.Alignment = TextAlignment.LeftTop;
+			this.Alignment = TextAlignment.TopLeft;
 			this.AlignmentRect = RotatedRect2D.Empty;
 			this.Font = new Font();
 
@@ -953,11 +953,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			}
 
 			if (separateDraw) {
-				if ((context2D.Condition & DrawCondition.Select) == 0) {
+				if ((context2D.Condition & ElementDrawCondition2D.High) == 0) {
 					outlineColor.A = 0;
 				}
 
-				if ((context2D.Condition & DrawCondition.Render) == 0) {
+				if ((context2D.Condition & ElementDrawCondition2D.Normal) == 0) {
 					fillColor.A = 0;
 				}
 
