@@ -22,5 +22,33 @@ namespace CyteNo.TrendX.Graphics.Direct3D
             this.X = x;
             this.Y = y;
         }
+
+        /// <summary>
+        /// The length of the vector.
+        /// </summary>
+        public float Length
+        {
+            get { return (float)System.Math.Sqrt(this.X * this.X + this.Y * this.Y); }
+        }
+
+        public static Vector2 operator +(Vector2 left, Vector2 right)
+        {
+            return new Vector2(left.X + right.X, left.Y + right.Y);
+        }
+
+        public static Vector2 operator -(Vector2 left, Vector2 right)
+        {
+            return new Vector2(left.X - right.X, left.Y - right.Y);
+        }
+
+        public static Vector2 operator -(Vector2 value)
+        {
+            return new Vector2(-value.X, -value.Y);
+        }
+
+        public static Vector2 operator /(Vector2 value, float scale)
+        {
+            return new Vector2(value.X / scale, value.Y / scale);
+        }
     }
 }

@@ -5,6 +5,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Base2D;
+using CyteNo.TrendX.VisualModel.Devices.Wpf2D;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 {
@@ -12,14 +13,17 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 	/// <see cref="ViewControl"/> の画面へ Direct2D で描く描画先を表します。
 	/// </summary>
 	/// <remarks>
-	/// 見える要素ブロックはまとめて、コマンドのブロックはブロックごとに描画断片（<see cref="ElementDrawFragment2"/>）が自分の面へ描き、
-	/// その面をデバイスの大きさの共有面へ重ねます。共有面は Direct3D 9 を通して D3DImage に渡し、<see cref="Drawing"/> に表示します。
+	/// 見える要素ブロックは、ブロックごとに描画断片（<see cref="ElementDrawFragment2"/>）が自分の面へ描き、
+	/// その面をデバイスの大きさの共有面へ重ねます。共有面は Direct3D 9 を通して D3DImage に渡し、WPF で描いた背景の上に
+	/// <see cref="Drawing"/> で表示します。
 	/// </remarks>
 	public sealed class ControlRenderTargetDirect2D1 : RenderTargetDirect2D1, IControlRenderTarget2D
 	{
 		private readonly DrawingGroup drawing = new DrawingGroup();
 		private readonly Dictionary<ElementBlock, ElementBlockRenderer> blockRenderers = new Dictionary<ElementBlock, ElementBlockRenderer>();
-		private readonly VisibleFragmentHost visibleHost;
+		private readonly DrawingGroup backgroundDrawing = new DrawingGroup();
+		private readonly DrawingGroup imageDrawing = new DrawingGroup();
+		private EnvironmentRenderer2D environmentRenderer;
 		private D3DImageRenderContext targetContext;
 		private SharedSurfaceContext surface;
 		private D3DImage image;
@@ -27,7 +31,8 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 		/// <summary>新しい描画先を初期化します。</summary>
 		public ControlRenderTargetDirect2D1()
 		{
-			this.visibleHost = new VisibleFragmentHost(this);
+			this.drawing.Children.Add(this.backgroundDrawing);
+			this.drawing.Children.Add(this.imageDrawing);
 		}
 
 		/// <summary>コントロールに表示する描画を取得します。</summary>
@@ -73,35 +78,53 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 		}
 
 		/// <summary>
-		/// 要求された内容を描き直して表示します。要素は見える要素ブロックをまとめて、コマンドはカーソルのブロックごとに描き、
-		/// それぞれの面を共有面へ重ねます。面を共有するデバイスがなければ何もしません。
+		/// 要求された内容を描き直して表示します。背景は WPF で描き、要素ブロックはブロックごとの描画断片が自分の面へ描き（要素は本体の、
+		/// コマンドはカーソルのブロック）、描く順にそれぞれの面を共有面へ重ねます。面を共有するデバイスがなければ背景だけを描きます。
 		/// </summary>
 		/// <param name="parameter">描き直す内容と範囲。</param>
 		protected override void UpdateRenderCore(UpdateRenderParameter parameter)
 		{
 			int width = (int)System.Math.Ceiling(this.View.DeviceSize.X);
 			int height = (int)System.Math.Ceiling(this.View.DeviceSize.Y);
-			DeviceRenderContext renderContext = this.RenderContext;
-			if (width < 1 || height < 1 || renderContext.D3d10Device == null)
+			if (width < 1 || height < 1)
 				return;
 
-			if (this.targetContext == null || this.targetContext.SurfaceWidth != width || this.targetContext.SurfaceHeight != height)
+			DeviceRenderContext renderContext = this.RenderContext;
+			bool resized = this.targetContext == null || this.targetContext.SurfaceWidth != width || this.targetContext.SurfaceHeight != height;
+			if (resized || parameter.Contains(UpdateRenderContent.Background))
+				this.RenderBackground();
+
+			if (renderContext.D3d10Device == null)
+				return;
+
+			if (resized)
 				this.CreateSurfaces(renderContext, width, height);
 
 			var deviceRect = new Rect2D(0d, 0d, width, height);
 			var area = new Int32Rect(0, 0, width, height);
-			VisibleBlocksFragment visible = this.visibleHost.GetFragment;
-			visible.Draw(null, CompositeShape.FromRect(deviceRect));
-			this.targetContext.CopyDirtyRect((RenderTargetHolder)visible.RenderContext, this.surface, area, 0, 0, true);
-
-			foreach (ElementBlock block in this.Model.ElementBlocks.Visibles.Where(b => b.IsCursor))
+			bool clears = true;
+			foreach (ElementBlock block in this.Model.ElementBlocks.Visibles)
 			{
 				BlockDrawFragment fragment = this.GetRenderer(block).GetFragment;
-				fragment.Draw(null, CompositeShape.FromRect(deviceRect));
-				this.targetContext.CopyDirtyRect((RenderTargetHolder)fragment.RenderContext, this.surface, area, 0, 0, false);
+				if (resized || parameter.Contains(block.IsCursor ? UpdateRenderContent.Command : UpdateRenderContent.Element))
+					fragment.Draw(null, CompositeShape.FromRect(deviceRect));
+
+				// The first surface replaces what the shared surface held; the later ones go on top.
+				if (fragment.RenderContext == null)
+					continue;
+				this.targetContext.CopyDirtyRect(fragment.RenderContext, this.surface, area, 0, 0, clears);
+				clears = false;
 			}
 
 			this.targetContext.UpdateImage(this.surface, this.image);
+		}
+
+		private void RenderBackground()
+		{
+			if (this.environmentRenderer == null)
+				this.environmentRenderer = new EnvironmentRenderer2D(this);
+			using (DrawingContext context = this.backgroundDrawing.Open())
+				this.environmentRenderer.RenderBackground(context);
 		}
 
 		private void CreateSurfaces(DeviceRenderContext renderContext, int width, int height)
@@ -113,13 +136,12 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 			if (this.image == null)
 				this.image = new D3DImage();
 
-			using (DrawingContext context = this.drawing.Open())
+			using (DrawingContext context = this.imageDrawing.Open())
 				context.DrawImage(this.image, new Rect(0, 0, width, height));
 		}
 
 		private void ReleaseSurfaces()
 		{
-			this.visibleHost.Release();
 			foreach (ElementBlockRenderer renderer in this.blockRenderers.Values)
 				renderer.Release();
 			this.blockRenderers.Clear();
@@ -141,7 +163,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 		protected override void OnViewDetaching()
 		{
 			this.ReleaseSurfaces();
-			this.drawing.Children.Clear();
+			this.imageDrawing.Children.Clear();
 			base.OnViewDetaching();
 		}
 

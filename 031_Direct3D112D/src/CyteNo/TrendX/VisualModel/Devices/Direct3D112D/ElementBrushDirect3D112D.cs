@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CyteNo.TrendX.VisualModel.Devices.Base2D;
 using CyteNo.TrendX.Math.Geometry2D;
 using Microsoft.WindowsAPICodePack.DirectX;
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
