@@ -19,5 +19,20 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// 面として括ります。
 		/// </summary>
 		Fill,
+
+		/// <summary>
+		/// 形状そのもの (補助の外接矩形など) の中身として括ります。<see cref="Solid"/> と同じ括り方です。
+		/// </summary>
+		Geometry = Solid,
+
+		/// <summary>
+		/// 領域の内側として括ります。<see cref="Solid"/> と同じ括り方です。
+		/// </summary>
+		Inside = Solid,
+
+		/// <summary>
+		/// 曲線の輪郭だけで、面を括りません。<see cref="None"/> と同じ括り方です。
+		/// </summary>
+		Curve = None,
 	}
 }

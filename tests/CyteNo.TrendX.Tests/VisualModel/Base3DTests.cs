@@ -1,4 +1,5 @@
 using CyteNo.TrendX.Math.Geometry;
+using CyteNo.TrendX.VisualModel;
 using CyteNo.TrendX.VisualModel.Base3D;
 using Xunit;
 
@@ -44,6 +45,25 @@ namespace CyteNo.TrendX.Tests.VisualModel
 			Assert.True(animation.HasMotion("door"));
 			animation.CurrentTime = 25;
 			Assert.Equal(0, animation.GetState("door").Transform.Value.M41, 9);
+		}
+	
+		[Fact]
+		public void MapThatRecordsItsOwnValueStillUndoesAnItemAddedInTheSameEdit()
+		{
+			var model = new Model();
+			var extension = new ModelExtension3D();
+			model.AddExtension(extension);
+			model.BeginEdit("cameras");
+			extension.CameraMap.InitialDirection = 1.5;
+			extension.CameraMap.Add(5, new CameraItem());
+			model.EndEdit();
+
+			model.UndoManager.Undo();
+			Assert.False(extension.CameraMap.ContainsKey(5));
+			Assert.NotEqual(1.5, extension.CameraMap.InitialDirection);
+			model.UndoManager.Redo();
+			Assert.True(extension.CameraMap.ContainsKey(5));
+			Assert.Equal(1.5, extension.CameraMap.InitialDirection);
 		}
 	}
 }

@@ -84,5 +84,42 @@ namespace CyteNo.TrendX.Tests.VisualModel
 			Assert.False(user.IsSnappable);
 			Assert.Empty(loaded.UserLayer0Map);
 		}
+	
+		[Fact]
+		public void LayerSetsAreUndoneWithTheirLayersAndGoThroughTheDocument()
+		{
+			var model = new Model();
+			model.BeginEdit("sets");
+			var set = new LayerSet("plan");
+			model.LayerSets.Add(set);
+			set.Items.Add(new LayerSetItem(2));
+			set.Items.Add(new LayerSetItem(5));
+			model.EndEdit();
+
+			model.BeginEdit("edit");
+			set.Name = "renamed";
+			set.Items.RemoveAt(0);
+			model.EndEdit();
+			model.UndoManager.Undo();
+			Assert.Equal("plan", model.LayerSets[0].Name);
+			Assert.Equal(new uint[] { 2, 5 }, model.LayerSets[0].Items.Select(item => item.Layer));
+
+			model.BeginEdit("remove");
+			model.LayerSets.RemoveAt(0);
+			model.EndEdit();
+			model.UndoManager.Undo();
+			Assert.Equal(new uint[] { 2, 5 }, model.LayerSets[0].Items.Select(item => item.Layer));
+
+			var text = new StringWriter();
+			using (XmlWriter writer = XmlWriter.Create(text))
+				new DocumentStorer(new ModelSerializer(model)).Save(writer);
+			var loaded = new Model();
+			using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString()))) {
+				reader.Read();
+				new DocumentLoader(new ModelSerializer(loaded)).Load(reader);
+			}
+			Assert.Equal("plan", loaded.LayerSets.Single().Name);
+			Assert.Equal(new uint[] { 2, 5 }, loaded.LayerSets[0].Items.Select(item => item.Layer));
+		}
 	}
 }

@@ -3,6 +3,7 @@ namespace CyteNo.TrendX.VisualModel
 	using System;
 	using System.Collections.Generic;
 	using CyteNo.TrendX.Collections.Tree;
+	using CyteNo.TrendX.Math.Geometry3D;
 
 	/// <summary>
 	/// モデルの要素を木 (<see cref="Tree{T}"/>) の形で持つブロックです。要素は <see cref="ElementIterator"/>
@@ -92,6 +93,21 @@ namespace CyteNo.TrendX.VisualModel
 				operated |= iterator.Operate(operation);
 			}
 			return operated;
+		}
+
+		/// <summary>
+		/// セクションに置いたブロックのすべての要素の外接矩形 (三次元ではワールドの座標) を返します。要素がなければ
+		/// 空の矩形です。
+		/// </summary>
+		/// <param name="section">要素を置くセクション。null なら根のセクション。</param>
+		/// <param name="type">外接矩形の種類。</param>
+		/// <param name="view">外接矩形を求めるビュー。ない場合は null。</param>
+		public Rect3D GetBounds(Section section, ElementBoundsType type, View view)
+		{
+			var operation = new GetBoundsElementOperation(this.model, view, type);
+			var iterator = new ElementIterator(this) { Section = section };
+			iterator.Operate(operation);
+			return operation.ResultBounds ?? Rect3D.Empty;
 		}
 
 		/// <summary>すべての要素を取り除きます。記録中の編集では元に戻せます。</summary>

@@ -43,6 +43,22 @@ namespace CyteNo.TrendX.VisualModel
 		public abstract Element CreateElement();
 
 		/// <summary>
+		/// この種類の要素を選んだときに、要素ごとに設定を編集する画面の部品を作ります。既定では持ちません (null)。
+		/// </summary>
+		public virtual UI.CommandUI[] CreateIndividualUIs()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// この種類の要素が共通の設定 (フォント、マテリアルなど) を編集する画面の部品を返します。既定では持ちません (null)。
+		/// </summary>
+		public virtual UI.GeneralElementUI[] GetGeneralUIs()
+		{
+			return null;
+		}
+
+		/// <summary>
 		/// 名前からファクトリーを取得します。まだ登録されていなければ、読み込まれているアセンブリから
 		/// 静的な Instance プロパティを持つファクトリーの型を探して登録します。
 		/// </summary>

@@ -13,16 +13,40 @@ namespace CyteNo.TrendX.VisualModel
 		private readonly Model model;
 		private readonly View view;
 		private readonly ElementBoundsType type;
+		private readonly Matrix2D? matrix2D;
 		private Rect3D? resultBounds;
 		private bool isExact = true;
 
 		/// <summary>モデル、ビューと外接矩形の種類を指定して操作を初期化します。</summary>
-		public GetBoundsElementOperation(Model model, View view, ElementBoundsType type)
+		/// <param name="model">要素のモデル。</param>
+		/// <param name="view">外接矩形を求めるビュー。ない場合は null。</param>
+		/// <param name="type">外接矩形の種類。</param>
+		/// <param name="matrix2D">二次元の外接矩形を求める座標系 (セクションからの行列)。セクションの座標のときは null。</param>
+		public GetBoundsElementOperation(Model model, View view, ElementBoundsType type, Matrix2D? matrix2D = null)
 			: base(true, false, false)
 		{
 			this.model = model;
 			this.view = view;
 			this.type = type;
+			this.matrix2D = matrix2D;
+		}
+
+		/// <summary>二次元の外接矩形を求める座標系 (セクションからの行列) を取得します。セクションの座標のときは null。</summary>
+		public Matrix2D? Matrix2D
+		{
+			get { return this.matrix2D; }
+		}
+
+		/// <summary>
+		/// 要素の座標から、外接矩形を求める座標への行列 (要素からセクションへ、それから指定した行列) を返します。
+		/// どちらもなければ null。
+		/// </summary>
+		public static Matrix2D? GetMatrix2D(OperationElementModifier modifier, Matrix2D? matrix)
+		{
+			Matrix2D? elementToSection = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
+			if (elementToSection.HasValue && matrix.HasValue)
+				return elementToSection.Value * matrix.Value;
+			return elementToSection ?? matrix;
 		}
 
 		/// <summary>要素のモデルを取得します。</summary>
@@ -61,10 +85,25 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.isExact; }
 		}
 
-		/// <summary>要素からセクションへの二次元の行列を取得します。</summary>
+		/// <summary>
+		/// 正確な外接矩形が要るかどうかを取得します。描画の範囲 (<see cref="ElementBoundsType.DrawBounds"/>) だけを
+		/// 求めるときは false で、三次元の要素は粗い外接矩形を渡せます。
+		/// </summary>
+		public bool RequiresExact
+		{
+			get { return (this.type & ElementBoundsType.DrawBounds) == 0; }
+		}
+
+		/// <summary>求める外接矩形の目的を取得します。描画の範囲を求めるときは描画、そのほかはすべての目的です。</summary>
+		public ElementBoundsPurpose RequiredPurpose
+		{
+			get { return (this.type & ElementBoundsType.DrawBounds) != 0 ? ElementBoundsPurpose.DrawBounds : ElementBoundsPurpose.All; }
+		}
+
+		/// <summary>要素の座標から、外接矩形を求める座標への二次元の行列を取得します。</summary>
 		public Matrix2D? GetMatrix2D(OperationElementModifier modifier)
 		{
-			return OperationElementModifier.GetElementToSectionMatrix2D(modifier);
+			return GetMatrix2D(modifier, this.matrix2D);
 		}
 
 		/// <summary>要素からワールドへの三次元の行列を取得します。</summary>
@@ -74,9 +113,9 @@ namespace CyteNo.TrendX.VisualModel
 		}
 
 		/// <summary>二次元の外接矩形を加えます。</summary>
-		public void SetBounds(Rect2D bounds, ElementBoundsPurpose purpose, bool isExact, bool throwsIfDuplicated = false)
+		public void SetBounds(Rect2D bounds, ElementBoundsPurpose purpose, bool isExact = true, bool throwsIfDuplicated = false, bool setPadding = false, bool flushInitial = false)
 		{
-			this.SetBounds((Rect3D)bounds, purpose, isExact, throwsIfDuplicated);
+			this.SetBounds((Rect3D)bounds, purpose, isExact, throwsIfDuplicated, setPadding, flushInitial);
 		}
 
 		/// <summary>三次元の外接矩形を加えます。</summary>
@@ -84,10 +123,18 @@ namespace CyteNo.TrendX.VisualModel
 		/// <param name="purpose">矩形の目的。</param>
 		/// <param name="isExact">矩形が形状に接する正確なものであるとき true。</param>
 		/// <param name="throwsIfDuplicated">同じ要素が二度目の矩形を加えたときに例外とするとき true。</param>
-		public void SetBounds(Rect3D bounds, ElementBoundsPurpose purpose, bool isExact = true, bool throwsIfDuplicated = false)
+		/// <param name="setPadding">矩形が表示の余白 (トラッカーの大きさなど) を含むとき true。正確な矩形ではなくなります。</param>
+		/// <param name="flushInitial">それまでに集めた矩形を捨ててから加えるとき true。</param>
+		public void SetBounds(Rect3D bounds, ElementBoundsPurpose purpose, bool isExact = true, bool throwsIfDuplicated = false, bool setPadding = false, bool flushInitial = false)
 		{
 			if (purpose == ElementBoundsPurpose.None)
 				return;
+			if (flushInitial) {
+				this.resultBounds = null;
+				this.isExact = true;
+			}
+			if (setPadding)
+				isExact = false;
 			if (throwsIfDuplicated && this.resultBounds.HasValue)
 				throw new System.InvalidOperationException("The bounds are already set.");
 			if (this.resultBounds.HasValue) {

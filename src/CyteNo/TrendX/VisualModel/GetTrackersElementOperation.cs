@@ -84,6 +84,20 @@ namespace CyteNo.TrendX.VisualModel
 			this.AddTracker(tracker);
 		}
 
+		/// <summary>
+		/// 要素の座標の三次元の点と向きを行列でワールドの座標に直し、トラッカーを加えます。向きは表し方が
+		/// <see cref="TrackerVectorType.Fix"/> のとき変換しません。
+		/// </summary>
+		public void AddTracker(Matrix4? matrix, TrackerType type, Vector3 point, TrackerVectorType vectorType, Vector3 vector, uint tag)
+		{
+			if (matrix.HasValue) {
+				point.TransformPoint(matrix.Value);
+				if (vectorType != TrackerVectorType.Fix)
+					vector.TransformVector(matrix.Value);
+			}
+			this.AddTracker(new Tracker(type, point, tag, true) { Vector = vector, VectorType = vectorType });
+		}
+
 		private static Vector2 Transform(Matrix2D? matrix, Vector2 point)
 		{
 			if (matrix.HasValue)

@@ -42,6 +42,12 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.SectionMap[this.RootSectionKey]; }
 		}
 
+		/// <summary>レイヤーセットの一覧を取得します。</summary>
+		public LayerSets LayerSets { get; private set; }
+
+		/// <summary>モデルの画像の一覧を取得します。</summary>
+		public Elements.Materials.ImageMap ImageMap { get; private set; }
+
 		/// <summary>部品を取得します。部品の要素は部品のブロックにあります。</summary>
 		public PartMap PartMap { get; private set; }
 
@@ -75,6 +81,8 @@ namespace CyteNo.TrendX.VisualModel
 			this.PenDashStyleMap = new PenDashStyleMap(this);
 			this.PenThicknessMap = new PenThicknessMap(this);
 			this.FigureMap = new FigureMap(this);
+			this.LayerSets = new LayerSets(this);
+			this.ImageMap = new Elements.Materials.ImageMap(this);
 			this.PartMap = new PartMap(this);
 			this.SymbolMap = new SymbolMap(this);
 		}

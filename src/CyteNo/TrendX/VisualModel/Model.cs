@@ -19,6 +19,7 @@ namespace CyteNo.TrendX.VisualModel
 		private readonly SimpleUndoEngine undoEngine = new SimpleUndoEngine();
 		private readonly ElementTypeResourceCollection elementTypeResources = new ElementTypeResourceCollection();
 		private int updateCount;
+		private object background;
 
 		/// <summary>空のモデルを初期化します。</summary>
 		public Model()
@@ -48,6 +49,21 @@ namespace CyteNo.TrendX.VisualModel
 
 		/// <summary>新しい用紙の設定の見本を取得または設定します。</summary>
 		public Sheet SheetTemplate { get; set; }
+
+		/// <summary>
+		/// 文書の背景 (書き出しなどがその色を使います) を取得または設定します。設定されていなければ白の背景です。
+		/// 背景はオブジェクトとして持つので、モデルは WPF の色なしで読み込めます。
+		/// </summary>
+		public Background Background
+		{
+			get { return (Background)(this.background ?? (this.background = new Background())); }
+			set { this.background = value; }
+		}
+
+		internal bool HasBackground
+		{
+			get { return this.background != null; }
+		}
 
 		/// <summary>文書の題名を取得または設定します。</summary>
 		public string Title { get; set; }

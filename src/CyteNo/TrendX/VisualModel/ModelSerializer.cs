@@ -39,6 +39,8 @@ namespace CyteNo.TrendX.VisualModel
 			if (information.DocumentFormat != null)
 				root.SetAttribute("format", information.DocumentFormat);
 			root.SetAttribute("version", information.DocumentFormatVersion.ToString(CultureInfo.InvariantCulture));
+			if (this.model.HasBackground)
+				this.StoreBackground(root);
 			XmlDocument document = storer.Document;
 			XmlElement extensions = document.CreateElement("extensions");
 			root.AppendChild(extensions);
@@ -53,6 +55,8 @@ namespace CyteNo.TrendX.VisualModel
 			MapDocument.Store(storer, root, "penColors", this.model.PenColorMap, (item, element) => item.Store(element));
 			MapDocument.Store(storer, root, "penDashStyles", this.model.PenDashStyleMap, (item, element) => item.Store(element));
 			MapDocument.Store(storer, root, "penThicknesses", this.model.PenThicknessMap, (item, element) => item.Store(element));
+			this.model.LayerSets.Store(storer, root, "layerSets");
+			this.model.ImageMap.Store(storer, root, "images");
 			MapDocument.Store(storer, root, "parts", this.model.PartMap, (item, element) => item.Store(element));
 			MapDocument.Store(storer, root, "symbols", this.model.SymbolMap, (item, element) => item.Store(element));
 			XmlElement sections = MapDocument.Store(storer, root, "sections", this.model.SectionMap, (item, element) => item.Store(element));
@@ -64,6 +68,19 @@ namespace CyteNo.TrendX.VisualModel
 			StoreBlock(storer, root, "main", this.model.ElementBlocks.Main);
 			StoreBlock(storer, root, "part", this.model.ElementBlocks.Part);
 			StoreBlock(storer, root, "symbol", this.model.ElementBlocks.Symbol);
+		}
+
+		// 背景の色は WPF の型なので、背景を持つ文書のときだけ別のメソッドで扱います (WPF のない環境でも文書を扱えます)。
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void StoreBackground(XmlElement root)
+		{
+			root.SetAttribute("background", ColorType.ArgbToString(ColorType.ToArgb(this.model.Background.Color)));
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void LoadBackground(uint argb)
+		{
+			this.model.Background = new Background(ColorType.ArgbToColor(argb));
 		}
 
 		private static void StoreBlock(DocumentStorer storer, XmlElement root, string name, ElementBlock block)
@@ -95,6 +112,9 @@ namespace CyteNo.TrendX.VisualModel
 				throw new FormatException("The document has no format version.");
 			if (information.ValidatesDocumentFormatVersion && version > information.DocumentFormatVersion)
 				throw new FormatException("The document format version " + version + " is newer than " + information.DocumentFormatVersion + ".");
+			uint background = 0;
+			if (ColorType.ArgbTryParse(root.GetAttribute("background"), ref background))
+				this.LoadBackground(background);
 			foreach (XmlNode child in root.ChildNodes) {
 				var element = child as XmlElement;
 				if (element == null)
@@ -120,6 +140,12 @@ namespace CyteNo.TrendX.VisualModel
 						break;
 					case "penThicknesses":
 						MapDocument.Load(loader, element, this.model.PenThicknessMap, (item, e) => item.Load(e));
+						break;
+					case "layerSets":
+						this.model.LayerSets.Load(loader, element);
+						break;
+					case "images":
+						this.model.ImageMap.Load(loader, element);
 						break;
 					case "parts":
 						MapDocument.Load(loader, element, this.model.PartMap, (item, e) => item.Load(e));

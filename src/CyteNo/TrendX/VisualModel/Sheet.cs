@@ -73,6 +73,75 @@ namespace CyteNo.TrendX.VisualModel
 			}
 		}
 
+		/// <summary>規格の用紙の大きさ (自由な大きさを除く) の一覧を取得します。</summary>
+		public static StandardSheetSize[] StandardSizeTable
+		{
+			get
+			{
+				return new[] {
+					StandardSheetSize.A0, StandardSheetSize.A1, StandardSheetSize.A2, StandardSheetSize.A3, StandardSheetSize.A4, StandardSheetSize.A5,
+					StandardSheetSize.B0, StandardSheetSize.B1, StandardSheetSize.B2, StandardSheetSize.B3, StandardSheetSize.B4, StandardSheetSize.B5,
+				};
+			}
+		}
+
+		/// <summary>用紙の規格の名前 (A 判は ISO、B 判は JIS) を取得します。自由な大きさでは Unknown。</summary>
+		public System.Printing.PageMediaSizeName MediaSizeName
+		{
+			get
+			{
+				switch (this.StandardSize) {
+					case StandardSheetSize.A0: return System.Printing.PageMediaSizeName.ISOA0;
+					case StandardSheetSize.A1: return System.Printing.PageMediaSizeName.ISOA1;
+					case StandardSheetSize.A2: return System.Printing.PageMediaSizeName.ISOA2;
+					case StandardSheetSize.A3: return System.Printing.PageMediaSizeName.ISOA3;
+					case StandardSheetSize.A4: return System.Printing.PageMediaSizeName.ISOA4;
+					case StandardSheetSize.A5: return System.Printing.PageMediaSizeName.ISOA5;
+					case StandardSheetSize.B0: return System.Printing.PageMediaSizeName.JISB0;
+					case StandardSheetSize.B1: return System.Printing.PageMediaSizeName.JISB1;
+					case StandardSheetSize.B2: return System.Printing.PageMediaSizeName.JISB2;
+					case StandardSheetSize.B3: return System.Printing.PageMediaSizeName.JISB3;
+					case StandardSheetSize.B4: return System.Printing.PageMediaSizeName.JISB4;
+					case StandardSheetSize.B5: return System.Printing.PageMediaSizeName.JISB5;
+					default: return System.Printing.PageMediaSizeName.Unknown;
+				}
+			}
+		}
+
+		/// <summary>用紙の大きさ (mm) を、プリンターが呼ぶ縦長の向きで取得します。</summary>
+		public Vector2 MediaSize
+		{
+			get
+			{
+				Vector2 size = this.Size;
+				return size.X <= size.Y ? size : new Vector2(size.Y, size.X);
+			}
+		}
+
+		/// <summary>用紙の大きさ (mm) を、用紙の向きのまま取得します。</summary>
+		public Vector2 MediaSheetSize
+		{
+			get { return this.Size; }
+		}
+
+		/// <summary>用紙の上で、余白を除いて印刷する範囲 (mm、用紙の左下が原点) を取得します。</summary>
+		public Rect2D MediaPrintRect
+		{
+			get
+			{
+				Rect2D content = this.ContentPrintRect;
+				return new Rect2D(content.Origin - this.Origin, content.Size);
+			}
+		}
+
+		/// <summary>用紙の大きさを変えずに、用紙の中心が指定した範囲 (用紙の座標) の中心に来るように用紙を置きます。</summary>
+		public void FitContent(Rect2D contentRect)
+		{
+			Vector2 size = this.Size;
+			Vector2 center = contentRect.Origin + contentRect.Size / 2.0;
+			this.Origin = new Vector2(center.X - size.X / 2.0, center.Y - size.Y / 2.0);
+		}
+
 		/// <summary>同じ設定の用紙を作ります。</summary>
 		public Sheet Clone()
 		{

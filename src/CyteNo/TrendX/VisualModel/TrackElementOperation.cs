@@ -42,6 +42,11 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.vector; }
 		}
 
+		/// <summary>
+		/// 弧の端を動かすとき、弧を逆の回りに伸ばすかどうかを取得または設定します。既定では false (元の回りのまま)。
+		/// </summary>
+		public bool Extends { get; set; }
+
 		/// <summary>動きを要素の決まった方向に制限するかどうかを取得します。</summary>
 		public bool Restricts
 		{

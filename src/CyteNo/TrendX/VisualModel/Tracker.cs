@@ -73,8 +73,21 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>二つ目の参照の点を取得または設定します。ない場合は null。</summary>
 		public Vector3? ReferencePoint1 { get; set; }
 
-		/// <summary>トラッカーを動かす方向 (ベクトル) を取得または設定します。ない場合は null。</summary>
-		public Vector3? Direction { get; set; }
+		/// <summary>トラッカーの向き (三次元のトラッカーはこの向きに離して描かれます) を取得または設定します。</summary>
+		public Vector3 Vector { get; set; }
+
+		/// <summary>向きの表し方を取得または設定します。</summary>
+		public TrackerVectorType VectorType { get; set; }
+
+		/// <summary>
+		/// 基点からの線で描くトラッカー (<see cref="TrackerReferenceType.Base"/>) の基点を取得または設定します。
+		/// 参照の点 (<see cref="ReferencePoint0"/>) がなければトラッカーの点です。
+		/// </summary>
+		public Vector3 BasePoint
+		{
+			get { return this.ReferencePoint0 ?? this.Point; }
+			set { this.ReferencePoint0 = value; }
+		}
 
 		/// <summary>トラッカーを動かす間、表示する補助の文字列を取得または設定します。</summary>
 		public string ExtensionLabel { get; set; }

@@ -38,6 +38,9 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 			get { return this.floorMap; }
 		}
 
+		/// <summary>三次元の背景を取得または設定します。ない場合は null。</summary>
+		public Background3D Background { get; set; }
+
 		/// <summary>カメラの位置、平面図と階を保存します。</summary>
 		protected override void SaveCore(DocumentStorer storer, XmlElement element)
 		{

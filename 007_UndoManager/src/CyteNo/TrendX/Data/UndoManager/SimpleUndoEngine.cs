@@ -76,9 +76,9 @@ namespace CyteNo.TrendX.Data.UndoManager
 				return;
 
 			UndoEntry entry = new UndoEntry(this, item, child);
-			// Within the current edit, an action already recorded for this entry and id is kept,
-			// so the first captured state wins.
-			if (m_editRecord.FindNode(entry, id) != null)
+			// Within the current edit, a value already recorded for this entry and id is kept,
+			// so the first captured state wins; an insertion or removal is always recorded.
+			if (state == UndoItemState.Initial && m_editRecord.FindNode(entry, id) != null)
 				return;
 
 			// A record without an id replaces every earlier action on the same entry in this edit.
