@@ -119,14 +119,6 @@ namespace CyteNo.TrendX.VisualModel
 		{
 		}
 
-		/// <summary>この描画先と同じ方法でビットマップへ描く描画先を作成します。</summary>
-		/// <param name="bitmap">描画するビットマップ。</param>
-		/// <returns>描画先。ビットマップへ描けない場合は <see langword="null"/>。</returns>
-		public virtual RenderTarget CreateBitmapRenderTarget(RenderTargetBitmap bitmap)
-		{
-			return null;
-		}
-
 		/// <summary>要素ブロックを、描き終えるまで一度に描画します（印刷やスナップショット用）。</summary>
 		/// <param name="parameter">描画する内容。</param>
 		/// <param name="block">描画する要素ブロック。</param>
@@ -159,6 +151,15 @@ namespace CyteNo.TrendX.VisualModel
 			this.isDisposed = true;
 			if (disposing && this.view != null)
 				this.view.RenderTarget = null;
+		}
+
+		// Mono reads the signatures of the virtuals declared before an overridden one; this one names PresentationCore, so it comes last.
+		/// <summary>この描画先と同じ方法でビットマップへ描く描画先を作成します。</summary>
+		/// <param name="bitmap">描画するビットマップ。</param>
+		/// <returns>描画先。ビットマップへ描けない場合は <see langword="null"/>。</returns>
+		public virtual RenderTarget CreateBitmapRenderTarget(RenderTargetBitmap bitmap)
+		{
+			return null;
 		}
 	}
 }

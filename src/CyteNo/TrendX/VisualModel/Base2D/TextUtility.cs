@@ -58,10 +58,83 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 			}
 		}
 
+		/// <summary>
+		/// グリフの描き方の種類を表します。1 回のグリフ ランには同じ種類のグリフだけを並べます。
+		/// </summary>
+		[Flags]
+		public enum GlyphType
+		{
+			/// <summary>フォントの書体のグリフを、テキストの向きに立てて描きます。</summary>
+			None = 0,
+
+			/// <summary>グリフを左へ 90 度倒して描きます（縦書きのテキストで全角の文字を立てる）。</summary>
+			Rotated = 1,
+
+			/// <summary><see cref="Rotated"/> の別名です。</summary>
+			Sideways = Rotated,
+
+			/// <summary>フォントにない文字の、既定の書体のグリフです。</summary>
+			Fallback = 2,
+
+			/// <summary><see cref="Fallback"/> の別名です。</summary>
+			Mirrored = Fallback,
+		}
+
+		/// <summary>
+		/// 1 種類のグリフを並べたグリフ ランの内容を表します。座標はグリフ ランの座標系
+		/// （<see cref="GetGlyphRunTransform"/>）です。
+		/// </summary>
+		public sealed class GlyphRunSource
+		{
+			/// <summary>グリフの文字（Unicode のコードポイント）。</summary>
+			public int[] Chars { get; internal set; }
+
+			/// <summary>書体の中のグリフの番号。</summary>
+			public ushort[] Indices { get; internal set; }
+
+			/// <summary>各グリフから次のグリフまでの送り幅（間にある他の種類のグリフと文字間隔を含みます）。</summary>
+			public double[] Widths { get; internal set; }
+
+			/// <summary>
+			/// 各グリフの位置のずれ（X は送りの向き、Y は上向き）。ずれがなく、グリフが送り幅どおりに続く場合は <see langword="null"/>。
+			/// </summary>
+			public Point[] Offsets { get; internal set; }
+
+			/// <summary>最初のグリフの原点（ベースライン上）。</summary>
+			public Point Origin { get; internal set; }
+		}
+
+		/// <summary>
+		/// テキストの下線と取り消し線を、断面座標系で表します。
+		/// </summary>
+		public sealed class LinesSource
+		{
+			/// <summary>下線を引く場合は <see langword="true"/>。</summary>
+			public bool UnderlineIsEnabled { get; internal set; }
+
+			/// <summary>下線の太さ。</summary>
+			public double UnderlineThickness { get; internal set; }
+
+			/// <summary>下線（テキスト矩形の始まりから終わりまで）。</summary>
+			public Line2D UnderlineLine { get; internal set; }
+
+			/// <summary>取り消し線を引く場合は <see langword="true"/>。</summary>
+			public bool StrikethroughIsEnabled { get; internal set; }
+
+			/// <summary>取り消し線の太さ。</summary>
+			public double StrikethroughThickness { get; internal set; }
+
+			/// <summary>取り消し線（テキスト矩形の始まりから終わりまで）。</summary>
+			public Line2D StrikethroughLine { get; internal set; }
+		}
+
 		#endregion
 
-		/// <summary>テキストの向きを読める向きに直す角度の範囲（この範囲の外を向くテキストは半回転させます）。</summary>
-		public static readonly AngleRange DefaultDirectionAdjustRange = new AngleRange(-AngleType.Pi / 2, AngleType.Pi);
+		/// <summary>
+		/// テキストの向きを読める向きに直す角度の範囲。この範囲の向きのテキストは半回転させます
+		/// （<see cref="RectUtility.AdjustDirection"/> と同じ範囲です）。
+		/// </summary>
+		public static readonly AngleRange DefaultDirectionAdjustRange = TransformUtility.DefaultDirectionAdjustRange;
 
 		#region グリフ
 
@@ -71,13 +144,20 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <param name="typeface">フォントの書体。</param>
 		/// <param name="fbTypeface">フォントにない文字に使う既定の書体。</param>
 		/// <param name="glyphs">グリフの並び。</param>
-		public static void GetGlyphs(Font font, string text, out Font.Typefaces typeface, out Font.Typefaces fbTypeface, out Glyph[] glyphs)
+		/// <returns>グリフを求められた場合は <see langword="true"/>。フォントの書体も既定の書体も見つからない場合は <see langword="false"/>。</returns>
+		public static bool GetGlyphs(Font font, string text, out Font.Typefaces typeface, out Font.Typefaces fbTypeface, out Glyph[] glyphs)
 		{
 			typeface = font.GetTypefaces();
 			fbTypeface = font.GetDefaultTypefaces();
 
 			var primary = typeface != null ? typeface.GlyphTypeface : null;
 			var fallback = fbTypeface != null ? fbTypeface.GlyphTypeface : null;
+			if (primary == null && fallback == null)
+			{
+				glyphs = null;
+				return false;
+			}
+
 			var result = new List<Glyph>();
 			text = text ?? string.Empty;
 
@@ -112,6 +192,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 			}
 
 			glyphs = result.ToArray();
+			return true;
 		}
 
 		/// <summary>文字列のグリフを求めます。</summary>
@@ -162,6 +243,16 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		public static Vector2 GetTextSize(Font font, IEnumerable<Glyph> glyphs, GlyphRange? range)
 		{
 			return FontUtility.GetSize(font, glyphs, range);
+		}
+
+		/// <summary>テキストの向きの角度のテキストを行列で変換した後の、グリフのテキストの大きさを求めます。</summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="glyphs">グリフの並び。</param>
+		/// <param name="textAngle">テキストの向きの角度。</param>
+		/// <param name="matrix">変換行列。<see langword="null"/> なら変換しません。</param>
+		public static Vector2 GetTextSize(Font font, IEnumerable<Glyph> glyphs, double textAngle, Matrix2D? matrix)
+		{
+			return GetTextSize(TransformFont(font, textAngle, matrix), glyphs, null);
 		}
 
 		/// <summary>文字列のテキストの大きさ（断面座標系）を求めます。</summary>
@@ -345,36 +436,34 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		}
 
 		/// <summary>
-		/// テキストが読める向きを保つように、向きが範囲の外にある配置矩形を半回転させ、配置を反対側に付け替えます。配置の基準点は動きません。
+		/// テキストが読める向きを保つように、向きが範囲の中にある配置矩形を半回転させ、配置を反対側に付け替えます
+		/// （<see cref="RectUtility.AdjustDirection"/> と同じです）。同じ範囲を覆う矩形のまま、配置の基準点は反対の隅へ移ります。
+		/// </summary>
+		/// <param name="alignmentRect">配置矩形。</param>
+		/// <param name="alignment">配置。均等割り付けは左右を入れ替えても均等割り付けのままです。</param>
+		/// <param name="range">半回転させる向きの角度の範囲（<see cref="DefaultDirectionAdjustRange"/> は下向きのテキスト）。</param>
+		public static void AdjustDirection(ref RotatedRect2D alignmentRect, ref TextAlignment alignment, AngleRange range)
+		{
+			var value = (Alignment)alignment;
+			RectUtility.AdjustDirection(ref alignmentRect, ref value, range);
+			alignment = (TextAlignment)value;
+		}
+
+		/// <summary>
+		/// 配置矩形と配置を、直角を保って行列で変換します（<see cref="RectUtility.TransformOrthogonally(ref RotatedRect2D, ref Alignment, Matrix2D, DirectionTransformMethod, AngleRange)"/> と同じです）。
+		/// 鏡映で裏返った矩形は半回転させて読める向きに戻し、左右の配置を入れ替えます。
 		/// </summary>
 		/// <param name="alignmentRect">配置矩形。</param>
 		/// <param name="alignment">配置。</param>
-		/// <param name="range">読める向きの角度の範囲。</param>
-		public static void AdjustDirection(ref RotatedRect2D alignmentRect, ref TextAlignment alignment, AngleRange range)
+		/// <param name="matrix">変換行列。</param>
+		/// <param name="method">向きの変換方法。<see cref="DirectionTransformMethod.Adjust"/> は変換後に <see cref="AdjustDirection"/> で向きを直し、
+		/// <see cref="DirectionTransformMethod.Fix"/> は配置の基準点だけを変換して大きさと角度を保ちます。</param>
+		/// <param name="adjustRange">半回転させる向きの角度の範囲。</param>
+		public static void Transform(ref RotatedRect2D alignmentRect, ref TextAlignment alignment, Matrix2D matrix, DirectionTransformMethod method, AngleRange adjustRange)
 		{
-			if (range.Contains(AngleType.Regulate(alignmentRect.Angle)))
-				return;
-
-			// 反対の隅を原点にして半回転させると、同じ矩形を逆向きに表す。
-			var rotated = new RotatedRect2D();
-			rotated.Origin = ToWorld(alignmentRect, alignmentRect.Size);
-			rotated.Size = alignmentRect.Size;
-			rotated.Angle = AngleType.Regulate(alignmentRect.Angle + AngleType.Pi);
-			alignmentRect = rotated;
-
-			var horizontal = alignment & TextAlignment.HorizontalMask;
-			if (horizontal == TextAlignment.Left)
-				horizontal = TextAlignment.Right;
-			else if (horizontal == TextAlignment.Right)
-				horizontal = TextAlignment.Left;
-
-			var vertical = alignment & TextAlignment.VerticalMask;
-			if (vertical == TextAlignment.Bottom)
-				vertical = TextAlignment.Top;
-			else if (vertical == TextAlignment.Top)
-				vertical = TextAlignment.Bottom;
-
-			alignment = horizontal | vertical;
+			var value = (Alignment)alignment;
+			RectUtility.TransformOrthogonally(ref alignmentRect, ref value, matrix, method, adjustRange);
+			alignment = (TextAlignment)value;
 		}
 
 		/// <summary>
@@ -460,6 +549,140 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 			return Matrix2D.Scaling(font.Size);
 		}
 
+		/// <summary>縦書きのテキストで立てて描く（全角の）文字なら <see langword="true"/> を返します。</summary>
+		static bool IsUprightInVertical(int c)
+		{
+			return (c >= 0x1100 && c <= 0x115F) || (c >= 0x2E80 && c <= 0xA4CF) || (c >= 0xAC00 && c <= 0xD7A3)
+				|| (c >= 0xF900 && c <= 0xFAFF) || (c >= 0xFE30 && c <= 0xFE4F) || (c >= 0xFF00 && c <= 0xFF60)
+				|| (c >= 0xFFE0 && c <= 0xFFE6) || c >= 0x20000;
+		}
+
+		/// <summary>グリフの描き方の種類を求めます。</summary>
+		/// <param name="font">フォント。縦書き (<see cref="FontStyle.Vertical"/>) なら全角の文字を倒して描きます。</param>
+		/// <param name="glyph">グリフ。</param>
+		public static GlyphType GetGlyphType(Font font, Glyph glyph)
+		{
+			var type = GlyphType.None;
+			if ((font.Style & FontStyle.Vertical) != 0 && IsUprightInVertical(glyph.Char))
+				type |= GlyphType.Rotated;
+			if (glyph.IsFallback)
+				type |= GlyphType.Fallback;
+			return type;
+		}
+
+		/// <summary>グリフの送り幅を、グリフ ランの座標系（文字の幅の比率を掛ける前）で求めます。</summary>
+		static double GetRunAdvance(Font font, Glyph glyph)
+		{
+			var stretch = font.ActualStretch;
+			if ((font.Style & FontStyle.Italic) != 0)
+				return font.Size * System.Math.Max(stretch, 1.0) / stretch;
+			return glyph.Width * font.Size;
+		}
+
+		/// <summary>
+		/// グリフのうち 1 種類のものを、グリフ ランの座標系（<see cref="GetGlyphRunTransform"/>）に並べた内容を求めます。
+		/// 他の種類のグリフの場所は空けておき、均等割り付けのテキストは配置矩形の幅に文字間隔を広げます。
+		/// </summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="glyphs">グリフの並び。</param>
+		/// <param name="range">並べるグリフの範囲。<see langword="null"/> ならすべて。</param>
+		/// <param name="alignmentRect">配置矩形。</param>
+		/// <param name="alignment">配置。</param>
+		/// <param name="type">並べるグリフの種類。</param>
+		/// <param name="native">デバイスの描画のためなら <see langword="true"/>。並べ方は同じです。</param>
+		/// <returns>グリフ ランの内容。その種類のグリフがない場合は <see langword="null"/>。</returns>
+		public static GlyphRunSource GetGlyphRunSource(Font font, Glyph[] glyphs, GlyphRange? range, RotatedRect2D alignmentRect, TextAlignment alignment, GlyphType type, bool native)
+		{
+			if (glyphs == null || font.Size <= 0)
+				return null;
+
+			var list = GetGlyphs(glyphs, range).ToList();
+			var stretch = font.ActualStretch;
+			var spacing = GetActualSpacing(font, list, alignmentRect, alignment);
+			var spacingAdvance = stretch != 0 ? spacing / stretch : 0;
+			var rotated = (type & GlyphType.Rotated) != 0;
+
+			// 倒したグリフは、テキスト矩形の高さの中央に置く（ベースラインから上へずらす）。
+			var typeface = GetPrimaryTypeface(font);
+			var baseline = typeface != null ? typeface.Baseline : 1.0;
+			var rotatedOffset = rotated ? (baseline - 0.5) * font.Size : 0;
+
+			var chars = new List<int>();
+			var indices = new List<ushort>();
+			var positions = new List<double>();
+			var lastAdvance = 0.0;
+			var contiguous = true;
+			var x = 0.0;
+			for (var i = 0; i < list.Count; i++)
+			{
+				var advance = GetRunAdvance(font, list[i]) + spacingAdvance;
+				if (GetGlyphType(font, list[i]) == type)
+				{
+					if (positions.Count > 0 && positions[positions.Count - 1] + lastAdvance != x)
+						contiguous = false;
+					chars.Add(list[i].Char);
+					indices.Add(list[i].Index);
+					positions.Add(x);
+					lastAdvance = advance;
+				}
+				x += advance;
+			}
+
+			if (positions.Count == 0)
+				return null;
+
+			var widths = new double[positions.Count];
+			for (var k = 0; k < widths.Length; k++)
+				widths[k] = k + 1 < widths.Length ? positions[k + 1] - positions[k] : lastAdvance;
+
+			var source = new GlyphRunSource();
+			source.Chars = chars.ToArray();
+			source.Indices = indices.ToArray();
+			source.Widths = widths;
+			source.Origin = new Point(positions[0], 0);
+
+			// 書体の送り幅どおりに続かない並び（間に他の種類がある、文字間隔がある、斜体の一定の幅、倒したグリフ）は、
+			// 1 文字ずつ置けるようにずれを持たせる。
+			var natural = contiguous && spacingAdvance == 0 && (font.Style & FontStyle.Italic) == 0 && !rotated;
+			if (!natural)
+				source.Offsets = Enumerable.Repeat(new Point(0, rotatedOffset), widths.Length).ToArray();
+			return source;
+		}
+
+		/// <summary>テキストの下線と取り消し線を、書体の寸法から断面座標系で求めます。</summary>
+		/// <param name="font">フォント。</param>
+		/// <param name="typeface">書体。<see langword="null"/> なら一般的な寸法を使います。</param>
+		/// <param name="textRect">テキスト矩形。</param>
+		/// <returns>線。フォントに下線も取り消し線もない場合は <see langword="null"/>。</returns>
+		public static LinesSource GetLinesSource(Font font, GlyphTypeface typeface, RotatedRect2D textRect)
+		{
+			var underline = (font.Style & FontStyle.Underline) != 0;
+			var strikethrough = (font.Style & FontStyle.Strikethrough) != 0;
+			if (!underline && !strikethrough)
+				return null;
+
+			var baseline = typeface != null ? typeface.Baseline : 1.0;
+			var descent = font.Size * (1 - baseline);
+			var widthVector = Vector2.PolarVector(textRect.Size.X, textRect.Angle);
+
+			var source = new LinesSource();
+			if (underline)
+			{
+				var position = typeface != null ? typeface.UnderlinePosition : -0.1;
+				source.UnderlineIsEnabled = true;
+				source.UnderlineThickness = (typeface != null ? typeface.UnderlineThickness : 0.05) * font.Size;
+				source.UnderlineLine = new Line2D(ToWorld(textRect, new Vector2(0, descent + position * font.Size)), widthVector);
+			}
+			if (strikethrough)
+			{
+				var position = typeface != null ? typeface.StrikethroughPosition : 0.3;
+				source.StrikethroughIsEnabled = true;
+				source.StrikethroughThickness = (typeface != null ? typeface.StrikethroughThickness : 0.05) * font.Size;
+				source.StrikethroughLine = new Line2D(ToWorld(textRect, new Vector2(0, descent + position * font.Size)), widthVector);
+			}
+			return source;
+		}
+
 		#endregion
 
 		#region 描画
@@ -495,43 +718,25 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 				group.Children.Add(new GeometryDrawing(bgBrush, null, new PathGeometry(new[] { figure })));
 			}
 
-			var list = glyphs != null ? GetGlyphs(glyphs, range).ToList() : new List<Glyph>();
-			if (fgBrush != null && list.Count > 0 && font.Size > 0)
+			var glyphArray = glyphs != null ? glyphs.ToArray() : null;
+			if (fgBrush != null && glyphArray != null && font.Size > 0)
 			{
-				var emSize = font.Size;
-				var stretch = font.ActualStretch;
-				var italic = (font.Style & FontStyle.Italic) != 0;
-				var spacing = GetActualSpacing(font, list, textRect, alignment);
-
-				// グリフはグリフ ランの座標系（Y 下向き、原点はベースラインの始まり）で並べる。
+				// グリフはグリフ ランの座標系（Y 下向き、原点はベースラインの始まり）で、種類ごとに並べる。
 				var runs = new DrawingGroup { Transform = new MatrixTransform((Matrix)GetGlyphRunTransform(font, textRect, false)) };
-
-				var x = 0.0;
-				var start = 0;
-				while (start < list.Count)
+				var types = new[] { GlyphType.None, GlyphType.Rotated, GlyphType.Fallback, GlyphType.Rotated | GlyphType.Fallback };
+				foreach (var type in types)
 				{
-					var isFallback = list[start].IsFallback;
-					var glyphTypeface = isFallback ? fbTypeface : typeface;
-					var end = start;
-					var indices = new List<ushort>();
-					var advances = new List<double>();
-					while (end < list.Count && list[end].IsFallback == isFallback)
-					{
-						indices.Add(list[end].Index);
-						advances.Add((italic ? emSize : list[end].Width * emSize) + spacing / stretch);
-						end++;
-					}
+					var glyphTypeface = (type & GlyphType.Fallback) != 0 ? fbTypeface : typeface;
+					var source = glyphTypeface != null ? GetGlyphRunSource(font, glyphArray, range, alignmentRect, alignment, type, false) : null;
+					if (source == null)
+						continue;
 
-					if (glyphTypeface != null)
-					{
-						var run = new GlyphRun(glyphTypeface, 0, false, emSize, indices, new Point(x, 0), advances, null, null, null, null, null, null);
-						runs.Children.Add(new GlyphRunDrawing(fgBrush, run));
-					}
-
-					x += advances.Sum();
-					start = end;
+					var run = new GlyphRun(glyphTypeface, 0, (type & GlyphType.Rotated) != 0, font.Size, source.Indices, source.Origin, source.Widths,
+						source.Offsets, null, null, null, null, null);
+					runs.Children.Add(new GlyphRunDrawing(fgBrush, run));
 				}
-				group.Children.Add(runs);
+				if (runs.Children.Count > 0)
+					group.Children.Add(runs);
 			}
 
 			if (group.Children.Count == 0)
