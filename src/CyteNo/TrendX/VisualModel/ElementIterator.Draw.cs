@@ -7,7 +7,7 @@ namespace CyteNo.TrendX.VisualModel
 	{
 		/// <summary>
 		/// 現在の要素を描画コンテキストに描きます。レイヤーやペンの色を統一する祖先 (<see cref="IUniformElement"/>)
-		/// があれば、最も外側のその祖先の値をコンテキストの <c>ActualLayer</c> などに設定して描きます。
+		/// があれば、最も外側のその祖先の値を、なければ要素自身のレイヤーをコンテキストの <c>ActualLayer</c> などに設定して描きます。
 		/// </summary>
 		/// <param name="context">描画コンテキスト。</param>
 		/// <param name="enablesSelection">選択された状態を描くとき true。false なら選択されていないものとして描きます。</param>
@@ -32,11 +32,11 @@ namespace CyteNo.TrendX.VisualModel
 				if (penColor == null && (uniform.Uniform & ElementUniform.PenColor) != 0)
 					penColor = uniform.PenColor;
 			}
-			context.ActualLayer = layer;
-			context.ActualUserLayer0 = userLayer0;
-			context.ActualUserLayer1 = userLayer1;
-			context.UniformPenColor = penColor;
 			Element element = node.Item;
+			context.ActualLayer = layer ?? element.Header.Layer;
+			context.ActualUserLayer0 = userLayer0 ?? element.Header.UserLayer0;
+			context.ActualUserLayer1 = userLayer1 ?? element.Header.UserLayer1;
+			context.UniformPenColor = penColor;
 			ElementStates states = element.States;
 			if (!enablesSelection)
 				element.States &= ~ElementStates.Selected;
