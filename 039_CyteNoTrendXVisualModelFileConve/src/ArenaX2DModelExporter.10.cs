@@ -96,7 +96,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 
 			var _gradientType = MapGradientType(materialMap2.GradientType);
 			double _direction = 0;
-			materialMap2.GetDrawParameters2D(this.Model, null, ref _direction);
+			materialMap2.GetDrawParameters2D(this.Model, null, out _direction);
 			_direction += materialMap2.Direction;
 			var _inverseMatrix = Matrix2D.Rotation(-_direction);
 			var _rotationMatrix = Matrix2D.Rotation(_direction);
@@ -178,7 +178,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			var _transparent = _alpha != 255 || BitmapUtility.IsTransparent(_bitmap.Source);
 			var _tileType = MapTileMode(materialMap2.TileType, _transparent);
 			double _direction = 0, _parameter = 0, _scale = 0;
-			materialMap2.GetDrawParameters2D(this.Model, null, ref _direction, ref _parameter, ref _scale);
+			materialMap2.GetDrawParameters2D(this.Model, null, out _direction, out _parameter, out _scale);
 			_direction += materialMap2.Direction;
 
 			Vector2 _center, _squareSize;

@@ -32,7 +32,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 
             ushort symbolIndex = GetSymbolIndex(symbolMaterial.SymbolKey);
             double direction = 0, ratio = 0, scale = 0;
-            symbolMaterial.GetDrawParameters2D(Model, null, ref direction, ref ratio, ref scale);
+            symbolMaterial.GetDrawParameters2D(Model, null, out direction, out ratio, out scale);
             direction += symbolMaterial.Direction;
             Vector2 origin = symbolMaterial.Origin;
             // Origin given in relative units is a fraction of the bounds measured in the fill's
@@ -126,7 +126,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 return EdgeKind.None;
 
             double direction = 0, ratio = 0, scale = 0;
-            patternMaterial.GetDrawParameters2D(Model, null, ref direction, ref ratio, ref scale);
+            patternMaterial.GetDrawParameters2D(Model, null, out direction, out ratio, out scale);
             direction += patternMaterial.Direction;
             Vector2 origin = patternMaterial.Origin;
             if (patternMaterial.OriginUnits != default(MaterialUnits))
@@ -196,7 +196,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 return EdgeKind.None;
 
             double direction = 0, ratio = 0, scale = 0;
-            linesMaterial.GetDrawParameters2D(Model, null, ref direction, ref ratio, ref scale);
+            linesMaterial.GetDrawParameters2D(Model, null, out direction, out ratio, out scale);
             direction += linesMaterial.Direction;
             Vector2 origin = linesMaterial.Origin;
             // Unlike the symbol and pattern fills, line origin is taken from the unrotated bounds
