@@ -283,11 +283,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 
         protected bool OperateCore(SetFontElementOperation operation, OperationElementModifier modifier) {
             bool e;
-            bool b = ((Font.Style & FontStyles.Italic) != 0);
+            bool b = ((Font.Style & FontStyle.Italic) != 0);
             if (!operation.Apply(ref Font, modifier, AlignmentRect.Angle, IsMultiline)) {
                 return false;
             }
-            e = ((Font.Style & FontStyles.Italic) != 0);
+            e = ((Font.Style & FontStyle.Italic) != 0);
             if ((b != e)) {
                 double angle;
                 if (e) {
@@ -348,7 +348,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             }
             else {
                 Matrix2D matrix = nullable.Value;
-                DirectionTransformMethod directionTransformMethodType = DirectionTransformMethod.None;
+                DirectionTransformMethod directionTransformMethodType = DirectionTransformMethod.Normal;
                 AngleRange directionAdjustRange = AngleRange.Empty;
                 TransformCore(modifier, matrix, directionTransformMethodType, directionAdjustRange);
                 return true;
@@ -364,7 +364,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 
         protected bool OperateCore(ScaleElementOperation operation, OperationElementModifier modifier) {
             Matrix2D scalingMatrix2D = operation.GetScalingMatrix2D(modifier);
-            DirectionTransformMethod directionTransformMethodType = DirectionTransformMethod.None;
+            DirectionTransformMethod directionTransformMethodType = DirectionTransformMethod.Normal;
             AngleRange directionAdjustRange = AngleRange.Empty;
             TransformCore(modifier, scalingMatrix2D, directionTransformMethodType, directionAdjustRange);
             return true;
@@ -1011,7 +1011,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 
         protected void GetColors(ElementDrawContext2D context, out Color bgColor, out Color fgColor) {
             View2D view = context.View;
-            bgColor = (((false == context.ReferentialBlock.IsCursor) && ((Font.Style & FontStyles.Outlined) != 0))
+            bgColor = (((false == context.ReferentialBlock.IsCursor) && ((Font.Style & FontStyle.Background) != 0))
                         ? view.EnabledBackground.Color
                         : Colors.Transparent);
             fgColor = (string.IsNullOrEmpty(Text)

@@ -59,7 +59,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				el2.SetAttribute("BackgroundColor", BackgroundColor.ToString());
 			if (!string.IsNullOrEmpty(Text))
 				el2.SetAttribute("Text", Text);
-			if (Alignment != TextAlignment.LeftUp)
+			if (Alignment != TextAlignment.TopLeft)
 				el2.SetAttribute("Alignment", Alignment.ToString());
 		}
 
@@ -67,7 +67,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 		{
 			indexX = indexY = 0;
 			this.BackgroundColor = 0;
-			this.Alignment = TextAlignment.LeftUp;
+			this.Alignment = TextAlignment.TopLeft;
 			var Name_BackgroundColor = loader.GetAtomizedName("BackgroundColor");
 			var Name_Text = loader.GetAtomizedName("Text");
 			var Name_Alignment = loader.GetAtomizedName("Alignment");

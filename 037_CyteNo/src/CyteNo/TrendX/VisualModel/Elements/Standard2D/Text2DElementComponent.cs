@@ -183,7 +183,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				// OrganzizerControlに登録されている変換を適用する。
 
 				TextUtility.Transform(ref alignmentRect, ref alignment, secondaryMatrix.Value,
-					this.DrawsForciblyUpward ? DirectionTransformMethod.Force : DirectionTransformMethod.KeepUpright,
+					this.DrawsForciblyUpward ? DirectionTransformMethod.Adjust : DirectionTransformMethod.Normal,
 					TextUtility.DefaultDirectionAdjustRange);
 			}
 			else {
@@ -212,7 +212,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				// OrganzizerControlに登録されている変換を適用する。
 
 				TextUtility.Transform(ref alignmentRect, ref alignment, secondaryMatrix.Value,
-					this.DrawsForciblyUpward ? DirectionTransformMethod.Force : DirectionTransformMethod.KeepUpright,
+					this.DrawsForciblyUpward ? DirectionTransformMethod.Adjust : DirectionTransformMethod.Normal,
 					TextUtility.DefaultDirectionAdjustRange);
 			}
 			else {
@@ -291,7 +291,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 		{
 			var view = context.View;
 
-			outlineColor = ((this.Font.Style & FontStyleFlags.OutlineEnabled) != 0)
+			outlineColor = ((this.Font.Style & FontStyle.Background) != 0)
 				? view.EnabledBackground.Color : Colors.Transparent;
 			fillColor = String.IsNullOrEmpty(this.Text) ? Colors.Transparent : color;
 		}
@@ -854,7 +854,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 		/// </summary>
 		public void Transform(Matrix2D matrix)
 		{
-			Transform(matrix, DirectionTransformMethod.KeepUpright, Transform2DElementOperation.DefaultDirectionAdjustRange);
+			Transform(matrix, DirectionTransformMethod.Normal, Transform2DElementOperation.DefaultDirectionAdjustRange);
 		}
 		/// <summary>
 		/// テキスト配置位置決め用トラッカーを追加します。

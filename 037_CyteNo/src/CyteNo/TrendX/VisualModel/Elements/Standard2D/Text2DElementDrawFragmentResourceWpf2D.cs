@@ -76,7 +76,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             // into lines by the given ranges.
             if (glyphRangesResource == null)
             {
-                this.Drawing = CyteNo.TrendX.VisualModel.Base2D.TextUtility.CreateTextDrawing(outlineBrush, fillBrush, font, glyphTypeface, fallbackGlyphTypeface, glyphs, alignmentRect, textRect, alignment);
+                this.Drawing = CyteNo.TrendX.VisualModel.Base2D.TextUtility.CreateTextDrawing(outlineBrush, fillBrush, font, glyphTypeface, fallbackGlyphTypeface, glyphs, null, alignmentRect, textRect, alignment);
             }
             else
             {

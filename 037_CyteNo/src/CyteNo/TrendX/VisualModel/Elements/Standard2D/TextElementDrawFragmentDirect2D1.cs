@@ -753,7 +753,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                     .First();
                 aFamilyName = aLoc.Value;
                 var aWeight = default(FontWeight);
-                if ((this.SourceFont.Style & Font.StyleType.IsBold) != 0)
+                if ((this.SourceFont.Style & Base2D.FontStyle.Bold) != 0)
                 {
                     aWeight = FontWeight.Bold;
                 }
@@ -763,7 +763,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 }
                 var aStretch = FontStretch.Normal;
                 var aStyle = default(FontStyle);
-                if ((this.SourceFont.Style & Font.StyleType.IsItalic) != 0)
+                if ((this.SourceFont.Style & Base2D.FontStyle.Italic) != 0)
                 {
                     aStyle = FontStyle.Italic;
                 }

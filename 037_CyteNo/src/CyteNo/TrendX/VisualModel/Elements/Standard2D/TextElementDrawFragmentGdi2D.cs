@@ -16,6 +16,8 @@ using GlyphTypeface = System.Windows.Media.GlyphTypeface;
 using TxFont = CyteNo.TrendX.VisualModel.Base2D.Font;
 using WinColor = System.Windows.Media.Color;
 using WinPoint = System.Windows.Point;
+using FontStyle = System.Drawing.FontStyle;
+using FontStyles = CyteNo.TrendX.VisualModel.Base2D.FontStyle;
 
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
