@@ -53,7 +53,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
                 IsEnabled = count > 0;
                 AttributesButton.IsEnabled = count == 1;
                 if(alignment.IsSingular) {
-                    AlignmentSelector.SelectedValue = alignment.Value.Value;
+                    AlignmentSelector.SelectedValue = alignment.Value;
                 }
                 else {
                     AlignmentSelector.SelectedValue = null;
@@ -139,7 +139,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
                 wcs = this.Model.FigureMap[index.Value].CoordinateSystem;
             }
             if(wcs.HasValue) {
-                editElem.Operate(new Transform2DElementOperation(wcs.Value.LocalToWorldMatrix, true));
+                editElem.Operate(new Transform2DElementOperation(wcs.Value.LocalToWorldMatrix, true), null);
             }
             var dialog = new Table2DAttributeDialog(editElem, this.Model);
             dialog.Owner = WindowUtility.GetWindowFromVisual(this);
@@ -147,7 +147,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
                 return;
             }
             if(wcs.HasValue) {
-                editElem.Operate(new Transform2DElementOperation(wcs.Value.WorldToLocalMatrix, true));
+                editElem.Operate(new Transform2DElementOperation(wcs.Value.WorldToLocalMatrix, true), null);
             }
             this.Model.BeginEdit("Table2D Attributes");
             try {
