@@ -4,11 +4,14 @@ using System.IO;
 using System.Linq;
 using SD = System.Data;
 
+using CyteNo.TrendX.Converter;
 using CyteNo.TrendX.VisualModel;
 using CyteNo.TrendX.VisualModel.CollectionFiles.Database.Material;
 
 namespace CyteNo.TrendX.VisualModel.CollectionFiles
 {
+	using Material = Database.Material.Material;
+
 	public sealed class MaterialCollectionFile
 		: CollectionFile
 	{
@@ -174,7 +177,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 					m.Name = info.Name;
 					m.Description = info.Description;
 					m.Thumbnail = (System.Data.Linq.Binary)info.ThumbnailSource;
-					m.Data = Common.File.Read(dataPath);
+					m.Data = dataPath.ToBinary();
 				}
 				else
 				{
@@ -184,7 +187,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 					m.Name = info.Name;
 					m.Description = info.Description;
 					m.Thumbnail = (System.Data.Linq.Binary)info.ThumbnailSource;
-					m.Data = Common.File.Read(dataPath);
+					m.Data = dataPath.ToBinary();
 
 					collection.Material.InsertOnSubmit(m);
 				}
@@ -212,7 +215,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 						 select t).FirstOrDefault();
 					if (m == null) throw new ApplicationException("");
 
-					Common.File.Write(m.Data, dataPath);
+					m.Data.WriteToFile(dataPath);
 				}
 			}
 			catch { throw; }

@@ -6,6 +6,7 @@ using System.Data.SqlServerCe;
 using System.IO;
 using System.Data.Linq;
 
+using CyteNo.TrendX.Converter;
 using CyteNo.TrendX.VisualModel.CollectionFiles.Database.Part;
 
 namespace CyteNo.TrendX.VisualModel.CollectionFiles
@@ -263,7 +264,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
                         Name = info.Name,
                         Description = info.Description,
                         Thumbnail = (System.Data.Linq.Binary)info.ThumbnailSource,
-                        Data = Misc.ReadXaml(dataPath),
+                        Data = dataPath.ToBinary(),
                     };
                     database.Part.InsertOnSubmit(model);
                 }
@@ -276,7 +277,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
                     model.Name = info.Name;
                     model.Description = info.Description;
                     model.Thumbnail = (System.Data.Linq.Binary)info.ThumbnailSource;
-                    model.Data = Misc.ReadXaml(dataPath);
+                    model.Data = dataPath.ToBinary();
                 }
                 SubmitChanges(database);
                 info.Id = model.PartId;
@@ -300,7 +301,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
                 // null ならエラーが存在します。
                 if (item == null)
                     throw new ApplicationException(@"データベースに存在しないアイテムを操作しようとしました。");
-                Misc.WriteXaml(item.Data, dataPath);
+                item.Data.WriteToFile(dataPath);
             }
         }
 

@@ -6,6 +6,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 	using System.Data.Linq;
 	using System.Data.SqlServerCe;
 	using System.Linq;
+	using CyteNo.TrendX.Converter;
 	using CyteNo.TrendX.VisualModel.CollectionFiles.Database.Symbol;
 
 	public sealed class SymbolCollectionFile : CollectionFile
@@ -156,7 +157,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 					symbol.Name = info.Name;
 					symbol.Description = info.Description;
 					symbol.Thumbnail = (Binary)info.ThumbnailSource;
-					symbol.Data = BinaryFile.Read(dataPath);
+					symbol.Data = dataPath.ToBinary();
 				}
 				else
 				{
@@ -165,7 +166,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 					symbol.Name = info.Name;
 					symbol.Description = info.Description;
 					symbol.Thumbnail = (Binary)info.ThumbnailSource;
-					symbol.Data = BinaryFile.Read(dataPath);
+					symbol.Data = dataPath.ToBinary();
 					ctx.Symbol.InsertOnSubmit(symbol);
 				}
 
@@ -185,7 +186,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 					throw new ApplicationException(DecodeString("", 14));
 				}
 
-				BinaryFile.Write(symbol.Data, dataPath);
+				symbol.Data.WriteToFile(dataPath);
 			}
 		}
 

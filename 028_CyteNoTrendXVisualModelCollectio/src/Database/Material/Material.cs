@@ -9,6 +9,9 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles.Database.Material
 {
 	public class MaterialCollection01 : DataContext
 	{
+		/// <summary>この形のグループの表を作る SQL 文です。</summary>
+		public const string Schema = @"CREATE TABLE [Groups] ([GroupId] [int] IDENTITY,[Name] [nvarchar](20) NOT NULL)";
+
 		private static MappingSource mappingSource;
 
 		public Table<Groups> Groups

@@ -5,6 +5,9 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles.Database.Part
     /// <remarks/>
     public class PartCollection01 : global::System.Data.Linq.DataContext
     {
+        /// <summary>この形のグループの表を作る SQL 文です。</summary>
+        public const string Schema = @"CREATE TABLE [Groups] ([GroupId] [int] IDENTITY,[Name] [nvarchar](100) NOT NULL)";
+
         private static global::System.Data.Linq.Mapping.MappingSource mappingSource = new global::System.Data.Linq.Mapping.AttributeMappingSource();
 
         /// <remarks/>

@@ -1,0 +1,15 @@
+namespace CyteNo.TrendX.VisualModel.CollectionFiles.Database.Material3D
+{
+	using System.Data;
+
+	/// <summary>
+	/// 3 次元マテリアルのコレクション ファイルの版 01 の形の LINQ to SQL のコンテキストです。表の形はマテリアルのコレクション ファイルに共通です（<see cref="Material.MaterialCollection01"/>）。
+	/// </summary>
+	public class Material3DCollection01 : Material.MaterialCollection01
+	{
+		public Material3DCollection01(IDbConnection connection)
+			: base(connection)
+		{
+		}
+	}
+}
