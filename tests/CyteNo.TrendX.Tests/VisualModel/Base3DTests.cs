@@ -1,0 +1,49 @@
+using CyteNo.TrendX.Math.Geometry;
+using CyteNo.TrendX.VisualModel.Base3D;
+using Xunit;
+
+namespace CyteNo.TrendX.Tests.VisualModel
+{
+	/// <summary>
+	/// Base3D's animations: a motion's state between its keyframes, going back on a round trip, and the
+	/// animation's time over its motions.
+	/// </summary>
+	public class Base3DTests
+	{
+		private static Motion3D Slide(bool isRoundTrip)
+		{
+			var translation = new MotionSequence3D(MotionSequenceType3D.Translation,
+				new MotionKeyframe3D(0, new Vector3(0, 0, 0)),
+				new MotionKeyframe3D(10, new Vector3(10, 0, 0)));
+			var visibility = new MotionSequence3D(MotionSequenceType3D.Visibility,
+				new MotionKeyframe3D(0, 1.0),
+				new MotionKeyframe3D(8, 0.0));
+			return new Motion3D("door", isRoundTrip, 1, translation, visibility);
+		}
+
+		[Fact]
+		public void MotionMovesBetweenKeyframesAndHoldsTheLastVisibility()
+		{
+			AnimationState3D state = Slide(false).GetState(4);
+			Assert.True(state.Visibility);
+			Assert.Equal(4, state.Transform.Value.M41, 9);
+
+			state = Slide(false).GetState(9);
+			Assert.False(state.Visibility);
+			Assert.Equal(9, state.Transform.Value.M41, 9);
+		}
+
+		[Fact]
+		public void RoundTripComesBackAndAnimationRunsItsLongestMotion()
+		{
+			// On the way back, time 14 stands where time 6 stood on the way out.
+			Assert.Equal(6, Slide(true).GetState(14).Transform.Value.M41, 9);
+
+			var animation = new Animation3D("open", default(AnimationTrigger3D), 0, Slide(true), Slide(false));
+			Assert.Equal(20, animation.Duration, 9);
+			Assert.True(animation.HasMotion("door"));
+			animation.CurrentTime = 25;
+			Assert.Equal(0, animation.GetState("door").Transform.Value.M41, 9);
+		}
+	}
+}
