@@ -183,7 +183,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				// OrganzizerControlに登録されている変換を適用する。
 
 				TextUtility.Transform(ref alignmentRect, ref alignment, secondaryMatrix.Value,
-					this.DrawsForciblyUpward ? DirectionTransformMethod.Force : DirectionTransformMethod.KeepUpright,
+					this.DrawsForciblyUpward ? DirectionTransformMethod.Adjust : DirectionTransformMethod.Normal,
 					TextUtility.DefaultDirectionAdjustRange);
 			}
 			else {
@@ -212,7 +212,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				// OrganzizerControlに登録されている変換を適用する。
 
 				TextUtility.Transform(ref alignmentRect, ref alignment, secondaryMatrix.Value,
-					this.DrawsForciblyUpward ? DirectionTransformMethod.Force : DirectionTransformMethod.KeepUpright,
+					this.DrawsForciblyUpward ? DirectionTransformMethod.Adjust : DirectionTransformMethod.Normal,
 					TextUtility.DefaultDirectionAdjustRange);
 			}
 			else {
@@ -291,7 +291,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 		{
 			var view = context.View;
 
-			outlineColor = ((this.Font.Style & FontStyleFlags.OutlineEnabled) != 0)
+			outlineColor = ((this.Font.Style & FontStyle.Background) != 0)
 				? view.EnabledBackground.Color : Colors.Transparent;
 			fillColor = String.IsNullOrEmpty(this.Text) ? Colors.Transparent : color;
 		}
@@ -317,11 +317,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			}
 
 			if (separateDraw) {
-				if ((context2D.Condition & DrawCondition.Select) == 0) {
+				if ((context2D.Condition & ElementDrawCondition2D.High) == 0) {
 					outlineColor.A = 0;
 				}
 
-				if ((context2D.Condition & DrawCondition.Render) == 0) {
+				if ((context2D.Condition & ElementDrawCondition2D.Normal) == 0) {
 					fillColor.A = 0;
 				}
 
@@ -357,7 +357,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				return false;
 			}
 
-			if (separateDraw && (context.Condition & DrawCondition.Select) == 0) {
+			if (separateDraw && (context.Condition & ElementDrawCondition2D.High) == 0) {
 				return true;
 			}
 
@@ -409,11 +409,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			}
 
 			if (separateDraw) {
-				if ((context.Condition & DrawCondition.Select) == 0) {
+				if ((context.Condition & ElementDrawCondition2D.High) == 0) {
 					outlineColor.A = 0;
 				}
 
-				if ((context.Condition & DrawCondition.Render) == 0) {
+				if ((context.Condition & ElementDrawCondition2D.Normal) == 0) {
 					fillColor.A = 0;
 				}
 
@@ -489,7 +489,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				return false;
 			}
 
-			if (separateDraw && (context.Condition & DrawCondition.Select) == 0) {
+			if (separateDraw && (context.Condition & ElementDrawCondition2D.High) == 0) {
 				return true;
 			}
 
@@ -541,11 +541,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			}
 
 			if (separateDraw) {
-				if ((context.Condition & DrawCondition.Select) == 0) {
+				if ((context.Condition & ElementDrawCondition2D.High) == 0) {
 					outlineColor.A = 0;
 				}
 
-				if ((context.Condition & DrawCondition.Render) == 0) {
+				if ((context.Condition & ElementDrawCondition2D.Normal) == 0) {
 					fillColor.A = 0;
 				}
 
@@ -693,7 +693,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				node.SetAttribute("Text", this.Text);
 			}
 
-			if (this.Alignment != TextAlignment.LeftTop) {
+			if (this.Alignment != TextAlignment.TopLeft) {
 				node.SetAttribute("Alignment", this.Alignment.ToString());
 			}
 
@@ -708,7 +708,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 		public void Load(DocumentLoader loader, XmlElement element)
 		{
 			this.Text = null;
-			this.Alignment = TextAlignment.LeftTop;
+			this.Alignment = TextAlignment.TopLeft;
 			this.AlignmentRect = RotatedRect2D.Empty;
 			this.Font = new Font();
 
@@ -854,7 +854,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 		/// </summary>
 		public void Transform(Matrix2D matrix)
 		{
-			Transform(matrix, DirectionTransformMethod.KeepUpright, Transform2DElementOperation.DefaultDirectionAdjustRange);
+			Transform(matrix, DirectionTransformMethod.Normal, Transform2DElementOperation.DefaultDirectionAdjustRange);
 		}
 		/// <summary>
 		/// テキスト配置位置決め用トラッカーを追加します。
@@ -953,11 +953,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			}
 
 			if (separateDraw) {
-				if ((context2D.Condition & DrawCondition.Select) == 0) {
+				if ((context2D.Condition & ElementDrawCondition2D.High) == 0) {
 					outlineColor.A = 0;
 				}
 
-				if ((context2D.Condition & DrawCondition.Render) == 0) {
+				if ((context2D.Condition & ElementDrawCondition2D.Normal) == 0) {
 					fillColor.A = 0;
 				}
 
