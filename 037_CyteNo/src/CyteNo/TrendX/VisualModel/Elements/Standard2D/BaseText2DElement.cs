@@ -283,11 +283,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 
         protected bool OperateCore(SetFontElementOperation operation, OperationElementModifier modifier) {
             bool e;
-            bool b = ((Font.Style & FontStyles.Italic) != 0);
+            bool b = ((Font.Style & FontStyle.Italic) != 0);
             if (!operation.Apply(ref Font, modifier, AlignmentRect.Angle, IsMultiline)) {
                 return false;
             }
-            e = ((Font.Style & FontStyles.Italic) != 0);
+            e = ((Font.Style & FontStyle.Italic) != 0);
             if ((b != e)) {
                 double angle;
                 if (e) {
@@ -348,7 +348,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             }
             else {
                 Matrix2D matrix = nullable.Value;
-                DirectionTransformMethod directionTransformMethodType = DirectionTransformMethod.None;
+                DirectionTransformMethod directionTransformMethodType = DirectionTransformMethod.Normal;
                 AngleRange directionAdjustRange = AngleRange.Empty;
                 TransformCore(modifier, matrix, directionTransformMethodType, directionAdjustRange);
                 return true;
@@ -364,7 +364,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 
         protected bool OperateCore(ScaleElementOperation operation, OperationElementModifier modifier) {
             Matrix2D scalingMatrix2D = operation.GetScalingMatrix2D(modifier);
-            DirectionTransformMethod directionTransformMethodType = DirectionTransformMethod.None;
+            DirectionTransformMethod directionTransformMethodType = DirectionTransformMethod.Normal;
             AngleRange directionAdjustRange = AngleRange.Empty;
             TransformCore(modifier, scalingMatrix2D, directionTransformMethodType, directionAdjustRange);
             return true;
@@ -801,10 +801,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             Color bgColor;
             Color fgColor;
             GetColors(context, out bgColor, out fgColor);
-            if ((context.Condition & ElementDrawCondition.Background) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.High) == 0) {
                 bgColor.A = 0;
             }
-            if ((context.Condition & ElementDrawCondition.Foreground) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.Normal) == 0) {
                 fgColor.A = 0;
             }
             direct3D112DPenFragment = null;
@@ -844,10 +844,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             Color bgColor;
             Color fgColor;
             GetColors(context, out bgColor, out fgColor);
-            if ((context.Condition & ElementDrawCondition.Background) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.High) == 0) {
                 bgColor.A = 0;
             }
-            if ((context.Condition & ElementDrawCondition.Foreground) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.Normal) == 0) {
                 fgColor.A = 0;
             }
             direct2D1PenFragment = null;
@@ -889,7 +889,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             if (!context.NeedsUpdateRender()) {
                 return false;
             }
-            if ((context.Condition & ElementDrawCondition.Background) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.High) == 0) {
                 return true;
             }
             GetRects(modifier, out alignmentRect, out textRect);
@@ -918,7 +918,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             if (!context.NeedsUpdateRender()) {
                 return false;
             }
-            if ((context.Condition & ElementDrawCondition.Background) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.High) == 0) {
                 return true;
             }
             GetRects(modifier, out alignmentRect, out textRect);
@@ -944,10 +944,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             if (UpdateRender2D(context, modifier, !(bgColor.A == 0), !(fgColor.A == 0))) {
                 return;
             }
-            if ((context.Condition & ElementDrawCondition.Background) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.High) == 0) {
                 bgColor.A = 0;
             }
-            if ((context.Condition & ElementDrawCondition.Foreground) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.Normal) == 0) {
                 fgColor.A = 0;
             }
             gdi2DPenFragment = null;
@@ -1011,7 +1011,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 
         protected void GetColors(ElementDrawContext2D context, out Color bgColor, out Color fgColor) {
             View2D view = context.View;
-            bgColor = (((false == context.ReferentialBlock.IsCursor) && ((Font.Style & FontStyles.Outlined) != 0))
+            bgColor = (((false == context.ReferentialBlock.IsCursor) && ((Font.Style & FontStyle.Background) != 0))
                         ? view.EnabledBackground.Color
                         : Colors.Transparent);
             fgColor = (string.IsNullOrEmpty(Text)
@@ -1034,10 +1034,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             if (UpdateRender2D(context, modifier, !(bgColor.A == 0), !(fgColor.A == 0))) {
                 return;
             }
-            if ((context.Condition & ElementDrawCondition.Background) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.High) == 0) {
                 bgColor.A = 0;
             }
-            if ((context.Condition & ElementDrawCondition.Foreground) == 0) {
+            if ((context.Condition & ElementDrawCondition2D.Normal) == 0) {
                 fgColor.A = 0;
             }
             penFragment = null;

@@ -16,6 +16,8 @@ using GlyphTypeface = System.Windows.Media.GlyphTypeface;
 using TxFont = CyteNo.TrendX.VisualModel.Base2D.Font;
 using WinColor = System.Windows.Media.Color;
 using WinPoint = System.Windows.Point;
+using FontStyle = System.Drawing.FontStyle;
+using FontStyles = CyteNo.TrendX.VisualModel.Base2D.FontStyle;
 
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
@@ -75,7 +77,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			var alignRectSize = alignRect.RoughBounds.Size;
 			var restriction = context.GetDrawRestriction(alignRectSize);
 
-			if ((restriction & DrawRestrictionGdi2D.Reject) != 0)
+			if ((restriction & DrawRestrictionGdi2D.NoDraw) != 0)
 				return;
 
 			var angle = textRect.Angle;
@@ -417,7 +419,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			var textRectSize = textRect.RoughBounds.Size;
 			var restriction = context.GetDrawRestriction(textRectSize);
 
-			if ((restriction & DrawRestrictionGdi2D.Reject) != 0)
+			if ((restriction & DrawRestrictionGdi2D.NoDraw) != 0)
 				return;
 
 			DrawText2(context, glyphsResource, glyphRangesResource, fgBrush, cache, textAlignment, alignRect, textRect);
