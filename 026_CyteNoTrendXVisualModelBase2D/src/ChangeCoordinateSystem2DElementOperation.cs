@@ -42,7 +42,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D {
 
         /// <summary>
         /// 座標系を変えた要素がその種類のままでいられないときに、要素が置き換わる要素を取得または設定します。
-        /// 置き換えないときは null です。操作した側が要素をこれに置き換えます。
+        /// 置き換えないときは null です。走査 (ElementIterator) が要素をこれに置き換えます。
         /// </summary>
         public Element ConvertedElement { get; set; }
 

@@ -97,6 +97,30 @@ namespace CyteNo.TrendX.Tests.VisualModel
 		}
 
 		[Fact]
+		public void EditDimensionsAreCarriedToTheSectionAndRefuseValuesTheyCantTake()
+		{
+			var operation = new GetEditDimensionsElementOperation();
+			Matrix2D toSection = Matrix2D.Translation(10, 0);
+			operation.AddLineDimension(DimensionPurpose.Length, null, 4, false, false, 0, toSection, new Vector2(0, 0), new Vector2(2, 0), -4, new Vector2(0, 1));
+			operation.AddArcDimension(DimensionPurpose.Arc, null, 1, -AngleType.Pi, AngleType.Pi, false, 1, null, new Arc2D(new Vector2(0, 0), 2, new AngleRange(0, 1)));
+
+			var line = Assert.IsType<LineEditDimension>(operation.Dimensions[0]);
+			Assert.Equal(10, line.Line.Origin.X, 9);
+			Assert.Equal(6, line.Line.End.X, 9);
+			Assert.Equal(-4, line.Length, 9);
+			Assert.False(line.IsAngle);
+			Assert.Throws<ArgumentException>(() => new EditDimensionElementOperation(line, EditDimensionHitTestResult.End, -1));
+			Assert.Throws<ArgumentException>(() => new EditDimensionElementOperation(line, EditDimensionHitTestResult.End, 0));
+			Assert.Equal(3, new EditDimensionElementOperation(line, EditDimensionHitTestResult.End, 3).EditedValue);
+
+			var arc = Assert.IsType<ArcEditDimension>(operation.Dimensions[1]);
+			Assert.True(arc.IsAngle);
+			Assert.Equal(1u, arc.Tag);
+			Assert.NotNull(new EditDimensionElementOperation(arc, EditDimensionHitTestResult.Value, -1));
+			Assert.Throws<ArgumentException>(() => new EditDimensionElementOperation(arc, EditDimensionHitTestResult.Value, 4));
+		}
+
+		[Fact]
 		public void GeometryQueriesDoNotNest()
 		{
 			var model = new Model();

@@ -43,10 +43,19 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.factory; }
 		}
 
-		/// <summary>この要素の複製を作成します。</summary>
+		/// <summary>この要素の複製を作成します。複製は描画のための資源を、元の要素から受け取ります。</summary>
 		public Element Clone()
 		{
-			return this.CloneCore();
+			Element clone = this.CloneCore();
+			clone.CloneResource(this);
+			return clone;
+		}
+
+		/// <summary>
+		/// 派生クラスで、複製の元の要素から描画のための資源 (文字列の形など) を受け取ります。既定では何もしません。
+		/// </summary>
+		protected virtual void CloneResource(Element source)
+		{
 		}
 
 		/// <summary>派生クラスで、この要素の複製を作成します。</summary>

@@ -50,10 +50,21 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>操作を適用する単位を取得または設定します。Block なら要素の子孫にも適用します。</summary>
 		public ElementOperationUnit OperationUnit { get; set; }
 
-		/// <summary>現在の要素を取得します。範囲の根では null。</summary>
+		/// <summary>
+		/// 現在の要素を取得または設定します。範囲の根では null。設定すると、その位置の要素が指定した要素に
+		/// 置き換わります (<see cref="BeginOperate"/> の後なら、元に戻すと元の要素に戻ります)。
+		/// </summary>
 		public Element Element
 		{
 			get { return this.Node.Item; }
+			set
+			{
+				if (value == null)
+					throw new ArgumentNullException("value");
+				this.CurrentNode.Item = value;
+				if (this.block.Model != null)
+					this.block.Model.NotifyElementsChanged();
+			}
 		}
 
 		/// <summary>走査が要素の上になく、範囲の根にあるかどうかを取得します。</summary>
@@ -384,6 +395,9 @@ namespace CyteNo.TrendX.VisualModel
 				this.Tree.RecordOperation(TreeUndoEvent.Replaced, node);
 			operation.SkipsChildren = false;
 			bool operated = node.Item.Operate(operation, modifier);
+			Element converted = TakeConvertedElement(operation);
+			if (converted != null)
+				node.Item = converted;
 			if (operation.OperatesDatum && operated && this.block.Model != null)
 				this.block.Model.NotifyElementsChanged();
 			if (!descends || operation.SkipsChildren)
@@ -394,6 +408,26 @@ namespace CyteNo.TrendX.VisualModel
 					operated |= this.OperateNode(child, operation, childModifier, true);
 			}
 			return operated;
+		}
+
+		// 要素が変形などをその種類のままでは受けられず、置き換わる要素を操作に置いたとき、それを取り出します。
+		private static Element TakeConvertedElement(ElementOperation operation)
+		{
+			Element converted = null;
+			var setGeometries = operation as SetGeometriesElementOperation;
+			var transform = operation as Base2D.Transform2DElementOperation;
+			var changeCoordinateSystem = operation as Base2D.ChangeCoordinateSystem2DElementOperation;
+			if (setGeometries != null) {
+				converted = setGeometries.ConvertedElement;
+				setGeometries.ConvertedElement = null;
+			} else if (transform != null) {
+				converted = transform.ConvertedElement;
+				transform.ConvertedElement = null;
+			} else if (changeCoordinateSystem != null) {
+				converted = changeCoordinateSystem.ConvertedElement;
+				changeCoordinateSystem.ConvertedElement = null;
+			}
+			return converted;
 		}
 
 		/// <summary>

@@ -43,10 +43,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// </summary>
 		public static Matrix2D? GetMatrix2D(OperationElementModifier modifier, Matrix2D? matrix)
 		{
-			Matrix2D? elementToSection = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
-			if (elementToSection.HasValue && matrix.HasValue)
-				return elementToSection.Value * matrix.Value;
-			return elementToSection ?? matrix;
+			return OperationElementModifier.GetElementToSectionMatrix2D(modifier, matrix);
 		}
 
 		/// <summary>要素のモデルを取得します。</summary>

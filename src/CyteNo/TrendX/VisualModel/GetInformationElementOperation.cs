@@ -49,6 +49,12 @@ namespace CyteNo.TrendX.VisualModel
 			return this.model.NotationManager.GetOutputNotation(this.situation, purpose);
 		}
 
+		/// <summary>指定した場面と目的の数値の表記を取得します。</summary>
+		public OutputNotation GetNotation(NotationSituation situation, NotationPurpose purpose)
+		{
+			return this.model.NotationManager.GetOutputNotation(situation, purpose);
+		}
+
 		/// <summary>情報を加えます。</summary>
 		public void AddInformation(string name, string value)
 		{

@@ -128,6 +128,15 @@ namespace CyteNo.TrendX.VisualModel
 			return modifier != null ? modifier.ElementToSectionMatrix2D : null;
 		}
 
+		/// <summary>要素からセクションへの行列に、指定した行列を続けた行列を返します。どちらもなければ null。</summary>
+		public static Matrix2D? GetElementToSectionMatrix2D(OperationElementModifier modifier, Matrix2D? matrix)
+		{
+			Matrix2D? elementToSection = GetElementToSectionMatrix2D(modifier);
+			if (elementToSection.HasValue && matrix.HasValue)
+				return elementToSection.Value * matrix.Value;
+			return elementToSection ?? matrix;
+		}
+
 		/// <summary>セクションから要素への二次元の行列を取得します。修正が null なら null。</summary>
 		public static Matrix2D? GetSectionToElementMatrix2D(OperationElementModifier modifier)
 		{

@@ -5,7 +5,7 @@ namespace CyteNo.TrendX.VisualModel
 	/// <summary>
 	/// 要素に形状を戻す操作です。要素は訪れた順に <see cref="Geometries"/> の先頭から自身の形状の数だけ取り、
 	/// 取ったものを取り除きます。形状が要素の種類で表せないとき、要素は代わりの要素を
-	/// <see cref="ConvertedElement"/> に置き、操作した側が要素をそれに置き換えます。
+	/// <see cref="ConvertedElement"/> に置き、走査 (<see cref="ElementIterator"/>) が要素をそれに置き換えます。
 	/// </summary>
 	public class SetGeometriesElementOperation : ElementOperation
 	{

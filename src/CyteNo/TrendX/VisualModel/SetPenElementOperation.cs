@@ -36,6 +36,13 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.color; }
 		}
 
+		/// <summary>要素のペンの色 (色だけを持つ要素: 記号、点、マーカー) に、指定された値を書き込みます。</summary>
+		public void ApplyColor(ref uint penColor)
+		{
+			if (this.color.HasValue)
+				penColor = this.color.Value;
+		}
+
 		/// <summary>要素のペンの値に、指定された値だけを書き込みます。</summary>
 		public void Apply(ref uint thickness, ref uint dashStyle, ref uint color)
 		{

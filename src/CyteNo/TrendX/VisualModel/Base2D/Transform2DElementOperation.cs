@@ -8,18 +8,64 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 	/// </summary>
 	public sealed class Transform2DElementOperation : ElementOperation
 	{
+		/// <summary>文字列などの向きを半回転させて読める向きにする、角度の既定の範囲 (下向き) です。</summary>
+		public static readonly AngleRange DefaultDirectionAdjustRange = TextUtility.DefaultDirectionAdjustRange;
+
 		private readonly Matrix2D matrix;
 		private readonly bool transformsMaterial;
+		private readonly DirectionTransformMethod directionTransformMethod;
+		private readonly AngleRange directionAdjustRange;
+		private readonly bool allowsConvertElement;
 
 		/// <summary>セクションの座標での変形の行列を指定して操作を初期化します。</summary>
 		/// <param name="matrix">変形の行列。</param>
 		/// <param name="transformsMaterial">要素のマテリアルの模様も変形するとき true。</param>
 		public Transform2DElementOperation(Matrix2D matrix, bool transformsMaterial)
+			: this(matrix, transformsMaterial, DirectionTransformMethod.Normal, DefaultDirectionAdjustRange, true)
+		{
+		}
+
+		/// <summary>変形の行列と、向きを持つもの (文字列など) の扱いを指定して操作を初期化します。</summary>
+		/// <param name="matrix">変形の行列。</param>
+		/// <param name="transformsMaterial">要素のマテリアルの模様も変形するとき true。</param>
+		/// <param name="directionTransformMethod">文字列などの向きの変え方。</param>
+		/// <param name="directionAdjustRange">向きを半回転させて読める向きにする角度の範囲。</param>
+		/// <param name="allowsConvertElement">
+		/// 変形をその種類のままでは受けられない要素 (回った矩形、縦横の倍率の違う円など) を、別の種類の要素に
+		/// 置き換えてよいとき true。false なら要素は種類を保って近い形にします。
+		/// </param>
+		public Transform2DElementOperation(Matrix2D matrix, bool transformsMaterial, DirectionTransformMethod directionTransformMethod, AngleRange directionAdjustRange, bool allowsConvertElement)
 			: base(true, true, true)
 		{
 			this.matrix = matrix;
 			this.transformsMaterial = transformsMaterial;
+			this.directionTransformMethod = directionTransformMethod;
+			this.directionAdjustRange = directionAdjustRange;
+			this.allowsConvertElement = allowsConvertElement;
 		}
+
+		/// <summary>文字列などの向きの変え方を取得します。</summary>
+		public DirectionTransformMethod DirectionTransformMethod
+		{
+			get { return this.directionTransformMethod; }
+		}
+
+		/// <summary>向きを半回転させて読める向きにする角度の範囲を取得します。</summary>
+		public AngleRange DirectionAdjustRange
+		{
+			get { return this.directionAdjustRange; }
+		}
+
+		/// <summary>要素を別の種類の要素に置き換えてよいかどうかを取得します。</summary>
+		public bool AllowsConvertElement
+		{
+			get { return this.allowsConvertElement; }
+		}
+
+		/// <summary>
+		/// 要素が置き換わる要素を取得または設定します。置き換えないときは null。走査が要素をこれに置き換えます。
+		/// </summary>
+		public Element ConvertedElement { get; set; }
 
 		/// <summary>セクションの座標での変形の行列を取得します。</summary>
 		public Matrix2D Matrix
