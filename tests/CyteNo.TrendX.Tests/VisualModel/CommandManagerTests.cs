@@ -111,6 +111,11 @@ namespace CyteNo.TrendX.Tests.VisualModel
 			var parameter = manager.GetParameter<Insert2DCommandParameter>();
 			Assert.Same(parameter, manager.GetSupport<CommandSupport>().GetParameter<Insert2DCommandParameter>());
 			Assert.Same(manager, parameter.Manager);
+
+			// The UI finds a support by its type too (a base type finds the derived support).
+			Assert.Same(manager.GetSupport<CommandSupport>(), manager.GetSupport(typeof(CommandSupportBase)));
+			Assert.Same(parameter, manager.GetSupport(typeof(CommandSupport)).GetParameter(typeof(Insert2DCommandParameter)));
+			Assert.Null(manager.GetSupport(typeof(string)));
 		}
 	}
 }

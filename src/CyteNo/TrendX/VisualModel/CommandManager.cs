@@ -194,6 +194,16 @@ namespace CyteNo.TrendX.VisualModel
 			return this.supports.OfType<T>().FirstOrDefault();
 		}
 
+		/// <summary>型を指定して補助機能を取得します。</summary>
+		/// <param name="type">補助機能の型（その型か派生した型の補助機能が見つかります）。</param>
+		/// <returns>補助機能。加えられていない場合は <see langword="null"/>。</returns>
+		public CommandSupportBase GetSupport(Type type)
+		{
+			if (type == null)
+				return null;
+			return this.supports.FirstOrDefault(support => type.IsInstanceOfType(support));
+		}
+
 		/// <summary>コマンドの設定を取得します。初めて求められたときに作成されます。</summary>
 		/// <typeparam name="T">設定の型。</typeparam>
 		public T GetParameter<T>() where T : CommandParameter

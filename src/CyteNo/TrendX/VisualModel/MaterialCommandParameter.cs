@@ -65,6 +65,18 @@ namespace CyteNo.TrendX.VisualModel
 			return Get(this.materials3D, type);
 		}
 
+		/// <summary>2D の要素に使う素材（<see cref="MaterialType2D"/> の最後に使ったもの）の複製を取得します。素材を使わない場合は <see langword="null"/>。</summary>
+		public Material GetMaterial2D()
+		{
+			return this.GetMaterial2D(this.materialType2D);
+		}
+
+		/// <summary>3D の要素に使う素材（<see cref="MaterialType3D"/> の最後に使ったもの）の複製を取得します。素材を使わない場合は <see langword="null"/>。</summary>
+		public Material GetMaterial3D()
+		{
+			return this.GetMaterial3D(this.materialType3D);
+		}
+
 		/// <summary>2D の要素に使う素材を設定します。<see langword="null"/> なら素材を使いません。</summary>
 		/// <param name="material">素材。</param>
 		public void SetMaterial2D(Material material)

@@ -17,8 +17,8 @@ namespace CyteNo.TrendX.VisualModel
 		readonly ReadOnlyCollection<RenderTarget> renderTargets;
 		View view;
 		bool captionIsVisible = true;
-		UIContents uiContents;
-		UIState uiState;
+		static UIContents uiContents;
+		static UIState uiState;
 		CommandManager watchedManager;
 		Point? dragStart;
 		Point dragLast;
@@ -60,16 +60,38 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.view != null ? this.view.CommandManager : null; }
 		}
 
-		/// <summary>このコントロールのビューの内容を表示する UI 要素の組（<see cref="IStateUI.UpdateContents"/> で更新されます）を取得します。</summary>
-		public UIContents UIContents
+		/// <summary>
+		/// ビューの内容を表示する UI 要素の組を取得します。すべてのコントロールで共通で、要素は最後に使われたコントロールで
+		/// （<see cref="IStateUI.UpdateContents"/>）更新されます。
+		/// </summary>
+		public static UIContents UIContents
 		{
-			get { return this.uiContents ?? (this.uiContents = new UIContents(e => ((IStateUI)e).UpdateContents(this))); }
+			get
+			{
+				return uiContents ?? (uiContents = new UIContents(e =>
+				{
+					var control = LastActive;
+					if (control != null)
+						((IStateUI)e).UpdateContents(control);
+				}));
+			}
 		}
 
-		/// <summary>このコントロールのビューとコマンドの状態を表示する UI 要素の組（<see cref="IStateUI.UpdateState"/> で更新されます）を取得します。</summary>
-		public UIState UIState
+		/// <summary>
+		/// ビューとコマンドの状態を表示する UI 要素の組を取得します。すべてのコントロールで共通で、要素は最後に使われたコントロールで
+		/// （<see cref="IStateUI.UpdateState"/>）更新されます。
+		/// </summary>
+		public static UIState UIState
 		{
-			get { return this.uiState ?? (this.uiState = new UIState(e => ((IStateUI)e).UpdateState(this))); }
+			get
+			{
+				return uiState ?? (uiState = new UIState(e =>
+				{
+					var control = LastActive;
+					if (control != null)
+						((IStateUI)e).UpdateState(control);
+				}));
+			}
 		}
 
 		internal void AttachView(View view)
@@ -116,13 +138,19 @@ namespace CyteNo.TrendX.VisualModel
 
 		void manager_StateChanged(object sender, EventArgs e)
 		{
-			this.UIState.UpdateElements();
+			if (LastActive == this)
+				UIState.UpdateElements();
 		}
 
+		/// <summary>UI 要素を、このコントロールが最後に使われたコントロールなら（まだ使われたコントロールがなければ、このコントロールを最後に使われたものとして）更新します。</summary>
 		void UpdateUI()
 		{
-			UIContentsManager.UpdateElementsFromContents(this.UIContents);
-			this.UIState.UpdateElements();
+			if (LastActive == null && this.view != null)
+				LastActive = this;
+			if (LastActive != this)
+				return;
+			UIContentsManager.UpdateElementsFromContents(UIContents);
+			UIState.UpdateElements();
 		}
 
 		/// <summary>ビューの見出し（断面の番号）を左上に表示するかどうかを取得または設定します。</summary>
@@ -243,10 +271,13 @@ namespace CyteNo.TrendX.VisualModel
 
 		void Activate()
 		{
+			var changed = LastActive != this;
 			LastActive = this;
 			var manager = this.CommandManager;
 			if (manager != null && manager.Views.Contains(this.view))
 				manager.ActiveView = this.view;
+			if (changed)
+				this.UpdateUI();
 		}
 
 		/// <summary>フォーカスを受けたとき、このコントロールのビューを入力を受けるビューにします。</summary>

@@ -745,6 +745,33 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 			return group;
 		}
 
+		/// <summary>
+		/// 文字列のテキストの描画を作ります（1 行）。フォントに文字がない場合は既定の書体のグリフを使います。
+		/// </summary>
+		/// <param name="bgBrush">背景のブラシ。<see langword="null"/> なら背景を描きません。</param>
+		/// <param name="fgBrush">文字のブラシ。<see langword="null"/> なら文字を描きません。</param>
+		/// <param name="font">フォント。</param>
+		/// <param name="text">文字列。</param>
+		/// <param name="alignmentRect">配置矩形。</param>
+		/// <param name="textRect">テキスト矩形。</param>
+		/// <param name="alignment">配置。</param>
+		/// <returns>描画。描くものがない場合は <see langword="null"/>。</returns>
+		public static Drawing CreateTextDrawing(Brush bgBrush, Brush fgBrush, Font font, string text, RotatedRect2D alignmentRect, RotatedRect2D textRect, TextAlignment alignment)
+		{
+			if (string.IsNullOrEmpty(text))
+				fgBrush = null;
+			if (bgBrush == null && fgBrush == null)
+				return null;
+
+			Font.Typefaces typeface = null, fbTypeface = null;
+			Glyph[] glyphs = null;
+			if (fgBrush != null && !GetGlyphs(font, text, out typeface, out fbTypeface, out glyphs))
+				fgBrush = null;
+
+			return CreateTextDrawing(bgBrush, fgBrush, font, typeface != null ? typeface.GlyphTypeface : null, fbTypeface != null ? fbTypeface.GlyphTypeface : null,
+				glyphs, null, alignmentRect, textRect, alignment);
+		}
+
 		#endregion
 	}
 }
