@@ -3,6 +3,8 @@ using System.Windows.Controls;
 
 namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 {
+	using Grid = System.Windows.Controls.Grid;
+
 	/// <summary>
 	/// 表要素のセルの文字列を編集するダイアログです。セルごとに一つの入力欄を、表と同じ行と列に並べます。
 	/// OK で閉じると、入力した文字列が表要素のセルに書き込まれます。

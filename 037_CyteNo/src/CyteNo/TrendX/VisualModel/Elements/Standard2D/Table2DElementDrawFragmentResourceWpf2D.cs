@@ -64,7 +64,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 var alignmentRect = new CyteNo.TrendX.Math.Geometry2D.RotatedRect2D(contentRect, 0.0);
                 var textSize = CyteNo.TrendX.VisualModel.Base2D.TextUtility.GetTextSize(font, cellItem.Cell.Text);
                 var textRect = CyteNo.TrendX.VisualModel.Base2D.TextUtility.GetTextRect(alignmentRect, textSize, cellItem.Cell.Alignment);
-                var textDrawing = CyteNo.TrendX.VisualModel.Base2D.TextUtility.CreateTextDrawing(null, brush, font, cellItem.Cell.Text, alignmentRect, textRect, cellItem.Cell.Alignment);
+                var textDrawing = CyteNo.TrendX.VisualModel.Base2D.MultilineTextUtility.CreateTextDrawing(null, brush, font, cellItem.Cell.Text, alignmentRect, textRect, cellItem.Cell.Alignment);
 
                 // 描画グループに登録
                 drawingGroup.Children.Add(textDrawing);
