@@ -302,7 +302,7 @@ internal sealed class BackgroundRenderer : BackgroundDrawer
     {
         DeviceContext deviceContext = context.D3d11Context;
         BackgroundSource2 source = context.BackgroundSource;
-        Background3D background = source.Background3D;
+        Background3D background = source.Background;
 
         deviceContext.IA.SetVertexBuffers(0,
             new Microsoft.WindowsAPICodePack.DirectX.Direct3D11.VertexBuffer[]
@@ -330,9 +330,9 @@ internal sealed class BackgroundRenderer : BackgroundDrawer
     {
         DeviceContext deviceContext = context.D3d11Context;
         BackgroundSource2 source = context.BackgroundSource;
-        Background3D background = source.Background3D;
+        Background3D background = source.Background;
 
-        ShaderResourceView srv = GetShaderResourceView(context);
+        ShaderResourceView srv = GetTextureView(context);
         if (srv == null)
         {
             return;
@@ -341,7 +341,7 @@ internal sealed class BackgroundRenderer : BackgroundDrawer
         double latitudeDivisionCount = 1d;
         switch (background.ShapeType)
         {
-            case Background3DShapeType.Cylindrical:
+            case Background3DShapeType.Radial:
 
                 if (background.TileType == Background3DTileType.Mirror)
                 {
@@ -350,11 +350,11 @@ internal sealed class BackgroundRenderer : BackgroundDrawer
 
                 switch (background.TileType)
                 {
-                    case Background3DTileType.Repeat:
+                    case Background3DTileType.Tile:
                     case Background3DTileType.Mirror:
 
                         double angle = 2d * AngleType.Pi / 2d;
-                        double stackStep = 1d / source.DividedStackCount;
+                        double stackStep = 1d / source.PlaneScale;
 
                         int multiple = 1;
                         if (background.TileType == Background3DTileType.Mirror)
@@ -387,7 +387,7 @@ internal sealed class BackgroundRenderer : BackgroundDrawer
             color0 = ColorConverter.ToDirect3D(background.Color0),
             color1 = ColorConverter.ToDirect3D(background.Color1),
             direction = GeometryConverter.ToDirect3D(
-                new GeometryVector3(source.DividedStackCount, latitudeDivisionCount, background.Direction)),
+                new GeometryVector3(source.PlaneScale, latitudeDivisionCount, background.Direction)),
         });
         deviceContext.DrawIndexed(indexCount_, 0, 0);
     }
@@ -398,18 +398,18 @@ internal sealed class BackgroundRenderer : BackgroundDrawer
     {
         DeviceContext deviceContext = context.D3d11Context;
         BackgroundSource2 source = context.BackgroundSource;
-        Background3D background = source.Background3D;
+        Background3D background = source.Background;
 
         Matrix[] worldViewProjectionMatrices = GetWorldViewProjectionMatrices();
         EffectPass pass = null;
         switch (background.Type)
         {
-            case Background3DType.Central:
+            case Background3DType.Gradient:
 
                 switch (background.ShapeType)
                 {
-                    case Background3DShapeType.Cylindrical:
-                    case Background3DShapeType.Cubical:
+                    case Background3DShapeType.Radial:
+                    case Background3DShapeType.Tunnel:
 
                         CreateMultipleBuffers(context);
                         pass = passX_;
@@ -417,17 +417,17 @@ internal sealed class BackgroundRenderer : BackgroundDrawer
                 }
                 break;
 
-            case Background3DType.Peripheral:
+            case Background3DType.Texture:
 
                 switch (background.ShapeType)
                 {
-                    case Background3DShapeType.Cylindrical:
+                    case Background3DShapeType.Radial:
 
                         CreateSingleBuffers(context);
                         pass = passY_;
                         break;
 
-                    case Background3DShapeType.Cubical:
+                    case Background3DShapeType.Tunnel:
 
                         CreateMultipleBuffers(context);
                         pass = passZ_;
@@ -454,12 +454,12 @@ internal sealed class BackgroundRenderer : BackgroundDrawer
 
                 switch (background.Type)
                 {
-                    case Background3DType.Central:
+                    case Background3DType.Gradient:
 
                         DrawCommon0(context, worldViewProjection, pass);
                         break;
 
-                    case Background3DType.Peripheral:
+                    case Background3DType.Texture:
 
                         DrawCommon1(context, worldViewProjection, pass);
                         break;

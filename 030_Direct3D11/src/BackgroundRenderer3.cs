@@ -290,8 +290,8 @@ internal sealed class BackgroundRenderer3 : BackgroundRenderer2
         pass.Apply(0u, d3d11Context);
 
         ShaderConstants d = new ShaderConstants();
-        GeometryVector4 shape = new GeometryVector4(0d, source.Angle, 0d, 0d);
-        GeometryVector4 extents = new GeometryVector4(source.Center.X, source.Center.Y, source.Center.Z, source.Radius);
+        GeometryVector4 shape = new GeometryVector4(0d, source.PlaneAngle, 0d, 0d);
+        GeometryVector4 extents = new GeometryVector4(source.PlaneNormal.X, source.PlaneNormal.Y, source.PlaneNormal.Z, source.PlaneDepth);
         d.Color0 = ColorConverter.ToDirect3D(element.Color0);
         d.Color1 = ColorConverter.ToDirect3D(element.Color1);
         d.Shape = GeometryConverter.ToDirect3D(shape);
@@ -321,24 +321,24 @@ internal sealed class BackgroundRenderer3 : BackgroundRenderer2
         SamplerState sampler = this.tileTypeWrapSampler;
         double times = 1d;
         double angle = 0d;
-        if (element.ShapeType == Background3DShapeType.Cylinder)
+        if (element.ShapeType == Background3DShapeType.Radial)
         {
-            if (element.TileType == Background3DTileType.MirrorRepeat)
+            if (element.TileType == Background3DTileType.Mirror)
             {
                 sampler = this.tileTypeMirrorSampler;
             }
             Background3DTileType tileType = element.TileType;
-            if (tileType == Background3DTileType.Repeat || tileType == Background3DTileType.MirrorRepeat)
+            if (tileType == Background3DTileType.Tile || tileType == Background3DTileType.Mirror)
             {
                 double range = 2d * AngleType.Pi / 2d;
-                double tileWidth = 1d / source.Scale;
-                int tileTypeCoefficient = (element.TileType == Background3DTileType.MirrorRepeat) ? 2 : 1;
+                double tileWidth = 1d / source.PlaneScale;
+                int tileTypeCoefficient = (element.TileType == Background3DTileType.Mirror) ? 2 : 1;
                 times = Math.Ceiling(range / (tileWidth * tileTypeCoefficient)) * tileTypeCoefficient;
             }
         }
 
         Background3DShapeType shapeType = element.ShapeType;
-        if (shapeType == Background3DShapeType.Cylinder || shapeType == Background3DShapeType.Sphere)
+        if (shapeType == Background3DShapeType.Radial || shapeType == Background3DShapeType.Tunnel)
         {
             angle = element.Direction;
         }
@@ -356,8 +356,8 @@ internal sealed class BackgroundRenderer3 : BackgroundRenderer2
         pass.Apply(0u, d3d11Context);
 
         ShaderConstants d = new ShaderConstants();
-        GeometryVector4 shape = new GeometryVector4(source.Scale, source.Angle, times, angle);
-        GeometryVector4 extents = new GeometryVector4(source.Center.X, source.Center.Y, source.Center.Z, source.Radius);
+        GeometryVector4 shape = new GeometryVector4(source.PlaneScale, source.PlaneAngle, times, angle);
+        GeometryVector4 extents = new GeometryVector4(source.PlaneNormal.X, source.PlaneNormal.Y, source.PlaneNormal.Z, source.PlaneDepth);
         d.Color0 = ColorConverter.ToDirect3D(element.Color0);
         d.Color1 = ColorConverter.ToDirect3D(element.Color1);
         d.Shape = GeometryConverter.ToDirect3D(shape);
@@ -393,7 +393,7 @@ internal sealed class BackgroundRenderer3 : BackgroundRenderer2
         this.value_shape2d_tile2_image3d.Apply(0u, d3d11Context);
 
         ShaderConstants d = new ShaderConstants();
-        d.Offset = GeometryConverter.ToDirect3D(source.RelativePosition);
+        d.Offset = GeometryConverter.ToDirect3D(source.NormalContentMapping);
         this.constantBuffer.SetData(d3d11Context, d);
         d3d11Context.Draw(this.indexCount, 0u);
         return true;
@@ -418,33 +418,33 @@ internal sealed class BackgroundRenderer3 : BackgroundRenderer2
             case Background3DType.Gradient:
                 switch (element.ShapeType)
                 {
-                    case Background3DShapeType.Plane:
+                    case Background3DShapeType.Linear:
                         PrepareSolid(fragmentContext);
                         DrawGradient(fragmentContext, this.value_shape2d_tile1_image2d);
                         return;
 
-                    case Background3DShapeType.Cylinder:
-                    case Background3DShapeType.Sphere:
+                    case Background3DShapeType.Radial:
+                    case Background3DShapeType.Tunnel:
                         PrepareCurvedGrid(fragmentContext);
                         DrawGradient(fragmentContext, this.value_shape2d_tile2_image2d);
                         return;
                 }
                 return;
 
-            case Background3DType.Image:
+            case Background3DType.Texture:
                 switch (element.ShapeType)
                 {
-                    case Background3DShapeType.Plane:
+                    case Background3DShapeType.Linear:
                         PrepareSolid(fragmentContext);
                         DrawImage(fragmentContext, this.value_shape2d_tile3_image2d);
                         return;
 
-                    case Background3DShapeType.Cylinder:
+                    case Background3DShapeType.Radial:
                         PrepareGrid(fragmentContext);
                         DrawImage(fragmentContext, this.value_shape2d_tile0_image3d);
                         return;
 
-                    case Background3DShapeType.Sphere:
+                    case Background3DShapeType.Tunnel:
                         PrepareCurvedGrid(fragmentContext);
                         DrawImage(fragmentContext, this.value_shape2d_tile1_image3d);
                         return;

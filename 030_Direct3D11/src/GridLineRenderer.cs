@@ -16,7 +16,7 @@ using Vector2 = CyteNo.TrendX.Graphics.Direct3D.Vector2;
 /// <summary>
 /// Direct3D11 表示デバイスにおけるグリッド線の描画を提供します。
 /// </summary>
-internal sealed class GridLineRenderer : ElementDrawFragment
+internal sealed class GridLineRenderer : GridRendererBase
 {
     private const int MaxVertexCount = 2000;
 
@@ -42,7 +42,7 @@ internal sealed class GridLineRenderer : ElementDrawFragment
         }
 
         // 変形行列。
-        var m = this.CreateDescriptionElementWorldMatrix(source, area, grad);
+        var m = this.GetGraduationMatrix(source, area, grad);
         // 間隔。
         var interval = grad.Interval;
         interval.X = Math.Abs(interval.X);
@@ -51,7 +51,7 @@ internal sealed class GridLineRenderer : ElementDrawFragment
         var isInfinity = grad.IsInfinity;
         Line2D ymLine, xmLine;
         int dir, vstart, vend, hstart, hend;
-        this.Calculate(
+        this.GetGraduationRange(
             source, area, grad, interval, isInfinity, clippingBounds,
             out ymLine, out xmLine, out dir, out vstart, out vend, out hstart, out hend);
         var arranged = new LineBatch()
@@ -161,7 +161,7 @@ internal sealed class GridLineRenderer : ElementDrawFragment
             signature, this.pass.Description.IAInputSignatureSize);
     }
 
-    public override void ReleaseResources()
+    public override void Release()
     {
         if (this.il != null)
         {
@@ -183,7 +183,7 @@ internal sealed class GridLineRenderer : ElementDrawFragment
             this.vertexBuffer.Dispose();
             this.vertexBuffer = null;
         }
-        base.ReleaseResources();
+        base.Release();
     }
 
     protected override void Draw(
@@ -192,7 +192,7 @@ internal sealed class GridLineRenderer : ElementDrawFragment
         this.CreateOwnResources(context);
         var dc = context.D3d11Context;
         var grids = context.GridSource;
-        if (this.ShouldArrange(grids.PlaneMatrix))
+        if (this.NeedsUpdate(grids.PlaneMatrix))
             this.ArrangeVertices(context);
 
         if (this.arrangedData == null || this.arrangedData.Count == 0)

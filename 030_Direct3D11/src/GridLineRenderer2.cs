@@ -19,7 +19,7 @@ using D3DColor = CyteNo.TrendX.Graphics.Direct3D.Color;
 /// <summary>
 /// Direct3D11用視覚化モデルコントロールのグリッドシェーダです。
 /// </summary>
-internal sealed class GridLineRenderer2 : ElementDrawFragment
+internal sealed class GridLineRenderer2 : GridRendererBase
 {
    /// <summary>
    /// グリッド用データを格納する定数バッファです。

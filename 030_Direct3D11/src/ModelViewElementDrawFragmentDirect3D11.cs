@@ -55,7 +55,7 @@ abstract class BackgroundRenderer2
 
         d3d11Device = context.D3d11Device;
         source = context.BackgroundSource;
-        s = source.Background3D;
+        s = source.Background;
         if (source.IsTextureUpdated)
         {
             ReleaseTextureResource();
@@ -228,10 +228,10 @@ sealed class EffectBackgroundRenderer : BackgroundDrawer
 
         d3d11Context = context.D3d11Context;
         source = context.BackgroundSource;
-        s = source.Background3D;
+        s = source.Background;
         switch (s.ShapeType)
         {
-            case Background3DShapeType.Cube:
+            case Background3DShapeType.Tunnel:
                 t = PrimitiveTopology.PatchList1ControlPoint;
                 break;
             default:
@@ -273,7 +273,7 @@ sealed class EffectBackgroundRenderer : BackgroundDrawer
 
         d3d11Context = context.D3d11Context;
         source = context.BackgroundSource;
-        s = source.Background3D;
+        s = source.Background;
         view = GetTextureView(context);
         if (view == null)
         {
@@ -281,7 +281,7 @@ sealed class EffectBackgroundRenderer : BackgroundDrawer
         }
         switch (s.ShapeType)
         {
-            case Background3DShapeType.Cube:
+            case Background3DShapeType.Tunnel:
                 t = PrimitiveTopology.PatchList1ControlPoint;
                 break;
             default:
@@ -290,7 +290,7 @@ sealed class EffectBackgroundRenderer : BackgroundDrawer
         }
         state = sampler;
         repeat = 1d;
-        if (s.ShapeType == Background3DShapeType.Sphere)
+        if (s.ShapeType == Background3DShapeType.Radial)
         {
             if (s.TileType == Background3DTileType.Mirror)
             {
@@ -301,7 +301,7 @@ sealed class EffectBackgroundRenderer : BackgroundDrawer
                 case Background3DTileType.Tile:
                 case Background3DTileType.Mirror:
                     s_phi = 2d * AngleType.Pi / 2d;
-                    div_factor = 1d / source.Tessellation;
+                    div_factor = 1d / source.PlaneScale;
                     if (s.TileType == Background3DTileType.Mirror)
                     {
                         div_count = 2;
@@ -320,7 +320,7 @@ sealed class EffectBackgroundRenderer : BackgroundDrawer
         mapSVariable.SetSampler(0, state);
         epass.Apply(0, d3d11Context);
         cb = new BackgroundConstants();
-        fogging = new GeometryVector3(source.Tessellation, repeat, s.Direction);
+        fogging = new GeometryVector3(source.PlaneScale, repeat, s.Direction);
         cb.Transform0 = matrices[0];
         cb.Transform1 = matrices[1];
         cb.Transform2 = matrices[2];
@@ -347,36 +347,36 @@ sealed class EffectBackgroundRenderer : BackgroundDrawer
 
         d3d11Context = context.D3d11Context;
         source = context.BackgroundSource;
-        s = source.Background3D;
+        s = source.Background;
         view = CreateRenderTargetView(context);
         using (view)
         {
             d3d11Context.OM.RenderTargets =
                 new OutputMergerRenderTargets(new RenderTargetView[] { view });
         }
-        matrices = GetMatrices();
+        matrices = GetWorldViewProjectionMatrices();
         InitializeEffect(context);
         t = s.Type;
         switch (t)
         {
-            case Background3DType.Color:
+            case Background3DType.Gradient:
                 ht = s.ShapeType;
                 switch (ht)
                 {
-                    case Background3DShapeType.Sphere:
-                    case Background3DShapeType.Cube:
+                    case Background3DShapeType.Radial:
+                    case Background3DShapeType.Tunnel:
                         this.DrawColor(context, matrices, this.pass0);
                         break;
                 }
                 break;
-            case Background3DType.Picture:
+            case Background3DType.Texture:
                 vt = s.ShapeType;
                 switch (vt)
                 {
-                    case Background3DShapeType.Sphere:
+                    case Background3DShapeType.Radial:
                         this.DrawTextured(context, matrices, this.pass1);
                         break;
-                    case Background3DShapeType.Cube:
+                    case Background3DShapeType.Tunnel:
                         this.DrawTextured(context, matrices, this.pass2);
                         break;
                 }

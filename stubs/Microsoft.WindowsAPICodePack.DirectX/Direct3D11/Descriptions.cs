@@ -8,7 +8,8 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 	public enum Usage { Default = 0, Immutable = 1, Dynamic = 2 }
 	[Flags] public enum BindingOptions { None = 0, VertexBuffer = 0x1, IndexBuffer = 0x2, ConstantBuffer = 0x4, ShaderResource = 0x8, RenderTarget = 0x20, DepthStencil = 0x40 }
 	[Flags] public enum CpuAccessOptions { None = 0, Write = 0x10000 }
-	[Flags] public enum MiscellaneousResourceOptions { None = 0, Shared = 0x2, SharedKeyedMutex = 0x100 }
+	[Flags] public enum MiscellaneousResourceOptions { None = 0, Shared = 0x2, TextureCube = 0x4, SharedKeyedMutex = 0x100 }
+	public enum RenderTargetViewDimension { Texture2DArray = 5 }
 	public enum Map { WriteDiscard = 4, WriteNoOverwrite = 5 }
 	[Flags] public enum MapOptions { None = 0 }
 	public enum Query { Event = 0 }
@@ -116,6 +117,19 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 	public struct Viewport
 	{
 		public float TopLeftX, TopLeftY, Width, Height, MinDepth, MaxDepth;
+	}
+
+	/// <summary>The slices of a texture array that a render target view covers.</summary>
+	public struct Texture2DArrayRenderTargetView
+	{
+		public uint MipSlice, FirstArraySlice, ArraySize;
+	}
+
+	public struct RenderTargetViewDescription
+	{
+		public Format Format;
+		public RenderTargetViewDimension ViewDimension;
+		public Texture2DArrayRenderTargetView Texture2DArray;
 	}
 
 	public struct QueryDescription

@@ -50,6 +50,8 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 
 		public RenderTargetView CreateRenderTargetView(D3DResource resource) { return new RenderTargetView(resource); }
 
+		public RenderTargetView CreateRenderTargetView(D3DResource resource, RenderTargetViewDescription description) { return new RenderTargetView(resource) { Description = description }; }
+
 		public DepthStencilView CreateDepthStencilView(D3DResource resource) { return new DepthStencilView(resource); }
 
 		public D3DQuery CreateQuery(QueryDescription description) { return new D3DQuery(description); }

@@ -74,6 +74,9 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 		internal RenderTargetView(D3DResource resource) { this.Resource = resource; }
 
 		internal D3DResource Resource { get; private set; }
+
+		/// <summary>The slices the view covers; null for the whole resource.</summary>
+		internal RenderTargetViewDescription? Description { get; set; }
 	}
 
 	/// <summary>A view of a resource as a depth-stencil buffer; it keeps the resource.</summary>

@@ -44,6 +44,14 @@ namespace CyteNo.TrendX.Math.Geometry
 			return new Vector4(vector.X * scale, vector.Y * scale, vector.Z * scale, vector.W * scale);
 		}
 
+		/// <summary>
+		/// 三次元の位置を、W成分を1とした同次座標の<see cref="Vector4"/>に変換します。
+		/// </summary>
+		public static explicit operator Vector4(Vector3 vector)
+		{
+			return new Vector4(vector, 1d);
+		}
+
 		public override string ToString()
 		{
 			return CyteNo.TrendX.Framework.DoubleCollectionType.ToString(new[] { this.X, this.Y, this.Z, this.W });

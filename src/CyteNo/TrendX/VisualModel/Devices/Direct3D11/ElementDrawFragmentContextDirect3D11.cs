@@ -85,6 +85,11 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D11
 		/// <summary>描画するグリッドの情報を取得します。描画しない場合は <see langword="null"/> です。</summary>
 		internal GridSnapshot GridSource { get; private set; }
 
+		/// <summary>
+		/// 描画する三次元の背景の情報を取得または設定します。背景を描く描画が設定し、描画しない場合は <see langword="null"/> です。
+		/// </summary>
+		internal BackgroundSource2 BackgroundSource { get; set; }
+
 		/// <summary>描画するスナップのカーソルの情報を取得します。描画しない場合は <see langword="null"/> です。</summary>
 		internal SnapOverlay SystemCursorSource { get; private set; }
 
