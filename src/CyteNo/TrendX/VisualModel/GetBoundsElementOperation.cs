@@ -14,6 +14,8 @@ namespace CyteNo.TrendX.VisualModel
 		private readonly View view;
 		private readonly ElementBoundsType type;
 		private readonly Matrix2D? matrix2D;
+		private bool sets3D;
+		private bool setsOnly2D;
 		private Rect3D? resultBounds;
 		private bool isExact = true;
 
@@ -76,6 +78,12 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.resultBounds; }
 		}
 
+		/// <summary>集めた外接矩形が二次元のもの (セクションの座標) だけかどうかを取得します。</summary>
+		internal bool HasOnly2DBounds
+		{
+			get { return this.setsOnly2D; }
+		}
+
 		/// <summary>集めた外接矩形がすべて正確なものかどうかを取得します。</summary>
 		public bool IsExact
 		{
@@ -112,7 +120,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>二次元の外接矩形を加えます。</summary>
 		public void SetBounds(Rect2D bounds, ElementBoundsPurpose purpose, bool isExact = true, bool throwsIfDuplicated = false, bool setPadding = false, bool flushInitial = false)
 		{
-			this.SetBounds((Rect3D)bounds, purpose, isExact, throwsIfDuplicated, setPadding, flushInitial);
+			this.AddBounds((Rect3D)bounds, purpose, isExact, throwsIfDuplicated, setPadding, flushInitial, true);
 		}
 
 		/// <summary>三次元の外接矩形を加えます。</summary>
@@ -124,8 +132,16 @@ namespace CyteNo.TrendX.VisualModel
 		/// <param name="flushInitial">それまでに集めた矩形を捨ててから加えるとき true。</param>
 		public void SetBounds(Rect3D bounds, ElementBoundsPurpose purpose, bool isExact = true, bool throwsIfDuplicated = false, bool setPadding = false, bool flushInitial = false)
 		{
+			this.AddBounds(bounds, purpose, isExact, throwsIfDuplicated, setPadding, flushInitial, false);
+		}
+
+		private void AddBounds(Rect3D bounds, ElementBoundsPurpose purpose, bool isExact, bool throwsIfDuplicated, bool setPadding, bool flushInitial, bool is2D)
+		{
 			if (purpose == ElementBoundsPurpose.None)
 				return;
+			if (!is2D)
+				this.sets3D = true;
+			this.setsOnly2D = !this.sets3D;
 			if (flushInitial) {
 				this.resultBounds = null;
 				this.isExact = true;
@@ -149,6 +165,7 @@ namespace CyteNo.TrendX.VisualModel
 			base.Reset();
 			this.resultBounds = null;
 			this.isExact = true;
+			this.sets3D = this.setsOnly2D = false;
 		}
 	}
 }

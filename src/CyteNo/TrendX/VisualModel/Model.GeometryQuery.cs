@@ -3,6 +3,7 @@ namespace CyteNo.TrendX.VisualModel
 	using System;
 	using System.Collections.Generic;
 	using CyteNo.TrendX.Collections.Tree;
+	using CyteNo.TrendX.Math.Geometry;
 	using CyteNo.TrendX.Math.Geometry3D;
 
 	/// <summary>
@@ -11,7 +12,7 @@ namespace CyteNo.TrendX.VisualModel
 	/// </summary>
 	public partial class Model
 	{
-		private readonly Dictionary<Section, KeyValuePair<int, GeometryQueryIndex>> geometryQueryIndices = new Dictionary<Section, KeyValuePair<int, GeometryQueryIndex>>();
+		private readonly Dictionary<KeyValuePair<Section, bool>, KeyValuePair<int, GeometryQueryIndex>> geometryQueryIndices = new Dictionary<KeyValuePair<Section, bool>, KeyValuePair<int, GeometryQueryIndex>>();
 		private TreeWatcher geometryWatcher;
 		private int geometryVersion;
 		private bool hasGeometryQuery;
@@ -33,7 +34,7 @@ namespace CyteNo.TrendX.VisualModel
 			section = section ?? this.RootSection;
 			int version = this.GetGeometryVersion();
 			if (state.Results == null || state.Section != section || state.Range != range || state.Version != version)
-				state = new GeometryQueryState(section, range, version, this.GetGeometryQueryIndex(section, version).Query(range));
+				state = new GeometryQueryState(section, range, version, this.GetGeometryQueryIndex(section, range is Base3D.Frustum3DGeometryQueryRange, version).Query(range));
 			this.geometryQuery = state;
 			this.hasGeometryQuery = true;
 		}
@@ -82,24 +83,30 @@ namespace CyteNo.TrendX.VisualModel
 			return this.geometryVersion;
 		}
 
-		private GeometryQueryIndex GetGeometryQueryIndex(Section section, int version)
+		// 範囲の座標 (三次元のビューではワールド、二次元ではセクション) の外接矩形の木を返します。要素は二次元の外接矩形を
+		// セクションの座標で、三次元のものをワールドの座標で渡すので、範囲の座標に直して入れます。
+		private GeometryQueryIndex GetGeometryQueryIndex(Section section, bool inWorld, int version)
 		{
+			var cacheKey = new KeyValuePair<Section, bool>(section, inWorld);
 			KeyValuePair<int, GeometryQueryIndex> cached;
-			if (section != null && this.geometryQueryIndices.TryGetValue(section, out cached) && cached.Key == version)
+			if (section != null && this.geometryQueryIndices.TryGetValue(cacheKey, out cached) && cached.Key == version)
 				return cached.Value;
+			MatrixPair4? sectionMatrix = section != null ? section.CoordinateSystem.Matrix : (MatrixPair4?)null;
 			var entries = new List<KeyValuePair<TreeItemNode<Element>, GeometryQueryBounds?>>();
 			var iterator = new ElementIterator(this.elementBlocks.Main) { Section = section, OperationUnit = ElementOperationUnit.Block };
 			while (iterator.SeekNext()) {
 				var operation = new GetBoundsElementOperation(this, null, ElementBoundsType.DrawBounds);
 				iterator.Operate(operation);
 				Rect3D? bounds = operation.ResultDrawBounds;
+				if (bounds.HasValue && sectionMatrix.HasValue && operation.HasOnly2DBounds == inWorld)
+					bounds = bounds.Value.GetTransformedBounds(inWorld ? sectionMatrix.Value.LocalToWorld : sectionMatrix.Value.WorldToLocal);
 				entries.Add(new KeyValuePair<TreeItemNode<Element>, GeometryQueryBounds?>(iterator.Node,
 					bounds.HasValue && !bounds.Value.IsEmpty ? new GeometryQueryBounds(bounds.Value.Origin, bounds.Value.Size) : (GeometryQueryBounds?)null));
 				iterator.SeekLastDescendant();
 			}
 			var index = new GeometryQueryIndex(entries);
 			if (section != null)
-				this.geometryQueryIndices[section] = new KeyValuePair<int, GeometryQueryIndex>(version, index);
+				this.geometryQueryIndices[cacheKey] = new KeyValuePair<int, GeometryQueryIndex>(version, index);
 			return index;
 		}
 	}
