@@ -16,7 +16,8 @@ namespace CyteNo.TrendX.VisualModel.Base3D
     {
         public new View3D View { get { return (View3D)base.View; } }
 
-        private System.Windows.Media.Imaging.BitmapSource _SnapMarkerBitmap;
+        // Kept as an object, so the render target loads without PresentationCore.
+        private object _SnapMarkerBitmap;
 
         /// <summary>
         /// The image drawn at each snap position; the devices tint it with the edit tools' cursor
@@ -39,7 +40,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
                     bitmap.Freeze();
                     this._SnapMarkerBitmap = bitmap;
                 }
-                return this._SnapMarkerBitmap;
+                return (System.Windows.Media.Imaging.BitmapSource)this._SnapMarkerBitmap;
             }
             set { this._SnapMarkerBitmap = value; }
         }
