@@ -1,7 +1,10 @@
 // Stand-in for System.Data.SqlServerCe.SqlCeTransaction (SQL Server Compact): a transaction on a
 // SqlCeConnection. SQL Server Compact nests transactions on one connection; each level here is a
 // SQLite savepoint (the outermost one opens the SQLite transaction), so every command on the
-// connection runs inside the innermost open level.
+// connection runs inside the innermost open level. A nested level's commit is kept on disk even
+// when the levels around it end without a commit (028's files are opened with a transaction that
+// is closed, not committed, after each LINQ to SQL SubmitChanges has committed its own level), so
+// the levels around it are committed and opened again at that point.
 using System.Data.Common;
 
 namespace System.Data.SqlServerCe
@@ -39,7 +42,15 @@ namespace System.Data.SqlServerCe
 
 		public override void Commit()
 		{
-			this.End( "RELEASE " + this.SavepointName );
+			if ( this.level == 1 ) {
+				this.End( "RELEASE " + this.SavepointName );
+				return;
+			}
+
+			var reopen = new System.Text.StringBuilder( "RELEASE sqlce_level1" );
+			for ( int outer = 1; outer < this.level; outer++ )
+				reopen.Append( "; SAVEPOINT sqlce_level" ).Append( outer );
+			this.End( reopen.ToString() );
 		}
 
 		public override void Rollback()

@@ -103,8 +103,8 @@ namespace CyteNo.TrendX.Tests.CollectionFiles
 		}
 
 		// In a file laid out as its classes map, the part file's group jobs run through LINQ to SQL.
-		// The collection file's transaction is committed here: see README on the dialogs, which never
-		// commit it.
+		// As in 042's CollectionDialog, the file is opened with a transaction and closed without
+		// committing it: what each SubmitChanges committed stays.
 		[Fact]
 		public void APartFileInTheLayoutOfItsClassesAddsRenamesAndDeletesGroups()
 		{
@@ -122,7 +122,6 @@ namespace CyteNo.TrendX.Tests.CollectionFiles
 			int windows = file.AddGroup(new CollectionFile.GroupInformation("Windows"));
 			file.SetGroup(new CollectionFile.GroupInformation(doors, "Doors and gates"));
 			Assert.Throws<ApplicationException>(() => file.SetGroup(new CollectionFile.GroupInformation(99, "None")));
-			file.Transaction.Commit();
 			file.Close();
 
 			Execute(path,
@@ -138,7 +137,6 @@ namespace CyteNo.TrendX.Tests.CollectionFiles
 				reopened.Open(true);
 				reopened.DeleteItems(new[] { 1 });
 				reopened.DeleteGroups(new[] { windows });
-				reopened.Transaction.Commit();
 				reopened.Close();
 
 				reopened.Open();
