@@ -18,7 +18,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 	/// <summary>
 	/// モデルの画像の一覧 (<see cref="Model.ImageMap"/>) の画像を並べて面を塗るマテリアルです。
 	/// </summary>
-	public sealed class TextureMaterial : Material
+	public sealed partial class TextureMaterial : Material
 	{
 		private bool isWorldScale;
 		private uint imageKey;
@@ -225,8 +225,13 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 			var parameter3D = parameter as ElementBrushParameterDirect3D11;
 			if (parameter3D != null)
 				return this.CreateBrush3D(parameter3D, image);
-			return null;
+			ElementBrush brush = null;
+			this.CreateBrushDirect3D9(parameter, image, ref brush);
+			return brush;
 		}
+
+		/// <summary>Direct3D 9 の描画先のとき、そのブラシを作ります。Direct3D 9 の描画先がなければ何もしません。</summary>
+		partial void CreateBrushDirect3D9(ElementBrushParameter parameter, Image image, ref ElementBrush brush);
 
 		private ElementBrush CreateBrush2D(ElementBrushParameter2D parameter, Image image)
 		{
