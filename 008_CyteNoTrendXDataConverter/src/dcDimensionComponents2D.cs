@@ -18,8 +18,6 @@ namespace CyteNo.TrendX.DataConverter
         Reference0 = 0x04,      //補助線（始点側）
         Reference1 = 0x08,      //補助線（終点側）
 
-        ExtensionLine0 = Reference0,    //補助線（始点側）の別名
-        ExtensionLine1 = Reference1,    //補助線（終点側）の別名
         DimensionLine = 0x10,   //寸法線
         Leader = 0x20,          //引出線
 

@@ -21,14 +21,6 @@ namespace CyteNo.TrendX.DataConverter
 
         ArcThrough = 0x07,                                                      //端点を通る円弧
 
-        //--- ElriZa の図面での呼び名 ---
-        Point = Line,                                                           //点（線で結ぶ）
-        ArcCenter = PositiveArc,                                                //円弧の中心（角度を加算する方向）
-        ArcCenterClockwise = NegativeArc,                                       //円弧の中心（角度を減算する方向）
-        EllipseCenter = PositiveEllipticalArc,                                  //楕円弧の中心（角度を加算する方向）
-        EllipseCenterClockwise = NegativeEllipticalArc,                         //楕円弧の中心（角度を減算する方向）
-        BezierControl = Bezier,                                                 //ベジエの制御点
-
         GeometryMask = 0x07,                                                    //線の形状を取得するためのマスク
 
         /// <summary>

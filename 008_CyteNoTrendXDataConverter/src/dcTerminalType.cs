@@ -34,7 +34,6 @@ namespace CyteNo.TrendX.DataConverter
         Integral,           //「１」みたいなやつ
 
         //--- ElriZa の図面の先端線 ---
-        Arrow,
         ReverseArrow,
         ReverseOpenArrow,
         ReverseFilledArrow,
@@ -45,10 +44,7 @@ namespace CyteNo.TrendX.DataConverter
         HalfArrow,
         HalfOpenArrow,
         HalfFilledArrow,
-        Circle,
         Cross,
-        Square,
-        FilledSquare,
         Triangle,
         FilledTriangle,
     }

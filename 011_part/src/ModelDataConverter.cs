@@ -206,7 +206,7 @@ static class ModelDataConverter
                                                            IsWorldScale = lines.IsWorldScale,
                                                            Lines = LL.ToArray(),
                                                            Direction = lines.Direction,
-                                                           OriginUnits = lines.OriginUnits,
+                                                           OriginUnits = (DataConverter.dcMaterialUnits)lines.OriginUnits,
                                                            Origin = lines.Origin.ToDC() };
         }
         else
@@ -216,7 +216,7 @@ static class ModelDataConverter
             return new DataConverter.dcGradient2DMaterial() { FrameIsVisible = grad.FrameIsVisible,
                                                               BaseColor = grad.BaseColor,
                                                               Direction = grad.Direction,
-                                                              GradientType = grad.GradientType,
+                                                              GradientType = (DataConverter.dcGradient2DMaterialType)grad.GradientType,
                                                               PeakColor = grad.PeakColor,
                                                               PeakPosition = grad.PeakPosition };
         }
@@ -237,7 +237,7 @@ static class ModelDataConverter
                                                Size = source.Size,
                                                Spacing = source.Spacing,
                                                Stretch = source.Stretch,
-                                               Style = source.Style };
+                                               Style = (DataConverter.dcFontStyle)source.Style };
     }
     
     /// <summary>
@@ -247,7 +247,7 @@ static class ModelDataConverter
     {
         return    new DataConverter.dcDimensionTerminal2DElementComponent() { Position = source.Position,
                                                                               Size = source.Size,
-                                                                              Type = source.Type };
+                                                                              Type = (DataConverter.dcTerminalType)source.Type };
     }
 
     static DataConverter.dcDimensionReference2DElementComponent ToDC(this VisualModel.Elements.Standard2D.DimensionReference2DElementComponent source)
@@ -260,7 +260,7 @@ static class ModelDataConverter
     
     static DataConverter.dcText2DElementComponent ToDC(this VisualModel.Elements.Standard2D.Text2DElementComponent source)
     {
-        return    new DataConverter.dcText2DElementComponent() { Alignment = source.Alignment,
+        return    new DataConverter.dcText2DElementComponent() { Alignment = (DataConverter.dcTextAlignment)source.Alignment,
                                                                 AlignmentRect = source.AlignmentRect.ToDC(),
                                                                 Font = source.Font.ToDC(),
                                                                 Text = source.Text };
@@ -291,7 +291,7 @@ static class ModelDataConverter
         return new DataConverter.dcDot2DElement() { Header = source.Header.ToDC(),
                                                     Point = source.Point.ToDC(),
                                                     PenColor = source.PenColor,
-                                                    MarkerType = source.MarkerType };
+                                                    MarkerType = (DataConverter.dcMarkerType)source.MarkerType };
     }
     
     static DataConverter.dcElement ToDC(VisualModel.Elements.Standard2D.Marker2DElement source)
@@ -301,7 +301,7 @@ static class ModelDataConverter
                                                        PenColor = source.PenColor,
                                                        Angle = source.Angle,
                                                        Size = source.Size,
-                                                       MarkerType = source.MarkerType };
+                                                       MarkerType = (DataConverter.dcMarkerType)source.MarkerType };
     }
 
     static DataConverter.dcElement ToDC(VisualModel.Elements.Standard2D.Arc2DElement source)
@@ -388,7 +388,7 @@ static class ModelDataConverter
         Math.Geometry2D.RotatedRect2D textrect = VisualModel.Base2D.TextUtility.GetTextRect(source.AlignmentRect, VisualModel.Base2D.TextUtility.GetTextSize(source.Font, source.Text), source.Alignment);
         return    new DataConverter.dcText2DElement() { Header = source.Header.ToDC(),
                                                         Text = source.Text,
-                                                        Alignment = source.Alignment,
+                                                        Alignment = (DataConverter.dcTextAlignment)source.Alignment,
                                                         AlignmentRect = textrect.ToDC(),
                                                         FitsAlignmentRect = source.FitsAlignmentRect,
                                                         Font = source.Font.ToDC() };
@@ -468,8 +468,8 @@ static class ModelDataConverter
                                                               PenColor = source.PenColor,
                                                               PenDashStyle = source.PenDashStyle,
                                                               PenThickness = source.PenThickness,
-                                                              Component = source.Component,
-                                                              Purpose = source.Purpose,
+                                                              Component = (DataConverter.dcDimensionComponents2D)source.Component,
+                                                              Purpose = (DataConverter.dcDimensionPurpose)source.Purpose,
                                                               Reference0 = source.Reference0.ToDC(),
                                                               Reference1 = source.Reference1.ToDC(),
                                                               Terminal0 = source.Terminal0.ToDC(),
@@ -493,8 +493,8 @@ static class ModelDataConverter
                                                              PenColor = source.PenColor,
                                                              PenDashStyle = source.PenDashStyle,
                                                              PenThickness = source.PenThickness,
-                                                             Component = source.Component,
-                                                             Purpose = source.Purpose,
+                                                             Component = (DataConverter.dcDimensionComponents2D)source.Component,
+                                                             Purpose = (DataConverter.dcDimensionPurpose)source.Purpose,
                                                              Reference0 = source.Reference0.ToDC(),
                                                              Reference1 = source.Reference1.ToDC(),
                                                              Terminal0 = source.Terminal0.ToDC(),
@@ -517,8 +517,8 @@ static class ModelDataConverter
                                                                 PenColor = source.PenColor,
                                                                 PenDashStyle = source.PenDashStyle,
                                                                 PenThickness = source.PenThickness,
-                                                                Component = source.Component,
-                                                                Purpose = source.Purpose,
+                                                                Component = (DataConverter.dcDimensionComponents2D)source.Component,
+                                                                Purpose = (DataConverter.dcDimensionPurpose)source.Purpose,
                                                                 Terminal = source.Terminal.ToDC(),
                                                                 Text = text,
                                                                 TextFrame = source.TextFrame.ToDC() };
@@ -842,7 +842,7 @@ static class ModelDataConverter
                                                                         IsWorldScale = lines.IsWorldScale,
                                                                         Lines = LL.ToArray(),
                                                                         Direction = lines.Direction,
-                                                                        OriginUnits = lines.OriginUnits,
+                                                                        OriginUnits = (VisualModel.MaterialUnits)lines.OriginUnits,
                                                                         Origin = lines.Origin.ToW() };
         }
         else
@@ -856,24 +856,24 @@ static class ModelDataConverter
                 // Both hatch variants become diagonal Lines patterns with a pitch of 5.0 and an
                 // angle of 45 degrees, which is about 0.785 radians. Only the dashed variant gets
                 // dash style 1.
-                case dcPatternMaterialMeshType.HatchP45:
-                case dcPatternMaterialMeshType.HatchP45Dashed:
+                case dcPatternMaterialMeshType.FORWARD_SOLID:
+                case dcPatternMaterialMeshType.FORWARD_DASH:
                     pattern = new VisualModel.Elements.Materials.Pattern2DMaterial(ptn.IsWorldScale,
                                                                                    (VisualModel.Elements.Materials.Pattern2DMaterialType)VisualModel.Elements.Materials.Pattern2DMaterialTypes.Lines,
                                                                                    0.0,
-                                                                                   ptn.OriginUnits,
+                                                                                   (VisualModel.MaterialUnits)ptn.OriginUnits,
                                                                                    ptn.Origin.ToW());
                     pattern.Parameter0 = 5.0;
                     // The model stores the angle in radians, so the degree value is converted
                     // here: 45.0 becomes about 0.7854.
                     pattern.Parameter1 = Math.Geometry.AngleType.ToRadian(45.0);
-                    pattern.Pen0DashStyle = (ptn.MeshType == dcPatternMaterialMeshType.HatchP45Dashed) ? 1u : 0u;
+                    pattern.Pen0DashStyle = (ptn.MeshType == dcPatternMaterialMeshType.FORWARD_DASH) ? 1u : 0u;
                     break;
 
                 // Both horizontal variants become Lines patterns with a pitch of 5.0 and an angle
                 // of 0. They are built with World units rather than the source's OriginUnits.
-                case dcPatternMaterialMeshType.Horizontal:
-                case dcPatternMaterialMeshType.HorizontalDashed:
+                case dcPatternMaterialMeshType.HORIZONTAL_SOLID:
+                case dcPatternMaterialMeshType.HORIZONTAL_DASH:
                     pattern = new VisualModel.Elements.Materials.Pattern2DMaterial(ptn.IsWorldScale,
                                                                                     (VisualModel.Elements.Materials.Pattern2DMaterialType)VisualModel.Elements.Materials.Pattern2DMaterialTypes.Lines,
                                                                                     0.0,
@@ -885,8 +885,8 @@ static class ModelDataConverter
 
                 // Both lattice variants become ObliqueCross patterns with a pitch of 5.0 and an
                 // angle of 90 degrees, which is about 1.571 radians.
-                case dcPatternMaterialMeshType.Lattice:
-                case dcPatternMaterialMeshType.LatticeDashed:
+                case dcPatternMaterialMeshType.DIAGONAL_SOLID:
+                case dcPatternMaterialMeshType.DIAGONAL_DASH:
                     pattern = new VisualModel.Elements.Materials.Pattern2DMaterial(ptn.IsWorldScale,
                                                                                     (VisualModel.Elements.Materials.Pattern2DMaterialType)VisualModel.Elements.Materials.Pattern2DMaterialTypes.ObliqueCross,
                                                                                     0.0,
@@ -898,28 +898,28 @@ static class ModelDataConverter
 
                 // Bricks and Wicker carry their own parameters, so Parameter0 and Parameter1 are
                 // copied as they stand instead of using the fixed values above.
-                case dcPatternMaterialMeshType.Bricks:
+                case dcPatternMaterialMeshType.BRICK:
                     pattern = new VisualModel.Elements.Materials.Pattern2DMaterial(ptn.IsWorldScale,
                                                                                     (VisualModel.Elements.Materials.Pattern2DMaterialType)VisualModel.Elements.Materials.Pattern2DMaterialTypes.Bricks,
                                                                                     0.0,
-                                                                                    ptn.OriginUnits,
+                                                                                    (VisualModel.MaterialUnits)ptn.OriginUnits,
                                                                                     ptn.Origin.ToW());
                     pattern.Parameter0 = ptn.Parameter0;
                     pattern.Parameter1 = ptn.Parameter1;
                     break;
 
-                case dcPatternMaterialMeshType.Wicker:
+                case dcPatternMaterialMeshType.CLOTH:
                     pattern = new VisualModel.Elements.Materials.Pattern2DMaterial(ptn.IsWorldScale,
                                                                                    (VisualModel.Elements.Materials.Pattern2DMaterialType)VisualModel.Elements.Materials.Pattern2DMaterialTypes.Wicker,
                                                                                    0.0,
-                                                                                   ptn.OriginUnits,
+                                                                                   (VisualModel.MaterialUnits)ptn.OriginUnits,
                                                                                    ptn.Origin.ToW());
                     pattern.Parameter0 = ptn.Parameter0;
                     pattern.Parameter1 = ptn.Parameter1;
                     break;
 
                 // LatticeDiamond has no model equivalent, so no material is produced for it.
-                case dcPatternMaterialMeshType.LatticeDiamond:
+                case dcPatternMaterialMeshType.HOLLOW:
                     pattern = null;
                     break;
             }
@@ -933,9 +933,9 @@ static class ModelDataConverter
                 // dash style is decided for the other variants.
                 switch (ptn.MeshType)
                 {
-                    case dcPatternMaterialMeshType.HatchP45Dashed:
-                    case dcPatternMaterialMeshType.HorizontalDashed:
-                    case dcPatternMaterialMeshType.LatticeDashed:
+                    case dcPatternMaterialMeshType.FORWARD_DASH:
+                    case dcPatternMaterialMeshType.HORIZONTAL_DASH:
+                    case dcPatternMaterialMeshType.DIAGONAL_DASH:
                         pattern.Pen0DashStyle = 1;
                         break;
                 }
@@ -975,48 +975,48 @@ static class ModelDataConverter
                                              Size = source.Size,
                                              Spacing = source.Spacing,
                                              Stretch = source.Stretch,
-                                             Style = source.Style };
+                                             Style = (VisualModel.Base2D.FontStyle)source.Style };
     }
 
     /// <summary>
     /// Maps the terminal types one by one by name rather than by casting numbers, so the two enums
-    /// may differ in their underlying values. Any value without a case becomes NoTerminal.
+    /// may differ in their underlying values. Any value without a case becomes None.
     /// </summary>
     static VisualModel.Base2D.TerminalType ToW(dcTerminalType source)
     {
         switch (source)
         {
-            case dcTerminalType.NoTerminal:             return VisualModel.Base2D.TerminalType.NoTerminal;
+            case dcTerminalType.None:                    return VisualModel.Base2D.TerminalType.None;
 
-            case dcTerminalType.ArrowLine:              return VisualModel.Base2D.TerminalType.ArrowLine;
-            case dcTerminalType.ArrowInnerLine:         return VisualModel.Base2D.TerminalType.ArrowInnerLine;
-            case dcTerminalType.ArrowOuterLine:         return VisualModel.Base2D.TerminalType.ArrowOuterLine;
-            case dcTerminalType.ArrowFillInnerLine:     return VisualModel.Base2D.TerminalType.ArrowFillInnerLine;
-            case dcTerminalType.ArrowFillOuterLine:     return VisualModel.Base2D.TerminalType.ArrowFillOuterLine;
-            case dcTerminalType.ArrowLine2nd:           return VisualModel.Base2D.TerminalType.ArrowLine2nd;
-            case dcTerminalType.ArrowFillInnerLine2nd:  return VisualModel.Base2D.TerminalType.ArrowFillInnerLine2nd;
-            case dcTerminalType.ArrowFillOuterLine2nd:  return VisualModel.Base2D.TerminalType.ArrowFillOuterLine2nd;
+            case dcTerminalType.LeftOpenArrow:           return VisualModel.Base2D.TerminalType.OpenLeftArrow;
+            case dcTerminalType.RightOpenArrow:          return VisualModel.Base2D.TerminalType.OpenRightArrow;
+            case dcTerminalType.OpenArrow:               return VisualModel.Base2D.TerminalType.OpenArrow;
+            case dcTerminalType.LeftFrameArrow:          return VisualModel.Base2D.TerminalType.FrameLeftArrow;
+            case dcTerminalType.RightFrameArrow:         return VisualModel.Base2D.TerminalType.FrameRightArrow;
+            case dcTerminalType.FrameArrow:              return VisualModel.Base2D.TerminalType.FrameArrow;
+            case dcTerminalType.FilledLeftArrow:         return VisualModel.Base2D.TerminalType.FilledLeftArrow;
+            case dcTerminalType.FilledRightArrow:        return VisualModel.Base2D.TerminalType.FilledRightArrow;
 
-            case dcTerminalType.ArrowLeader:            return VisualModel.Base2D.TerminalType.ArrowLeader;
-            case dcTerminalType.ArrowInnerLeader:       return VisualModel.Base2D.TerminalType.ArrowInnerLeader;
-            case dcTerminalType.ArrowOuterLeader:       return VisualModel.Base2D.TerminalType.ArrowOuterLeader;
-            case dcTerminalType.ArrowFillInnerLeader:   return VisualModel.Base2D.TerminalType.ArrowFillInnerLeader;
-            case dcTerminalType.ArrowFillOuterLeader:   return VisualModel.Base2D.TerminalType.ArrowFillOuterLeader;
+            case dcTerminalType.FrameCircle:             return VisualModel.Base2D.TerminalType.FrameCircle;
+            case dcTerminalType.FrameBox:                return VisualModel.Base2D.TerminalType.FrameBox;
+            case dcTerminalType.OutlineArrow:            return VisualModel.Base2D.TerminalType.OutlineArrow;
+            case dcTerminalType.OutlineCircle:           return VisualModel.Base2D.TerminalType.OutlineCircle;
+            case dcTerminalType.OutlineBox:              return VisualModel.Base2D.TerminalType.OutlineBox;
 
-            case dcTerminalType.DotArrow:               return VisualModel.Base2D.TerminalType.DotArrow;
-            case dcTerminalType.HandDotArrow:           return VisualModel.Base2D.TerminalType.HandDotArrow;
+            case dcTerminalType.FilledArrow:             return VisualModel.Base2D.TerminalType.FilledArrow;
+            case dcTerminalType.FilledCircle:            return VisualModel.Base2D.TerminalType.FilledCircle;
 
-            case dcTerminalType.Square:                 return VisualModel.Base2D.TerminalType.Square;
-            case dcTerminalType.RotatedSquare:          return VisualModel.Base2D.TerminalType.RotatedSquare;
-            case dcTerminalType.OutlinedSquare:         return VisualModel.Base2D.TerminalType.OutlinedSquare;
-            case dcTerminalType.RotatedOutlinedSquare:  return VisualModel.Base2D.TerminalType.RotatedOutlinedSquare;
+            case dcTerminalType.FilledBox:               return VisualModel.Base2D.TerminalType.FilledBox;
+            case dcTerminalType.LeftParallel:            return VisualModel.Base2D.TerminalType.LeftParallel;
+            case dcTerminalType.RightParallel:           return VisualModel.Base2D.TerminalType.RightParallel;
+            case dcTerminalType.Slash:                   return VisualModel.Base2D.TerminalType.Slash;
 
-            case dcTerminalType.Circle:                 return VisualModel.Base2D.TerminalType.Circle;
+            case dcTerminalType.Integral:                return VisualModel.Base2D.TerminalType.Integral;
         }
 
         // This fallback also catches values added to dcTerminalType later that have no matching
-        // case, so those silently become NoTerminal.
-        return VisualModel.Base2D.TerminalType.NoTerminal;
+        // case, so those silently become None.
+        return VisualModel.Base2D.TerminalType.None;
     }
     
     static VisualModel.Elements.Standard2D.DimensionTerminal2DElementComponent ToW(this DataConverter.dcDimensionTerminal2DElementComponent source)
@@ -1039,7 +1039,7 @@ static class ModelDataConverter
     /// </summary>
     static VisualModel.Elements.Standard2D.Text2DElementComponent ToW(this DataConverter.dcText2DElementComponent source)
     {
-        return new VisualModel.Elements.Standard2D.Text2DElementComponent() { Alignment = source.Alignment,
+        return new VisualModel.Elements.Standard2D.Text2DElementComponent() { Alignment = (VisualModel.Base2D.TextAlignment)source.Alignment,
                                                                             AlignmentRect = source.AlignmentRect.ToW(),
                                                                             Font = source.Font.ToW(),
                                                                             Text = source.Text,
@@ -1076,7 +1076,7 @@ static class ModelDataConverter
                                                                      PenColor = source.PenColor,
                                                                      Angle = source.Angle,
                                                                      Size = source.Size,
-                                                                     MarkerType = source.MarkerType };
+                                                                     MarkerType = (VisualModel.Base2D.MarkerType)source.MarkerType };
     }
     
     static VisualModel.Element ToW(DataConverter.dcArc2DElement source)
@@ -1158,7 +1158,7 @@ static class ModelDataConverter
     {
         return new VisualModel.Elements.Standard2D.Text2DElement() { Header = source.Header.ToW(),
                                                                    Text = source.Text,
-                                                                   Alignment = source.Alignment,
+                                                                   Alignment = (VisualModel.Base2D.TextAlignment)source.Alignment,
                                                                    AlignmentRect = source.AlignmentRect.ToW(),
                                                                    FitsAlignmentRect = source.FitsAlignmentRect,
                                                                    Font = source.Font.ToW() };
@@ -1233,8 +1233,8 @@ static class ModelDataConverter
                                                                            PenColor = source.PenColor,
                                                                            PenDashStyle = source.PenDashStyle,
                                                                            PenThickness = source.PenThickness,
-                                                                           Component = source.Component,
-                                                                           Purpose = source.Purpose,
+                                                                           Component = (VisualModel.Elements.Standard2D.DimensionComponents2D)source.Component,
+                                                                           Purpose = (VisualModel.DimensionPurpose)source.Purpose,
                                                                            Reference0 = source.Reference0.ToW(),
                                                                            Reference1 = source.Reference1.ToW(),
                                                                            Terminal0 = source.Terminal0.ToW(),
@@ -1249,8 +1249,8 @@ static class ModelDataConverter
                                                                           PenColor = source.PenColor,
                                                                           PenDashStyle = source.PenDashStyle,
                                                                           PenThickness = source.PenThickness,
-                                                                          Component = source.Component,
-                                                                          Purpose = source.Purpose,
+                                                                          Component = (VisualModel.Elements.Standard2D.DimensionComponents2D)source.Component,
+                                                                          Purpose = (VisualModel.DimensionPurpose)source.Purpose,
                                                                           Reference0 = source.Reference0.ToW(),
                                                                           Reference1 = source.Reference1.ToW(),
                                                                           Terminal0 = source.Terminal0.ToW(),
@@ -1265,8 +1265,8 @@ static class ModelDataConverter
                                                                            PenColor = source.PenColor,
                                                                            PenDashStyle = source.PenDashStyle,
                                                                            PenThickness = source.PenThickness,
-                                                                           Component = source.Component,
-                                                                           Purpose = source.Purpose,
+                                                                           Component = (VisualModel.Elements.Standard2D.DimensionComponents2D)source.Component,
+                                                                           Purpose = (VisualModel.DimensionPurpose)source.Purpose,
                                                                            Terminal = source.Terminal.ToW(),
                                                                            Text = source.Text.ToW(),
                                                                            TextFrame = source.TextFrame.ToW() };
@@ -1319,10 +1319,10 @@ static class ModelDataConverter
 
         // A nonzero result of the AND means the flag is set. With a single-bit flag, "> 0" holds
         // whenever the bit is present.
-        if ((source & DataConverter.dcElementUniform.LevelClippingEnabled) > 0)     R_0 |= VisualModel.ElementUniform.LevelClippingEnabled;
-        if ((source & DataConverter.dcElementUniform.PositionMovingEnabled) > 0)    R_0 |= VisualModel.ElementUniform.PositionMovingEnabled;
-        if ((source & DataConverter.dcElementUniform.PositionSnappingEnabled) > 0)  R_0 |= VisualModel.ElementUniform.PositionSnappingEnabled;
-        if ((source & DataConverter.dcElementUniform.VisibilityEnabled) > 0)        R_0 |= VisualModel.ElementUniform.VisibilityEnabled;
+        if ((source & DataConverter.dcElementUniform.Layer) > 0)     R_0 |= VisualModel.ElementUniform.Layer;
+        if ((source & DataConverter.dcElementUniform.UserLayer0) > 0)    R_0 |= VisualModel.ElementUniform.UserLayer0;
+        if ((source & DataConverter.dcElementUniform.UserLayer1) > 0)  R_0 |= VisualModel.ElementUniform.UserLayer1;
+        if ((source & DataConverter.dcElementUniform.PenColor) > 0)        R_0 |= VisualModel.ElementUniform.PenColor;
 
         return R_0;
     }

@@ -22,18 +22,18 @@ namespace CyteNo.TrendX.DataConverter.Executioner
             if (exportAsDialog)
             {
                 //開いたときにのみファイルとして取り込む
-                conv.LayerConversion = ConverterParameters.ConversionType.Selected;
+                conv.LayerConversion = ConverterParameters.ConversionType.Choice;
             }
             else if (func != null)
-                conv.LayerConversion = ConverterParameters.ConversionType.Selected;
+                conv.LayerConversion = ConverterParameters.ConversionType.Choice;
             else
             {
-                conv.LayerConversion = ConverterParameters.ConversionType.Append;
+                conv.LayerConversion = ConverterParameters.ConversionType.AppendAll;
             }
 
-            conv.LinetypeConversion = ConverterParameters.ConversionType.Assemble;
-            conv.PenColorConversion = ConverterParameters.ConversionType.Assemble;
-            conv.DimensionConvert = ConverterParameters.DimensionConversionType.All;
+            conv.LinetypeConversion = ConverterParameters.ConversionType.AppendIfFewer;
+            conv.PenColorConversion = ConverterParameters.ConversionType.AppendIfFewer;
+            conv.DimensionConvert = ConverterParameters.DimensionConversionType.AsPossible;
 
             conv.TargetPath = inputPath;
             // The storage is flagged and attached here, so the same storage later passed to Commit

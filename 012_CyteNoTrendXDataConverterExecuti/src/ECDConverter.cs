@@ -47,10 +47,10 @@ namespace CyteNo.TrendX.DataConverter.Executioner
                 ConverterParameters parameters = new ConverterParameters(null);
                 // Layer, linetype and pen color are taken from the file itself rather than from a
                 // predefined table.
-                parameters.LayerConversion = ConverterParameters.ConversionType.File;
-                parameters.LinetypeConversion = ConverterParameters.ConversionType.File;
-                parameters.PenColorConversion = ConverterParameters.ConversionType.File;
-                parameters.DimensionConvert = ConverterParameters.DimensionConversionType.UseConvertAttribute;
+                parameters.LayerConversion = ConverterParameters.ConversionType.AppendAll;
+                parameters.LinetypeConversion = ConverterParameters.ConversionType.AppendAll;
+                parameters.PenColorConversion = ConverterParameters.ConversionType.AppendAll;
+                parameters.DimensionConvert = ConverterParameters.DimensionConversionType.AsPossible;
                 parameters.TargetPath = inputPath;
                 parameters.Model = stg;
                 parameters.IsTransportMode = true;

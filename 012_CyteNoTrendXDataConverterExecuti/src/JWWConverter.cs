@@ -47,7 +47,7 @@ namespace CyteNo.TrendX.DataConverter.Executioner
                     (situation,inputPath, stg,config);
 
                 parameters.IsReadAsTemplate = false;
-                parameters.LayerGroupImportConversion = ImportItemType.Create;
+                parameters.LayerGroupImportConversion = ImportItemType.Append;
                 // Invisible layers are read too, so they remain in the model.
                 parameters.IsJwwReadInvisibleLayer = true;
                 parameters.IsAdjustLayer = true;

@@ -1,6 +1,7 @@
 using CyteNo.TrendX.VisualModel;
 using CyteNo.TrendX.VisualModel.Elements.Standard;
 using CyteNo.TrendX.VisualModel.Elements.Standard2D;
+using Base2D = CyteNo.TrendX.VisualModel.Base2D;
 
 namespace CyteNo.TrendX.DataConverter.Executioner
 {

@@ -198,8 +198,8 @@ internal partial class Module1
 	private static uint ToComponentFlags(dcDimensionComponents2D components)
 	{
 		uint flags = 0;
-		if ((components & dcDimensionComponents2D.ExtensionLine0) != 0) flags |= 1;
-		if ((components & dcDimensionComponents2D.ExtensionLine1) != 0) flags |= 2;
+		if ((components & dcDimensionComponents2D.Reference0) != 0) flags |= 1;
+		if ((components & dcDimensionComponents2D.Reference1) != 0) flags |= 2;
 		if ((components & dcDimensionComponents2D.Terminal0) != 0) flags |= 4;
 		if ((components & dcDimensionComponents2D.Terminal1) != 0) flags |= 8;
 		if ((components & dcDimensionComponents2D.DimensionLine) != 0) flags |= 0x10;

@@ -503,32 +503,32 @@ internal partial class Module1
 				position.X = *(double*)ptr;
 				position.Y = *(double*)((nint)ptr + 8);
 				item.Position = position;
-				item.Type = dcPolyCurvePointType2D.Point;
+				item.Type = dcPolyCurvePointType2D.Line;
 				// Mask 0x71 keeps the kind bits (0x70) and the clockwise bit (0x01). Any
-				// combination not listed falls back to Point. Example: 0x21 gives
-				// ArcCenterClockwise.
+				// combination not listed falls back to Line. Example: 0x21 gives
+				// NegativeArc.
 				switch (*(byte*)((nint)ptr - 1) & 0x71)
 				{
 				case 0:
-					item.Type = dcPolyCurvePointType2D.Point;
+					item.Type = dcPolyCurvePointType2D.Line;
 					break;
 				case 16:
 					item.Type = dcPolyCurvePointType2D.ArcThrough;
 					break;
 				case 32:
-					item.Type = dcPolyCurvePointType2D.ArcCenter;
+					item.Type = dcPolyCurvePointType2D.PositiveArc;
 					break;
 				case 33:
-					item.Type = dcPolyCurvePointType2D.ArcCenterClockwise;
+					item.Type = dcPolyCurvePointType2D.NegativeArc;
 					break;
 				case 48:
-					item.Type = dcPolyCurvePointType2D.EllipseCenter;
+					item.Type = dcPolyCurvePointType2D.PositiveEllipticalArc;
 					break;
 				case 49:
-					item.Type = dcPolyCurvePointType2D.EllipseCenterClockwise;
+					item.Type = dcPolyCurvePointType2D.NegativeEllipticalArc;
 					break;
 				case 64:
-					item.Type = dcPolyCurvePointType2D.BezierControl;
+					item.Type = dcPolyCurvePointType2D.Bezier;
 					break;
 				}
 				list.Add(item);
@@ -557,29 +557,29 @@ internal partial class Module1
 				position.X = *(double*)ptr;
 				position.Y = *(double*)((nint)ptr + 8);
 				item.Position = position;
-				item.Type = dcPolyCurvePointType2D.Point;
+				item.Type = dcPolyCurvePointType2D.Line;
 				switch (*(byte*)((nint)ptr - 1) & 0x71)
 				{
 				case 0:
-					item.Type = dcPolyCurvePointType2D.Point;
+					item.Type = dcPolyCurvePointType2D.Line;
 					break;
 				case 16:
 					item.Type = dcPolyCurvePointType2D.ArcThrough;
 					break;
 				case 32:
-					item.Type = dcPolyCurvePointType2D.ArcCenter;
+					item.Type = dcPolyCurvePointType2D.PositiveArc;
 					break;
 				case 33:
-					item.Type = dcPolyCurvePointType2D.ArcCenterClockwise;
+					item.Type = dcPolyCurvePointType2D.NegativeArc;
 					break;
 				case 48:
-					item.Type = dcPolyCurvePointType2D.EllipseCenter;
+					item.Type = dcPolyCurvePointType2D.PositiveEllipticalArc;
 					break;
 				case 49:
-					item.Type = dcPolyCurvePointType2D.EllipseCenterClockwise;
+					item.Type = dcPolyCurvePointType2D.NegativeEllipticalArc;
 					break;
 				case 64:
-					item.Type = dcPolyCurvePointType2D.BezierControl;
+					item.Type = dcPolyCurvePointType2D.Bezier;
 					break;
 				}
 				list.Add(item);
@@ -599,7 +599,7 @@ internal partial class Module1
 		switch (terminal)
 		{
 		case ᨳ.Arrow:
-			result = dcTerminalType.Arrow;
+			result = dcTerminalType.FrameArrow;
 			break;
 		case ᨳ.OpenArrow:
 			result = dcTerminalType.OpenArrow;
@@ -641,16 +641,16 @@ internal partial class Module1
 			result = dcTerminalType.HalfFilledArrow;
 			break;
 		case ᨳ.Circle:
-			result = dcTerminalType.Circle;
+			result = dcTerminalType.FrameCircle;
 			break;
 		case ᨳ.Cross:
 			result = dcTerminalType.Cross;
 			break;
 		case ᨳ.Square:
-			result = dcTerminalType.Square;
+			result = dcTerminalType.FrameBox;
 			break;
 		case ᨳ.FilledSquare:
-			result = dcTerminalType.FilledSquare;
+			result = dcTerminalType.FilledBox;
 			break;
 		case ᨳ.Triangle:
 			result = dcTerminalType.Triangle;
@@ -669,7 +669,7 @@ internal partial class Module1
 		terminal.Position = 0.0;
 		switch (terminal.Type)
 		{
-		case dcTerminalType.Arrow:
+		case dcTerminalType.FrameArrow:
 		case dcTerminalType.OpenArrow:
 		case dcTerminalType.FilledArrow:
 		case dcTerminalType.ReverseArrow:
@@ -686,7 +686,7 @@ internal partial class Module1
 			break;
 		case dcTerminalType.Dot:
 		case dcTerminalType.FilledDot:
-		case dcTerminalType.Circle:
+		case dcTerminalType.FrameCircle:
 			terminal.Size = *(double*)((nint)style + 16) * 1.5 * scale;
 			break;
 		case dcTerminalType.Slash:
@@ -694,8 +694,8 @@ internal partial class Module1
 		case dcTerminalType.Cross:
 			terminal.Size = *(double*)((nint)style + 24) * 1.5 * scale;
 			break;
-		case dcTerminalType.Square:
-		case dcTerminalType.FilledSquare:
+		case dcTerminalType.FrameBox:
+		case dcTerminalType.FilledBox:
 			terminal.Size = *(double*)((nint)style + 32) * 1.5 * scale;
 			break;
 		case dcTerminalType.Triangle:
@@ -707,7 +707,7 @@ internal partial class Module1
 
 	internal static dcDimensionComponents2D ToDimensionComponents(uint flags)
 	{
-		// Input bits map to output as 1 to ExtensionLine0, 2 to ExtensionLine1, 4 to Terminal0, 8
+		// Input bits map to output as 1 to Reference0, 2 to Reference1, 4 to Terminal0, 8
 		// to Terminal1, 0x10 to DimensionLine, 0x80 to Text and 0x1000 to Leader. All other bits
 		// are ignored.
 		dcDimensionComponents2D result = (dcDimensionComponents2D)0;
@@ -715,11 +715,11 @@ internal partial class Module1
 		{
 			if ((flags & 1) == 1)
 			{
-				result = dcDimensionComponents2D.ExtensionLine0;
+				result = dcDimensionComponents2D.Reference0;
 			}
 			if ((flags & 2) == 2)
 			{
-				result |= dcDimensionComponents2D.ExtensionLine1;
+				result |= dcDimensionComponents2D.Reference1;
 			}
 			if ((flags & 4) == 4)
 			{
@@ -980,7 +980,7 @@ internal partial class Module1
 		ᨳ result = (ᨳ)0;
 		switch (terminal)
 		{
-		case dcTerminalType.Arrow:
+		case dcTerminalType.FrameArrow:
 			result = ᨳ.Arrow;
 			break;
 		case dcTerminalType.OpenArrow:
@@ -1022,16 +1022,16 @@ internal partial class Module1
 		case dcTerminalType.HalfFilledArrow:
 			result = ᨳ.HalfFilledArrow;
 			break;
-		case dcTerminalType.Circle:
+		case dcTerminalType.FrameCircle:
 			result = ᨳ.Circle;
 			break;
 		case dcTerminalType.Cross:
 			result = ᨳ.Cross;
 			break;
-		case dcTerminalType.Square:
+		case dcTerminalType.FrameBox:
 			result = ᨳ.Square;
 			break;
-		case dcTerminalType.FilledSquare:
+		case dcTerminalType.FilledBox:
 			result = ᨳ.FilledSquare;
 			break;
 		case dcTerminalType.Triangle:
@@ -1270,25 +1270,25 @@ internal partial class Module1
 		// flag values that ToPolyCurve decodes, so a point survives the round trip.
 		switch ((dcPolyCurvePointType2D)((int)type & 7))
 		{
-		case dcPolyCurvePointType2D.Point:
+		case dcPolyCurvePointType2D.Line:
 			result = 0;
 			break;
 		case dcPolyCurvePointType2D.ArcThrough:
 			result = 16;
 			break;
-		case dcPolyCurvePointType2D.ArcCenterClockwise:
+		case dcPolyCurvePointType2D.NegativeArc:
 			result = 33;
 			break;
-		case dcPolyCurvePointType2D.ArcCenter:
+		case dcPolyCurvePointType2D.PositiveArc:
 			result = 32;
 			break;
-		case dcPolyCurvePointType2D.EllipseCenterClockwise:
+		case dcPolyCurvePointType2D.NegativeEllipticalArc:
 			result = 49;
 			break;
-		case dcPolyCurvePointType2D.EllipseCenter:
+		case dcPolyCurvePointType2D.PositiveEllipticalArc:
 			result = 48;
 			break;
-		case dcPolyCurvePointType2D.BezierControl:
+		case dcPolyCurvePointType2D.Bezier:
 			result = 64;
 			break;
 		}

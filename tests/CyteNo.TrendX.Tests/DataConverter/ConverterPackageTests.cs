@@ -63,13 +63,13 @@ namespace CyteNo.TrendX.Tests.DataConverter
 
 		private static dcPolyCurveArea2D Area(params dcVector2[] points)
 		{
-			return new dcPolyCurveArea2D { Points = points.Select(p => new dcPolyCurvePoint2D { Position = p, Type = dcPolyCurvePointType2D.Point }).ToArray() };
+			return new dcPolyCurveArea2D { Points = points.Select(p => new dcPolyCurvePoint2D { Position = p, Type = dcPolyCurvePointType2D.Line }).ToArray() };
 		}
 
 		private static List<dcElement> Drawing()
 		{
 			var hole = Area(V(1, 1), V(2, 1), V(2, 2));
-			hole.Points[1].Type = dcPolyCurvePointType2D.ArcCenterClockwise;
+			hole.Points[1].Type = dcPolyCurvePointType2D.NegativeArc;
 			return new List<dcElement>
 			{
 				new dcLine2DElement { Header = new dcElementHeader { Layer = 1, UserLayer0 = 4 }, PenColor = 3, PenDashStyle = 70, PenThickness = 40, Line = new dcLine2D { Origin = V(1, 2), Vector = V(3, 4) } },
@@ -84,7 +84,7 @@ namespace CyteNo.TrendX.Tests.DataConverter
 				{
 					Line = new dcLine2D { Origin = V(0, 0), Vector = V(10, 0) },
 					Component = dcDimensionComponents2D.Terminals | dcDimensionComponents2D.Text,
-					Terminal0 = new dcDimensionTerminal2DElementComponent { Type = dcTerminalType.Arrow },
+					Terminal0 = new dcDimensionTerminal2DElementComponent { Type = dcTerminalType.FrameArrow },
 					Terminal1 = new dcDimensionTerminal2DElementComponent { Type = dcTerminalType.Dot },
 					Text = new dcText2DElementComponent { Text = "10", AlignmentRect = new dcRotatedRect2D { Origin = V(4, 0), Size = V(2, 1) } },
 				},
@@ -129,12 +129,12 @@ namespace CyteNo.TrendX.Tests.DataConverter
 			var area = (dcHoledPolyCurveArea2DElement)read[2];
 			Assert.Equal(0xFF112233, ((dcSolidMaterial)area.Material).Color);
 			Assert.Equal(V(10, 10), area.HoledPolyCurveArea.Frame.Points[2].Position);
-			Assert.Equal(dcPolyCurvePointType2D.ArcCenterClockwise, area.HoledPolyCurveArea.Holes[0].Points[1].Type);
+			Assert.Equal(dcPolyCurvePointType2D.NegativeArc, area.HoledPolyCurveArea.Holes[0].Points[1].Type);
 			var text = (dcText2DElement)read[3];
 			Assert.Equal(("text 文字", "Sans", 2.5, 5u), (text.Text, text.Font.FamilyName, text.Font.Size, text.Font.PenColor));
 			Assert.Equal(0.25, text.AlignmentRect.Angle);
 			var dimension = (dcLineDimension2DElement)read[4];
-			Assert.Equal((dcTerminalType.Arrow, dcTerminalType.Dot), (dimension.Terminal0.Type, dimension.Terminal1.Type));
+			Assert.Equal((dcTerminalType.FrameArrow, dcTerminalType.Dot), (dimension.Terminal0.Type, dimension.Terminal1.Type));
 			Assert.Equal(dcDimensionComponents2D.Terminals | dcDimensionComponents2D.Text, dimension.Component);
 			Assert.Equal("10", dimension.Text.Text);
 			var figure = (dcFigure2DElement)read[5];
