@@ -18,10 +18,14 @@ namespace CyteNo.TrendX.VisualModel
 		public Background(Color color)
 		{
 			this.Color = color;
+			this.IsVisible = true;
 		}
 
 		/// <summary>背景の色を取得します。</summary>
 		public Color Color { get; private set; }
+
+		/// <summary>背景をその色で塗るかどうかを取得または設定します。既定は <see langword="true"/> です。</summary>
+		public bool IsVisible { get; set; }
 
 		/// <summary>
 		/// 要素の色を、この背景の上で見える色にして返します。背景と同じ色（不透明度を除く）の要素は、反転した色で描きます。
