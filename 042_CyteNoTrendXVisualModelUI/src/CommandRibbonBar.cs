@@ -165,6 +165,14 @@ namespace CyteNo.TrendX.VisualModel.UI
 		}
 
 		/// <summary>
+		/// リボンバーの見出しを、リボンバーが行う編集の名前として取得します。
+		/// </summary>
+		protected string CommandDescription
+		{
+			get { return System.Convert.ToString(this.Header); }
+		}
+
+		/// <summary>
 		/// コマンド項目が初期化した後に呼び出されます。
 		/// </summary>
 		protected internal virtual void OnCreated()

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -81,12 +82,12 @@ namespace CyteNo.TrendX.VisualModel.UI
 			{
 				try
 				{
-					ElementOperationActionCallback callback = delegate (Element element, ElementOperation operation, OperationElementModifier modifier)
+					Func<Element, ElementOperation, OperationElementModifier, bool> callback = delegate (Element element, ElementOperation operation, OperationElementModifier modifier)
 					{
 						var uniformElement = element as IUniformElement;
 						if(uniformElement != null)
 						{
-							if((uniformElement.Uniform & Uniform.Layer) == 0)
+							if((uniformElement.Uniform & ElementUniform.Layer) == 0)
 							{
 								return false;
 							}

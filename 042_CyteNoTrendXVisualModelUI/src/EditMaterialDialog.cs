@@ -1,6 +1,7 @@
 using System;
 using CyteNo.TrendX.VisualModel;
 using CyteNo.TrendX.VisualModel.Elements;
+using CyteNo.TrendX.VisualModel.Elements.Materials;
 
 namespace CyteNo.TrendX.VisualModel.UI
 {

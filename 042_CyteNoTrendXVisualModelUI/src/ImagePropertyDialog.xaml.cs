@@ -5,6 +5,7 @@ using System.Windows.Input;
 using CyteNo.TrendX.Controls;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Data.Base.Drawing;
+using Image = CyteNo.TrendX.VisualModel.Elements.Materials.Image;
 
 namespace CyteNo.TrendX.VisualModel.UI {
 	/// <summary>

@@ -69,7 +69,7 @@ namespace CyteNo.TrendX.VisualModel.UI {
             _ItemsSource.Remove(key);
         }
 
-        internal Boolean _IsInUse(uint key) {
+        internal Boolean IsLayerUsed(uint key) {
             if(_HashSet == null) {
                 _HashSet = new HashSet<uint>();
 
@@ -82,7 +82,7 @@ namespace CyteNo.TrendX.VisualModel.UI {
                     var uniform = element as IUniformElement;
 
                     if(uniform != null) {
-                        if(uniform.Uniform.HasFlag(UniformFlags.Layer)) {
+                        if(uniform.Uniform.HasFlag(ElementUniform.Layer)) {
                             _HashSet.Add(element.Header.Layer);
                         }
                     }
@@ -362,7 +362,7 @@ namespace CyteNo.TrendX.VisualModel.UI {
                         return _IsInUse.Value;
                     }
 
-                    return (_IsInUse = listBox._IsInUse(Key)).Value;
+                    return (_IsInUse = listBox.IsLayerUsed(Key)).Value;
                 }
             }
 

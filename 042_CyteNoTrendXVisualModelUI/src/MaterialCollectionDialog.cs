@@ -34,6 +34,11 @@ namespace CyteNo.TrendX.VisualModel.UI
             : base( GetSetting( uiType ), null, false, false, AddFilter( null ) )
         {
         }
+        public MaterialCollectionDialog( MaterialUIType uiType, Model model, Material item, Predicate<Material> filter )
+            : base( GetSetting( uiType ), item != null ? new object[] { item } : null, true, false, AddFilter( filter ) )
+        {
+            this.model = model;
+        }
         [EditorBrowsable( EditorBrowsableState.Never )]
         [Obsolete( "MaterialCollectionDialog(MaterialUIType,Model,Material,Predicate<Material>)" )]
         public MaterialCollectionDialog( MaterialUIType uiType, CommandManager commandManager, Material item ) :

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using CyteNo.TrendX.VisualModel.Elements.Materials;
 
 namespace CyteNo.TrendX.VisualModel.UI
 {

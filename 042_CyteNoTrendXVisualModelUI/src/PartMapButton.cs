@@ -12,9 +12,15 @@ namespace CyteNo.TrendX.VisualModel.UI
     {
         #region
 
+        public PartMapButton()
+            : base("部品", "Part")
+        {
+            this.Click += this.this_Click;
+        }
+
         private void this_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-			var result = new PartMapDialog(Model, isFullEdit: false)
+			var result = new PartMapDialog(Model, enablesResult: false)
 			{
 				Owner = WindowUtility.GetWindowFromVisual(ViewControl)
 

@@ -10,6 +10,11 @@ namespace CyteNo.TrendX.VisualModel.UI {
     
     
     public sealed partial class PartMapDialog : ReferenceMapDialog<PartItem> {
+        
+        public PartMapDialog(Model model, bool enablesResult) : 
+                base("部品", model.PartMap, model, enablesResult) {
+        }
+        
         [EditorBrowsable(EditorBrowsableState.Never)]
         [Obsolete("PartMapDialog(Model,bool)")]
         public PartMapDialog(CommandManager commandManager, bool enablesResult) : 

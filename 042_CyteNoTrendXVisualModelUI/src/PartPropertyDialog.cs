@@ -10,6 +10,15 @@ namespace CyteNo.TrendX.VisualModel.UI
 		private readonly PartItem item;
 
 	//--------
+	// Constructor
+
+		public PartPropertyDialog(PartItem item)
+			: base("部品")
+		{
+			this.item = item;
+		}
+
+	//--------
 	// ReferencePropertyDialog
 
 		protected override void SetValues()

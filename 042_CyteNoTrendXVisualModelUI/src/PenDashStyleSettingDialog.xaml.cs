@@ -153,7 +153,7 @@ namespace CyteNo.TrendX.VisualModel.UI {
 		private void listBox_SelectionChanged (object sender, SelectionChangedEventArgs e) {
 			var masterColor = new UniformValue<uint>();
 			var masterColor32 = new UniformValue<uint>();
-			var masterStyle = new UniformReference<double[]>();
+			var masterStyle = new UniformValue<double[]>();
 			var isUnordered = false;
 
 			foreach (ItemView item in this.SelectedItems) {

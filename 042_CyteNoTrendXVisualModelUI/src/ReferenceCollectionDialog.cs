@@ -14,6 +14,11 @@ namespace CyteNo.TrendX.VisualModel.UI {
                 base(setting, null, false, false, null) {
         }
         
+        internal ReferenceCollectionDialog(Model model, CollectionFileSetting setting, IEnumerable<ReferenceCollectionItem<T>> items, bool getsMultiItems, System.Predicate<T> filter) : 
+                base(setting, items, true, getsMultiItems, filter == null ? null : new System.Predicate<object>(item => filter((T)((ReferenceCollectionItem<T>)item).ReferenceItem))) {
+            this.model = model;
+        }
+        
         internal Model Model {
             get {
                 return this.model;

@@ -222,7 +222,7 @@ namespace CyteNo.TrendX.VisualModel.UI
                         this.isLoading = false;
                         Mouse.OverrideCursor = null;
 
-                        this.referenceListBox.DelayScrollIntoViewAndFocus(
+                        ItemsControlUtility.DelayScrollIntoViewAndFocus(this.referenceListBox,
                             this.referenceListBox.SelectedItem);
                     }), DispatcherPriority.DataBind);
         }
@@ -335,7 +335,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 
                 this.referenceListBox.SelectedIndex = selectedIndex;
 
-                this.referenceListBox.DelayScrollIntoViewAndFocus(
+                ItemsControlUtility.DelayScrollIntoViewAndFocus(this.referenceListBox,
                     this.referenceListBox.SelectedItem);
 
                 this.ClearInUseCache();
@@ -361,7 +361,7 @@ namespace CyteNo.TrendX.VisualModel.UI
             this.referenceListBox.ItemsSource = this.itemViews;
 
             this.referenceListBox.SelectedItem = view;
-            this.referenceListBox.DelayScrollIntoViewAndFocus(
+            ItemsControlUtility.DelayScrollIntoViewAndFocus(this.referenceListBox,
                 this.referenceListBox.SelectedItem);
 
             this.isModified = true;
@@ -370,6 +370,60 @@ namespace CyteNo.TrendX.VisualModel.UI
         private ReferenceCollectionItem<T> ToCollectionItem(ItemView view)
         {
             return this.CreateCollectionItemToSet(view.Key);
+        }
+
+        private void collectionButton_Click(object sender, RoutedEventArgs e)
+        {
+            ReferenceCollectionItem<T>[] items =
+                this.referenceListBox.SelectedItems.Cast<ItemView>().Select(this.ToCollectionItem).ToArray();
+            ReferenceCollectionDialog<T> dialog = this.CreateCollectionDialog(items);
+            dialog.Owner = WindowUtility.GetWindowFromVisual(this);
+
+            this.ShowsCollection = true;
+            if (dialog.ShowDialog() != true)
+            {
+                return;
+            }
+
+            ItemView lastView = null;
+            foreach (ReferenceCollectionItem<T> item in dialog.Items.ToArray())
+            {
+                using (item)
+                {
+                    lastView = this.itemViews.AddItem((T)item.ReferenceItem);
+                    this.CopyElements(item.ElementBlock, lastView.Key);
+                }
+            }
+
+            if (lastView == null)
+            {
+                return;
+            }
+
+            this.referenceListBox.SelectedItem = lastView;
+            ItemsControlUtility.DelayScrollIntoViewAndFocus(this.referenceListBox, lastView);
+
+            this.ClearInUseCache();
+            this.isModified = true;
+        }
+
+        // コレクションから読み込んだ要素（子孫の構造を含みます）の複製を、項目の要素の根の下に置きます。
+        private void CopyElements(ElementBlock source, uint key)
+        {
+            var parents = new List<ElementIterator> { this.Map.GetElementsRoot(key) };
+            var iterator = new ElementIterator(source);
+            while (iterator.SeekNext())
+            {
+                int depth = iterator.Depth;
+                ElementIterator inserted = parents[depth - 1].Clone();
+                inserted.Insert(iterator.Element.Clone(), ElementRelationship.Children);
+                if (parents.Count <= depth)
+                {
+                    parents.Add(null);
+                }
+
+                parents[depth] = inserted;
+            }
         }
 
         private void okButton_Click(object sender, RoutedEventArgs e)

@@ -57,7 +57,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 
 			Color color = ColorType.FromArgb(m_material.Color);
 			if(content == null
-				|| ((UniformType<uint>) content.Color).IsSingular)
+				|| ((UniformValue<uint>) content.Color).IsSingular)
 				standardColorComboBox.SelectedColor = color;
 			else
 				standardColorComboBox.DefaultColor = color;
@@ -67,7 +67,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 			if(content != null)
 			{
 				frameIsVisibleCheckBox.IsChecked = content.FrameIsVisible.Value;
-				m_material.FrameIsVisible = ((UniformType<bool>) content.FrameIsVisible).SingularValue;
+				m_material.FrameIsVisible = ((UniformValue<bool>) content.FrameIsVisible).SingularValue;
 			}
 
 			feelCheckBox.IsChecked = m_material.Feel != null ?
@@ -76,7 +76,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 			if(content != null)
 			{
 				feelCheckBox.IsChecked = content.HasFeel.Value;
-				m_material.Feel = ((UniformType<MaterialFeel>) content.Feel).SingularValue;
+				m_material.Feel = ((UniformValue<MaterialFeel>) content.Feel).SingularValue;
 			}
 
 			feelCheckBox_Click(this, new RoutedEventArgs());

@@ -23,6 +23,17 @@ namespace CyteNo.TrendX.VisualModel.UI
 				SetValue(ContainsTransparentColorsProperty, value);
 			}
 		}
+		/// <summary>
+		/// 色が選ばれていないときの <see cref="ColorComboBox.SelectedColor"/> を設定します。選ばれていた色はなくなります。
+		/// </summary>
+		public System.Windows.Media.Color DefaultColor
+		{
+			set
+			{
+				this.InternalSelectedColor = value;
+				this.InternalSelectedColor = null;
+			}
+		}
 		static StandardColorComboBox()
 		{
 			ContainsTransparentColorsProperty = DependencyProperty.Register("ContainsTransparentColors", typeof(bool), typeof(StandardColorComboBox), new PropertyMetadata(true));

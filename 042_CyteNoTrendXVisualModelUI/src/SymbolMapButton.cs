@@ -6,6 +6,11 @@ namespace CyteNo.TrendX.VisualModel.UI {
     
     public sealed class SymbolMapButton : ReferenceMapButton {
         
+        public SymbolMapButton() : 
+                base("記号", "Symbol") {
+            this.Click += this.this_Click;
+        }
+        
         private void this_Click(object sender, RoutedEventArgs e) {
             SymbolMapDialog symbolMapDialog = new SymbolMapDialog(this.Model, false);
             symbolMapDialog.Owner = WindowUtility.GetWindowFromVisual(this.ViewControl);

@@ -8,6 +8,10 @@ namespace CyteNo.TrendX.VisualModel.UI {
     
     public sealed partial class SymbolMapDialog : ReferenceMapDialog<SymbolItem> {
         
+        public SymbolMapDialog(Model model, bool enablesResult) : 
+                base("記号", model.SymbolMap, model, enablesResult) {
+        }
+        
         internal override ReferenceCollectionItem<SymbolItem> CreateCollectionItemToSet(uint key) {
             SymbolMap symbolMap = ((SymbolMap)(this.Map));
             return SymbolCollectionItem.CreateToSet(symbolMap, key);

@@ -10,6 +10,15 @@ namespace CyteNo.TrendX.VisualModel.UI
 		private readonly SymbolItem item;
 
 	//--------
+	// Constructor
+
+		public SymbolPropertyDialog(SymbolItem item)
+			: base("記号")
+		{
+			this.item = item;
+		}
+
+	//--------
 	// ReferencePropertyDialog
 
 		protected override void SetValues()

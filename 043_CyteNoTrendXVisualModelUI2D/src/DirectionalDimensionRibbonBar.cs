@@ -6,8 +6,8 @@ namespace CyteNo.TrendX.VisualModel.UI2D
     /// <summary>
     /// 方向付き寸法リボンバーを表すクラスです。
     /// </summary>
-    public abstract class DirectionalDimensionRibbonBar
-        : CyteNo.TrendX.VisualModel.UI.CommandRibbonBar, System.Windows.Markup.IComponentConnector
+    public abstract partial class DirectionalDimensionRibbonBar
+        : CyteNo.TrendX.VisualModel.UI.CommandRibbonBar
     {
         /// <summary>
         /// <see cref="DirectionalDimensionRibbonBar.IsNullEnabled"/>の依存プロパティを表します。
@@ -173,95 +173,6 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             }
         }
         
-        #endregion
-        
-        #region その他のメソッド
-
-        /// <summary>
-        /// XAML で定義された部分クラスのインスタンスを初期化します。
-        /// このオブジェクトは、XAML で定義された部分クラスのインスタンス ツリー内の要素にアクセスできるコードに対するハンドルを提供します。
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_contentLoaded)
-            {
-                return;
-            }
-
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/CyteNo.TrendX.VisualModel.UI2D;component/directionaldimensionribbonbar.xaml", System.UriKind.Relative);
-
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        #endregion
-
-        #region ≺プライベート メソッド≻
-
-#pragma warning disable 1591
-
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler)
-        {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-            case 1:
-                this._this = ((DirectionalDimensionRibbonBar)(target));
-                return;
-            case 2:
-                this.TerminalStateComboBox = ((TerminalTypeComboBox)(target));
-                return;
-            case 3:
-                this.LineLengthTextBox = ((CyteNo.TrendX.Data.NotationManager.UI.NullableNotationValueTextBox)(target));
-                return;
-            case 4:
-                this.PitchTextBox = ((CyteNo.TrendX.Data.NotationManager.UI.NotationValueTextBox)(target));
-                return;
-            case 5:
-                this.UseReferenceCheckBox = ((System.Windows.Controls.CheckBox)(target));
-                return;
-            case 6:
-                this.IncludeDirectionCheckBox = ((System.Windows.Controls.CheckBox)(target));
-                return;
-            }
-
-            this._contentLoaded = true;
-        }
-
-        #endregion
-
-        #region ≺プライベート フィールド≻
-
-        internal DirectionalDimensionRibbonBar _this;
-
-        internal TerminalTypeComboBox TerminalStateComboBox;
-
-        internal CyteNo.TrendX.Data.NotationManager.UI.NullableNotationValueTextBox LineLengthTextBox;
-
-        internal CyteNo.TrendX.Data.NotationManager.UI.NotationValueTextBox PitchTextBox;
-
-        internal System.Windows.Controls.CheckBox UseReferenceCheckBox;
-
-        internal System.Windows.Controls.CheckBox IncludeDirectionCheckBox;
-
-        /// <summary>
-        /// 初期化済みかどうかを示す論理値。
-        /// </summary>
-        private bool _contentLoaded;
-
-#pragma warning restore 1591
-
         #endregion
     }
 }

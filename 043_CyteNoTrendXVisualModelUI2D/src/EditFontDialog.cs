@@ -46,7 +46,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
                 EnablesLineSpacing = ! ope.LineSpacing.IsNone;
             }
 
-            this.fontFamilyComboBox.SelectedFamilyName = selectedFamilyName;
+            this.familyComboBox.SelectedFamilyName = selectedFamilyName;
             this.sizeBox.Value = selectedSize;
             foreach (var item in this.StyleCheckBoxes)
             {
@@ -64,7 +64,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             lineSpacingBox.Value = lineSpacing;
             orientationBox.Value = orientation;
             if (penColor.HasValue)
-                this.colorPenColorComboBox.SelectedValue = penColor.Value;
+                this.penColorComboBox.SelectedValue = penColor.Value;
 
             this.okButton.Click += okButton_Click;
         }
@@ -109,8 +109,8 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             double? stretch, spacing, lineSpacing, orientation;
             uint? penColor;
             {
-                if (!string.IsNullOrEmpty(fontFamilyComboBox.SelectedFamilyName))
-                    name = fontFamilyComboBox.SelectedFamilyName;
+                if (!string.IsNullOrEmpty(familyComboBox.SelectedFamilyName))
+                    name = familyComboBox.SelectedFamilyName;
 
                 size = sizeBox.Value;
 
@@ -129,7 +129,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
                 spacing = spacingBox.Value;
                 lineSpacing = this.lineSpacingBox.Value;
                 orientation = this.orientationBox.Value;
-                penColor = this.colorPenColorComboBox.SelectedValue;
+                penColor = this.penColorComboBox.SelectedValue;
             }
 
             Model.BeginEdit(Title);

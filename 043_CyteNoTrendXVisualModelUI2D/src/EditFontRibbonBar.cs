@@ -7,6 +7,7 @@ using CyteNo.TrendX.Controls;
 using CyteNo.TrendX.VisualModel.Base2D;
 using CyteNo.TrendX.Data.NotationManager;
 using CyteNo.TrendX.Framework;
+using FontStyle = CyteNo.TrendX.VisualModel.Base2D.FontStyle;
 
 namespace CyteNo.TrendX.VisualModel.UI2D
 {

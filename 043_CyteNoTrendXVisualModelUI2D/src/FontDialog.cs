@@ -27,7 +27,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             this.penColorComboBox.SelectedValue=font.PenColor;
             this.stretchBox.Value=font.ActualStretch;
             this.spacingBox.Value=font.Spacing;
-            this.lineSpacingBox.Value=font.Spacing;
+            this.lineSpacingBox.Value=font.LineSpacing;
             this.orientationBox.Value=font.Orientation;
             this.okButton.Click+=this.okButton_Click;
         }

@@ -18,7 +18,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
         protected FontRibbonBar(Data.NotationManager.NotationSituation situation)
         {
             InitializeComponent();
-            this.sizeUI.NotationSituation = situation;
+            this.sizeTextBox.NotationSituation = situation;
         }
 
         #endregion
@@ -27,7 +27,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 
         private void RefreshPenColor()
         {
-            this.penColorComboBox.UpdateContents(this.Model);
+            this.colorComboBox.UpdateContents(this.Model);
         }
 
         protected override void UpdateContents()

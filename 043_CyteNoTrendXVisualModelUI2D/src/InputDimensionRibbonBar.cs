@@ -37,16 +37,15 @@ namespace CyteNo.TrendX.VisualModel.UI2D
         {
             base.UpdateContents();
 
-            this.typeComboBox.IsEnabled = true;
-            this.arrowOffsetTextBox.IsEnabled = true;
-            this.arrowLengthTextBox.IsEnabled = true;
+            this.TerminalStateComboBox.IsEnabled = true;
+            this.LineLengthTextBox.IsEnabled = true;
             var p = this.CommandParameter;
-            this.typeComboBox.SetBinding(BothTerminalTypeComboBox.SelectedValueProperty, new Binding(Dimension2DCommandParameter.TerminalTypeProperty.Name)
+            this.TerminalStateComboBox.SetBinding(BothTerminalTypeComboBox.SelectedValueProperty, new Binding(Dimension2DCommandParameter.TerminalTypeProperty.Name)
             {
                 Source = p,
                 Mode = BindingMode.TwoWay,
             });
-            this.arrowOffsetTextBox.SetBinding(NotationValueTextBox.ValueProperty, new Binding(Dimension2DCommandParameter.LibraryEntryProperty.Name)
+            this.LineLengthTextBox.SetBinding(NotationValueTextBox.ValueProperty, new Binding(Dimension2DCommandParameter.LibraryEntryProperty.Name)
             {
                 Source = p,
                 Mode = BindingMode.TwoWay,

@@ -37,21 +37,21 @@ namespace CyteNo.TrendX.VisualModel.UI2D
         {
             base.UpdateContents();
             var p = this.CommandParameter;
-            this.typeComboBox.IsEnabled = true;
-            this.arrowOffsetTextBox.IsEnabled = true;
-            this.nullEnabledCheckBox.IsEnabled = true;
-            this.arrowLengthTextBox.IsEnabled = true;
-            this.typeComboBox.SetBinding(TerminalTypeComboBox.SelectedValueProperty, new Binding(Dimension2DCommandParameter.TerminalTypeProperty.Name)
+            this.TerminalStateComboBox.IsEnabled = true;
+            this.PitchTextBox.IsEnabled = true;
+            this.IncludeDirectionCheckBox.IsEnabled = true;
+            this.LineLengthTextBox.IsEnabled = true;
+            this.TerminalStateComboBox.SetBinding(TerminalTypeComboBox.SelectedValueProperty, new Binding(Dimension2DCommandParameter.TerminalTypeProperty.Name)
             {
                 Source = p,
                 Mode = BindingMode.TwoWay,
             });
-            this.arrowOffsetTextBox.SetBinding(NotationValueTextBox.ValueProperty, new Binding(Dimension2DCommandParameter.LibraryEntryProperty.Name)
+            this.PitchTextBox.SetBinding(NotationValueTextBox.ValueProperty, new Binding(Dimension2DCommandParameter.LibraryEntryProperty.Name)
             {
                 Source = p,
                 Mode = BindingMode.TwoWay,
             });
-            this.arrowLengthTextBox.SetBinding(NullableNotationValueTextBox.ValueProperty, new Binding(Dimension2DCommandParameter.LibraryEntryProperty.Name)
+            this.LineLengthTextBox.SetBinding(NullableNotationValueTextBox.ValueProperty, new Binding(Dimension2DCommandParameter.LibraryEntryProperty.Name)
             {
                 Source = p,
                 Mode = BindingMode.TwoWay,

@@ -19,40 +19,40 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 			if (p == null)
 			{
 				this.angleTextBox.IsEnabled = false;
-				this.scaleTextBox.IsEnabled = false;
-				this.angleComboBox.IsEnabled = false;
-				this.scaleComboBox.IsEnabled = false;
-				this.markerComboBox.IsEnabled = false;
-				BindingOperations.ClearBinding(this.angleComboBox, NullableNotationValueTextBox.ValueProperty);
-				BindingOperations.ClearBinding(this.scaleComboBox, NullableNotationValueTextBox.ValueProperty);
+				this.sizeTextBox.IsEnabled = false;
+				this.nullableAngleTextBox.IsEnabled = false;
+				this.nullableSizeTextBox.IsEnabled = false;
+				this.markerTypeComboBox.IsEnabled = false;
+				BindingOperations.ClearBinding(this.nullableAngleTextBox, NullableNotationValueTextBox.ValueProperty);
+				BindingOperations.ClearBinding(this.nullableSizeTextBox, NullableNotationValueTextBox.ValueProperty);
 				BindingOperations.ClearBinding(this.angleTextBox, NotationValueTextBox.ValueProperty);
-				BindingOperations.ClearBinding(this.scaleTextBox, NotationValueTextBox.ValueProperty);
-				BindingOperations.ClearBinding(this.markerComboBox, MarkerTypeComboBox.SelectedValueProperty);
+				BindingOperations.ClearBinding(this.sizeTextBox, NotationValueTextBox.ValueProperty);
+				BindingOperations.ClearBinding(this.markerTypeComboBox, MarkerTypeComboBox.SelectedValueProperty);
 				return;
 			}
 			this.angleTextBox.IsEnabled = true;
-			this.scaleTextBox.IsEnabled = true;
-			this.angleComboBox.IsEnabled = true;
-			this.scaleComboBox.IsEnabled = true;
-			this.markerComboBox.IsEnabled = true;
+			this.sizeTextBox.IsEnabled = true;
+			this.nullableAngleTextBox.IsEnabled = true;
+			this.nullableSizeTextBox.IsEnabled = true;
+			this.markerTypeComboBox.IsEnabled = true;
 			Binding b;
 
-			b = new Binding("Scale");
+			b = new Binding("Angle");
 			b.Source = p;
 			b.Mode = BindingMode.TwoWay;
 			this.angleTextBox.SetBinding(NotationValueTextBox.ValueProperty, b);
-			this.angleComboBox.SetBinding(NullableNotationValueTextBox.ValueProperty, b);
+			this.nullableAngleTextBox.SetBinding(NullableNotationValueTextBox.ValueProperty, b);
 
 			b = new Binding("Scale");
 			b.Source = p;
 			b.Mode = BindingMode.TwoWay;
-			this.scaleTextBox.SetBinding(NotationValueTextBox.ValueProperty, b);
-			this.scaleComboBox.SetBinding(NullableNotationValueTextBox.ValueProperty, b);
+			this.sizeTextBox.SetBinding(NotationValueTextBox.ValueProperty, b);
+			this.nullableSizeTextBox.SetBinding(NullableNotationValueTextBox.ValueProperty, b);
 
 			b = new Binding("Type");
 			b.Source = p;
 			b.Mode = BindingMode.TwoWay;
-			this.markerComboBox.SetBinding(MarkerTypeComboBox.SelectedValueProperty, b);
+			this.markerTypeComboBox.SetBinding(MarkerTypeComboBox.SelectedValueProperty, b);
 		}
 
 		protected override void UpdateContents()

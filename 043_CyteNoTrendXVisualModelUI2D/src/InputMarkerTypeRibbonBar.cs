@@ -35,7 +35,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 			}
 			CommandSupport2D s = this.Command.GetSupport<CommandSupport2D>();
 			Dot2DCommandParameter p = s.GetParameter<Dot2DCommandParameter>();
-			p.MarkerType = this.markerComboBox.SelectedValue ?? MarkerType.Fill;
+			p.MarkerType = this.markerComboBox.SelectedValue ?? MarkerType.Dot;
 		}
 	}
 }

@@ -42,7 +42,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 			= DependencyProperty.Register("MarkerType",
 				typeof(MarkerType),
 				typeof(MarkerTypeImage),
-				new UIPropertyMetadata(MarkerType.Fill, MarkerTypePropertyChanged));
+				new UIPropertyMetadata(MarkerType.Dot, MarkerTypePropertyChanged));
 
 		/// <summary>
 		/// <see cref="MarkerType"/> プロパティ値が変更された時の処理を行います。
@@ -60,7 +60,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 		{
 			if (this.viewBox == null) return;
 			this.viewBox.Data = MarkerUtility.GetGeometry(this.MarkerType);
-			if (this.MarkerType != MarkerType.Handle)
+			if (this.MarkerType != MarkerType.Dot)
 			{
 				this.viewBox.CustomDataSize = new Size(1, 1);
 				this.viewBox.CustomDataOffsetX = 0.5;

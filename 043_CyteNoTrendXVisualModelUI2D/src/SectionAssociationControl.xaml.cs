@@ -6,7 +6,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
     using System.Windows;
     using System.Windows.Controls;
 
-    internal class SectionAssociationListBox : ListBox, System.Windows.Markup.IComponentConnector
+    internal partial class SectionAssociationListBox : ListBox
     {
         private ItemViewList itemList;
         
@@ -14,7 +14,6 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 
         private bool isNull = false;
 
-        private bool loaded = false;
 
         private Model model;
 
@@ -145,30 +144,6 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 
             return this.IsInUse.Contains(key.Value);
         }
-
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public void InitializeComponent()
-        {
-            if (this.loaded)
-            {
-                return;
-            }
-
-            this.loaded = true;
-            global::System.Uri resourceLocater = new global::System.Uri("/CyteNo.TrendX.VisualModel.UI2D;component/usercontrolset/sectionasso" + "ciationcontrol.xaml", global::System.UriKind.Relative);
-
-            global::System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
-        void global::System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            this.loaded = true;
-        }
-
 
         internal sealed class ItemView : INotifyPropertyChanged
         {

@@ -34,16 +34,16 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             }
             var support=this.support;
             var text=this.IsMultiline ? support.SelectedMultilineText.Value : support.SelectedSingleLineText.Value;
-            var value=support.SelectedFitsAlignmentRect.Value;
-            var alignment=support.SelectedAlignment.Value;
-            this.textTextBox.Text=text;
+            var value=support.SelectedFitsAlignmentRect.IsSingular ? support.SelectedFitsAlignmentRect.Value : (bool?)null;
+            var alignment=support.SelectedAlignment.IsSingular ? support.SelectedAlignment.Value : (TextAlignment?)null;
+            this.inputTextBox.Text=text;
             if(value!=null) {
                 this.fitsAlignmentRectCheckBox.IsChecked=value;
             }
             if(alignment==null) {
                 return;
             }
-            foreach(System.Windows.Controls.RadioButton radioButton in this.Grid.Children) {
+            foreach(System.Windows.Controls.RadioButton radioButton in this.alignmentPanel.Children) {
                 var tag=(TextAlignment)radioButton.Tag;
                 if(tag==alignment.Value) {
                     radioButton.IsChecked=true;
@@ -60,12 +60,12 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             string text=null;
             bool? fitsAlignmentRect;
             TextAlignment? alignment;
-            if(!String.IsNullOrEmpty(this.textTextBox.Text)) {
-                text=this.textTextBox.Text;
+            if(!String.IsNullOrEmpty(this.inputTextBox.Text)) {
+                text=this.inputTextBox.Text;
             }
             fitsAlignmentRect=this.fitsAlignmentRectCheckBox.IsChecked;
             alignment=
-                (from radioButton in this.Grid.Children.Cast<System.Windows.Controls.RadioButton>()
+                (from radioButton in this.alignmentPanel.Children.Cast<System.Windows.Controls.RadioButton>()
                  where radioButton.IsChecked==true
                  select (TextAlignment?)radioButton.Tag).FirstOrDefault();
             Model.BeginEdit(this.Title);

@@ -25,7 +25,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
         protected internal override void OnCreated()
         {
             base.OnCreated();
-            TextBox.Visibility = IsMultiline == true ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
+            textTextBox.Visibility = IsMultiline == true ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
             var ownerUi = CommandManager.UIOwner;
             switch (ownerUi.Orientation)
             {

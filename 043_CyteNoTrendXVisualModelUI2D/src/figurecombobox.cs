@@ -17,6 +17,8 @@ namespace CyteNo.TrendX.VisualModel.UI2D
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Media.Animation;
+    using CommandManager = CyteNo.TrendX.VisualModel.CommandManager;
+    using Section = CyteNo.TrendX.VisualModel.Section;
 
     /// <summary>
     /// FigureComboBox.xaml の相互作用ロジック

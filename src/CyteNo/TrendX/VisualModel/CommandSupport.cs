@@ -54,24 +54,24 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.GetParameter<MaterialCommandParameter>(); }
 		}
 
-		/// <summary>選択された要素のレイヤーを取得します。</summary>
-		public UniformValue<uint> SelectedLayer
+		/// <summary>選択された要素のレイヤーを取得します (要素がないか、レイヤーが異なるときの値は null)。</summary>
+		public UniformValue<uint?> SelectedLayer
 		{
 			get
 			{
-				var result = new UniformValue<uint>();
+				var result = new UniformValue<uint?>();
 				foreach (var element in this.GetSelectedElements())
 					result.Add(element.Header.Layer);
 				return result;
 			}
 		}
 
-		/// <summary>選択された要素のレイヤーの用途を取得します。</summary>
-		public UniformValue<LayerPurpose> SelectedLayerPurpose
+		/// <summary>選択された要素のレイヤーの用途を取得します (要素がないか、用途が異なるときの値は null)。</summary>
+		public UniformValue<LayerPurpose?> SelectedLayerPurpose
 		{
 			get
 			{
-				var result = new UniformValue<LayerPurpose>();
+				var result = new UniformValue<LayerPurpose?>();
 				foreach (var element in this.GetSelectedElements())
 				{
 					var item = this.Model.LayerMap[element.Header.Layer];
