@@ -39,5 +39,25 @@ namespace CyteNo.TrendX.Tests.Materials
 			Assert.Equal(0xffff0000u, ((SolidMaterial)other).Color);
 			Assert.False(other.IsSystem);
 		}
+		[Fact]
+		public void SymbolFillSettingsAreGatheredAndOnlyTheSetOnesAreWritten()
+		{
+			var get = new GetMaterial2DElementOperation(new List<Material>(), false);
+			get.AddMaterial(new Symbol2DMaterial { SymbolKey = 4, Pitch = new Math.Geometry.Vector2(10, 20) });
+			get.AddMaterial(new Symbol2DMaterial { SymbolKey = 4, Pitch = new Math.Geometry.Vector2(10, 30) });
+			var content = Assert.IsType<GetSymbol2DMaterialElementOperationContent>(get.Content);
+			Assert.Equal(4u, content.SymbolKey.SingularValue);
+			Assert.Equal(10.0, content.PitchX.SingularValue);
+			Assert.True(content.PitchY.IsPlural);
+
+			// Only the pitch's X is set: each material keeps its own Y.
+			Material material = new Symbol2DMaterial { SymbolKey = 4, Pitch = new Math.Geometry.Vector2(10, 30), ShiftRatio = 0.5 };
+			new SetMaterial2DElementOperation(typeof(Symbol2DMaterial), new SetSymbol2DMaterialElementOperationContent(
+				null, false, null, null, 7u, null, 15.0, null, null, null, null, null, null)).UpdateMaterial(ref material);
+			var symbol = (Symbol2DMaterial)material;
+			Assert.Equal(7u, symbol.SymbolKey);
+			Assert.Equal(new Math.Geometry.Vector2(15, 30), symbol.Pitch);
+			Assert.Equal(0.5, symbol.ShiftRatio);
+		}
 	}
 }
