@@ -518,7 +518,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
 
                 var format = (string)parameter;
 
-                return origin.ToString(format);
+                return origin.ToString(format, culture);
             }
 
             public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
