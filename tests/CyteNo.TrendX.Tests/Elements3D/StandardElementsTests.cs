@@ -89,5 +89,36 @@ namespace CyteNo.TrendX.Tests.Elements3D
 			Assert.NotSame(composite, copied);
 			Assert.Same(CompositeElementFactory.Instance, copied.Factory);
 		}
+		[Fact]
+		public void GroupGivesItsLayerToItsChildrenAndANamedGroupLoadsBackByItsFactoryName()
+		{
+			var model = new Model();
+			var group = (NamedGroupElement)NamedGroupElementFactory.Instance.CreateElement();
+			group.Name = "doors";
+			group.Uniform = ElementUniform.Layer;
+			group.Header.Layer = 7;
+			var iterator = Add(model, group);
+			var child = iterator.Clone();
+			var member = CompositeElementFactory.Instance.CreateElement();
+			member.Header.Layer = 2;
+			child.Insert(member, ElementRelationship.Children);
+			Assert.Equal(7u, child.ActualLayer);
+			group.Uniform = ElementUniform.None;
+			Assert.Equal(2u, child.ActualLayer);
+
+			var text = new System.IO.StringWriter();
+			using (var writer = System.Xml.XmlWriter.Create(text)) {
+				writer.WriteStartDocument();
+				new DocumentStorer(new ModelSerializer(model)).Save(writer);
+			}
+			var loaded = new Model();
+			using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader(text.ToString()))) {
+				reader.Read();
+				new DocumentLoader(new ModelSerializer(loaded)).Load(reader);
+			}
+			var first = new ElementIterator(loaded.ElementBlocks.Main);
+			Assert.True(first.SeekNext());
+			Assert.Equal("doors", Assert.IsType<NamedGroupElement>(first.Element).Name);
+		}
 	}
 }
