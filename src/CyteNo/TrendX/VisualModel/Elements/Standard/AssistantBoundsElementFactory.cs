@@ -1,7 +1,9 @@
 namespace CyteNo.TrendX.VisualModel.Elements.Standard
 {
 	/// <summary>
-	/// Creates <see cref="AssistantBoundsElement"/>s (the bounds the views show around a drawing surface; they are made at run time, not saved or selected); found by its name like every factory.
+	/// Creates <see cref="AssistantBoundsElement"/>s (the bounds the views show around a drawing
+	/// surface; they are made at run time, not saved or selected); found by its name like every
+	/// factory.
 	/// </summary>
 	public class AssistantBoundsElementFactory : ElementFactory
 	{

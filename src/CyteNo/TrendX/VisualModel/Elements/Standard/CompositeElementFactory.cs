@@ -1,7 +1,8 @@
 namespace CyteNo.TrendX.VisualModel.Elements.Standard
 {
 	/// <summary>
-	/// Creates <see cref="CompositeElement"/>s (elements that hand out their children as they are); found by its name like every factory.
+	/// Creates <see cref="CompositeElement"/>s (elements that hand out their children as they are);
+	/// found by its name like every factory.
 	/// </summary>
 	public class CompositeElementFactory : ElementFactory
 	{

@@ -1,7 +1,9 @@
 namespace CyteNo.TrendX.VisualModel.Elements.Standard
 {
 	/// <summary>
-	/// Creates <see cref="TrackersElement"/>s (the trackers the views show on the elements being edited; they are made at run time, not saved or selected); found by its name like every factory.
+	/// Creates <see cref="TrackersElement"/>s (the trackers the views show on the elements being
+	/// edited; they are made at run time, not saved or selected); found by its name like every
+	/// factory.
 	/// </summary>
 	public class TrackersElementFactory : ElementFactory
 	{
