@@ -75,7 +75,7 @@ internal abstract class ControlRenderBase
         if (this.Fragment == null) 
             return;
         
-        // The fragment is handed to fs before the reference is cleared, so the next GetFragment on
+        // The fragment is released before the reference is cleared, so the next GetFragment on
         // a derived handle builds a new fragment rather than reusing this one.
         this.Fragment.Release();
         this.Fragment = null;

@@ -189,7 +189,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
                 texturedConstant.SetData( context, constant );
                 textureVariable.Resource = textureBrush.Texture;
                 ssVariable.SetSampler( 0, samplerState );
-                // Image tile type selects the imaged passes; every other tile type selects the
+                // The single-image tile type (None) selects the imaged passes; every other tile type selects the
                 // tiled passes; transparency then picks between each pair.
                 pass = ( textureBrush.TileType == TextureTileType.None ) ? ( brush.DrawsTransparent ) ? imagedTransPass : imagedOpaqPass : ( brush.DrawsTransparent ) ? tiledTransPass : tiledOpaqPass;
             }

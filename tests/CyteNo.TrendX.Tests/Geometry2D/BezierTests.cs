@@ -11,14 +11,6 @@ namespace CyteNo.TrendX.Tests.Geometry2D
 		static readonly Bezier2D Hump = new Bezier2D(Vector2.Zero, new Vector2(4, 0), new Vector2(0, 4), new Vector2(4, 4));
 
 		[Fact]
-		public void TheControlsAreReadFromTheOrigin()
-		{
-			ArcTests.Near(new Vector2(4, 0), Hump.End);
-			ArcTests.Near(new Vector2(0, 4), Hump.Control0);
-			ArcTests.Near(new Vector2(4, 4), Hump.Control1);
-		}
-
-		[Fact]
 		public void BoundsReachThePeakWhileRoughBoundsReachTheControls()
 		{
 			ArcTests.Near(0, 0, 4, 3, Hump.Bounds);

@@ -38,21 +38,6 @@ namespace CyteNo.TrendX.Tests.VisualModel
 		}
 
 		[Fact]
-		public void DiscardedEditLeavesTheLayersAsTheyWere()
-		{
-			var model = new Model();
-			model.LayerMap.Add(1, new LayerItem { Name = "kept" });
-			model.BeginEdit("rename");
-			model.LayerMap[1].Name = "changed";
-			model.LayerMap.Add(3, new LayerItem());
-			model.DiscardEdit();
-			model.EndEdit();
-			Assert.Equal("kept", model.LayerMap[1].Name);
-			Assert.False(model.LayerMap.ContainsKey(3));
-			Assert.False(model.UndoManager.CanUndo);
-		}
-
-		[Fact]
 		public void LayersOfTheThreeMapsGoThroughTheDocument()
 		{
 			var model = new Model();

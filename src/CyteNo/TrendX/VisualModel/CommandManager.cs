@@ -42,12 +42,6 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>実行中のコマンドが変わったときに発生します。</summary>
 		public event EventHandler ActiveCommandChanged;
 
-		/// <summary>入力を受けるビューが変わったときに発生します。</summary>
-		public event EventHandler ActiveViewChanged;
-
-		/// <summary>標準のメッセージが変わったときに発生します。</summary>
-		public event EventHandler StandardErrorMessageChanged;
-
 		#endregion
 
 		#region UI
@@ -125,7 +119,6 @@ namespace CyteNo.TrendX.VisualModel
 					throw new ArgumentException("value");
 
 				this.activeView = value;
-				this.ActiveViewChanged?.Invoke(this, EventArgs.Empty);
 				if (this.activeCommand != null)
 					this.activeCommand.UpdateState();
 			}
@@ -144,7 +137,6 @@ namespace CyteNo.TrendX.VisualModel
 			set
 			{
 				this.standardErrorMessage = value;
-				this.StandardErrorMessageChanged?.Invoke(this, EventArgs.Empty);
 			}
 		}
 

@@ -6,10 +6,7 @@ namespace CyteNo.TrendX.VisualModel
 	/// </summary>
 	public abstract class ElementOperation
 	{
-		private readonly bool operatesEnying;
 		private readonly bool operatesDatum;
-		private readonly bool operatesMarker;
-		private readonly bool operatesInternal;
 
 		/// <summary>
 		/// 操作を初期化します。
@@ -20,34 +17,13 @@ namespace CyteNo.TrendX.VisualModel
 		/// <param name="operatesInternal">内部の (利用者に見えない) 要素にも適用する操作のとき true。</param>
 		protected ElementOperation(bool operatesEnying, bool operatesDatum, bool operatesMarker, bool operatesInternal = false)
 		{
-			this.operatesEnying = operatesEnying;
 			this.operatesDatum = operatesDatum;
-			this.operatesMarker = operatesMarker;
-			this.operatesInternal = operatesInternal;
-		}
-
-		/// <summary>要素の実体を扱う操作かどうかを取得します。</summary>
-		public bool OperatesEnying
-		{
-			get { return this.operatesEnying; }
 		}
 
 		/// <summary>要素のデータを書き換える操作かどうかを取得します。</summary>
 		public bool OperatesDatum
 		{
 			get { return this.operatesDatum; }
-		}
-
-		/// <summary>操作の後で要素の表示を更新する必要があるかどうかを取得します。</summary>
-		public bool OperatesMarker
-		{
-			get { return this.operatesMarker; }
-		}
-
-		/// <summary>内部の要素にも適用する操作かどうかを取得します。</summary>
-		public bool OperatesInternal
-		{
-			get { return this.operatesInternal; }
 		}
 
 		/// <summary>
@@ -66,12 +42,6 @@ namespace CyteNo.TrendX.VisualModel
 		protected virtual void Reset()
 		{
 			this.Aborts = false;
-		}
-
-		/// <summary>操作を初期の状態に戻します。</summary>
-		internal void ResetOperation()
-		{
-			this.Reset();
 		}
 	}
 }

@@ -17,7 +17,6 @@ namespace CyteNo.TrendX.VisualModel
 		private bool sets3D;
 		private bool setsOnly2D;
 		private Rect3D? resultBounds;
-		private bool isExact = true;
 
 		/// <summary>モデル、ビューと外接矩形の種類を指定して操作を初期化します。</summary>
 		/// <param name="model">要素のモデル。</param>
@@ -84,12 +83,6 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.setsOnly2D; }
 		}
 
-		/// <summary>集めた外接矩形がすべて正確なものかどうかを取得します。</summary>
-		public bool IsExact
-		{
-			get { return this.isExact; }
-		}
-
 		/// <summary>
 		/// 正確な外接矩形が要るかどうかを取得します。描画の範囲 (<see cref="ElementBoundsType.DrawBounds"/>) だけを
 		/// 求めるときは false で、三次元の要素は粗い外接矩形を渡せます。
@@ -144,10 +137,7 @@ namespace CyteNo.TrendX.VisualModel
 			this.setsOnly2D = !this.sets3D;
 			if (flushInitial) {
 				this.resultBounds = null;
-				this.isExact = true;
 			}
-			if (setPadding)
-				isExact = false;
 			if (throwsIfDuplicated && this.resultBounds.HasValue)
 				throw new System.InvalidOperationException("The bounds are already set.");
 			if (this.resultBounds.HasValue) {
@@ -157,14 +147,12 @@ namespace CyteNo.TrendX.VisualModel
 			} else {
 				this.resultBounds = bounds;
 			}
-			this.isExact &= isExact;
 		}
 
 		protected override void Reset()
 		{
 			base.Reset();
 			this.resultBounds = null;
-			this.isExact = true;
 			this.sets3D = this.setsOnly2D = false;
 		}
 	}

@@ -3,7 +3,7 @@ namespace CyteNo.TrendX.VisualModel
 	using System.Collections.Generic;
 
 	/// <summary>
-	/// 要素が表示するモデルの画像の番号を集める操作です。画像を番号で表示する要素が <see cref="AddKey"/> で渡します。
+	/// 要素が表示するモデルの画像の番号を集める操作です。画像を番号で表示する要素が <see cref="Keys"/> に加えます。
 	/// </summary>
 	public class GetImageKeysElementOperation : ElementOperation
 	{
@@ -22,12 +22,6 @@ namespace CyteNo.TrendX.VisualModel
 		public ISet<uint> Keys
 		{
 			get { return this.keys; }
-		}
-
-		/// <summary>要素が表示する画像の番号を加えます。</summary>
-		public void AddKey(uint key)
-		{
-			this.keys.Add(key);
 		}
 	}
 }

@@ -17,7 +17,6 @@ namespace CyteNo.TrendX.VisualModel
 
 		private readonly MatrixPair4? matrix3D;
 		private readonly MatrixPair2D? matrix2D;
-		private readonly bool isOrigin;
 		private uint? figureKey;
 
 		/// <summary>
@@ -30,7 +29,6 @@ namespace CyteNo.TrendX.VisualModel
 		{
 			this.matrix3D = matrix3D;
 			this.matrix2D = matrix2D;
-			this.isOrigin = isOrigin;
 		}
 
 		/// <summary>要素とワールドの間の三次元の行列を取得します。</summary>
@@ -45,12 +43,6 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.matrix2D; }
 		}
 
-		/// <summary>要素の初期の座標系と属性のみを使うかどうかを取得します。</summary>
-		public bool IsOrigin
-		{
-			get { return this.isOrigin; }
-		}
-
 		/// <summary>要素の属する (最も内側の) 図形の番号を取得します。図形に属さなければ null。</summary>
 		public uint? FigureKey
 		{
@@ -60,7 +52,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>要素が指定した番号の図形に属するものとした修正を返します。</summary>
 		internal OperationElementModifier WithFigure(uint figureKey)
 		{
-			return new OperationElementModifier(this.matrix3D, this.matrix2D, this.isOrigin) { figureKey = figureKey };
+			return new OperationElementModifier(this.matrix3D, this.matrix2D, false) { figureKey = figureKey };
 		}
 
 		/// <summary>要素からセクションへの二次元の行列を取得します。</summary>
@@ -119,7 +111,7 @@ namespace CyteNo.TrendX.VisualModel
 					? MatrixPair4.FromLocalToWorld(inner3D.Value.LocalToWorld * this.matrix3D.Value.LocalToWorld)
 					: inner3D;
 			}
-			return new OperationElementModifier(combined3D, combined2D, this.isOrigin) { figureKey = this.figureKey };
+			return new OperationElementModifier(combined3D, combined2D, false) { figureKey = this.figureKey };
 		}
 
 		/// <summary>要素からセクションへの二次元の行列を取得します。修正が null なら null。</summary>

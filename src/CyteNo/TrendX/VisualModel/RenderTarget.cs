@@ -59,7 +59,6 @@ namespace CyteNo.TrendX.VisualModel
 				this.view.RenderTarget = null;
 
 			this.view = view;
-			this.OnViewAttached();
 		}
 
 		internal void DetachView(View view)
@@ -69,11 +68,6 @@ namespace CyteNo.TrendX.VisualModel
 
 			this.OnViewDetaching();
 			this.view = null;
-		}
-
-		/// <summary>派生クラスで、ビューへ接続されたときの処理を行います。</summary>
-		protected virtual void OnViewAttached()
-		{
 		}
 
 		/// <summary>派生クラスで、ビューから切り離される直前の処理を行います。</summary>

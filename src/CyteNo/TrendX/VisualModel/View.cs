@@ -84,9 +84,6 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>モデルへ接続されたときに発生します。</summary>
 		public event EventHandler ModelAttached;
 
-		/// <summary>モデルから切り離される直前に発生します。</summary>
-		public event EventHandler ModelDetaching;
-
 		#endregion
 
 		#region プロパティ
@@ -441,7 +438,6 @@ namespace CyteNo.TrendX.VisualModel
 			foreach (var sub in this.subViews)
 				sub.DetachModel();
 
-			this.ModelDetaching?.Invoke(this, EventArgs.Empty);
 			this.SetSection(null);
 			this.model = null;
 		}
@@ -460,19 +456,6 @@ namespace CyteNo.TrendX.VisualModel
 			if (this.model != null)
 				view.AttachModel(this.model);
 			this.UpdateRender(UpdateRenderContent.All);
-		}
-
-		/// <summary>重ね合わせたビューを取り除きます。</summary>
-		/// <param name="view">取り除くビュー。</param>
-		public bool RemoveSubView(View view)
-		{
-			if (!this.subViews.Remove(view))
-				return false;
-
-			view.DetachModel();
-			view.masterView = null;
-			this.UpdateRender(UpdateRenderContent.All);
-			return true;
 		}
 
 		void ResolveSection()

@@ -28,12 +28,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 			this.isMultiline = isMultiline;
 		}
 
-		/// <summary>文字列を設定するかどうかを取得します。</summary>
-		public bool SetsText
-		{
-			get { return this.setsText; }
-		}
-
 		/// <summary>新しい文字列を取得します。</summary>
 		public string Text
 		{

@@ -12,7 +12,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		public static readonly AngleRange DefaultDirectionAdjustRange = TextUtility.DefaultDirectionAdjustRange;
 
 		private readonly Matrix2D matrix;
-		private readonly bool transformsMaterial;
 		private readonly DirectionTransformMethod directionTransformMethod;
 		private readonly AngleRange directionAdjustRange;
 		private readonly bool allowsConvertElement;
@@ -38,7 +37,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 			: base(true, true, true)
 		{
 			this.matrix = matrix;
-			this.transformsMaterial = transformsMaterial;
 			this.directionTransformMethod = directionTransformMethod;
 			this.directionAdjustRange = directionAdjustRange;
 			this.allowsConvertElement = allowsConvertElement;
@@ -71,12 +69,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		public Matrix2D Matrix
 		{
 			get { return this.matrix; }
-		}
-
-		/// <summary>要素のマテリアルの模様も変形するかどうかを取得します。</summary>
-		public bool TransformsMaterial
-		{
-			get { return this.transformsMaterial; }
 		}
 
 		/// <summary>

@@ -3,8 +3,8 @@ namespace CyteNo.TrendX.VisualModel.Media
 	/// <summary>
 	/// The names of the XPS print schema (its elements, attributes and namespaces) that
 	/// <see cref="PrintToolXps"/> looks up when the printer does not list a paper size. The part hides
-	/// these strings: they stand blank, as <c>Module.DecryptString</c> hands back nothing in place of the
-	/// project's hidden messages.
+	/// these strings: they stand blank, as no hidden string is decoded (<c>Module.DecryptString</c> hands
+	/// back the text it is given).
 	/// </summary>
 	internal static class Guide
 	{

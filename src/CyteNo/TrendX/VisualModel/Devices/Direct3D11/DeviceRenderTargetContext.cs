@@ -11,7 +11,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D11
 	{
 		readonly DeviceRenderContext renderContext;
 		readonly int bufferCount;
-		readonly int simultaneousRenderingCount;
 		readonly double depth;
 
 		/// <summary>描画コンテキストと、描画面の数、同時に描画する数、深度を指定して初期化します。</summary>
@@ -23,7 +22,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D11
 		{
 			this.renderContext = renderContext;
 			this.bufferCount = bufferCount;
-			this.simultaneousRenderingCount = simultaneousRenderingCount;
 			this.depth = depth;
 		}
 
@@ -49,12 +47,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D11
 		public int BufferCount
 		{
 			get { return this.bufferCount; }
-		}
-
-		/// <summary>同時に描画する数を取得します。</summary>
-		public int SimultaneousRenderingCount
-		{
-			get { return this.simultaneousRenderingCount; }
 		}
 
 		/// <summary>深度バッファーを消去するときの深度を取得します。</summary>
