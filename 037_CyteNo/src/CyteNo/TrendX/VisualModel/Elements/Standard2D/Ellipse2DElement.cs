@@ -196,7 +196,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 matrix = Matrix2D.RotationAt(Ellipse.Angle, Ellipse.Center);
             else
                 matrix = null;
-            matrix = OperationElementModifier.GetElementToSectionMatrix2D(matrix, modifier);
+            Matrix2D? elementToSection = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
+            matrix = matrix.HasValue && elementToSection.HasValue ? matrix.Value * elementToSection.Value : matrix ?? elementToSection;
             uint i = 0;
             var type = TrackerType.Move;
             Vector2 point;

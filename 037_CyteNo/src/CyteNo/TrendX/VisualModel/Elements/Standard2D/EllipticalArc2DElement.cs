@@ -296,7 +296,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				matrix=Matrix2D.RotationAt(EllipticalArc.Angle,EllipticalArc.Center);
 			else
 				matrix=null;
-			matrix=OperationElementModifier.GetElementToSectionMatrix2D(matrix,modifier);
+			Matrix2D? elementToSection=OperationElementModifier.GetElementToSectionMatrix2D(modifier);
+			matrix=matrix.HasValue&&elementToSection.HasValue?matrix.Value*elementToSection.Value:matrix??elementToSection;
 			TrackerType type=TrackerType.RectangularCentered;
 			uint index=0;
 			Vector2 point=EllipticalArc.Center;
