@@ -20,6 +20,14 @@ namespace XamlGeneratedNamespace
 			return text;
 		}
 
+		/// <summary>
+		/// Hands back the name it was given: the project's hidden strings are not decoded.
+		/// </summary>
+		public static string Get(string name, int key)
+		{
+			return name;
+		}
+
 		protected override object CreateInstance(Type type, CultureInfo culture)
 		{
 			return Activator.CreateInstance(type, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.CreateInstance, null, null, culture);

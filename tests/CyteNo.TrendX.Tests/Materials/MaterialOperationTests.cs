@@ -37,7 +37,7 @@ namespace CyteNo.TrendX.Tests.Materials
 			set.UpdateMaterial(ref other);
 			Assert.IsType<SolidMaterial>(other);
 			Assert.Equal(0xffff0000u, ((SolidMaterial)other).Color);
-			Assert.False(other.IsSystem);
+			Assert.False(other.IsApplicationSpecific);
 		}
 		[Fact]
 		public void SymbolFillSettingsAreGatheredAndOnlyTheSetOnesAreWritten()

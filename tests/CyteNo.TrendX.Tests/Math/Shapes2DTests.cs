@@ -173,6 +173,21 @@ namespace CyteNo.TrendX.Tests.Geometry
 		}
 
 		[Fact]
+		public void InfiniteLinesMeetWithinBothRangesOnly()
+		{
+			var line = InfiniteLine2D.FromStartEnd(new Vector2(0, 0), new Vector2(2, 2));
+			Near(new Vector2(1, 1), line.Intersect(InfiniteLine2D.FromStartEnd(new Vector2(0, 2), new Vector2(2, 0))).Value);
+			Assert.Null(line.Intersect(new InfiniteLine2D(new Vector2(0, 1), new Vector2(1, 1))));
+
+			// a segment (both ends finite) and a ray meet only inside their parameter ranges
+			var segment = new InfiniteLine2D(new Vector2(0, 0), new Vector2(1, 0), false, false);
+			Near(new Vector2(0.5, 0), segment.Intersect(new InfiniteLine2D(new Vector2(0.5, 3), new Vector2(0, 1))).Value);
+			Assert.Null(segment.Intersect(new InfiniteLine2D(new Vector2(3, 5), new Vector2(0, 1))));
+			var rayUp = new InfiniteLine2D(new Vector2(0.5, 1), new Vector2(0, 1), false, true);
+			Assert.Null(segment.Intersect(rayUp));
+		}
+
+		[Fact]
 		public void CoordinateSystemMapsLocalToWorldAndBack()
 		{
 			var system = new CoordinateSystem2D(new Vector2(10, 0), Math.PI / 2, 2);

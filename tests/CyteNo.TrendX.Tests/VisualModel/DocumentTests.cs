@@ -95,10 +95,35 @@ namespace CyteNo.TrendX.Tests.VisualModel
 			Assert.Equal(0.5f, loaded.Feel.DiffuseRatio);
 			Assert.Equal(0.25f, loaded.Feel.Reflective);
 			Assert.Equal(1f, loaded.Feel.AmbientRatio);
-			Assert.True(loaded.IsSystem);
+			Assert.True(loaded.IsApplicationSpecific);
 
 			((XmlElement)root.FirstChild).SetAttribute("type", "CyteNo.TrendX.VisualModel.NoSuchMaterial");
 			Assert.Null(Material.Load(loader, (XmlElement)root.FirstChild));
+		}
+
+		[Fact]
+		public void TitleGoesThroughTheDocumentAndItsEditsAreUndone()
+		{
+			var model = new Model();
+			model.BeginEdit("title");
+			model.Title = new ModelTitle { DrawingTitle = "plan", DrawingYear = 2024 };
+			model.EndEdit();
+			model.BeginEdit("rename");
+			model.Title.DrawingTitle = "elevation";
+			model.EndEdit();
+
+			var loaded = new Model();
+			Load(loaded, Save(model));
+			Assert.Equal("elevation", loaded.Title.DrawingTitle);
+			Assert.Equal(2024, loaded.Title.DrawingYear);
+			Assert.Equal("", loaded.Title.ProjectName);
+
+			model.UndoManager.Undo();
+			Assert.Equal("plan", model.Title.DrawingTitle);
+			model.UndoManager.Undo();
+			Assert.Null(model.Title);
+			model.UndoManager.Redo();
+			Assert.Equal("plan", model.Title.DrawingTitle);
 		}
 	}
 }

@@ -21,8 +21,8 @@ namespace CyteNo.TrendX.VisualModel
 			this.IsVisible = true;
 		}
 
-		/// <summary>背景の色を取得します。</summary>
-		public Color Color { get; private set; }
+		/// <summary>背景の色を取得または設定します。</summary>
+		public Color Color { get; set; }
 
 		/// <summary>背景をその色で塗るかどうかを取得または設定します。既定は <see langword="true"/> です。</summary>
 		public bool IsVisible { get; set; }

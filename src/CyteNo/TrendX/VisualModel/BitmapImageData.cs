@@ -7,13 +7,13 @@ namespace CyteNo.TrendX.VisualModel
 
 	/// <summary>
 	/// 画像ファイルの中身 (PNG、JPEG などの符号化されたバイト列) と、それを復号した画像です。
-	/// 画像は初めて求められたときに一度だけ復号します。
+	/// 画像は初めて求められたときに一度だけ復号します。復号した画像はオブジェクトとして持つので、データは WPF なしで読み込めます。
 	/// </summary>
 	public sealed class BitmapImageData : ICloneable
 	{
 		private readonly object syncRoot = new object();
 		private readonly byte[] bits;
-		private BitmapSource image;
+		private object image;
 
 		/// <summary>符号化された画像のバイト列で初期化します。null は画像のないデータです。</summary>
 		public BitmapImageData(byte[] bits)
@@ -44,7 +44,7 @@ namespace CyteNo.TrendX.VisualModel
 							this.image = frame;
 						}
 					}
-					return this.image;
+					return (BitmapSource)this.image;
 				}
 			}
 		}

@@ -20,6 +20,19 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>現在の要素の描画を消します。要素のあった範囲がすべてのビューで描き直されます。</summary>
 		public void Erase()
 		{
+			this.UpdateRenderInViews();
+		}
+
+		/// <summary>
+		/// 現在の要素を、モデルのビューが表示するとおり (選択された状態も) に描きます。要素の範囲がすべてのビューで描き直されます。
+		/// </summary>
+		public void Draw()
+		{
+			this.UpdateRenderInViews();
+		}
+
+		private void UpdateRenderInViews()
+		{
 			Model model = this.Model;
 			if (model == null)
 				return;

@@ -32,8 +32,11 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>要素の範囲を、指定した行列 (要素の座標から求める座標へ、ない場合は要素の座標のまま) で求めます。</summary>
 		public delegate Rect2D GetElementBounds2D(Matrix2D? matrix);
 
-		/// <summary>システムが描くためのマテリアルかどうかを取得します。</summary>
-		public bool IsSystem
+		/// <summary>
+		/// アプリケーションが自身のために持つ (システムが描く) マテリアルかどうかを取得します。マテリアルのコレクションは
+		/// これを並べず、保存しません。
+		/// </summary>
+		public bool IsApplicationSpecific
 		{
 			get { return this.isSystem; }
 		}

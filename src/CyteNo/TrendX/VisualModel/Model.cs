@@ -50,6 +50,15 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>新しい用紙の設定の見本を取得または設定します。</summary>
 		public Sheet SheetTemplate { get; set; }
 
+		/// <summary>モデルがセクションの要素を作るファクトリーを取得または設定します。設定されていなければ null。</summary>
+		public ElementFactory SectionElementFactory { get; set; }
+
+		/// <summary>モデルがグループの要素を作るファクトリーを取得または設定します。設定されていなければ null。</summary>
+		public ElementFactory GroupElementFactory { get; set; }
+
+		/// <summary>モデルが図形の要素を作るファクトリーを取得または設定します。設定されていなければ null。</summary>
+		public ElementFactory FigureElementFactory { get; set; }
+
 		/// <summary>
 		/// 文書の背景 (書き出しなどがその色を使います) を取得または設定します。設定されていなければ白の背景です。
 		/// 背景はオブジェクトとして持つので、モデルは WPF の色なしで読み込めます。
@@ -64,9 +73,6 @@ namespace CyteNo.TrendX.VisualModel
 		{
 			get { return this.background != null; }
 		}
-
-		/// <summary>文書の題名を取得または設定します。</summary>
-		public string Title { get; set; }
 
 		/// <summary>要素のブロックを取得します。</summary>
 		public ElementBlockCollection ElementBlocks
@@ -179,8 +185,15 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>本体のブロックに選択された要素があるかどうかを返します。</summary>
 		public bool HasSelections()
 		{
+			return this.HasSelections(false);
+		}
+
+		/// <summary>本体のブロックに選択された要素があるかどうかを返します。</summary>
+		/// <param name="editableOnly">編集できる (ロックされず、レイヤーが検索できる) 要素だけを数えるとき true。</param>
+		public bool HasSelections(bool editableOnly)
+		{
 			var iterator = new ElementIterator(this.elementBlocks.Main);
-			iterator.Filter = ElementIteratorFilter.Selected;
+			iterator.Filter = ElementIteratorFilter.Selected | (editableOnly ? ElementIteratorFilter.Editable : ElementIteratorFilter.None);
 			return iterator.SeekNext();
 		}
 

@@ -49,6 +49,11 @@ namespace CyteNo.TrendX.VisualModel
 				extensions.AppendChild(element);
 				extension.Save(storer, element);
 			}
+			if (this.model.Title != null) {
+				XmlElement title = document.CreateElement("title");
+				root.AppendChild(title);
+				this.model.Title.Store(title);
+			}
 			MapDocument.Store(storer, root, "layers", this.model.LayerMap, (item, element) => item.Store(element));
 			MapDocument.Store(storer, root, "userLayers0", this.model.UserLayer0Map, (item, element) => item.Store(element));
 			MapDocument.Store(storer, root, "userLayers1", this.model.UserLayer1Map, (item, element) => item.Store(element));
@@ -122,6 +127,11 @@ namespace CyteNo.TrendX.VisualModel
 				switch (element.Name) {
 					case "extensions":
 						this.LoadExtensions(loader, element);
+						break;
+					case "title":
+						var title = new ModelTitle();
+						title.Load(element);
+						this.model.Title = title;
 						break;
 					case "layers":
 						MapDocument.Load(loader, element, this.model.LayerMap, (item, e) => item.Load(loader, e));

@@ -145,6 +145,31 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			return s >= this.MinParameter - tolerance && s <= this.MaxParameter + tolerance && u >= -tolerance && u <= 1d + tolerance;
 		}
 
+		/// <summary>
+		/// 指定された直線と交わる点を取得します。
+		/// </summary>
+		/// <returns>交点。平行なとき、または交点がどちらかの直線の範囲の外にあるときはnull。</returns>
+		public Vector2? Intersect(InfiniteLine2D other)
+		{
+			double cross = Cross(this.Vector, other.Vector);
+			if (RealType.IsTiny(cross))
+			{
+				return null;
+			}
+
+			var d = other.Origin - this.Origin;
+			double s = Cross(d, other.Vector) / cross;
+			double u = Cross(d, this.Vector) / cross;
+			double tolerance = RealType.TinyValue;
+			if (s < this.MinParameter - tolerance || s > this.MaxParameter + tolerance
+				|| u < other.MinParameter - tolerance || u > other.MaxParameter + tolerance)
+			{
+				return null;
+			}
+
+			return this.Origin + this.Vector * s;
+		}
+
 		private static double Cross(Vector2 vector0, Vector2 vector1)
 		{
 			return vector0.X * vector1.Y - vector0.Y * vector1.X;

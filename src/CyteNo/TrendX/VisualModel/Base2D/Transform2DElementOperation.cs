@@ -24,6 +24,18 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		{
 		}
 
+		/// <summary>セクションの座標での変形の行列と、そのセクションの座標系を指定して操作を初期化します。</summary>
+		/// <param name="matrix">変形の行列。</param>
+		/// <param name="transformsMaterial">要素のマテリアルの模様も変形するとき true。</param>
+		/// <param name="sectionSystem">
+		/// 行列を表すセクションの座標系 (ローカルとワールドの間の行列)。ない場合は null。二次元の要素は行列をセクションの座標で
+		/// 受け、修正 (<see cref="OperationElementModifier"/>) で自身の座標に直すので、この座標系を使いません。
+		/// </param>
+		public Transform2DElementOperation(Matrix2D matrix, bool transformsMaterial, MatrixPair4? sectionSystem)
+			: this(matrix, transformsMaterial)
+		{
+		}
+
 		/// <summary>変形の行列と、向きを持つもの (文字列など) の扱いを指定して操作を初期化します。</summary>
 		/// <param name="matrix">変形の行列。</param>
 		/// <param name="transformsMaterial">要素のマテリアルの模様も変形するとき true。</param>

@@ -10,7 +10,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 	/// モデルの画像の一覧 (<see cref="ImageMap"/>) にある、名前の付いた画像です。テクスチャのマテリアルが番号で指します。
 	/// 描画先ごとの画像は、派生クラスが求められたときに作って持ちます。
 	/// </summary>
-	public abstract class Image : MapItemBase<Image>, ISimpleUndoItem
+	public abstract class Image : MapItemBase<Image>, ISimpleUndoItem, System.IDisposable
 	{
 		/// <summary>元に戻すときの、名前の変更の識別子です。</summary>
 		private const string NameChange = "Name";
@@ -74,6 +74,12 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 		/// <summary>派生クラスで、指定した描画先 (null はすべて) のために作った画像を解放します。既定では何もしません。</summary>
 		protected virtual void DisposeResource(ResourceDisposeContext context)
 		{
+		}
+
+		/// <summary>すべての描画先のために作った画像を解放します。</summary>
+		public void Dispose()
+		{
+			this.DisposeResource(null);
 		}
 
 		/// <summary>名前を保存します。</summary>
