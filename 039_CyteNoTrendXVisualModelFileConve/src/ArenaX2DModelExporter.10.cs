@@ -48,7 +48,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 
 			var newPosition = materialStream.Position;
 			long textureSize = newPosition - position;
-			if (textureSize > uint.MaxValue) ThrowFormatError("Material materialMap too large.", material);
+			if (textureSize > uint.MaxValue) ReportWarning("Material materialMap too large.", material);
 
 			_header.Color = (uint)textureSize;
 			_header.Brush = _kind;

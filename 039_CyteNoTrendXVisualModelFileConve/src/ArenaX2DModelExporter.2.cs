@@ -100,7 +100,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 				}
 			}
 			if (imageValueMap.Count >= 65535)
-				ThrowFormatError("", null);
+				ReportError("", null);
 
 			this.shortIndexByInt = imageValueMap.Select(CreateIndexedPair).ToDictionary(GetIndexedPairKey, GetIndexedPairIndex);
 

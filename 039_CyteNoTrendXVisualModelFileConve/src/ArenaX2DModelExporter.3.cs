@@ -17,7 +17,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             layers = one.Select(GetElementLayer).Distinct().Select(id => LayerInfo.Build(id, Model)).Where(HasLayer).OrderBy(LayerId).ToArray();
             if (layers.Length > 1023)
             {
-                ThrowFormatError(lay, null);
+                ReportError(lay, null);
             }
             Dictionary<UInt32, UInt16> measured = layers.Select(CreateLayerEntry).ToDictionary(GetEntryKey, GetEntryIndex);
             context = new ColorIndexMap(measured);
@@ -39,13 +39,13 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 
             if (sets.Length > 1023 || ((Array)setIndices).LongLength > UInt32.MaxValue)
             {
-                ThrowFormatError(lay, null);
+                ReportError(lay, null);
             }
 
             var datapropset = sets.Select(GetSetName).Concat(layers.Select(GetLayerName)).Where(HasName).Distinct().Select(CreateNameEntry).ToDictionary(GetNameEntryName, GetNameEntryIndex);
             if (datapropset.Count > 65535 - 1)
             {
-                ThrowFormatError(lay, null);
+                ReportError(lay, null);
             }
             foreach (var set in sets)
             {
@@ -172,7 +172,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             mapper.colorIndices = colorMap.Values.Distinct().Select(CreateSymbolKeyIndex).ToDictionary(GetSymbolKey, GetSymbolIndex);
             if (mapper.colorIndices.Count > 1024 - 1)
             {
-                ThrowFormatError("淺淾滈滅滐", null);
+                ReportError("淺淾滈滅滐", null);
             }
 
             penColorIndices = colorMap.ToDictionary(GetColorPairKey, mapper.GetColorIndex);

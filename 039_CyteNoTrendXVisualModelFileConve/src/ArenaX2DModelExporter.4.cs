@@ -45,7 +45,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 .ToDictionary(GetDashIndexStyle, GetDashIndexValue);
             if (mapper.dashIndices.Count > 1023)
             {
-                ThrowFormatError(Module.DecryptString("ⲇ늉㭍鑏媑䶓⭕ᴧ랙흛䅝࿟䑡⹣ᵥ랧흩䅫࿭凯⥱■", 19), null);
+                ReportWarning(Module.DecryptString("ⲇ늉㭍鑏媑䶓⭕ᴧ랙흛䅝࿟䑡⹣ᵥ랧흩䅫࿭凯⥱■", 19), null);
             }
 
             diagramPenIndicesDictionary = dictionary.ToDictionary(GetDashPairKey, mapper.GetDashIndex);
@@ -125,7 +125,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 .ToDictionary(GetThicknessIndexValue, GetThicknessIndex);
             if (context.thicknessIndices.Count > 1023)
             {
-                ThrowFormatError(Module.DecryptString("ⲇ늉㭍鑏媑䶓⭕ᴧ랙흛䅝࿟䑡⹣ᵥ랧흩䅫࿭凯⥱■", 12), null);
+                ReportWarning(Module.DecryptString("ⲇ늉㭍鑏媑䶓⭕ᴧ랙흛䅝࿟䑡⹣ᵥ랧흩䅫࿭凯⥱■", 12), null);
             }
 
             diagramPenWidthIndicesDictionary = dictionary.ToDictionary(GetThicknessPairKey, context.GetThicknessIndex);
@@ -179,7 +179,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 .ToDictionary(GetKeyEntryKey, GetKeyEntryIndex);
             if (symbolIndices.Count > 65535)
             {
-                ThrowFormatError(Module.DecryptString("", 5), null);
+                ReportWarning(Module.DecryptString("", 5), null);
             }
         }
     }

@@ -71,6 +71,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         /// <param name="path">パス。</param>
         public void Export(String path)
         {
+            this.warnings.Clear();
             this.SetSheetRect();
 
             try
@@ -87,7 +88,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             }
             catch (Exception exception)
             {
-                ThrowFormatError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.invalid_file", exception);
+                ReportError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.invalid_file", exception);
             }
         }
 
@@ -398,7 +399,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (polyline.Points.Length < 2)
                 return false;
             if (polyline.Points.Length > ushort.MaxValue)
-                ThrowFormatError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.Ignored", element);
+                ReportError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.Ignored", element);
 
             return true;
         }
@@ -513,7 +514,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (polygon.Points.Length < 2) return false;
 
             if (polygon.Points.Length > ushort.MaxValue)
-                ThrowFormatError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.Ignored", element);
+                ReportError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.Ignored", element);
 
             return true;
         }

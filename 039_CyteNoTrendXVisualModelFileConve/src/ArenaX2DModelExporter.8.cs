@@ -17,7 +17,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             Int32 depth = iterator.Depth - 1;
             if (depth > 255)
             {
-                ThrowFormatError(global::Module.DecryptString("@AP@@d", 5), null);
+                this.ReportWarning(global::Module.DecryptString("@AP@@d", 5), null);
             }
 
             Element target = element;
@@ -69,7 +69,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             Int64 length = this.buffer.Position;
             if (length > UInt32.MaxValue)
             {
-                ThrowFormatError(global::Module.DecryptString("@AP@@d", 5), element);
+                this.ReportWarning(global::Module.DecryptString("@AP@@d", 5), element);
             }
 
             ArenaX2DModelExporter.ElementRecord record = new ArenaX2DModelExporter.ElementRecord();

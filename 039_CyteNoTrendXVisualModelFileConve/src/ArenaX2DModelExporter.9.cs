@@ -35,7 +35,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                     if (rows.Length != 0)
                     {
                         if (rows.Length > 65535)
-                            ThrowFormatError("", element);
+                            ReportWarning("", element);
                         rowPoints = rows.Select(GetRowSize).ToArray();
                         rowIndices = rows.Select(rowIndexSource.GetRowIndex).ToArray();
                     }
@@ -95,7 +95,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (polyBezier.Points == null || polyBezier.Points.Length < 4)
                 return false;
             if (polyBezier.Points.Length > 65535)
-                ThrowFormatError("", element);
+                ReportWarning("", element);
             return true;
         }
 
@@ -148,7 +148,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (polyBezierArea.Points == null || polyBezierArea.Points.Length < 3)
                 return false;
             if (polyBezierArea.Points.Length > 65535)
-                ThrowFormatError("", element);
+                ReportWarning("", element);
             return true;
         }
 

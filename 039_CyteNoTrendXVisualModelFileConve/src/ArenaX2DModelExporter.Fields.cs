@@ -131,6 +131,32 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 		private static Func<Table2DElement.CellItem, ushort> cellItemIdSelector;
 		private static Func<Table2DElement.CellItem, byte> cellItemByteSelector;
 
+		private readonly List<string> warnings = new List<string>();
+
+		/// <summary>
+		/// The warnings of the last <see cref="Export"/>: each limit of the format that the export passed and went on
+		/// (a count or an index beyond its field), the element's or material's name in place of <c>{0}</c>.
+		/// </summary>
+		public IList<string> Warnings
+		{
+			get { return this.warnings.AsReadOnly(); }
+		}
+
+		/// <summary>Records a warning in <see cref="Warnings"/>; the export goes on.</summary>
+		private void ReportWarning(string message, object source)
+		{
+			this.warnings.Add(string.Format(message, source));
+		}
+
+		/// <summary>Stops the export with a <see cref="FileFormatException"/>; an exception given as the source is kept as its cause.</summary>
+		private static void ReportError(string message, object source)
+		{
+			Exception exception = source as Exception;
+			if (exception != null)
+				throw new FileFormatException(message, exception);
+			ThrowFormatError(message, source);
+		}
+
 		/// <summary>The marshalled bytes of a record.</summary>
 		private static byte[] ToBytes<T>(T item)
 		{
@@ -231,7 +257,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			if (curvePoints == null || curvePoints.Length < 2)
 				return false;
 			if (curvePoints.Length > ushort.MaxValue)
-				ThrowFormatError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.Ignored", element);
+				ReportError("M:CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D.ArenaX2DModelExporter.Ignored", element);
 			points = curvePoints.Select(GetCurvePosition).ToArray();
 			pointTypes = curvePoints.Select(GetCurveType).ToArray();
 			return true;

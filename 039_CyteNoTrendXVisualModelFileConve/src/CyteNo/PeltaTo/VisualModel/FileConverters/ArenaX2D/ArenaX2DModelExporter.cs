@@ -70,7 +70,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D {
 			if (loopCount == 0)
 				return (ExportResult)0; //[禁]記録するものがないのでここから抜ける
 			if (loopCount > ushort.MaxValue)
-				ThrowFormatError("データ記録枠からはみ出る．図形数をもっと減らせ．：", element);
+				ReportError("データ記録枠からはみ出る．図形数をもっと減らせ．：", element);
 			//輪郭線節点
 			var allPoints = pointLists.SelectMany<ArenaPoint[], ArenaPoint>(AsPointSequence).ToArray();
 			var allSides = sideLists.SelectMany<byte[], byte>(AsTypeSequence).ToArray();
