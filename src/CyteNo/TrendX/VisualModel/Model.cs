@@ -6,6 +6,7 @@ namespace CyteNo.TrendX.VisualModel
 	using CyteNo.TrendX.Data.UndoManager;
 	using CyteNo.TrendX.Math.Geometry;
 	using CyteNo.TrendX.Math.Geometry3D;
+	using CyteNo.TrendX.VisualModel.Elements.Standard;
 
 	/// <summary>
 	/// 文書のモデルです。要素のブロック、レイヤーなどの設定と拡張を持ちます。要素の木と設定の変更は、
@@ -51,10 +52,10 @@ namespace CyteNo.TrendX.VisualModel
 		public Sheet SheetTemplate { get; set; }
 
 		/// <summary>モデルがセクションの要素を作るファクトリーを取得または設定します。設定されていなければ null。</summary>
-		public ElementFactory SectionElementFactory { get; set; }
+		public SectionElementFactory SectionElementFactory { get; set; }
 
 		/// <summary>モデルがグループの要素を作るファクトリーを取得または設定します。設定されていなければ null。</summary>
-		public ElementFactory GroupElementFactory { get; set; }
+		public GroupElementFactory GroupElementFactory { get; set; }
 
 		/// <summary>モデルが図形の要素を作るファクトリーを取得または設定します。設定されていなければ null。</summary>
 		public ElementFactory FigureElementFactory { get; set; }
