@@ -24,7 +24,8 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 
         private static DispatcherOperation savingFontNameDictionaryOperation;
 
-        private static FontFamily _defaultFamily;
+        // kept as object, as the views keep their WPF objects: Mono can't load a type with a field of PresentationCore
+        private static object _defaultFamily;
 
         private static void LoadFontNameDictionary()
         {
@@ -210,7 +211,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D
         {
             get
             {
-                return _defaultFamily ?? (_defaultFamily = new FontFamily(DefaultFamilyName));
+                return (FontFamily)(_defaultFamily ?? (_defaultFamily = new FontFamily(DefaultFamilyName)));
             }
         }
 
