@@ -74,9 +74,9 @@ namespace CyteNo.TrendX.Tests.Elements2D
 			return operation.Trackers;
 		}
 
-		public bool Track(Tracker tracker, double x, double y)
+		public bool Track(Tracker tracker, double x, double y, bool restricts = false)
 		{
-			return this.Edit("track", new TrackElementOperation(tracker, new Vector2(x, y), false));
+			return this.Edit("track", new TrackElementOperation(tracker, new Vector2(x, y), restricts));
 		}
 
 		public void Undo()
