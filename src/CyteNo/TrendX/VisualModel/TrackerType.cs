@@ -7,15 +7,12 @@ namespace CyteNo.TrendX.VisualModel
 	public enum TrackerType
 	{
 		Point,
-		Move,
-		Edge,
 		Rotate,
 		PointFraming,
 		Vector,
 		Ex,
 		EndPoint,
 		Dot,
-		Corner,
 		Center,
 		Arc,
 		ArrowRotate,
@@ -46,5 +43,11 @@ namespace CyteNo.TrendX.VisualModel
 		Translation,
 		Vertex,
 		XY,
+		/// <summary>中心のつまみ (要素を動かします)。<see cref="Center"/> と同じ値です。</summary>
+		Move = Center,
+		/// <summary>辺の中点のつまみ。<see cref="Point"/> と同じ値です。</summary>
+		Edge = Point,
+		/// <summary>枠の角のつまみ。<see cref="PointFraming"/> と同じ値です。</summary>
+		Corner = PointFraming,
 	}
 }
