@@ -182,8 +182,14 @@ namespace CyteNo.TrendX.Tests.Elements2D
 			Assert.Equal(new Vector2(8, 4), bench.Get<Rect2DElement>().Rect.Size);
 			bench.Undo();
 			bench.Undo();
-			// Four corners, four edge midpoints, the centre.
-			Assert.Equal(9, bench.Trackers().Count);
+			// Four corners, four edge midpoints, the centre; a corner dragged moves two sides.
+			var trackers = bench.Trackers();
+			Assert.Equal(9, trackers.Count);
+			Assert.True(bench.Track(trackers.First(t => t.Type == TrackerType.Corner), 1, 1));
+			var size = bench.Get<Rect2DElement>().Rect.Size;
+			Assert.Equal(1, System.Math.Abs(size.X - 4), 9);
+			Assert.Equal(1, System.Math.Abs(size.Y - 2), 9);
+			bench.Undo();
 
 			Assert.True(Transform(bench, Matrix2D.Rotation(AngleType.Pi / 4)));
 			Assert.Equal(AngleType.Pi / 4, bench.Get<RotatedRect2DElement>().RotatedRect.Angle, 9);
