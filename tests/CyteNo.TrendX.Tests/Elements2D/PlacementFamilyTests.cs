@@ -9,8 +9,8 @@ using Xunit;
 namespace CyteNo.TrendX.Tests.Elements2D
 {
 	/// <summary>
-	/// The 2D standard symbols, clothoids, figures and parts (037), made by their factories and put in
-	/// a model.
+	/// The 2D standard symbols, clothoids, figures, parts and images (037), made by their factories and
+	/// put in a model.
 	/// </summary>
 	public class PlacementFamilyTests
 	{
@@ -25,6 +25,24 @@ namespace CyteNo.TrendX.Tests.Elements2D
 			Assert.Equal(new Vector2(3, 2), bench.Get<Symbol2DElement>().Point);
 			bench.Undo();
 			Assert.Equal(new Vector2(2, 2), bench.Get<Symbol2DElement>().Point);
+		}
+
+		[Fact]
+		public void ImageMovesAndScalesItsAlignmentRect()
+		{
+			// No hit test: it measures the image's rect through a WPF bitmap, which Mono lacks.
+			var image = (Image2DElement)Image2DElementFactory.Instance.CreateElement();
+			image.AlignmentRect = new RotatedRect2D(new Vector2(0, 0), new Vector2(4, 2), 0);
+			var bench = new ElementBench(image);
+			Assert.Equal(4, bench.Bounds().Size.X, 9);
+			Assert.True(bench.Translate(1, 1));
+			Assert.Equal(new Vector2(1, 1), bench.Get<Image2DElement>().AlignmentRect.Origin);
+			Assert.True(bench.Scale(2, 0, 0));
+			Assert.Equal(new Vector2(8, 4), bench.Get<Image2DElement>().AlignmentRect.Size);
+			bench.Undo();
+			bench.Undo();
+			Assert.Equal(new Vector2(4, 2), bench.Get<Image2DElement>().AlignmentRect.Size);
+			Assert.Equal(10, bench.Trackers().Count);
 		}
 
 		[Fact]
