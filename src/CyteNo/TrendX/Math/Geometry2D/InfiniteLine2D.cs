@@ -118,11 +118,11 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		/// </summary>
 		public bool IntersectsWith(Line2D line)
 		{
-			double cross = Cross(this.Vector, line.Vector);
+			double cross = Line2D.Cross(this.Vector, line.Vector);
 			var d = line.Origin - this.Origin;
 			if (RealType.IsTiny(cross))
 			{
-				if (!RealType.IsTiny(Cross(d, this.Vector)))
+				if (!RealType.IsTiny(Line2D.Cross(d, this.Vector)))
 				{
 					return false;
 				}
@@ -139,8 +139,8 @@ namespace CyteNo.TrendX.Math.Geometry2D
 				return Math.Max(Math.Min(t0, t1), this.MinParameter) <= Math.Min(Math.Max(t0, t1), this.MaxParameter);
 			}
 
-			double s = Cross(d, line.Vector) / cross;
-			double u = Cross(d, this.Vector) / cross;
+			double s = Line2D.Cross(d, line.Vector) / cross;
+			double u = Line2D.Cross(d, this.Vector) / cross;
 			double tolerance = RealType.TinyValue;
 			return s >= this.MinParameter - tolerance && s <= this.MaxParameter + tolerance && u >= -tolerance && u <= 1d + tolerance;
 		}
@@ -151,15 +151,15 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		/// <returns>交点。平行なとき、または交点がどちらかの直線の範囲の外にあるときはnull。</returns>
 		public Vector2? Intersect(InfiniteLine2D other)
 		{
-			double cross = Cross(this.Vector, other.Vector);
+			double cross = Line2D.Cross(this.Vector, other.Vector);
 			if (RealType.IsTiny(cross))
 			{
 				return null;
 			}
 
 			var d = other.Origin - this.Origin;
-			double s = Cross(d, other.Vector) / cross;
-			double u = Cross(d, this.Vector) / cross;
+			double s = Line2D.Cross(d, other.Vector) / cross;
+			double u = Line2D.Cross(d, this.Vector) / cross;
 			double tolerance = RealType.TinyValue;
 			if (s < this.MinParameter - tolerance || s > this.MaxParameter + tolerance
 				|| u < other.MinParameter - tolerance || u > other.MaxParameter + tolerance)
@@ -168,11 +168,6 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			}
 
 			return this.Origin + this.Vector * s;
-		}
-
-		private static double Cross(Vector2 vector0, Vector2 vector1)
-		{
-			return vector0.X * vector1.Y - vector0.Y * vector1.X;
 		}
 
 		/// <summary>
@@ -195,32 +190,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			}
 
 			double t0 = this.MinParameter, t1 = this.MaxParameter;
-			double[] p = { -this.Vector.X, this.Vector.X, -this.Vector.Y, this.Vector.Y };
-			double[] q = { this.Origin.X - rect.Left, rect.Right - this.Origin.X, this.Origin.Y - rect.Bottom, rect.Top - this.Origin.Y };
-			for (int i = 0; i < 4; i++)
-			{
-				if (p[i] == 0d)
-				{
-					if (q[i] < 0d)
-					{
-						return false;
-					}
-
-					continue;
-				}
-
-				double t = q[i] / p[i];
-				if (p[i] < 0d)
-				{
-					t0 = Math.Max(t0, t);
-				}
-				else
-				{
-					t1 = Math.Min(t1, t);
-				}
-			}
-
-			if (t0 > t1)
+			if (!Line2D.ClipParameters(this.Origin, this.Vector, rect, ref t0, ref t1))
 			{
 				return false;
 			}

@@ -148,7 +148,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			return ellipticalArc.GetIntersections(this.Origin, this.Vector, false);
 		}
 
-		private static double Cross(Vector2 vector0, Vector2 vector1)
+		internal static double Cross(Vector2 vector0, Vector2 vector1)
 		{
 			return vector0.X * vector1.Y - vector0.Y * vector1.X;
 		}
@@ -205,17 +205,35 @@ namespace CyteNo.TrendX.Math.Geometry2D
 				return result;
 			}
 
-			// Liang-Barsky: t runs from 0 at the start to 1 at the end.
+			// t runs from 0 at the start to 1 at the end.
 			double t0 = 0d, t1 = 1d;
-			double[] p = { -line.Vector.X, line.Vector.X, -line.Vector.Y, line.Vector.Y };
-			double[] q = { line.Origin.X - rect.Left, rect.Right - line.Origin.X, line.Origin.Y - rect.Bottom, rect.Top - line.Origin.Y };
+			if (!ClipParameters(line.Origin, line.Vector, rect, ref t0, ref t1))
+			{
+				return result;
+			}
+
+			result.StartRemains = t0 == 0d;
+			result.EndRemains = t1 == 1d;
+			result.AllRemains = result.StartRemains && result.EndRemains;
+			result.Remains.Add(result.AllRemains ? line : new Line2D(line.Origin + line.Vector * t0, line.Vector * (t1 - t0)));
+			return result;
+		}
+
+		/// <summary>
+		/// Liang-Barsky: narrows the parameter range [t0, t1] of origin + t * vector to the part
+		/// inside the rectangle, and returns false when no part is left.
+		/// </summary>
+		internal static bool ClipParameters(Vector2 origin, Vector2 vector, Rect2D rect, ref double t0, ref double t1)
+		{
+			double[] p = { -vector.X, vector.X, -vector.Y, vector.Y };
+			double[] q = { origin.X - rect.Left, rect.Right - origin.X, origin.Y - rect.Bottom, rect.Top - origin.Y };
 			for (int i = 0; i < 4; i++)
 			{
 				if (p[i] == 0d)
 				{
 					if (q[i] < 0d)
 					{
-						return result;
+						return false;
 					}
 
 					continue;
@@ -232,16 +250,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 				}
 			}
 
-			if (t0 > t1)
-			{
-				return result;
-			}
-
-			result.StartRemains = t0 == 0d;
-			result.EndRemains = t1 == 1d;
-			result.AllRemains = result.StartRemains && result.EndRemains;
-			result.Remains.Add(result.AllRemains ? line : new Line2D(line.Origin + line.Vector * t0, line.Vector * (t1 - t0)));
-			return result;
+			return !(t0 > t1);
 		}
 
 		/// <summary>
