@@ -56,10 +56,8 @@ namespace CyteNo.TrendX.Tests.Geometry
 			var inverse = m;
 			inverse.Invert();
 			Near(new Vector3(1, 0, 0), Vector3.TransformPoint(point, inverse));
-			Assert.True(m.IsInvertible);
 
 			var singular = Matrix4.Scaling(1, 0, 1);
-			Assert.False(singular.IsInvertible);
 			singular.Invert();
 			Assert.True(singular.IsIdentity);
 

@@ -72,26 +72,6 @@ namespace CyteNo.TrendX.Math.Geometry
 			get { return this == Identity; }
 		}
 
-		/// <summary>
-		/// 行列式を取得します。
-		/// </summary>
-		public double Determinant
-		{
-			get
-			{
-				double[] inverse;
-				return Cofactors(this.ToArray(), out inverse);
-			}
-		}
-
-		/// <summary>
-		/// 逆行列が存在する場合にtrueを取得します。
-		/// </summary>
-		public bool IsInvertible
-		{
-			get { return this.Determinant != 0d && !double.IsNaN(this.Determinant); }
-		}
-
 		// Returns the determinant and the adjugate (transposed cofactors) of the matrix.
 		private static double Cofactors(double[] m, out double[] inv)
 		{
