@@ -9,7 +9,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 	/// </summary>
 	public abstract class GetMaterialElementOperationContent
 	{
-		private static readonly IEqualityComparer<MaterialFeel> FeelComparer = new MaterialFeelComparer();
+		private static readonly IEqualityComparer<MaterialFeel> FeelComparer = new ObviousMaterialFeelEqualityComparer();
 
 		private readonly GetMaterialElementOperation operation;
 		private readonly UniformValue<bool> frameIsVisible = new UniformValue<bool>();
@@ -57,22 +57,5 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 
 		/// <summary>派生クラスで、種類ごとの設定を加えます。</summary>
 		protected abstract void AddMaterial(Material material);
-
-		private sealed class MaterialFeelComparer : IEqualityComparer<MaterialFeel>
-		{
-			public bool Equals(MaterialFeel x, MaterialFeel y)
-			{
-				if (x == null || y == null)
-					return x == y;
-				return x.AmbientRatio == y.AmbientRatio && x.DiffuseRatio == y.DiffuseRatio &&
-					x.EmissiveRatio == y.EmissiveRatio && x.SpecularRatio == y.SpecularRatio &&
-					x.SpecularPower == y.SpecularPower && x.Reflective == y.Reflective;
-			}
-
-			public int GetHashCode(MaterialFeel obj)
-			{
-				return obj == null ? 0 : obj.AmbientRatio.GetHashCode() ^ obj.DiffuseRatio.GetHashCode();
-			}
-		}
 	}
 }
