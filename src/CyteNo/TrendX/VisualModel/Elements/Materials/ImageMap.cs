@@ -46,17 +46,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 		/// </summary>
 		internal XmlElement Store(DocumentStorer storer, XmlElement root, string name)
 		{
-			XmlElement element = storer.Document.CreateElement(name);
-			root.AppendChild(element);
-			foreach (var pair in this)
+			return MapDocument.Store(storer, root, name, this, (image, item) =>
 			{
-				XmlElement item = storer.Document.CreateElement("item");
-				element.AppendChild(item);
-				item.SetAttribute("key", pair.Key.ToString(CultureInfo.InvariantCulture));
-				item.SetAttribute("type", pair.Value.GetType().FullName);
-				pair.Value.Save(storer, item);
-			}
-			return element;
+				item.SetAttribute("type", image.GetType().FullName);
+				image.Save(storer, item);
+			});
 		}
 
 		/// <summary>
