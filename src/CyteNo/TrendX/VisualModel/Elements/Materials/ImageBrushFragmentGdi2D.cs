@@ -12,19 +12,17 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 	internal sealed class ImageBrushFragmentGdi2D : ElementBrushFragmentGdi2D
 	{
 		private readonly DeviceImageResource<DeviceImageGdi2D> image;
-		private readonly Vector2 imageSize;
 		private readonly double opacity;
 		private readonly TextureTileType tileType;
 		private readonly Vector2 origin;
 		private readonly Vector2 tileSize;
 		private readonly double angle;
 
-		internal ImageBrushFragmentGdi2D(uint stateColor, DeviceImageResource<DeviceImageGdi2D> image, Vector2 imageSize, double opacity,
+		internal ImageBrushFragmentGdi2D(uint stateColor, DeviceImageResource<DeviceImageGdi2D> image, double opacity,
 			TextureTileType tileType, Vector2 origin, Vector2 tileSize, double angle)
 			: base(stateColor)
 		{
 			this.image = image;
-			this.imageSize = imageSize;
 			this.opacity = opacity;
 			this.tileType = tileType;
 			this.origin = origin;

@@ -266,7 +266,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 			if (parameter is Gdi2D.ElementBrushParameterGdi2D)
 			{
 				return new ImageBrushFragmentGdi2D(stateColor, image.GetDeviceImage<Gdi2D.DeviceImageGdi2D>(context),
-					imageSize, opacity, this.TileType, tileOrigin, tileSize, angle);
+					opacity, this.TileType, tileOrigin, tileSize, angle);
 			}
 			return null;
 		}
