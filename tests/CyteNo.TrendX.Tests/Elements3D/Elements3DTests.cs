@@ -19,7 +19,7 @@ namespace CyteNo.TrendX.Tests.Elements3D
 	{
 		private static readonly Vector3[] square = { new Vector3(0, 0, 0), new Vector3(2, 0, 0), new Vector3(2, 1, 0), new Vector3(0, 1, 0) };
 
-		private static ElementIterator Add(Model model, Element element)
+		internal static ElementIterator Add(Model model, Element element)
 		{
 			var iterator = new ElementIterator(model.ElementBlocks.Main);
 			iterator.Insert(element, ElementRelationship.Children);
@@ -46,7 +46,7 @@ namespace CyteNo.TrendX.Tests.Elements3D
 			return operation.Trackers.ToArray();
 		}
 
-		private static string Save(Model model)
+		internal static string Save(Model model)
 		{
 			var text = new StringWriter();
 			using (var writer = XmlWriter.Create(text)) {
@@ -57,7 +57,7 @@ namespace CyteNo.TrendX.Tests.Elements3D
 			return text.ToString();
 		}
 
-		private static Model Load(string xml)
+		internal static Model Load(string xml)
 		{
 			var model = new Model();
 			using (var reader = XmlReader.Create(new StringReader(xml))) {
@@ -67,7 +67,7 @@ namespace CyteNo.TrendX.Tests.Elements3D
 			return model;
 		}
 
-		private static Element First(Model model)
+		internal static Element First(Model model)
 		{
 			var iterator = new ElementIterator(model.ElementBlocks.Main);
 			Assert.True(iterator.SeekNext());

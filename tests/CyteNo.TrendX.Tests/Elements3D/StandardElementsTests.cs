@@ -14,13 +14,6 @@ namespace CyteNo.TrendX.Tests.Elements3D
 	/// </summary>
 	public class StandardElementsTests
 	{
-		private static ElementIterator Add(Model model, Element element)
-		{
-			var iterator = new ElementIterator(model.ElementBlocks.Main);
-			iterator.Insert(element, ElementRelationship.Children);
-			return iterator;
-		}
-
 		private static Rect3D? Bounds(Model model, View view, ElementIterator iterator)
 		{
 			var operation = new GetBoundsElementOperation(model, view, ElementBoundsType.Element);
@@ -38,7 +31,7 @@ namespace CyteNo.TrendX.Tests.Elements3D
 			model.Views.Add(view);
 			var bounds = (AssistantBoundsElement)AssistantBoundsElementFactory.Instance.CreateElement();
 			bounds.Rect = new Rect3D(0, 0, 0, 4, 2, 1);
-			var iterator = Add(model, bounds);
+			var iterator = Elements3DTests.Add(model, bounds);
 			Assert.Equal(bounds.Rect.ToString(), Bounds(model, view, iterator).Value.ToString());
 
 			var screen = (Vector2)view.TransformPositionViewToDevice(new Vector3(2, 1, 1)).Value;
@@ -58,7 +51,7 @@ namespace CyteNo.TrendX.Tests.Elements3D
 				new Tracker(TrackerType.Point, new Vector3(0, 0, 0), 0, true),
 				new Tracker(TrackerType.Point, new Vector3(4, 2, 1), 1, true),
 			};
-			var iterator = Add(model, trackers);
+			var iterator = Elements3DTests.Add(model, trackers);
 			Assert.Equal(new Rect3D(0, 0, 0, 4, 2, 1).ToString(), Bounds(model, null, iterator).Value.ToString());
 
 			var view = new View2D();
@@ -66,9 +59,7 @@ namespace CyteNo.TrendX.Tests.Elements3D
 			view.DeviceSize = new Vector2(100, 100);
 			model.Views.Add(view);
 			var inflation = TrackersElement.TrackerSizeInDevice * view.DeviceToSectionScaling / 2 * System.Math.Sqrt(2);
-			var operation = new GetBoundsElementOperation(model, view, ElementBoundsType.Element);
-			iterator.Operate(operation);
-			var rect = operation.ResultBounds.Value;
+			var rect = Bounds(model, view, iterator).Value;
 			Assert.Equal(-inflation, rect.Origin.X, 6);
 			Assert.Equal(4 + 2 * inflation, rect.Size.X, 6);
 		}
@@ -78,7 +69,7 @@ namespace CyteNo.TrendX.Tests.Elements3D
 		{
 			var model = new Model();
 			var composite = CompositeElementFactory.Instance.CreateElement();
-			var iterator = Add(model, composite);
+			var iterator = Elements3DTests.Add(model, composite);
 
 			var same = new DisassembleElementOperation(false);
 			Assert.True(iterator.Operate(same));
@@ -97,7 +88,7 @@ namespace CyteNo.TrendX.Tests.Elements3D
 			group.Name = "doors";
 			group.Uniform = ElementUniform.Layer;
 			group.Header.Layer = 7;
-			var iterator = Add(model, group);
+			var iterator = Elements3DTests.Add(model, group);
 			var child = iterator.Clone();
 			var member = CompositeElementFactory.Instance.CreateElement();
 			member.Header.Layer = 2;
@@ -106,19 +97,8 @@ namespace CyteNo.TrendX.Tests.Elements3D
 			group.Uniform = ElementUniform.None;
 			Assert.Equal(2u, child.ActualLayer);
 
-			var text = new System.IO.StringWriter();
-			using (var writer = System.Xml.XmlWriter.Create(text)) {
-				writer.WriteStartDocument();
-				new DocumentStorer(new ModelSerializer(model)).Save(writer);
-			}
-			var loaded = new Model();
-			using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader(text.ToString()))) {
-				reader.Read();
-				new DocumentLoader(new ModelSerializer(loaded)).Load(reader);
-			}
-			var first = new ElementIterator(loaded.ElementBlocks.Main);
-			Assert.True(first.SeekNext());
-			Assert.Equal("doors", Assert.IsType<NamedGroupElement>(first.Element).Name);
+			var loaded = Elements3DTests.Load(Elements3DTests.Save(model));
+			Assert.Equal("doors", Assert.IsType<NamedGroupElement>(Elements3DTests.First(loaded)).Name);
 		}
 	}
 }
