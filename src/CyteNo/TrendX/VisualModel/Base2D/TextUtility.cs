@@ -314,8 +314,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <param name="alignment">配置。</param>
 		public static Vector2 GetAlignmentOrigin(RotatedRect2D alignmentRect, TextAlignment alignment)
 		{
-			var factor = GetAlignmentFactor(alignment);
-			return ToWorld(alignmentRect, new Vector2(alignmentRect.Size.X * factor.X, alignmentRect.Size.Y * factor.Y));
+			return RectUtility.GetAlignmentOrigin(alignmentRect, (Alignment)alignment);
 		}
 
 		/// <summary>
@@ -707,15 +706,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 
 			if (bgBrush != null)
 			{
-				var corners = new[]
-				{
-					ToWorld(textRect, Vector2.Zero),
-					ToWorld(textRect, new Vector2(textRect.Size.X, 0)),
-					ToWorld(textRect, textRect.Size),
-					ToWorld(textRect, new Vector2(0, textRect.Size.Y)),
-				};
-				var figure = new PathFigure((Point)corners[0], corners.Skip(1).Select(p => (PathSegment)new LineSegment((Point)p, false)), true);
-				group.Children.Add(new GeometryDrawing(bgBrush, null, new PathGeometry(new[] { figure })));
+				group.Children.Add(new GeometryDrawing(bgBrush, null, textRect.GetWindowsGeometry()));
 			}
 
 			var glyphArray = glyphs != null ? glyphs.ToArray() : null;
