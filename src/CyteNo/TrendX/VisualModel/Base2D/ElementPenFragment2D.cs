@@ -1,4 +1,5 @@
 using System.Windows.Media;
+using CyteNo.TrendX.Framework;
 
 namespace CyteNo.TrendX.VisualModel.Base2D
 {
@@ -23,7 +24,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <param name="dashStyle">破線の定義。</param>
 		/// <param name="backgroundColor">線の色。</param>
 		protected ElementPenFragment2D(double backgroundThickness, double[] dashStyle, Color backgroundColor)
-			: this(backgroundThickness, 0, dashStyle, ToArgb(backgroundColor), 0u, false)
+			: this(backgroundThickness, 0, dashStyle, ColorType.ToArgb(backgroundColor), 0u, false)
 		{
 		}
 
@@ -34,7 +35,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <param name="backgroundColor">背景の線の色。</param>
 		/// <param name="foregroundColor">前景の線の色。</param>
 		protected ElementPenFragment2D(double backgroundThickness, double foregroundThickness, double[] dashStyle, Color backgroundColor, Color foregroundColor)
-			: this(backgroundThickness, foregroundThickness, dashStyle, ToArgb(backgroundColor), ToArgb(foregroundColor), false)
+			: this(backgroundThickness, foregroundThickness, dashStyle, ColorType.ToArgb(backgroundColor), ColorType.ToArgb(foregroundColor), false)
 		{
 		}
 
@@ -54,7 +55,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <param name="backgroundColor">線の色。</param>
 		/// <param name="isEraser">消しゴムとして描く場合は <see langword="true"/>。</param>
 		protected ElementPenFragment2D(double backgroundThickness, double[] dashStyle, Color backgroundColor, bool isEraser)
-			: this(backgroundThickness, 0, dashStyle, ToArgb(backgroundColor), 0u, isEraser)
+			: this(backgroundThickness, 0, dashStyle, ColorType.ToArgb(backgroundColor), 0u, isEraser)
 		{
 		}
 
@@ -66,11 +67,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 			this.backgroundColor = backgroundColor;
 			this.foregroundColor = foregroundColor;
 			this.isEraser = isEraser;
-		}
-
-		static uint ToArgb(Color color)
-		{
-			return ((uint)color.A << 24) | ((uint)color.R << 16) | ((uint)color.G << 8) | color.B;
 		}
 
 		/// <summary>背景の線の太さ（断面座標系）を取得します。</summary>
