@@ -170,13 +170,6 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 				point.X * m.M13 + point.Y * m.M23 + point.Z * m.M33 + m.M43);
 		}
 
-		static Vector3 ProjectPoint(Vector3 point, Matrix4 m)
-		{
-			double w;
-			var result = Project(point, m, out w);
-			return w != 0 ? result / w : result;
-		}
-
 		/// <summary>ビュー座標の位置をデバイス座標へ変換します。カメラの後ろにある場合は <see langword="null"/>。</summary>
 		public override Point? TransformPositionViewToDevice(Vector3 position)
 		{
@@ -208,8 +201,8 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 			var x = screenPoint.X * 2 / screen.X;
 			var y = screenPoint.Y * 2 / screen.Y;
 			var toWorld = this.Camera.ProjectionToWorldMatrix;
-			var near = ProjectPoint(new Vector3(x, y, 0), toWorld);
-			var far = ProjectPoint(new Vector3(x, y, 1), toWorld);
+			var near = Vector3.TransformPoint(new Vector3(x, y, 0), toWorld);
+			var far = Vector3.TransformPoint(new Vector3(x, y, 1), toWorld);
 
 			// 射影の奥行き 0 と 1 のどちらが手前かはカメラによるため、視線の向きで手前の点を選ぶ。
 			var eye = this.Camera.EyeVector;
