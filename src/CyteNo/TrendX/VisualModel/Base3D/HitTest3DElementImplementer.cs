@@ -194,9 +194,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 
 			private void TestCrossing(Vector2[] points, EnumeratedPrimitive3D primitive, List<Line3D> lines, Mesh3D? faces)
 			{
-				var segments = new List<Line2D>();
-				for (int i = 0; i + 1 < points.Length; i++)
-					segments.Add(Line2D.FromStartEnd(points[i], points[i + 1]));
+				var segments = new Polyline2D(points).Edges.ToArray();
 				var screenLines = lines.Select(this.ToScreen).Concat(this.ScreenEdges(faces));
 				if (screenLines.Any(l => segments.Any(s => s.IntersectsWith(l))))
 					this.operation.SetMatch(primitive, 0);
