@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>円弧です。</summary>
 		public Arc2D Arc;
 
-		/// <summary>空の円弧を初期化します。</summary>
-		public ArcEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>円弧を指定して初期化します。</summary>
 		public ArcEnumeratedPrimitive2D(Arc2D arc)
 		{

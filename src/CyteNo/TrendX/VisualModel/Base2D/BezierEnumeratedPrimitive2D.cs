@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>ベジエ曲線です。</summary>
 		public Bezier2D Bezier;
 
-		/// <summary>空のベジエ曲線を初期化します。</summary>
-		public BezierEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>ベジエ曲線を指定して初期化します。</summary>
 		public BezierEnumeratedPrimitive2D(Bezier2D bezier)
 		{

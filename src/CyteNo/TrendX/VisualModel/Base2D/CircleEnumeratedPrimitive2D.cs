@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>円です。</summary>
 		public Circle2D Circle;
 
-		/// <summary>空の円を初期化します。</summary>
-		public CircleEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>円、縁の線の有無と面の括り方を指定して初期化します。</summary>
 		public CircleEnumeratedPrimitive2D(Circle2D circle, bool hasStroke, EnumeratedPrimitive2DArea area)
 		{

@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>楕円です。</summary>
 		public Ellipse2D Ellipse;
 
-		/// <summary>空の楕円を初期化します。</summary>
-		public EllipseEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>楕円、縁の線の有無と面の括り方を指定して初期化します。</summary>
 		public EllipseEnumeratedPrimitive2D(Ellipse2D ellipse, bool hasStroke, EnumeratedPrimitive2DArea area)
 		{

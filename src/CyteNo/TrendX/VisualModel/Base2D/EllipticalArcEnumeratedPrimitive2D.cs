@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>楕円弧です。</summary>
 		public EllipticalArc2D EllipticalArc;
 
-		/// <summary>空の楕円弧を初期化します。</summary>
-		public EllipticalArcEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>楕円弧を指定して初期化します。</summary>
 		public EllipticalArcEnumeratedPrimitive2D(EllipticalArc2D ellipticalArc)
 		{

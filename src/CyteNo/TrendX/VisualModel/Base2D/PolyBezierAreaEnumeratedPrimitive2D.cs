@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>ベジエ曲線で囲まれた面です。</summary>
 		public PolyBezierArea2D PolyBezierArea;
 
-		/// <summary>空のベジエ曲線で囲まれた面を初期化します。</summary>
-		public PolyBezierAreaEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>ベジエ曲線で囲まれた面、縁の線の有無と面の括り方を指定して初期化します。</summary>
 		public PolyBezierAreaEnumeratedPrimitive2D(PolyBezierArea2D polyBezierArea, bool hasStroke, EnumeratedPrimitive2DArea area)
 		{

@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>連続したベジエ曲線です。</summary>
 		public PolyBezier2D PolyBezier;
 
-		/// <summary>空の連続したベジエ曲線を初期化します。</summary>
-		public PolyBezierEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>連続したベジエ曲線を指定して初期化します。</summary>
 		public PolyBezierEnumeratedPrimitive2D(PolyBezier2D polyBezier)
 		{

@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>曲線で囲まれた面です。</summary>
 		public PolyCurveArea2D PolyCurveArea;
 
-		/// <summary>空の曲線で囲まれた面を初期化します。</summary>
-		public PolyCurveAreaEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>曲線で囲まれた面、縁の線の有無と面の括り方を指定して初期化します。</summary>
 		public PolyCurveAreaEnumeratedPrimitive2D(PolyCurveArea2D polyCurveArea, bool hasStroke, EnumeratedPrimitive2DArea area)
 		{

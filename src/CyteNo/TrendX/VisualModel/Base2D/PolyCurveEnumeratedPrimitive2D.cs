@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>連続した曲線です。</summary>
 		public PolyCurve2D PolyCurve;
 
-		/// <summary>空の連続した曲線を初期化します。</summary>
-		public PolyCurveEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>連続した曲線を指定して初期化します。</summary>
 		public PolyCurveEnumeratedPrimitive2D(PolyCurve2D polyCurve)
 		{

@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>多角形です。</summary>
 		public Polygon2D Polygon;
 
-		/// <summary>空の多角形を初期化します。</summary>
-		public PolygonEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>多角形、縁の線の有無と面の括り方を指定して初期化します。</summary>
 		public PolygonEnumeratedPrimitive2D(Polygon2D polygon, bool hasStroke, EnumeratedPrimitive2DArea area)
 		{

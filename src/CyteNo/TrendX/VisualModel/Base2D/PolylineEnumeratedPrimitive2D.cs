@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>折れ線です。</summary>
 		public Polyline2D Polyline;
 
-		/// <summary>空の折れ線を初期化します。</summary>
-		public PolylineEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>折れ線を指定して初期化します。</summary>
 		public PolylineEnumeratedPrimitive2D(Polyline2D polyline)
 		{

@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>矩形です。</summary>
 		public Rect2D Rect;
 
-		/// <summary>空の矩形を初期化します。</summary>
-		public RectEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>矩形、縁の線の有無と面の括り方を指定して初期化します。</summary>
 		public RectEnumeratedPrimitive2D(Rect2D rect, bool hasStroke, EnumeratedPrimitive2DArea area)
 		{

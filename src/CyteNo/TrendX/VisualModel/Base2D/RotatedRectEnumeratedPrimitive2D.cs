@@ -10,11 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <summary>回転した矩形です。</summary>
 		public RotatedRect2D RotatedRect;
 
-		/// <summary>空の回転した矩形を初期化します。</summary>
-		public RotatedRectEnumeratedPrimitive2D()
-		{
-		}
-
 		/// <summary>回転した矩形、縁の線の有無と面の括り方を指定して初期化します。</summary>
 		public RotatedRectEnumeratedPrimitive2D(RotatedRect2D rotatedRect, bool hasStroke, EnumeratedPrimitive2DArea area)
 		{
