@@ -21,13 +21,12 @@ namespace CyteNo.TrendX.VisualModel
 			var operation = new GetBoundsElementOperation(map.Model, null, ElementBoundsType.Default);
 			iterator.SetScope();
 			try {
-				while (iterator.SeekNext()) {
-					if (iterator.Operate(operation) && operation.ResultBounds.HasValue)
-						bounds.Unite((Rect2D)operation.ResultBounds.Value);
-				}
+				iterator.Operate(operation);
 			} finally {
 				iterator.ResetScope();
 			}
+			if (operation.ResultBounds.HasValue)
+				bounds.Unite((Rect2D)operation.ResultBounds.Value);
 			return bounds;
 		}
 

@@ -593,23 +593,11 @@ namespace CyteNo.TrendX.VisualModel
 
 		internal Rect3D? GetElementBounds(ElementBlock block, bool visibleOnly, ElementBoundsType type)
 		{
-			var operation = new GetBoundsElementOperation(this.model, this, type);
 			var iterator = new ElementIterator(block);
 			iterator.Section = this.section;
 			if (visibleOnly)
 				iterator.Filter = ElementIteratorFilter.ElementVisible | ElementIteratorFilter.LayerVisible;
-
-			Rect3D? result = null;
-			while (iterator.SeekNext())
-			{
-				if (!iterator.Operate(operation))
-					continue;
-				var bounds = operation.ResultDrawBounds;
-				if (!bounds.HasValue)
-					continue;
-				result = result.HasValue ? Rect3D.Unite(result.Value, bounds.Value) : bounds.Value;
-			}
-			return result;
+			return iterator.GetBounds(type, this);
 		}
 
 		/// <summary>ビューの現在の表示を、指定された大きさのビットマップに描画します。</summary>
