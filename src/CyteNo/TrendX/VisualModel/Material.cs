@@ -125,10 +125,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// </summary>
 		protected Matrix2D? GetChangeCoordinateSysetemMatrix(OperationElementModifier modifier, CoordinateSystem2D coordinateSystem)
 		{
-			Matrix2D? elementToSection = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
-			if (coordinateSystem.IsIdentity)
-				return elementToSection;
-			return elementToSection.HasValue ? elementToSection.Value * coordinateSystem.WorldToLocalMatrix : coordinateSystem.WorldToLocalMatrix;
+			return OperationElementModifier.GetElementToSectionMatrix2D(modifier, coordinateSystem.IsIdentity ? (Matrix2D?)null : coordinateSystem.WorldToLocalMatrix);
 		}
 
 		/// <summary>行列が X 軸を回す角度を返します。行列がなければ 0。</summary>
@@ -166,10 +163,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// <param name="getElementBounds">要素の範囲を求めるもの。</param>
 		public static Rect2D GetElementBounds(OperationElementModifier modifier, Matrix2D? matrix, GetElementBounds2D getElementBounds)
 		{
-			Matrix2D? elementToSection = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
-			Matrix2D? combined = elementToSection.HasValue && matrix.HasValue ? elementToSection.Value * matrix.Value
-				: elementToSection.HasValue ? elementToSection : matrix;
-			return getElementBounds(combined);
+			return getElementBounds(OperationElementModifier.GetElementToSectionMatrix2D(modifier, matrix));
 		}
 
 		/// <summary>
