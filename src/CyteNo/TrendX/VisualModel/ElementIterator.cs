@@ -76,14 +76,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>現在の要素が、取り除かれていない子の要素を持つかどうかを取得します。</summary>
 		public bool HasChildren
 		{
-			get
-			{
-				for (TreeItemNode<Element> child = this.FirstChildNode(this.Node); child != null; child = child.NextSibling) {
-					if (!child.IsRemoved)
-						return true;
-				}
-				return false;
-			}
+			get { return HasAvailableChild(this.Node); }
 		}
 
 		/// <summary>現在の要素が条件 (<see cref="Filter"/>) に合うかどうかを取得します。</summary>
@@ -319,7 +312,7 @@ namespace CyteNo.TrendX.VisualModel
 			return true;
 		}
 
-		private TreeItemNode<Element> FirstChildNode(TreeItemNode<Element> node)
+		private static TreeItemNode<Element> FirstChildNode(TreeItemNode<Element> node)
 		{
 			TreeItemNode<Element> next = node.Next;
 			return next.Depth == node.Depth + 1 ? next : null;
@@ -327,8 +320,7 @@ namespace CyteNo.TrendX.VisualModel
 
 		private static bool HasAvailableChild(TreeItemNode<Element> node)
 		{
-			TreeItemNode<Element> child = node.Next.Depth == node.Depth + 1 ? node.Next : null;
-			for (; child != null; child = child.NextSibling) {
+			for (TreeItemNode<Element> child = FirstChildNode(node); child != null; child = child.NextSibling) {
 				if (!child.IsRemoved)
 					return true;
 			}
@@ -403,7 +395,7 @@ namespace CyteNo.TrendX.VisualModel
 			if (!descends || operation.SkipsChildren)
 				return operated;
 			OperationElementModifier childModifier = Enter(modifier, node.Item);
-			for (TreeItemNode<Element> child = this.FirstChildNode(node); child != null && !operation.Aborts; child = child.NextSibling) {
+			for (TreeItemNode<Element> child = FirstChildNode(node); child != null && !operation.Aborts; child = child.NextSibling) {
 				if (!child.IsRemoved)
 					operated |= this.OperateNode(child, operation, childModifier, true);
 			}
@@ -510,7 +502,7 @@ namespace CyteNo.TrendX.VisualModel
 		{
 			TreeItemNode<Element> node = this.CurrentNode;
 			var children = new List<TreeItemNode<Element>>();
-			for (TreeItemNode<Element> child = this.FirstChildNode(node); child != null; child = child.NextSibling) {
+			for (TreeItemNode<Element> child = FirstChildNode(node); child != null; child = child.NextSibling) {
 				if (!child.IsRemoved)
 					children.Add(child);
 			}
