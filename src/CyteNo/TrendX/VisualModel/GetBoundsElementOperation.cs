@@ -15,7 +15,6 @@ namespace CyteNo.TrendX.VisualModel
 		private readonly ElementBoundsType type;
 		private readonly Matrix2D? matrix2D;
 		private bool sets3D;
-		private bool setsOnly2D;
 		private Rect3D? resultBounds;
 
 		/// <summary>モデル、ビューと外接矩形の種類を指定して操作を初期化します。</summary>
@@ -80,7 +79,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>集めた外接矩形が二次元のもの (セクションの座標) だけかどうかを取得します。</summary>
 		internal bool HasOnly2DBounds
 		{
-			get { return this.setsOnly2D; }
+			get { return this.resultBounds.HasValue && !this.sets3D; }
 		}
 
 		/// <summary>
@@ -134,7 +133,6 @@ namespace CyteNo.TrendX.VisualModel
 				return;
 			if (!is2D)
 				this.sets3D = true;
-			this.setsOnly2D = !this.sets3D;
 			if (flushInitial) {
 				this.resultBounds = null;
 			}
@@ -153,7 +151,7 @@ namespace CyteNo.TrendX.VisualModel
 		{
 			base.Reset();
 			this.resultBounds = null;
-			this.sets3D = this.setsOnly2D = false;
+			this.sets3D = false;
 		}
 	}
 }
