@@ -1,8 +1,5 @@
 using System;
-using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 using CyteNo.TrendX.DataConverter.ElriZa.Data;
-using CyteNo.TrendX.DataConverter;
 
 namespace CyteNo.TrendX.DataConverter.Command
 {
@@ -16,41 +13,10 @@ namespace CyteNo.TrendX.DataConverter.Command
         {
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
-        public override bool ParseParameters(ConverterParameters parametervalues)
-        {
-            return base.ParseParameters(parametervalues);
-        }
-
-        #region InternalMethods
-
-        private void NativeDestroy()
-        {
-            DestroyData();
-        }
-
-        private void NativeDispose()
-        {
-            DestroyData();
-        }
-
-        [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
-        {
-            if (disposing)
-                NativeDestroy();
-            else
-            {
-                NativeDispose();
-            }
-        }
-
         public sealed override void Dispose()
         {
-            Dispose(true);
+            DestroyData();
             GC.SuppressFinalize(this);
         }
-
-        #endregion
     }
 }
