@@ -5,14 +5,6 @@ namespace CyteNo.TrendX.Converters.Excel
     public abstract partial class ExcelComObjectBase
     {
         /// <summary>
-        /// The automation object held, null when none is.
-        /// </summary>
-        internal unsafe object DispatchTarget
-        {
-            get { return dispatchObject == null ? null : DispatchObject.Target(dispatchObject); }
-        }
-
-        /// <summary>
         /// Lets go of the automation object and frees its holder; a second call does nothing.
         /// </summary>
         protected virtual unsafe void Dispose(bool disposing)

@@ -1,4 +1,4 @@
-// Stand-in for Excel's Application automation object: it keeps the books added to it, nothing more.
+// Stand-in for Excel's Application automation object: it holds its Workbooks collection, nothing more.
 using System.Runtime.InteropServices;
 
 namespace Microsoft.Office.Interop.Excel
