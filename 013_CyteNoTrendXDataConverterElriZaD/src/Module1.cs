@@ -28,15 +28,15 @@ internal partial class Module1
 
 	internal unsafe static ᡝ* ElementType15() { return (ᡝ*)NativeModule.ElementType(15); }
 
-	internal unsafe static ᤎ* PolyCurveElementType() { return (ᤎ*)NativeModule.PolyCurveElementType(); }
+	internal unsafe static ᤎ* PolyCurveElementType() { return (ᤎ*)NativeModule.ElementType(14); }
 
 	internal unsafe static ᦆ* ElementType13() { return (ᦆ*)NativeModule.ElementType(13); }
 
-	internal unsafe static ᨨ* PolyBezierElementType() { return (ᨨ*)NativeModule.PolyBezierElementType(); }
+	internal unsafe static ᨨ* PolyBezierElementType() { return (ᨨ*)NativeModule.ElementType(12); }
 
 	internal unsafe static ᣗ* ElementType11() { return (ᣗ*)NativeModule.ElementType(11); }
 
-	internal unsafe static ᦶ* PolylineElementType() { return (ᦶ*)NativeModule.PolylineElementType(); }
+	internal unsafe static ᦶ* PolylineElementType() { return (ᦶ*)NativeModule.ElementType(10); }
 
 	internal unsafe static az* ElementType17() { return (az*)NativeModule.ElementType(17); }
 
@@ -68,7 +68,7 @@ internal partial class Module1
 
 	internal unsafe static be* ElementType29() { return (be*)NativeModule.ElementType(29); }
 
-	internal unsafe static ថ* NamedGroupElementType() { return (ថ*)NativeModule.NamedGroupElementType(); }
+	internal unsafe static ថ* NamedGroupElementType() { return (ថ*)NativeModule.ElementType(28); }
 
 	internal unsafe static ᜀ* ElementType27() { return (ᜀ*)NativeModule.ElementType(27); }
 

@@ -87,11 +87,6 @@ public static unsafe class NativeModule
 	/// <summary>The tag that marks entries of element type <paramref name="number"/>.</summary>
 	public static byte* ElementType(int number) { return typeTags + number; }
 
-	public static byte* PolylineElementType() { return ElementType(10); }
-	public static byte* PolyBezierElementType() { return ElementType(12); }
-	public static byte* PolyCurveElementType() { return ElementType(14); }
-	public static byte* NamedGroupElementType() { return ElementType(28); }
-
 	/// <summary>
 	/// The drawing at <paramref name="path"/>: the one this process saved there, else an empty
 	/// drawing when the file exists, else null.
