@@ -63,19 +63,8 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 			/// <summary>The number of entries laid out so far.</summary>
 			public uint Position;
 
-			public uint AddEdges(List<FaceRecord2> entries)
-			{
-				Position += (uint)entries.Count;
-				return Position;
-			}
-
-			public uint AddEdges(List<FaceEntry> entries)
-			{
-				Position += (uint)entries.Count;
-				return Position;
-			}
-
-			public uint AddEdges(List<EdgeEntry> entries)
+			/// <summary>The same as the overload for lights, for the other kinds of vertices (points, faces, edges).</summary>
+			public uint AddEdges<T>(List<T> entries)
 			{
 				Position += (uint)entries.Count;
 				return Position;
