@@ -270,7 +270,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			var result = new StreamGeometry();
 			using (var context = result.Open())
 			{
-				context.BeginFigure(EllipticalArc2D.ToPoint(this.Start), false, false);
+				context.BeginFigure(this.Start, false, false);
 				this.AddTo(context);
 			}
 
@@ -279,8 +279,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 
 		internal void AddTo(StreamGeometryContext context)
 		{
-			context.BezierTo(
-				EllipticalArc2D.ToPoint(this.Control0), EllipticalArc2D.ToPoint(this.Control1), EllipticalArc2D.ToPoint(this.End), true, false);
+			context.BezierTo(this.Control0, this.Control1, this.End, true, false);
 		}
 
 		#endregion

@@ -342,7 +342,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			var result = new StreamGeometry();
 			using (var context = result.Open())
 			{
-				context.BeginFigure(ToPoint(this.Start), false, false);
+				context.BeginFigure(this.Start, false, false);
 				this.AddTo(context);
 			}
 
@@ -360,17 +360,12 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			var direction = this.Trim.Size >= 0d ? SweepDirection.Clockwise : SweepDirection.Counterclockwise;
 			if (System.Math.Abs(this.Trim.Size) >= AngleType.Pi * 2d)
 			{
-				context.ArcTo(ToPoint(this.GetPoint(this.Trim.Center)), size, rotation, false, direction, true, false);
-				context.ArcTo(ToPoint(this.End), size, rotation, false, direction, true, false);
+				context.ArcTo(this.GetPoint(this.Trim.Center), size, rotation, false, direction, true, false);
+				context.ArcTo(this.End, size, rotation, false, direction, true, false);
 				return;
 			}
 
-			context.ArcTo(ToPoint(this.End), size, rotation, System.Math.Abs(this.Trim.Size) > AngleType.Pi, direction, true, false);
-		}
-
-		internal static System.Windows.Point ToPoint(Vector2 point)
-		{
-			return new System.Windows.Point(point.X, point.Y);
+			context.ArcTo(this.End, size, rotation, System.Math.Abs(this.Trim.Size) > AngleType.Pi, direction, true, false);
 		}
 
 		#endregion

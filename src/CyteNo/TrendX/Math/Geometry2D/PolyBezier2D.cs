@@ -177,7 +177,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 
 			using (var context = result.Open())
 			{
-				context.BeginFigure(EllipticalArc2D.ToPoint(points[0]), isClosed, isClosed);
+				context.BeginFigure(points[0], isClosed, isClosed);
 				foreach (var edge in edges)
 				{
 					edge.AddTo(context);

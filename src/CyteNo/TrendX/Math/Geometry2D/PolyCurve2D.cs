@@ -446,7 +446,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			using (var context = result.Open())
 			{
 				var first = GetEdgeIndices(points, isClosed).First();
-				context.BeginFigure(EllipticalArc2D.ToPoint(points[first].Position), isClosed, isClosed);
+				context.BeginFigure(points[first].Position, isClosed, isClosed);
 				foreach (var edge in edges)
 				{
 					if (edge is Arc2D)
@@ -463,7 +463,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 					}
 					else
 					{
-						context.LineTo(EllipticalArc2D.ToPoint(((Line2D)edge).End), true, false);
+						context.LineTo(((Line2D)edge).End, true, false);
 					}
 				}
 			}
