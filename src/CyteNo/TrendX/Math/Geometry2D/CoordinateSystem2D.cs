@@ -69,12 +69,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		/// </summary>
 		public Matrix2D WorldToLocalMatrix
 		{
-			get
-			{
-				var matrix = this.LocalToWorldMatrix;
-				matrix.Invert();
-				return matrix;
-			}
+			get { return this.Matrix.WorldToLocal; }
 		}
 
 		/// <summary>
@@ -82,7 +77,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		/// </summary>
 		public MatrixPair2D Matrix
 		{
-			get { return new MatrixPair2D(this.LocalToWorldMatrix, this.WorldToLocalMatrix); }
+			get { return MatrixPair2D.FromLocalToWorld(this.LocalToWorldMatrix); }
 		}
 
 		#region 文字列表現
