@@ -71,7 +71,7 @@ namespace CyteNo.TrendX.VisualModel
 				&& end.X <= areaEnd.X && end.Y <= areaEnd.Y && end.Z <= areaEnd.Z;
 		}
 
-		partial void InitializeMaps()
+		private void InitializeMaps()
 		{
 			this.SectionMap = new SectionMap(this);
 			this.LayerMap = new LayerMap(this, ElementUniform.Layer);
@@ -87,15 +87,15 @@ namespace CyteNo.TrendX.VisualModel
 			this.SymbolMap = new SymbolMap(this);
 		}
 
-		partial void FilterLayer(uint layer, ElementIteratorFilter filter, ref bool accepted)
+		/// <summary>レイヤーの設定が条件 (表示、検索) に合うかどうかを返します。設定のないレイヤーは合います。</summary>
+		internal bool AcceptsLayer(uint layer, ElementIteratorFilter filter)
 		{
 			LayerItem item;
 			if (!this.LayerMap.TryGetValue(layer, out item))
-				return;
+				return true;
 			if ((filter & ElementIteratorFilter.LayerVisible) != 0 && !item.IsVisible)
-				accepted = false;
-			if ((filter & ElementIteratorFilter.Editable) != 0 && !item.IsSearchable)
-				accepted = false;
+				return false;
+			return (filter & ElementIteratorFilter.Editable) == 0 || item.IsSearchable;
 		}
 	}
 }

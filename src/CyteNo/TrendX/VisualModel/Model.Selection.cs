@@ -28,7 +28,8 @@ namespace CyteNo.TrendX.VisualModel
 			this.selectionWatchers.RemoveAll(reference => !reference.IsAlive || reference.Target == watcher);
 		}
 
-		partial void OnSelectionChanged()
+		/// <summary>要素の選択が変わったことを選択の監視者に伝えます。</summary>
+		internal void NotifySelectionChanged()
 		{
 			foreach (WeakReference reference in this.selectionWatchers) {
 				var watcher = reference.Target as SelectionWatcher;

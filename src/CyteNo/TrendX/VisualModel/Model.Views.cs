@@ -82,11 +82,6 @@ namespace CyteNo.TrendX.VisualModel
 				this.UpdateRender(UpdateRenderContent.Element);
 		}
 
-		partial void OnUpdateEnded()
-		{
-			this.UpdateRender(UpdateRenderContent.All);
-		}
-
 		private void UpdateRender(UpdateRenderContent content)
 		{
 			foreach (View view in this.Views.ToArray())

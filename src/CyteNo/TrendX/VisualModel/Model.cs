@@ -37,8 +37,6 @@ namespace CyteNo.TrendX.VisualModel
 			this.InitializeMaps();
 		}
 
-		partial void InitializeMaps();
-
 		/// <summary>文書を作るアプリケーションと文書の形式を取得します。</summary>
 		public ApplicationInformation ApplicationInformation { get; private set; }
 
@@ -172,10 +170,8 @@ namespace CyteNo.TrendX.VisualModel
 			if (this.updateCount == 0)
 				throw new InvalidOperationException("No update is in progress.");
 			if (--this.updateCount == 0 && updates)
-				this.OnUpdateEnded();
+				this.UpdateRender(UpdateRenderContent.All);
 		}
-
-		partial void OnUpdateEnded();
 
 		/// <summary>ビューの更新をまとめる区間の中かどうかを取得します。</summary>
 		public bool IsUpdating
@@ -233,24 +229,6 @@ namespace CyteNo.TrendX.VisualModel
 				this.undoManager.EndEdit();
 			}
 		}
-
-		/// <summary>レイヤーの設定が条件 (表示、検索) に合うかどうかを返します。設定のないレイヤーは合います。</summary>
-		internal bool AcceptsLayer(uint layer, ElementIteratorFilter filter)
-		{
-			bool accepted = true;
-			this.FilterLayer(layer, filter, ref accepted);
-			return accepted;
-		}
-
-		partial void FilterLayer(uint layer, ElementIteratorFilter filter, ref bool accepted);
-
-		/// <summary>要素の選択が変わったことを選択の監視者に伝えます。</summary>
-		internal void NotifySelectionChanged()
-		{
-			this.OnSelectionChanged();
-		}
-
-		partial void OnSelectionChanged();
 
 		/// <summary>要素の型ごとの描画の資源を取得します。</summary>
 		public ElementTypeResourceCollection ElementTypeResources
