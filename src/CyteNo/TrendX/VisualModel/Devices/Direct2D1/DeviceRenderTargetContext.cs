@@ -28,7 +28,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 			this.renderContext = renderContext;
 			this.surfaceWidth = surfaceWidth;
 			this.surfaceHeight = surfaceHeight;
-			this.Scale = scale;
 		}
 
 		/// <summary>デバイスのコンテキストを取得します。</summary>
@@ -72,9 +71,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 		{
 			get { return this.surfaceHeight; }
 		}
-
-		/// <summary>面のピクセルと、論理的なデバイスのピクセルの比を取得します。</summary>
-		public double Scale { get; private set; }
 
 		/// <summary>描いている面を取得します。描いていなければ <see langword="null"/> です。</summary>
 		public RenderTargetHolder RenderTarget

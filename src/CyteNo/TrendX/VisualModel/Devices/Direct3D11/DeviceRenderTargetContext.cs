@@ -10,8 +10,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D11
 	public class DeviceRenderTargetContext
 	{
 		readonly DeviceRenderContext renderContext;
-		readonly int bufferCount;
-		readonly double depth;
 
 		/// <summary>描画コンテキストと、描画面の数、同時に描画する数、深度を指定して初期化します。</summary>
 		/// <param name="renderContext">デバイスを保持する描画コンテキスト。</param>
@@ -21,8 +19,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D11
 		public DeviceRenderTargetContext(DeviceRenderContext renderContext, int bufferCount, int simultaneousRenderingCount, double depth)
 		{
 			this.renderContext = renderContext;
-			this.bufferCount = bufferCount;
-			this.depth = depth;
 		}
 
 		/// <summary>デバイスを保持する描画コンテキストを取得します。</summary>
@@ -41,18 +37,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D11
 		public DeviceContext D3d11Context
 		{
 			get { return this.D3d11Device.ImmediateContext; }
-		}
-
-		/// <summary>描画面の数を取得します。</summary>
-		public int BufferCount
-		{
-			get { return this.bufferCount; }
-		}
-
-		/// <summary>深度バッファーを消去するときの深度を取得します。</summary>
-		public double Depth
-		{
-			get { return this.depth; }
 		}
 
 		/// <summary>描画面の幅 (ピクセル) を取得します。</summary>

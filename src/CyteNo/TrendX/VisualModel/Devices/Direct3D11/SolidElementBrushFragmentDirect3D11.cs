@@ -24,12 +24,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D11
 		{
 		}
 
-		/// <summary>0xAARRGGBB 形式の色を取得します。</summary>
-		public uint Color
-		{
-			get { return this.color; }
-		}
-
 		/// <summary>単色のブラシを作成します。</summary>
 		public override ElementBrushDirect3D11 CreateBrush(ElementDrawFragmentContextDirect3D11 context)
 		{

@@ -18,7 +18,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 		private readonly DeviceRenderContext renderContext;
 		private readonly int surfaceWidth;
 		private readonly int surfaceHeight;
-		private readonly double scale;
 		private readonly bool usesDirect3D;
 		private readonly Stack<Clip> clips = new Stack<Clip>();
 
@@ -43,7 +42,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			this.renderContext = renderContext;
 			this.surfaceWidth = surfaceWidth;
 			this.surfaceHeight = surfaceHeight;
-			this.scale = scale;
 			this.usesDirect3D = usesDirect3D;
 		}
 
@@ -82,12 +80,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 		public int SurfaceHeight
 		{
 			get { return this.surfaceHeight; }
-		}
-
-		/// <summary>面のピクセルと、論理的なデバイスのピクセルの比を取得します。</summary>
-		public double Scale
-		{
-			get { return this.scale; }
 		}
 
 		/// <summary>描画するデバイスの幅（ピクセル）を取得します。面の幅を超えません。</summary>

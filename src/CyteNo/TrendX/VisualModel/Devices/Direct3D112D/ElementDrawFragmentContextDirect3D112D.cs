@@ -269,13 +269,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 
 		#region 描画状態と頂点バッファ
 
-		/// <summary>描画状態の段階を切り替えます。</summary>
-		/// <returns>段階が変わり、入力レイアウトやパスを設定し直す必要がある場合は <see langword="true"/>。</returns>
-		public bool SetGeometryMode(RenderStage stage, bool? setsCommonVertex0 = null, bool? setsCommonVertex1 = null)
-		{
-			return this.drawers.SetGeometryMode(stage, setsCommonVertex0, setsCommonVertex1);
-		}
-
 		/// <summary>描画断片が独自に組み立てる描画状態へ切り替えます。型と識別子が同じ間は組み立て直しません。</summary>
 		/// <param name="type">描画状態を組み立てる型。</param>
 		/// <param name="tag">型の中で描画状態を区別する識別子。</param>
@@ -559,15 +552,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			return this.GetSafePolyline(polygon, pen, MaximumSafeSize);
 		}
 
-		/// <summary>点線の端を長めにとる描画で、ペンが点線かどうかを取得します。</summary>
-		public bool CapsDashStyle(ElementPenFragmentDirect3D112D pen)
-		{
-			if (!this.CapsPenDashStyle || pen == null)
-				return false;
-
-			return pen.DashStyle != null && pen.DashStyle.Length != 0;
-		}
-
 		#endregion
 
 		#region 図形の描画
@@ -594,12 +578,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 		public void DrawRect(ElementBrushAndPenDirect3D112D brushAndPen, Rect2D rect)
 		{
 			this.drawers.DrawRect(brushAndPen, rect);
-		}
-
-		/// <summary>回転した長方形をペンで描画します。</summary>
-		public void DrawRotatedRect(ElementPenDirect3D112D pen, RotatedRect2D rotatedRect)
-		{
-			this.drawers.DrawRotatedRect(pen, rotatedRect);
 		}
 
 		/// <summary>回転した長方形をブラシで塗り、ペンで縁取ります。</summary>

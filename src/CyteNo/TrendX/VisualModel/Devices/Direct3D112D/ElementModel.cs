@@ -34,12 +34,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 			get { return this.renderTarget.BackBuffer.D2dRenderTarget; }
 		}
 
-		/// <summary>集めた描画断片を、集めた順に取得します。</summary>
-		public IList<ElementDrawFragmentDirect3D112D> Fragments
-		{
-			get { return this.fragments; }
-		}
-
 		/// <summary>要素を集める描画コンテキストを取得します。</summary>
 		public ElementDrawContext DrawContext
 		{

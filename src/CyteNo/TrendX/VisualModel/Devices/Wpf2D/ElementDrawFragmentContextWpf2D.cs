@@ -149,18 +149,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 			return brushFragment.CreateBrush(this, elementPosition, translation);
 		}
 
-		/// <summary>ブラシの断片からブラシを作成します。</summary>
-		public ElementBrushWpf2D CreateBrush(ElementBrushFragmentWpf2D brushFragment, Vector2 elementPosition, DrawRestrictionWpf2D drawRestriction)
-		{
-			return this.CreateBrush(brushFragment, elementPosition, drawRestriction, null);
-		}
-
-		/// <summary>ブラシの断片からブラシを作成します。</summary>
-		public ElementBrushWpf2D CreateBrush(ElementBrushFragmentWpf2D brushFragment, Vector2 elementPosition)
-		{
-			return this.CreateBrush(brushFragment, elementPosition, DrawRestrictionWpf2D.None, null);
-		}
-
 		/// <summary>ブラシとペンの組を作成します。</summary>
 		/// <param name="brush">ブラシの断片。</param>
 		/// <param name="pen">ペンの断片。</param>
@@ -175,12 +163,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 			if (elementBrush == null && elementPen == null)
 				return null;
 			return new ElementBrushAndPenWpf2D(elementBrush, elementPen);
-		}
-
-		/// <summary>ブラシとペンの組を作成します。</summary>
-		public ElementBrushAndPenWpf2D CreateBrushAndPen(ElementBrushFragmentWpf2D brushFragment, ElementPenFragmentWpf2D penFragment, Vector2 elementPosition, DrawRestrictionWpf2D drawRestriction)
-		{
-			return this.CreateBrushAndPen(brushFragment, penFragment, elementPosition, drawRestriction, null);
 		}
 
 		/// <summary>ブラシとペンの組を作成します。</summary>
@@ -264,12 +246,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 			return this.GetDrawRestriction(new Vector2(size, size), matrix);
 		}
 
-		/// <summary>デバイスでの大きさから描画の制限を求めます。</summary>
-		public DrawRestrictionWpf2D GetDrawRestriction(double size)
-		{
-			return this.GetDrawRestriction(size, null);
-		}
-
 		/// <summary>
 		/// 原点から遠い点を描くための平行移動を求めます。座標が ±10000 を超える場合、点を原点へ寄せる移動を返し、
 		/// 描く座標はその逆の移動（<paramref name="translation"/>）で近くへ寄せます。
@@ -289,12 +265,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Wpf2D
 
 		/// <summary>安全に描画できる大きさかどうかを取得します。</summary>
 		public bool IsSafeSize(Vector2 size)
-		{
-			return this.IsSafeSize(size, 1e5);
-		}
-
-		/// <summary>安全に描画できる大きさかどうかを取得します。</summary>
-		public bool IsSafeSize(double size)
 		{
 			return this.IsSafeSize(size, 1e5);
 		}
