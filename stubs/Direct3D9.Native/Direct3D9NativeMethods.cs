@@ -22,7 +22,7 @@ public static unsafe class Direct3D9NativeMethods
 	}
 
 	/// <summary>
-	/// Keeps the bytes of the effect; the stand-in compiles nothing and reports no errors.
+	/// The stand-in compiles nothing and reports no errors.
 	/// </summary>
 	public static int D3DXCreateEffect(IDirect3DDevice9* device, void* data, uint length, IntPtr defines, IntPtr include, uint flags, ID3DXEffectPool* pool, out ID3DXEffect* effect, out ID3DXBuffer* errors)
 	{
@@ -32,9 +32,7 @@ public static unsafe class Direct3D9NativeMethods
 		{
 			return NativeObject.InvalidCall;
 		}
-		var bytes = new byte[length];
-		Marshal.Copy((IntPtr)data, bytes, 0, (int)length);
-		effect = (ID3DXEffect*)new EffectObject(bytes).Pointer;
+		effect = (ID3DXEffect*)new EffectObject().Pointer;
 		return NativeObject.Ok;
 	}
 
@@ -60,7 +58,7 @@ public static unsafe class Direct3D9NativeMethods
 		}
 		using (bitmap)
 		{
-			var created = new TextureObject((uint)bitmap.Width, (uint)bitmap.Height, 1u, 0u, 21u, 1u);
+			var created = new TextureObject((uint)bitmap.Width, (uint)bitmap.Height, 1u, 0u, 21u);
 			var level = created.Levels[0];
 			var bits = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
 			for (var y = 0; y < bitmap.Height; y++)
@@ -92,7 +90,7 @@ public static unsafe class Direct3D9NativeMethods
 		{
 			return NativeObject.InvalidCall;
 		}
-		var created = new RenderToSurfaceObject(NativeObject.Of<DeviceObject>(device), width, height, format, depthStencil != 0, depthStencilFormat);
+		var created = new RenderToSurfaceObject(NativeObject.Of<DeviceObject>(device), width, height);
 		renderToSurface = (ID3DXRenderToSurface*)created.Pointer;
 		return NativeObject.Ok;
 	}

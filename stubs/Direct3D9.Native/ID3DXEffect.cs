@@ -1,23 +1,16 @@
 // Stands in for the native interface ID3DXEffect (d3dx9effect.h). A stand-in, not a shader
-// compiler: an effect keeps the bytes it was made from; it hands out a handle for each parameter
-// and technique asked for by name or index and keeps the values set on parameters; each technique
-// has one pass; Begin, the pass and CommitChanges draw nothing.
+// compiler: an effect hands out a handle for each parameter and technique asked for by name or
+// index, and checks the calls that set values on them; each technique has one pass; Begin, the
+// pass and CommitChanges draw nothing.
 using System;
 using System.Collections.Generic;
 
 internal sealed class EffectObject : NativeObject
 {
-	internal readonly byte[] Data;
 	internal readonly Dictionary<string, IntPtr> Handles = new Dictionary<string, IntPtr>();
-	internal readonly Dictionary<IntPtr, object> Values = new Dictionary<IntPtr, object>();
 	internal IntPtr Technique;
 	internal bool Begun;
 	internal int Pass = -1;
-
-	internal EffectObject(byte[] data)
-	{
-		this.Data = data;
-	}
 
 	internal IntPtr Handle(string key)
 	{
@@ -78,27 +71,12 @@ public unsafe struct ID3DXEffect
 
 	public int SetValue(IntPtr parameter, void* data, uint bytes)
 	{
-		if (parameter == IntPtr.Zero || data == null)
-		{
-			return NativeObject.InvalidCall;
-		}
-		var value = new byte[bytes];
-		for (var i = 0; i < bytes; i++)
-		{
-			value[i] = ((byte*)data)[i];
-		}
-		this.Object.Values[parameter] = value;
-		return NativeObject.Ok;
+		return parameter == IntPtr.Zero || data == null ? NativeObject.InvalidCall : NativeObject.Ok;
 	}
 
 	public int SetTexture(IntPtr parameter, IDirect3DTexture9* texture)
 	{
-		if (parameter == IntPtr.Zero)
-		{
-			return NativeObject.InvalidCall;
-		}
-		this.Object.Values[parameter] = NativeObject.Of<TextureObject>(texture);
-		return NativeObject.Ok;
+		return parameter == IntPtr.Zero ? NativeObject.InvalidCall : NativeObject.Ok;
 	}
 
 	public int Begin(out uint passes, uint flags)

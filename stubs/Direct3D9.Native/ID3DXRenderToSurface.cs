@@ -8,22 +8,16 @@ internal sealed class RenderToSurfaceObject : NativeObject
 	internal readonly DeviceObject Device;
 	internal readonly uint Width;
 	internal readonly uint Height;
-	internal readonly uint Format;
-	internal readonly bool DepthStencil;
-	internal readonly uint DepthStencilFormat;
 	internal SurfaceObject Target;
 	private SurfaceObject savedTarget;
 	private D3DVIEWPORT9 savedViewport;
 
-	internal RenderToSurfaceObject(DeviceObject device, uint width, uint height, uint format, bool depthStencil, uint depthStencilFormat)
+	internal RenderToSurfaceObject(DeviceObject device, uint width, uint height)
 	{
 		device.AddRef();
 		this.Device = device;
 		this.Width = width;
 		this.Height = height;
-		this.Format = format;
-		this.DepthStencil = depthStencil;
-		this.DepthStencilFormat = depthStencilFormat;
 	}
 
 	internal int BeginScene(SurfaceObject surface, D3DVIEWPORT9 viewport)

@@ -39,11 +39,6 @@ public unsafe struct IDirect3D9
 		get { return NativeObject.Of<Direct3DObject>(this.handle); }
 	}
 
-	public uint AddRef()
-	{
-		return this.Object.AddRef();
-	}
-
 	public uint Release()
 	{
 		return this.Object.Release();

@@ -1,7 +1,7 @@
 // Stands in for the native interfaces IDirect3DDevice9 and IDirect3DDevice9Ex (d3d9.h). A stand-in,
-// not a device: creating buffers, textures, surfaces and declarations works and keeps what it was
-// given; what is bound (stream sources, render targets, the viewport) is kept so that the Get calls
-// answer from it; drawing, clearing and other state-setting do nothing.
+// not a device: buffers, textures and surfaces are created with their sizes, formats and bytes,
+// declarations as bare objects; what is bound (stream sources, render targets, the viewport) is
+// kept so that the Get calls answer from it; drawing, clearing and other state-setting do nothing.
 using System;
 using System.Collections.Generic;
 
@@ -34,7 +34,7 @@ internal sealed unsafe class DeviceObject : NativeObject
 	{
 		var width = Math.Max(presentationParameters.BackBufferWidth, 1u);
 		var height = Math.Max(presentationParameters.BackBufferHeight, 1u);
-		var surface = new SurfaceObject(width, height, presentationParameters.BackBufferFormat, 1u, 0u);
+		var surface = new SurfaceObject(width, height, presentationParameters.BackBufferFormat);
 		Exchange(ref this.backBuffer, surface);
 		surface.Release();
 		this.SetRenderTarget(0, this.backBuffer);
@@ -95,11 +95,6 @@ public unsafe struct IDirect3DDevice9
 	private DeviceObject Object
 	{
 		get { return NativeObject.Of<DeviceObject>(this.handle); }
-	}
-
-	public uint AddRef()
-	{
-		return this.Object.AddRef();
 	}
 
 	public uint Release()
@@ -241,42 +236,34 @@ public unsafe struct IDirect3DDevice9
 		{
 			return NativeObject.InvalidCall;
 		}
-		texture = (IDirect3DTexture9*)new TextureObject(width, height, levels, usage, format, pool).Pointer;
+		texture = (IDirect3DTexture9*)new TextureObject(width, height, levels, usage, format).Pointer;
 		return NativeObject.Ok;
 	}
 
 	public int CreateRenderTarget(uint width, uint height, uint format, uint multiSample, uint multiSampleQuality, int lockable, out IDirect3DSurface9* surface, IntPtr* sharedHandle)
 	{
-		return this.CreateSurface(width, height, format, 1u, 0u, out surface);
+		return this.CreateSurface(width, height, format, out surface);
 	}
 
 	public int CreateOffscreenPlainSurface(uint width, uint height, uint format, uint pool, out IDirect3DSurface9* surface, IntPtr* sharedHandle)
 	{
-		return this.CreateSurface(width, height, format, 0u, pool, out surface);
+		return this.CreateSurface(width, height, format, out surface);
 	}
 
-	private int CreateSurface(uint width, uint height, uint format, uint usage, uint pool, out IDirect3DSurface9* surface)
+	private int CreateSurface(uint width, uint height, uint format, out IDirect3DSurface9* surface)
 	{
 		surface = null;
 		if (width == 0 || height == 0)
 		{
 			return NativeObject.InvalidCall;
 		}
-		surface = (IDirect3DSurface9*)new SurfaceObject(width, height, format, usage, pool).Pointer;
+		surface = (IDirect3DSurface9*)new SurfaceObject(width, height, format).Pointer;
 		return NativeObject.Ok;
 	}
 
-	/// <summary>
-	/// Keeps the elements up to the end mark (stream 0xFF).
-	/// </summary>
 	public int CreateVertexDeclaration(D3DVERTEXELEMENT9* elements, out IDirect3DVertexDeclaration9* declaration)
 	{
-		var kept = new List<D3DVERTEXELEMENT9>();
-		for (var element = elements; element->Stream != 0xFF; element++)
-		{
-			kept.Add(*element);
-		}
-		declaration = (IDirect3DVertexDeclaration9*)new VertexDeclarationObject(kept.ToArray()).Pointer;
+		declaration = (IDirect3DVertexDeclaration9*)new VertexDeclarationObject().Pointer;
 		return NativeObject.Ok;
 	}
 }

@@ -49,11 +49,6 @@ public struct IDirect3DResource9
 {
 	private IntPtr handle;
 
-	public uint AddRef()
-	{
-		return NativeObject.Of<NativeObject>(this.handle).AddRef();
-	}
-
 	public uint Release()
 	{
 		return NativeObject.Of<NativeObject>(this.handle).Release();

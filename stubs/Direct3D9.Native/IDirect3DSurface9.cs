@@ -9,19 +9,15 @@ internal sealed unsafe class SurfaceObject : NativeObject
 	internal readonly uint Width;
 	internal readonly uint Height;
 	internal readonly uint Format;
-	internal readonly uint Usage;
-	internal readonly uint Pool;
 	internal readonly int Pitch;
 	internal readonly byte[] Bits;
 	private GCHandle pin;
 
-	internal SurfaceObject(uint width, uint height, uint format, uint usage, uint pool)
+	internal SurfaceObject(uint width, uint height, uint format)
 	{
 		this.Width = width;
 		this.Height = height;
 		this.Format = format;
-		this.Usage = usage;
-		this.Pool = pool;
 		// Rows are padded to whole 32-bit words.
 		this.Pitch = (int)((width * BitsPerPixel(format) + 31u) / 32u * 4u);
 		this.Bits = new byte[this.Pitch * height];
@@ -107,7 +103,7 @@ internal sealed class TextureObject : NativeObject
 	/// Levels 0 asks for the whole chain down to 1x1; a texture that generates its own mip maps
 	/// (D3DUSAGE_AUTOGENMIPMAP, 0x400) shows only its top level.
 	/// </summary>
-	internal TextureObject(uint width, uint height, uint levels, uint usage, uint format, uint pool)
+	internal TextureObject(uint width, uint height, uint levels, uint usage, uint format)
 	{
 		var chain = 1u;
 		while ((width >> (int)chain) > 0 || (height >> (int)chain) > 0)
@@ -118,7 +114,7 @@ internal sealed class TextureObject : NativeObject
 		this.Levels = new SurfaceObject[count];
 		for (var i = 0; i < count; i++)
 		{
-			this.Levels[i] = new SurfaceObject(Math.Max(width >> i, 1u), Math.Max(height >> i, 1u), format, usage, pool);
+			this.Levels[i] = new SurfaceObject(Math.Max(width >> i, 1u), Math.Max(height >> i, 1u), format);
 		}
 	}
 
