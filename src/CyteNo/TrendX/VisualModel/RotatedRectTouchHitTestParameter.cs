@@ -24,10 +24,7 @@ namespace CyteNo.TrendX.VisualModel
 
 		public override Vector2[] GetPoints2D()
 		{
-			RotatedRect2D rect = this.RotatedRect;
-			Vector2 d1, d2;
-			rect.GetSizeVectors(out d1, out d2);
-			return new Vector2[] { rect.Origin, rect.Origin + d1, rect.Origin + d1 + d2, rect.Origin + d2 };
+			return this.RotatedRect.Points;
 		}
 	}
 }
