@@ -13,11 +13,6 @@ namespace CyteNo.TrendX.Tests.Elements2D
 	/// </summary>
 	public class CurveFamilyTests
 	{
-		private static PolyCurvePoint2D Point(double x, double y, PolyCurvePointType2D type)
-		{
-			return new PolyCurvePoint2D { Position = new Vector2(x, y), Type = type };
-		}
-
 		[Fact]
 		public void LineMovesWithUndoAndRedoAndItsEndFollowsItsTracker()
 		{
