@@ -286,22 +286,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 
 		#region 配置
 
-		static Vector2 GetAlignmentFactor(TextAlignment alignment)
-		{
-			var factor = Vector2.Zero;
-			switch (alignment & TextAlignment.HorizontalMask)
-			{
-				case TextAlignment.HorizontalCenter: factor.X = 0.5; break;
-				case TextAlignment.Right: factor.X = 1.0; break;
-			}
-			switch (alignment & TextAlignment.VerticalMask)
-			{
-				case TextAlignment.VerticalCenter: factor.Y = 0.5; break;
-				case TextAlignment.Top: factor.Y = 1.0; break;
-			}
-			return factor;
-		}
-
 		static Vector2 ToWorld(RotatedRect2D rect, Vector2 local)
 		{
 			var matrix = Matrix2D.Rotation(rect.Angle) * Matrix2D.Translation(rect.Origin);
@@ -325,20 +309,11 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		/// <param name="alignment">配置。</param>
 		public static RotatedRect2D GetTextRect(RotatedRect2D alignmentRect, Vector2 textSize, TextAlignment alignment)
 		{
-			var factor = GetAlignmentFactor(alignment);
 			var size = textSize;
 			if ((alignment & TextAlignment.HorizontalMask) == TextAlignment.Justification && alignmentRect.Size.X > textSize.X)
 				size.X = alignmentRect.Size.X;
 
-			var local = new Vector2(
-				(alignmentRect.Size.X - size.X) * factor.X,
-				(alignmentRect.Size.Y - size.Y) * factor.Y);
-
-			var result = new RotatedRect2D();
-			result.Origin = ToWorld(alignmentRect, local);
-			result.Size = size;
-			result.Angle = alignmentRect.Angle;
-			return result;
+			return RectUtility.GetAlignmentRect(GetAlignmentOrigin(alignmentRect, alignment), size, alignmentRect.Angle, (Alignment)alignment);
 		}
 
 		#endregion
