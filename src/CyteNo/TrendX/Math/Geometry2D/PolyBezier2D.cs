@@ -132,7 +132,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		/// </summary>
 		public void Transform(Matrix2D matrix)
 		{
-			TransformPoints(this.Points, matrix);
+			new Polyline2D(this.Points).Transform(matrix);
 		}
 
 		/// <summary>
@@ -143,19 +143,6 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			var result = polyBezier.Clone();
 			result.Transform(matrix);
 			return result;
-		}
-
-		internal static void TransformPoints(Vector2[] points, Matrix2D matrix)
-		{
-			if (points == null || matrix.IsIdentity)
-			{
-				return;
-			}
-
-			for (int i = 0; i < points.Length; i++)
-			{
-				points[i].TransformPoint(matrix);
-			}
 		}
 
 		/// <summary>

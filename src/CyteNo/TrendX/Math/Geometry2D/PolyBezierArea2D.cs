@@ -109,7 +109,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		/// </summary>
 		public void Transform(Matrix2D matrix)
 		{
-			PolyBezier2D.TransformPoints(this.Points, matrix);
+			new Polyline2D(this.Points).Transform(matrix);
 		}
 
 		/// <summary>
