@@ -16,12 +16,6 @@ namespace CyteNo.TrendX.VisualModel
 			this.name = name;
 		}
 
-		/// <summary>測った時間を取得します。</summary>
-		public System.TimeSpan Elapsed
-		{
-			get { return this.stopwatch.Elapsed; }
-		}
-
 		/// <summary>測り始めます。</summary>
 		public void Start()
 		{

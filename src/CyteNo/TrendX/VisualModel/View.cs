@@ -357,12 +357,6 @@ namespace CyteNo.TrendX.VisualModel
 			get { return this.masterView != null ? this.masterView.MasterView : this; }
 		}
 
-		/// <summary>このビューに重ね合わされるビューを取得します。</summary>
-		public IList<View> SubViews
-		{
-			get { return this.subViews.AsReadOnly(); }
-		}
-
 		/// <summary>このビューと、重ね合わされるすべてのビューを、描画の手前から順に取得します。</summary>
 		public IEnumerable<View> CombinedViews
 		{
