@@ -23,7 +23,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct2D1
 
 		public GeometryGroup CreateGeometryGroup(FillMode fillMode, IEnumerable<Geometry> geometries)
 		{
-			return new GeometryGroup(fillMode, geometries.ToArray());
+			return new GeometryGroup(geometries.ToArray());
 		}
 
 		public TransformedGeometry CreateTransformedGeometry(Geometry sourceGeometry, Matrix3x2F transform)
@@ -33,19 +33,19 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct2D1
 
 		public StrokeStyle CreateStrokeStyle(StrokeStyleProperties strokeStyleProperties)
 		{
-			return new StrokeStyle(strokeStyleProperties, null);
+			return new StrokeStyle(strokeStyleProperties);
 		}
 
 		public StrokeStyle CreateStrokeStyle(StrokeStyleProperties strokeStyleProperties, float[] dashes)
 		{
-			return new StrokeStyle(strokeStyleProperties, dashes);
+			return new StrokeStyle(strokeStyleProperties);
 		}
 
 		/// <summary>A render target that draws onto a DXGI surface; its pixel size is the surface's.</summary>
 		public RenderTarget CreateGraphicsSurfaceRenderTarget(Surface surface, RenderTargetProperties renderTargetProperties)
 		{
 			var size = surface.PixelSize;
-			return new RenderTarget(new SizeU(size.Width, size.Height), renderTargetProperties.PixelFormat);
+			return new RenderTarget(new SizeU(size.Width, size.Height));
 		}
 	}
 
@@ -53,12 +53,10 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct2D1
 	public sealed class StrokeStyle : DirectObject
 	{
 		readonly StrokeStyleProperties properties;
-		readonly float[] dashes;
 
-		internal StrokeStyle(StrokeStyleProperties properties, float[] dashes)
+		internal StrokeStyle(StrokeStyleProperties properties)
 		{
 			this.properties = properties;
-			this.dashes = dashes == null ? new float[0] : (float[])dashes.Clone();
 		}
 
 		public CapStyle StartCap { get { return this.properties.StartCap; } }

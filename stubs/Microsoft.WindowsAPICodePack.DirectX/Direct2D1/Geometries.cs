@@ -112,9 +112,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct2D1
 
 	public sealed class GeometryGroup : Geometry
 	{
-		internal GeometryGroup(FillMode fillMode, Geometry[] geometries) { this.FillMode = fillMode; this.Geometries = geometries; }
-
-		internal FillMode FillMode { get; private set; }
+		internal GeometryGroup(Geometry[] geometries) { this.Geometries = geometries; }
 
 		internal Geometry[] Geometries { get; private set; }
 

@@ -1,5 +1,5 @@
 // A stand-in for the Windows API Code Pack DirectX library (Direct2D render targets): creating
-// bitmaps, brushes and layers works and keeps what it was given; drawing does nothing.
+// bitmaps, brushes and layers works, and a bitmap keeps its pixels; drawing does nothing.
 namespace Microsoft.WindowsAPICodePack.DirectX.Direct2D1
 {
 	using System;
@@ -9,13 +9,11 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct2D1
 
 	public class RenderTarget : DirectObject
 	{
-		readonly PixelFormat pixelFormat;
 		int layers, clips;
 
-		internal RenderTarget(SizeU pixelSize, PixelFormat pixelFormat)
+		internal RenderTarget(SizeU pixelSize)
 		{
 			this.PixelSize = pixelSize;
-			this.pixelFormat = pixelFormat;
 			this.Transform = Matrix3x2F.Identity;
 		}
 
@@ -75,67 +73,61 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct2D1
 
 		public Layer CreateLayer() { return new Layer(); }
 
-		public SolidColorBrush CreateSolidColorBrush(ColorF color) { return new SolidColorBrush(color); }
+		public SolidColorBrush CreateSolidColorBrush(ColorF color) { return new SolidColorBrush(); }
 
-		public BitmapBrush CreateBitmapBrush(D2DBitmap bitmap, BrushProperties brushProperties) { return new BitmapBrush(bitmap, brushProperties); }
+		public BitmapBrush CreateBitmapBrush(D2DBitmap bitmap, BrushProperties brushProperties) { return new BitmapBrush(brushProperties); }
 
 		public GradientStopCollection CreateGradientStopCollection(IEnumerable<GradientStop> gradientStops, Gamma colorInterpolationGamma, ExtendMode extendMode)
 		{
-			return new GradientStopCollection(gradientStops, colorInterpolationGamma, extendMode);
+			return new GradientStopCollection();
 		}
 
 		public LinearGradientBrush CreateLinearGradientBrush(LinearGradientBrushProperties linearGradientBrushProperties, GradientStopCollection gradientStopCollection)
 		{
-			return new LinearGradientBrush(linearGradientBrushProperties, gradientStopCollection);
+			return new LinearGradientBrush();
 		}
 
 		public RadialGradientBrush CreateRadialGradientBrush(RadialGradientBrushProperties radialGradientBrushProperties, GradientStopCollection gradientStopCollection)
 		{
-			return new RadialGradientBrush(radialGradientBrushProperties, gradientStopCollection);
+			return new RadialGradientBrush();
 		}
 
 		/// <summary>A bitmap of size from source rows pitch bytes apart, which it copies.</summary>
 		public D2DBitmap CreateBitmap(SizeU size, byte[] source, uint pitch, BitmapProperties bitmapProperties)
 		{
-			return new D2DBitmap(size, source, pitch, bitmapProperties.PixelFormat);
+			return new D2DBitmap(size, source, pitch);
 		}
 
 		public D2DBitmap CreateBitmapFromWicBitmap(Wic.BitmapSource wicBitmapSource)
 		{
-			return new D2DBitmap(new SizeU(wicBitmapSource.Width, wicBitmapSource.Height), wicBitmapSource.Pixels, wicBitmapSource.Width * 4, this.pixelFormat);
+			return new D2DBitmap(new SizeU(wicBitmapSource.Width, wicBitmapSource.Height), wicBitmapSource.Pixels, wicBitmapSource.Width * 4);
 		}
 
 		public BitmapRenderTarget CreateCompatibleRenderTarget(CompatibleRenderTargetOptions options, SizeU desiredPixelSize)
 		{
-			return new BitmapRenderTarget(desiredPixelSize, this.pixelFormat);
+			return new BitmapRenderTarget(desiredPixelSize);
 		}
 	}
 
 	/// <summary>A render target that draws into a bitmap of its own.</summary>
 	public sealed class BitmapRenderTarget : RenderTarget
 	{
-		internal BitmapRenderTarget(SizeU pixelSize, PixelFormat pixelFormat) : base(pixelSize, pixelFormat)
+		internal BitmapRenderTarget(SizeU pixelSize) : base(pixelSize)
 		{
-			this.Bitmap = new D2DBitmap(pixelSize, null, pixelSize.Width * 4, pixelFormat);
+			this.Bitmap = new D2DBitmap(pixelSize, null, pixelSize.Width * 4);
 		}
 
 		public D2DBitmap Bitmap { get; private set; }
 	}
 
-	/// <summary>A bitmap that keeps its size, format and pixel bytes.</summary>
+	/// <summary>A bitmap that keeps its pixel bytes.</summary>
 	public sealed class D2DBitmap : DirectObject
 	{
-		internal D2DBitmap(SizeU pixelSize, byte[] source, uint pitch, PixelFormat pixelFormat)
+		internal D2DBitmap(SizeU pixelSize, byte[] source, uint pitch)
 		{
-			this.PixelSizeKept = pixelSize;
-			this.Format = pixelFormat;
 			this.Pixels = new byte[pitch * pixelSize.Height];
 			if (source != null) Array.Copy(source, this.Pixels, Math.Min(source.Length, this.Pixels.Length));
 		}
-
-		internal SizeU PixelSizeKept { get; private set; }
-
-		internal PixelFormat Format { get; private set; }
 
 		internal byte[] Pixels { get; private set; }
 	}

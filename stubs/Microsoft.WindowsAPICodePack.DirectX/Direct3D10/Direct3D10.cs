@@ -1,5 +1,5 @@
 // A stand-in for the Windows API Code Pack DirectX library (Direct3D 10.1): the device that
-// Direct2D shares textures with. Textures keep their description and bytes; copies move bytes;
+// Direct2D shares textures with. Textures keep their bytes; copies move bytes;
 // clearing and flushing do nothing.
 namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D10
 {
@@ -80,10 +80,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D10
 		internal Texture2D(Texture2DDescription description)
 			: base(new ResourceMemory(description.Width * 4, description.Height, description.ArraySize, 4, description.MipLevels))
 		{
-			this.Description = description;
 		}
-
-		internal Texture2DDescription Description { get; private set; }
 	}
 
 	public sealed class RenderTargetView : DirectObject

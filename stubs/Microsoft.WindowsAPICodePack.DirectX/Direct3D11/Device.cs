@@ -1,5 +1,5 @@
 // A stand-in for the Windows API Code Pack DirectX library (the Direct3D 11 device and its
-// context): creating resources, views, shaders and states works and keeps what it was given;
+// context): creating resources, views, shaders and states works, and resources keep their bytes;
 // drawing and state-setting do nothing; mapping and updating reach a resource's kept bytes.
 namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 {
@@ -40,26 +40,26 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 
 		public Texture2D CreateTexture2D(Texture2DDescription description, SubresourceData[] initialData) { return new Texture2D(description, initialData); }
 
-		public ShaderResourceView CreateShaderResourceView(D3DResource resource) { return new ShaderResourceView(resource); }
+		public ShaderResourceView CreateShaderResourceView(D3DResource resource) { return new ShaderResourceView(); }
 
-		public SamplerState CreateSamplerState(SamplerDescription description) { return new SamplerState(description); }
+		public SamplerState CreateSamplerState(SamplerDescription description) { return new SamplerState(); }
 
-		public BlendState CreateBlendState(BlendDescription description) { return new BlendState(description); }
+		public BlendState CreateBlendState(BlendDescription description) { return new BlendState(); }
 
-		public DepthStencilState CreateDepthStencilState(DepthStencilDescription description) { return new DepthStencilState(description); }
+		public DepthStencilState CreateDepthStencilState(DepthStencilDescription description) { return new DepthStencilState(); }
 
-		public RenderTargetView CreateRenderTargetView(D3DResource resource) { return new RenderTargetView(resource); }
+		public RenderTargetView CreateRenderTargetView(D3DResource resource) { return new RenderTargetView(); }
 
-		public RenderTargetView CreateRenderTargetView(D3DResource resource, RenderTargetViewDescription description) { return new RenderTargetView(resource) { Description = description }; }
+		public RenderTargetView CreateRenderTargetView(D3DResource resource, RenderTargetViewDescription description) { return new RenderTargetView(); }
 
-		public DepthStencilView CreateDepthStencilView(D3DResource resource) { return new DepthStencilView(resource); }
+		public DepthStencilView CreateDepthStencilView(D3DResource resource) { return new DepthStencilView(); }
 
-		public D3DQuery CreateQuery(QueryDescription description) { return new D3DQuery(description); }
+		public D3DQuery CreateQuery(QueryDescription description) { return new D3DQuery(); }
 
 		/// <summary>An input layout of the elements, for a shader whose input signature is given.</summary>
 		public InputLayout CreateInputLayout(IEnumerable<InputElementDescription> inputElementDescriptions, IntPtr shaderBytecodeWithInputSignature, uint shaderBytecodeSize)
 		{
-			return new InputLayout(inputElementDescriptions.ToArray());
+			return new InputLayout();
 		}
 
 		public VertexShader CreateVertexShader(Stream compiledShader) { return new VertexShader(ReadAll(compiledShader)); }
@@ -136,11 +136,9 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 		}
 	}
 
-	/// <summary>The input assembler's bindings, kept as set.</summary>
+	/// <summary>The input assembler's bindings, kept as set; vertex buffers are not kept.</summary>
 	public sealed class InputAssemblerStage
 	{
-		readonly Dictionary<uint, VertexBuffer> vertexBuffers = new Dictionary<uint, VertexBuffer>();
-
 		internal InputAssemblerStage() { }
 
 		public InputLayout InputLayout { get; set; }
@@ -149,11 +147,7 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 
 		public IndexBuffer IndexBuffer { get; set; }
 
-		public void SetVertexBuffers(uint startSlot, IEnumerable<VertexBuffer> vertexBuffers)
-		{
-			uint slot = startSlot;
-			foreach (var buffer in vertexBuffers) this.vertexBuffers[slot++] = buffer;
-		}
+		public void SetVertexBuffers(uint startSlot, IEnumerable<VertexBuffer> vertexBuffers) { }
 	}
 
 	/// <summary>The output merger's bindings, kept as set.</summary>
@@ -178,42 +172,28 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 
 	public sealed class InputLayout : DirectObject
 	{
-		internal InputLayout(InputElementDescription[] elements) { this.Elements = elements; }
-
-		internal InputElementDescription[] Elements { get; private set; }
+		internal InputLayout() { }
 	}
 
 	public sealed class SamplerState : DirectObject
 	{
-		internal SamplerState(SamplerDescription description) { this.Description = description; }
-
-		internal SamplerDescription Description { get; private set; }
+		internal SamplerState() { }
 	}
 
 	public sealed class BlendState : DirectObject
 	{
-		internal BlendState(BlendDescription description)
-		{
-			description.RenderTarget = (RenderTargetBlendDescription[])description.RenderTarget.Clone();
-			this.Description = description;
-		}
-
-		internal BlendDescription Description { get; private set; }
+		internal BlendState() { }
 	}
 
 	public sealed class DepthStencilState : DirectObject
 	{
-		internal DepthStencilState(DepthStencilDescription description) { this.Description = description; }
-
-		internal DepthStencilDescription Description { get; private set; }
+		internal DepthStencilState() { }
 	}
 
 	/// <summary>A query; with no device work pending, an event has always happened.</summary>
 	public sealed class D3DQuery : DirectObject
 	{
-		internal D3DQuery(QueryDescription description) { this.Description = description; }
-
-		internal QueryDescription Description { get; private set; }
+		internal D3DQuery() { }
 	}
 
 	public abstract class Shader : DirectObject

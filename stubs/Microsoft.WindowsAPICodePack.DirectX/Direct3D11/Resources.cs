@@ -1,5 +1,5 @@
 // A stand-in for the Windows API Code Pack DirectX library (Direct3D 11 resources): a buffer or
-// texture keeps its description and its bytes, which mapping and updating read and write.
+// texture keeps its bytes, which mapping and updating read and write; a texture its description.
 namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 {
 	using System;
@@ -19,11 +19,8 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 		internal D3DBuffer(BufferDescription description, SubresourceData? initialData)
 			: base(new ResourceMemory(description.ByteWidth, 1, 1, 1, 1))
 		{
-			this.Description = description;
 			if (initialData.HasValue) this.Memory.WriteWhole(0, initialData.Value.SystemMemory, description.ByteWidth);
 		}
-
-		internal BufferDescription Description { get; private set; }
 	}
 
 	public sealed class Texture2D : D3DResource
@@ -60,30 +57,21 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct3D11
 		}
 	}
 
-	/// <summary>A view of a resource for shaders; it keeps the resource.</summary>
+	/// <summary>A view of a resource for shaders.</summary>
 	public sealed class ShaderResourceView : DirectObject
 	{
-		internal ShaderResourceView(D3DResource resource) { this.Resource = resource; }
-
-		internal D3DResource Resource { get; private set; }
+		internal ShaderResourceView() { }
 	}
 
-	/// <summary>A view of a resource as a render target; it keeps the resource.</summary>
+	/// <summary>A view of a resource as a render target.</summary>
 	public sealed class RenderTargetView : DirectObject
 	{
-		internal RenderTargetView(D3DResource resource) { this.Resource = resource; }
-
-		internal D3DResource Resource { get; private set; }
-
-		/// <summary>The slices the view covers; null for the whole resource.</summary>
-		internal RenderTargetViewDescription? Description { get; set; }
+		internal RenderTargetView() { }
 	}
 
-	/// <summary>A view of a resource as a depth-stencil buffer; it keeps the resource.</summary>
+	/// <summary>A view of a resource as a depth-stencil buffer.</summary>
 	public sealed class DepthStencilView : DirectObject
 	{
-		internal DepthStencilView(D3DResource resource) { this.Resource = resource; }
-
-		internal D3DResource Resource { get; private set; }
+		internal DepthStencilView() { }
 	}
 }
