@@ -101,17 +101,11 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		}
 
 		/// <summary>
-		/// The bounds of the given points.
+		/// The bounds of the given points, empty when there are none.
 		/// </summary>
 		public static Rect2D GetBounds(params Vector2[] points)
 		{
-			var result = Rect2D.Empty;
-			foreach (var point in points)
-			{
-				result = Rect2D.Unite(result, point);
-			}
-
-			return result;
+			return new Polyline2D(points).Bounds;
 		}
 	}
 }

@@ -79,7 +79,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		/// </summary>
 		public Rect2D RoughBounds
 		{
-			get { return CurveUtility2D.GetBounds(this.Points ?? new Vector2[0]); }
+			get { return CurveUtility2D.GetBounds(this.Points); }
 		}
 
 		/// <summary>
@@ -121,7 +121,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 				hasEdge = true;
 			}
 
-			return hasEdge ? result : CurveUtility2D.GetBounds(points ?? new Vector2[0]);
+			return hasEdge ? result : CurveUtility2D.GetBounds(points);
 		}
 
 		#endregion

@@ -73,7 +73,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		/// </summary>
 		public Rect2D RoughBounds
 		{
-			get { return CurveUtility2D.GetBounds(this.Points ?? new Vector2[0]); }
+			get { return CurveUtility2D.GetBounds(this.Points); }
 		}
 
 		/// <summary>
