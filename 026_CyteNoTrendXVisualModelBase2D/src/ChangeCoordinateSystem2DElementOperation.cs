@@ -40,12 +40,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D {
             get { return baseMatrix; }
         }
 
-        /// <summary>
-        /// 座標系を変えた要素がその種類のままでいられないときに、要素が置き換わる要素を取得または設定します。
-        /// 置き換えないときは null です。走査 (ElementIterator) が要素をこれに置き換えます。
-        /// </summary>
-        public Element ConvertedElement { get; set; }
-
         public Matrix2D? GetActualMatrix(OperationElementModifier modifier) {
             var hasMatrix = modifier != null && modifier.Matrix2D != null;
 

@@ -387,7 +387,8 @@ namespace CyteNo.TrendX.VisualModel
 				this.Tree.RecordOperation(TreeUndoEvent.Replaced, node);
 			operation.SkipsChildren = false;
 			bool operated = node.Item.Operate(operation, modifier);
-			Element converted = TakeConvertedElement(operation);
+			Element converted = operation.ConvertedElement;
+			operation.ConvertedElement = null;
 			if (converted != null)
 				node.Item = converted;
 			if (operation.OperatesDatum && operated && this.block.Model != null)
@@ -400,26 +401,6 @@ namespace CyteNo.TrendX.VisualModel
 					operated |= this.OperateNode(child, operation, childModifier, true);
 			}
 			return operated;
-		}
-
-		// 要素が変形などをその種類のままでは受けられず、置き換わる要素を操作に置いたとき、それを取り出します。
-		private static Element TakeConvertedElement(ElementOperation operation)
-		{
-			Element converted = null;
-			var setGeometries = operation as SetGeometriesElementOperation;
-			var transform = operation as Base2D.Transform2DElementOperation;
-			var changeCoordinateSystem = operation as Base2D.ChangeCoordinateSystem2DElementOperation;
-			if (setGeometries != null) {
-				converted = setGeometries.ConvertedElement;
-				setGeometries.ConvertedElement = null;
-			} else if (transform != null) {
-				converted = transform.ConvertedElement;
-				transform.ConvertedElement = null;
-			} else if (changeCoordinateSystem != null) {
-				converted = changeCoordinateSystem.ConvertedElement;
-				changeCoordinateSystem.ConvertedElement = null;
-			}
-			return converted;
 		}
 
 		/// <summary>

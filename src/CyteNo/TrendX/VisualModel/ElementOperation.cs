@@ -37,6 +37,12 @@ namespace CyteNo.TrendX.VisualModel
 		public bool Aborts { get; set; }
 
 		/// <summary>
+		/// 要素が操作 (変形、座標系の変更、形状の設定など) をその種類のままでは受けられないときに、要素が置き換わる
+		/// 要素を取得または設定します。置き換えないときは null です。走査 (<see cref="ElementIterator"/>) が要素をこれに置き換えます。
+		/// </summary>
+		public Element ConvertedElement { get; set; }
+
+		/// <summary>
 		/// 操作をもう一度実行できるように、結果と <see cref="Aborts"/> を初期の状態に戻します。
 		/// </summary>
 		protected virtual void Reset()

@@ -25,8 +25,5 @@ namespace CyteNo.TrendX.VisualModel
 		{
 			get { return this.geometries; }
 		}
-
-		/// <summary>要素を置き換える要素を取得または設定します。置き換えないときは null。</summary>
-		public Element ConvertedElement { get; set; }
 	}
 }

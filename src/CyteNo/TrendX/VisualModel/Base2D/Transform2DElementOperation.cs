@@ -72,11 +72,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 			get { return this.allowsConvertElement; }
 		}
 
-		/// <summary>
-		/// 要素が置き換わる要素を取得または設定します。置き換えないときは null。走査が要素をこれに置き換えます。
-		/// </summary>
-		public Element ConvertedElement { get; set; }
-
 		/// <summary>セクションの座標での変形の行列を取得します。</summary>
 		public Matrix2D Matrix
 		{
