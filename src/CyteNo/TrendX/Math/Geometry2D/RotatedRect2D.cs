@@ -156,11 +156,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 		/// </summary>
 		public Line2D[] Edges
 		{
-			get
-			{
-				var points = this.Points;
-				return Enumerable.Range(0, 4).Select(i => Line2D.FromStartEnd(points[i], points[(i + 1) % 4])).ToArray();
-			}
+			get { return new Polygon2D(this.Points).Edges.ToArray(); }
 		}
 
 		/// <summary>
