@@ -92,11 +92,16 @@ namespace CyteNo.TrendX.VisualModel
 		{
 			XmlElement blockElement = storer.Document.CreateElement(name);
 			root.AppendChild(blockElement);
+			StoreElements(storer, blockElement, new ElementIterator(block), 0);
+		}
+
+		/// <summary>走査が進む要素を、深さ <paramref name="baseDepth"/> の下の木の形のまま親の XML 要素の下に保存します。</summary>
+		internal static void StoreElements(DocumentStorer storer, XmlElement parent, ElementIterator iterator, int baseDepth)
+		{
 			var parents = new Stack<XmlElement>();
-			parents.Push(blockElement);
-			var iterator = new ElementIterator(block);
+			parents.Push(parent);
 			while (iterator.SeekNext()) {
-				while (parents.Count > iterator.Depth)
+				while (parents.Count > iterator.Depth - baseDepth)
 					parents.Pop();
 				parents.Push(storer.SaveElement(parents.Peek(), iterator.Element));
 			}
@@ -206,7 +211,8 @@ namespace CyteNo.TrendX.VisualModel
 			LoadChildren(loader, blockElement, new ElementIterator(block));
 		}
 
-		private static void LoadChildren(DocumentLoader loader, XmlElement parent, ElementIterator position)
+		/// <summary>親の XML 要素の子を要素として読み込み、走査の位置の子として木の形のまま挿入します。</summary>
+		internal static void LoadChildren(DocumentLoader loader, XmlElement parent, ElementIterator position)
 		{
 			foreach (XmlNode child in parent.ChildNodes) {
 				var xmlElement = child as XmlElement;

@@ -1,6 +1,5 @@
 namespace CyteNo.TrendX.VisualModel.Elements.Common
 {
-	using System.Collections.Generic;
 	using System.Xml;
 	using CyteNo.TrendX.Data.UndoManager;
 
@@ -37,16 +36,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Common
 			if (this.elementsRoot == null)
 				return;
 			ElementIterator iterator = this.elementsRoot.Clone();
-			int rootDepth = iterator.Depth;
-			var parents = new Stack<XmlElement>();
-			parents.Push(root);
 			iterator.SetScope();
 			try {
-				while (iterator.SeekNext()) {
-					while (parents.Count > iterator.Depth - rootDepth)
-						parents.Pop();
-					parents.Push(storer.SaveElement(parents.Peek(), iterator.Element));
-				}
+				ModelSerializer.StoreElements(storer, root, iterator, this.elementsRoot.Depth);
 			} finally {
 				iterator.ResetScope();
 			}
@@ -58,22 +50,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Common
 			item.Load(root);
 			this.Item = item;
 			if (this.block != null)
-				LoadChildren(loader, root, new ElementIterator(this.block));
-		}
-
-		private static void LoadChildren(DocumentLoader loader, XmlElement parent, ElementIterator position)
-		{
-			foreach (XmlNode child in parent.ChildNodes) {
-				var xmlElement = child as XmlElement;
-				if (xmlElement == null)
-					continue;
-				Element element = loader.LoadElement(xmlElement);
-				if (element == null)
-					continue;
-				ElementIterator inserted = position.Clone();
-				inserted.Insert(element, ElementRelationship.Children);
-				LoadChildren(loader, xmlElement, inserted);
-			}
+				ModelSerializer.LoadChildren(loader, root, new ElementIterator(this.block));
 		}
 
 		/// <summary>
