@@ -21,6 +21,8 @@ namespace CyteNo.TrendX.Tests.Elements2D
 			symbol.Point = new Vector2(2, 2);
 			symbol.Scale = 1;
 			var bench = new ElementBench(symbol);
+			// Its point is given once for hit tests and figures, once for every other purpose.
+			Assert.Equal(new Vector3(2, 2, 0), bench.Bounds().Origin);
 			Assert.True(bench.Translate(1, 0));
 			Assert.Equal(new Vector2(3, 2), bench.Get<Symbol2DElement>().Point);
 			bench.Undo();

@@ -69,6 +69,7 @@ namespace CyteNo.TrendX.VisualModel
 		{
 			if (operation == null)
 				throw new ArgumentNullException("operation");
+			operation.BeginElement();
 			return this.OperateCore(operation, modifier);
 		}
 

@@ -42,6 +42,11 @@ namespace CyteNo.TrendX.VisualModel
 		/// </summary>
 		public Element ConvertedElement { get; set; }
 
+		/// <summary>要素が操作を受ける前に呼ばれます。要素ごとの記録を持つ操作がそれを空にします。</summary>
+		internal virtual void BeginElement()
+		{
+		}
+
 		/// <summary>
 		/// 操作をもう一度実行できるように、結果と <see cref="Aborts"/> を初期の状態に戻します。
 		/// </summary>

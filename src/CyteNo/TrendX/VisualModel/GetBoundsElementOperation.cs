@@ -16,6 +16,7 @@ namespace CyteNo.TrendX.VisualModel
 		private readonly Matrix2D? matrix2D;
 		private bool sets3D;
 		private Rect3D? resultBounds;
+		private ElementBoundsPurpose elementPurposes;
 
 		/// <summary>モデル、ビューと外接矩形の種類を指定して操作を初期化します。</summary>
 		/// <param name="model">要素のモデル。</param>
@@ -119,7 +120,7 @@ namespace CyteNo.TrendX.VisualModel
 		/// <param name="bounds">外接矩形。</param>
 		/// <param name="purpose">矩形の目的。</param>
 		/// <param name="isExact">矩形が形状に接する正確なものであるとき true。</param>
-		/// <param name="throwsIfDuplicated">同じ要素が二度目の矩形を加えたときに例外とするとき true。</param>
+		/// <param name="throwsIfDuplicated">同じ要素がすでに加えた矩形と目的の重なる矩形を加えたときに例外とするとき true。</param>
 		/// <param name="setPadding">矩形が表示の余白 (トラッカーの大きさなど) を含むとき true。正確な矩形ではなくなります。</param>
 		/// <param name="flushInitial">それまでに集めた矩形を捨ててから加えるとき true。</param>
 		public void SetBounds(Rect3D bounds, ElementBoundsPurpose purpose, bool isExact = true, bool throwsIfDuplicated = false, bool setPadding = false, bool flushInitial = false)
@@ -135,9 +136,11 @@ namespace CyteNo.TrendX.VisualModel
 				this.sets3D = true;
 			if (flushInitial) {
 				this.resultBounds = null;
+				this.elementPurposes = ElementBoundsPurpose.None;
 			}
-			if (throwsIfDuplicated && this.resultBounds.HasValue)
+			if (throwsIfDuplicated && (this.elementPurposes & purpose) != 0)
 				throw new System.InvalidOperationException("The bounds are already set.");
+			this.elementPurposes |= purpose;
 			if (this.resultBounds.HasValue) {
 				Rect3D united = this.resultBounds.Value;
 				united.Unite(bounds);
@@ -145,6 +148,11 @@ namespace CyteNo.TrendX.VisualModel
 			} else {
 				this.resultBounds = bounds;
 			}
+		}
+
+		internal override void BeginElement()
+		{
+			this.elementPurposes = ElementBoundsPurpose.None;
 		}
 
 		protected override void Reset()
