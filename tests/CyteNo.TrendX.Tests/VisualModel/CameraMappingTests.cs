@@ -42,6 +42,26 @@ namespace CyteNo.TrendX.Tests.VisualModel
 		}
 
 		[Fact]
+		public void Camera2DShiftsRightAndUpOnAPlainModel()
+		{
+			var model = new Model();
+			model.SectionMap[0u] = new Section();
+			var view = new View2D();
+			view.DeviceSize = new Vector2(100, 100);
+			view.Camera = new Camera2D(new Vector2(0, 0), 0, new Vector2(4000, 4000));
+			model.Views.Add(view);
+			view.SectionKey = 0;
+
+			// Each shift moves the origin by the shift ratio (0.25) of the 4000-unit screen, and a model
+			// that sets no zoom range still keeps the screen size.
+			Assert.True(view.Camera.Operate(CameraOperation.ShiftRight, new Point(), new Vector(), 0));
+			Assert.True(view.Camera.Operate(CameraOperation.ShiftUp, new Point(), new Vector(), 0));
+			Assert.Equal(1000, view.Camera.Origin.X, 9);
+			Assert.Equal(1000, view.Camera.Origin.Y, 9);
+			Assert.Equal(4000, view.Camera.ScreenSize.X, 9);
+		}
+
+		[Fact]
 		public void Camera3DMapsDevicePixelsToRaysAndWorldPointsToPixels()
 		{
 			var view = new View3D();

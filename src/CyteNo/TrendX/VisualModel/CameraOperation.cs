@@ -78,12 +78,12 @@ namespace CyteNo.TrendX.VisualModel
 		/// <summary>キー操作の向きを反転します。</summary>
 		NormalInverse = 0x40000,
 		/// <summary>左へ移動します。</summary>
-		ShiftLeft = Shift | Left,
+		ShiftLeft = Left,
 		/// <summary>右へ移動します。</summary>
-		ShiftRight = Shift | Right,
+		ShiftRight = Right,
 		/// <summary>上へ移動します。</summary>
-		ShiftUp = Shift | Up,
+		ShiftUp = Up,
 		/// <summary>下へ移動します。</summary>
-		ShiftDown = Shift | Down,
+		ShiftDown = Down,
 	}
 }

@@ -29,6 +29,7 @@ namespace CyteNo.TrendX.VisualModel
 			this.ApplicationInformation = new ApplicationInformation();
 			this.EffectiveArea = new Rect3D(new Vector3(-1e6, -1e6, -1e6), new Vector3(2e6, 2e6, 2e6));
 			this.HomeArea = new HomeArea { Rect = this.EffectiveArea };
+			this.EffectiveAreaZoomRange = 1050;
 			this.NotationManager = new CyteNo.TrendX.Data.NotationManager.NotationManager();
 			this.SheetTemplate = new Sheet();
 			this.undoManager.AddEngine(this.undoEngine);
