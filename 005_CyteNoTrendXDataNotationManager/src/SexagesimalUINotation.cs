@@ -57,7 +57,7 @@ namespace CyteNo.TrendX.Data.NotationManager
             {
                 value = this.Measure.MinutesAndSecondsToDecimal(value);
             }
-            var formatString = "{0:000000.#;+000000.#;000000}";
+            var formatString = "{0:000000.#;-000000.#;000000}";
             var resultString = string.Format(CultureInfo.InvariantCulture, formatString, (double)value);
             if (RegulatesAngle) resultString = NotationFormatter.FormatAngle(resultString);
             return NotationFormatter.FormatResult(resultString);

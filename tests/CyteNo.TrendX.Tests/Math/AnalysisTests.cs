@@ -20,6 +20,13 @@ namespace CyteNo.TrendX.Tests.Analysis
 		}
 
 		[Fact]
+		public void GaussLegendreWithSixPointsIsExactForDegreeEleven()
+		{
+			// Six points are exact up to degree 11: the integral of x^11 + x^10 over [0, 1] is 1/12 + 1/11.
+			Assert.Equal(1d / 12 + 1d / 11, NumericalIntegral.GaussLegendre(x => Math.Pow(x, 11) + Math.Pow(x, 10), 0, 1, 6), 1e-15);
+		}
+
+		[Fact]
 		public void NewtonMethodConvergesOrStopsOnAFlatSlope()
 		{
 			bool converged;

@@ -124,6 +124,10 @@ namespace CyteNo.TrendX.Tests.Geometry
 			Assert.True(line.IntersectsWith(new Line2D(3, 0, 5, 0)));
 			Assert.False(line.IntersectsWith(new Line2D(5, 0, 5, 0)));
 			Assert.False(line.IntersectsWith(new Line2D(0, 1, 4, 0)));
+			// A zero-length segment touches only where its point lies on the other segment.
+			Assert.False(line.IntersectsWith(new Line2D(0, 5, 0, 0)));
+			Assert.False(new Line2D(0, 5, 0, 0).IntersectsWith(line));
+			Assert.True(new Line2D(2, 0, 0, 0).IntersectsWith(line));
 
 			Assert.Equal(new Vector2(6, 0), line.Intersect(new Line2D(6, 1, 0, 1)).Value);
 			// The line is taken without ends; only the right half of the circle of radius 2 is in the arc.

@@ -62,6 +62,14 @@ namespace CyteNo.TrendX.Tests.NotationManager
 		}
 
 		[Fact]
+		public void SexagesimalNotationReadsBackANegativeAngle()
+		{
+			var sexagesimal = new Data.NotationManager.NotationManager().GetUINotationLoop(NotationSituations.Normal, NotationPurpose.Angle).Items[1];
+			var angle = -(12d + 30d / 60d + 15d / 3600d) * System.Math.PI / 180d;
+			Assert.Equal(angle, (double)Parse(sexagesimal, sexagesimal.ToString(angle)), 12);
+		}
+
+		[Fact]
 		public void TextThatParsesToNothingIsRefused()
 		{
 			var loop = new Data.NotationManager.NotationManager().GetUINotationLoop(NotationSituations.Normal, NotationPurpose.Angle);

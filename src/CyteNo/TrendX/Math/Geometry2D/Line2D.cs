@@ -100,7 +100,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
 			if (RealType.IsTiny(cross))
 			{
 				// Parallel: they meet only when collinear and their ranges overlap.
-				if (!RealType.IsTiny(Cross(d, this.Vector)) && !RealType.IsTiny(Cross(d, line.Vector)))
+				if (!RealType.IsTiny(Cross(d, this.Vector)) || !RealType.IsTiny(Cross(d, line.Vector)))
 				{
 					return false;
 				}
