@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel.Base2D;
 using CyteNo.TrendX.VisualModel.Devices.Wpf2D;
@@ -45,6 +46,13 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 		public override RenderTarget CreateInstance()
 		{
 			return new ControlRenderTargetDirect2D1();
+		}
+
+		/// <summary>ビットマップへ描く描画先を作成します。ビットマップへは WPF で描きます。</summary>
+		/// <param name="bitmap">描画するビットマップ。</param>
+		public override RenderTarget CreateBitmapRenderTarget(RenderTargetBitmap bitmap)
+		{
+			return new BitmapRenderTargetWpf2D(bitmap);
 		}
 
 		/// <summary>コマンドが変わったとき、コマンドの描く要素を描き直します。</summary>

@@ -4,7 +4,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using CyteNo.TrendX.VisualModel.Base2D;
+using CyteNo.TrendX.VisualModel.Devices.Wpf2D;
 
 namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 {
@@ -48,6 +50,13 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 		public override RenderTarget CreateInstance()
 		{
 			return new ControlRenderTargetDirect3D112D();
+		}
+
+		/// <summary>ビットマップへ描く描画先を作成します。ビットマップへは WPF で描きます。</summary>
+		/// <param name="bitmap">描画するビットマップ。</param>
+		public override RenderTarget CreateBitmapRenderTarget(RenderTargetBitmap bitmap)
+		{
+			return new BitmapRenderTargetWpf2D(bitmap);
 		}
 
 		/// <summary>コマンドが変わったとき、コマンドの描く要素を描き直します。</summary>
