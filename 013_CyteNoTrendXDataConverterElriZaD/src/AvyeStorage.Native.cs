@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace CyteNo.TrendX.DataConverter.ElriZa.Data
 {
@@ -67,16 +68,17 @@ namespace CyteNo.TrendX.DataConverter.ElriZa.Data
 		}
 
 		/// <summary>
-		/// Writes the tables of the model into a new drawing: every entry as used, layers visible
-		/// when visible, frozen when not snappable, touchable when searchable; at most eight dash
-		/// segments.
+		/// Writes the tables of the model into a new drawing in key order, so that an entry's position
+		/// is the number of smaller keys (what _Export writes in the element headers): every entry as
+		/// used, layers visible when visible, frozen when not snappable, touchable when searchable; at
+		/// most eight dash segments.
 		/// </summary>
 		internal static unsafe void WriteTables(global::AvyeData* drawing, dcModel model)
 		{
 			drawing->LayerCount = model.LayerMap.Count;
 			byte* layer = (byte*)Module1.Allocate((uint)(model.LayerMap.Count * LayerRecord));
 			drawing->Layers = (int)layer;
-			foreach (dcLayerItem item in model.LayerMap.Values)
+			foreach (dcLayerItem item in model.LayerMap.OrderBy(entry => entry.Key).Select(entry => entry.Value))
 			{
 				*(int*)layer = Module1.WriteString(item.Name);
 				*(uint*)(layer + 4) = item.Color;
@@ -86,7 +88,7 @@ namespace CyteNo.TrendX.DataConverter.ElriZa.Data
 			drawing->LinetypeCount = model.PenDashStyleMap.Count;
 			byte* linetype = (byte*)Module1.Allocate((uint)(model.PenDashStyleMap.Count * LinetypeRecord));
 			drawing->Linetypes = (int)linetype;
-			foreach (dcPenDashStyleItem item in model.PenDashStyleMap.Values)
+			foreach (dcPenDashStyleItem item in model.PenDashStyleMap.OrderBy(entry => entry.Key).Select(entry => entry.Value))
 			{
 				int number = item.DashStyle == null ? 0 : System.Math.Min(item.DashStyle.Length, 8);
 				*(int*)(linetype + 4) = number;
@@ -99,7 +101,7 @@ namespace CyteNo.TrendX.DataConverter.ElriZa.Data
 			drawing->PenWidthCount = model.PenThicknessMap.Count;
 			byte* penWidth = (byte*)Module1.Allocate((uint)(model.PenThicknessMap.Count * PenWidthRecord));
 			drawing->PenWidths = (int)penWidth;
-			foreach (dcPenThicknessItem item in model.PenThicknessMap.Values)
+			foreach (dcPenThicknessItem item in model.PenThicknessMap.OrderBy(entry => entry.Key).Select(entry => entry.Value))
 			{
 				*(double*)penWidth = item.Thickness;
 				*(int*)(penWidth + 8) = NativeMetaObject.CoverageFlag;
@@ -108,7 +110,7 @@ namespace CyteNo.TrendX.DataConverter.ElriZa.Data
 			drawing->PenColorCount = model.PenColorMap.Count;
 			byte* penColor = (byte*)Module1.Allocate((uint)(model.PenColorMap.Count * PenColorRecord));
 			drawing->PenColors = (int)penColor;
-			foreach (dcPenColorItem item in model.PenColorMap.Values)
+			foreach (dcPenColorItem item in model.PenColorMap.OrderBy(entry => entry.Key).Select(entry => entry.Value))
 			{
 				*(uint*)penColor = item.Color;
 				*(int*)(penColor + 4) = NativeMetaObject.CoverageFlag;

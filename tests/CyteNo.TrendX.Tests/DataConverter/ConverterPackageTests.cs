@@ -143,6 +143,39 @@ namespace CyteNo.TrendX.Tests.DataConverter
 		}
 
 		[Fact]
+		public void DrawingExportedThroughAPlugInReadsBackWithEachElementsOwnLayerAndPen()
+		{
+			// Every table is filled out of key order, so neither the keys nor the order of adding are positions.
+			dcModel source = ConverterTestModel.NewModel();
+			source.LayerMap.Add(2u, new dcLayerItem { Name = "upper" });
+			source.LayerMap.Add(1u, new dcLayerItem { Name = "ground" });
+			source.PenColorMap.Add(2u, new dcPenColorItem { Color = 0xFF0000FF });
+			source.PenColorMap.Add(1u, new dcPenColorItem { Color = 0xFF00FF00 });
+			source.PenDashStyleMap.Add(2u, new dcPenDashStyleItem { DashStyle = new double[] { 4, 1 } });
+			source.PenDashStyleMap.Add(1u, new dcPenDashStyleItem { DashStyle = new double[] { 2, 1 } });
+			source.PenThicknessMap.Add(2u, new dcPenThicknessItem { Thickness = 0.5 });
+			source.PenThicknessMap.Add(1u, new dcPenThicknessItem { Thickness = 0.25 });
+			string path = ConverterTestModel.TempPath(".dwg");
+			using (ExportTools tools = Package(Dwg, "DwgExportCommand").ExecuteExport(ConverterTestModel.NewParameters(source, path)))
+			{
+				Assert.True(tools.Open());
+				tools.AddElement(new dcPolyline2DElement { Header = new dcElementHeader { Layer = 1 }, PenColor = 2, PenDashStyle = 2, PenThickness = 2, Polyline = new dcPolyline2D { Points = new[] { V(0, 0), V(1, 1) } } });
+				tools.AddElement(new dcCircle2DElement { Header = new dcElementHeader { Layer = 2 }, PenColor = 1, PenDashStyle = 1, PenThickness = 1, Circle = new dcCircle2D { Center = V(0, 0), Radius = 1 } });
+				Assert.True(tools.Close());
+			}
+
+			dcModel target = ConverterTestModel.NewModel();
+			var parameters = ConverterTestModel.NewParameters(target, path);
+			parameters.LayerConversion = parameters.PenColorConversion = parameters.LinetypeConversion = parameters.PenThicknessConversion = ConverterParameters.ConversionType.AppendAll;
+			var read = Import(Dwg, "DwgImportCommand", parameters);
+
+			var polyline = (dcPolyline2DElement)read[0];
+			Assert.Equal(("ground", (uint?)0xFF0000FF, (double?)4.0, (double?)0.5), (target.LayerMap[polyline.Header.Layer]?.Name, target.PenColorMap[polyline.PenColor]?.Color, target.PenDashStyleMap[polyline.PenDashStyle]?.DashStyle[0], target.PenThicknessMap[polyline.PenThickness]?.Thickness));
+			var circle = (dcCircle2DElement)read[1];
+			Assert.Equal(("upper", (uint?)0xFF00FF00, (double?)2.0, (double?)0.25), (target.LayerMap[circle.Header.Layer]?.Name, target.PenColorMap[circle.PenColor]?.Color, target.PenDashStyleMap[circle.PenDashStyle]?.DashStyle[0], target.PenThicknessMap[circle.PenThickness]?.Thickness));
+		}
+
+		[Fact]
 		public void MetaElementsAreLeftOutWhenTheParametersIgnoreThem()
 		{
 			string path = ConverterTestModel.TempPath(".jww");

@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
 
 namespace CyteNo.TrendX.DataConverter.ElriZa.Data
 {
 	/// <summary>
 	/// Writes a drawing through the native writer: Open lays out the model's tables, each element
-	/// goes through Module1.WriteElement, Close saves the drawing at the target path.
+	/// goes through Module1.WriteElement with its header's keys swapped for table positions, Close
+	/// saves the drawing at the target path.
 	/// </summary>
 	internal sealed unsafe class _Export : ExportTools
 	{
@@ -48,7 +50,29 @@ namespace CyteNo.TrendX.DataConverter.ElriZa.Data
 			{
 				return;
 			}
+			// The writers lay out the model's keys, and the import reads the header's layer, colour,
+			// line type and width as positions in the tables; the high bits of the last two stay in
+			// the extension at +7.
+			byte* header = (byte*)this.writer + Module1.WriterHeaderOffset;
+			dcModel model = this.command.Parameters.Model;
+			uint* extension = (uint*)(header + 7);
+			uint linetype = Position(model.PenDashStyleMap, header[5] + (*extension >> 16) * 64);
+			uint width = Position(model.PenThicknessMap, header[6] + ((*extension & 0xFFFF) >> 8) * 32);
+			*(ushort*)header = (ushort)Position(model.LayerMap, *(ushort*)header);
+			header[4] = (byte)Position(model.PenColorMap, header[4]);
+			header[5] = (byte)(linetype & 0x3F);
+			header[6] = (byte)(width & 0x1F);
+			*extension = (linetype >> 6) * 65536 + (width >> 5) * 256;
 			global::NativeModule.AddEntry(this.drawing, type, (byte*)this.writer + 4, Module1.WriterBodySize, (byte*)this.writer + Module1.WriterHeaderOffset, 12, elm.ElementDepth);
+		}
+
+		/// <summary>
+		/// The position of the key in the table that WriteTables lays out in key order; a key that
+		/// the table doesn't hold stays as it is.
+		/// </summary>
+		private static uint Position<T>(dcMap<T> map, uint key) where T : class
+		{
+			return map.ContainsKey(key) ? (uint)map.Keys.Count(other => other < key) : key;
 		}
 
 		bool ExportTools.Close()
