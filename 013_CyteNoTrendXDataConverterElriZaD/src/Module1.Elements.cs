@@ -38,7 +38,7 @@ internal partial class Module1
 	/// Lays out the header the way WritePolyline does: layer, user layer, colour, dash style and
 	/// thickness, the high bits of the last two in the extension at +7.
 	/// </summary>
-	private unsafe static void WriteHeader(bp* writer, dcElementHeader elementHeader, uint color, uint dashStyle, uint thickness)
+	internal unsafe static void WriteHeader(bp* writer, dcElementHeader elementHeader, uint color, uint dashStyle, uint thickness)
 	{
 		ᨾ* header = (ᨾ*)((nint)writer + WriterHeaderOffset);
 		*(short*)header = (short)elementHeader.Layer;

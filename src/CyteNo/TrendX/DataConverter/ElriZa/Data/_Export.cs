@@ -51,19 +51,15 @@ namespace CyteNo.TrendX.DataConverter.ElriZa.Data
 				return;
 			}
 			// The writers lay out the model's keys, and the import reads the header's layer, colour,
-			// line type and width as positions in the tables; the high bits of the last two stay in
-			// the extension at +7.
+			// line type and width as positions in the tables: the header is laid out again with the
+			// positions (the high bits of line type and width were kept in the extension at +7).
 			byte* header = (byte*)this.writer + Module1.WriterHeaderOffset;
+			uint extension = *(uint*)(header + 7);
 			dcModel model = this.command.Parameters.Model;
-			uint* extension = (uint*)(header + 7);
-			uint linetype = Position(model.PenDashStyleMap, header[5] + (*extension >> 16) * 64);
-			uint width = Position(model.PenThicknessMap, header[6] + ((*extension & 0xFFFF) >> 8) * 32);
-			*(ushort*)header = (ushort)Position(model.LayerMap, *(ushort*)header);
-			header[4] = (byte)Position(model.PenColorMap, header[4]);
-			header[5] = (byte)(linetype & 0x3F);
-			header[6] = (byte)(width & 0x1F);
-			*extension = (linetype >> 6) * 65536 + (width >> 5) * 256;
-			global::NativeModule.AddEntry(this.drawing, type, (byte*)this.writer + 4, Module1.WriterBodySize, (byte*)this.writer + Module1.WriterHeaderOffset, 12, elm.ElementDepth);
+			dcElementHeader positions = elm.Header;
+			positions.Layer = Position(model.LayerMap, positions.Layer);
+			Module1.WriteHeader(this.writer, positions, Position(model.PenColorMap, header[4]), Position(model.PenDashStyleMap, header[5] + (extension >> 16) * 64), Position(model.PenThicknessMap, header[6] + ((extension & 0xFFFF) >> 8) * 32));
+			global::NativeModule.AddEntry(this.drawing, type, (byte*)this.writer + 4, Module1.WriterBodySize, header, 12, elm.ElementDepth);
 		}
 
 		/// <summary>
