@@ -71,9 +71,12 @@ namespace CyteNo.TrendX.Collections.Extended
         //     更新モードを開始します。
         public void BeginUpdate()
         {
-            // The flag is cleared on each Begin, so changes made before this batch do not cause a
-            // notice at EndUpdate.
-            _isUpdated = false;
+            // The flag is cleared when the outermost batch begins, so changes made before it do
+            // not cause a notice at EndUpdate.
+            if (IsUpdating == false)
+            {
+                _isUpdated = false;
+            }
             _process.Begin();
         }
 
@@ -90,7 +93,7 @@ namespace CyteNo.TrendX.Collections.Extended
             _process.End();
 
             // Passing false ends the batch silently; the pending flag stays set until the next
-            // BeginUpdate clears it.
+            // outermost BeginUpdate clears it.
             if (updates && _isUpdated)
             {
                 RaiseChanged();

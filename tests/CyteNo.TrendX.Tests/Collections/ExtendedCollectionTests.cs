@@ -114,6 +114,13 @@ namespace CyteNo.TrendX.Tests.Collections
 			list.Add(3);
 			list.EndUpdate(false);
 			Assert.Equal(1, changes);
+
+			list.BeginUpdate();
+			list.Add(4);
+			list.BeginUpdate();
+			list.EndUpdate();
+			list.EndUpdate();
+			Assert.Equal(2, changes);
 			Assert.Throws<InvalidOperationException>(() => list.EndUpdate());
 		}
 
