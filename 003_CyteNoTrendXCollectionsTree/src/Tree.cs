@@ -661,6 +661,7 @@ namespace CyteNo.TrendX.Collections.Tree
                 if (ptr.IsRemoved == true) continue;
                 ++count;
             }
+            if (count == 0x00) return ins;
             // Creates copy elements.
             var array = new TreeItemNode<T>[count];
             for (int i = 0x00; i < count; array[i++] = new TreeItemNode<T>());

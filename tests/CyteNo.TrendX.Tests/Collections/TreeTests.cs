@@ -174,6 +174,22 @@ namespace CyteNo.TrendX.Tests.Collections
 		}
 
 		[Fact]
+		public void CopyingATreeWhoseItemsAreAllRemovedUnderRecordCopiesNothing()
+		{
+			var tree = Build(true, out _);
+			var manager = new Manager();
+			manager.AddEngine(tree.UndoEngine);
+			tree.BeginEdit("remove all");
+			tree.RemoveAll();
+			tree.EndEdit();
+
+			var other = new Tree<Item>(false);
+			tree.CopyAll(other, TreeItemRelationship.LastChild);
+			Assert.Equal("", Show(other));
+			Assert.Equal(0, other.ItemsCount);
+		}
+
+		[Fact]
 		public void DiscardAndANewEditAfterUndoDropTheirRecords()
 		{
 			var tree = Build(true, out var a);
