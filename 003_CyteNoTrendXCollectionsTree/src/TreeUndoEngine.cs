@@ -127,6 +127,7 @@ namespace CyteNo.TrendX.Collections.Tree {
 				// Records kept for one manager mean nothing to another, so a new manager always
 				// starts with an empty history.
 				this.editRecords = null;
+				this.editRecordIterator = null;
 				if( this.Manager != null )
 					this.editRecords = new Tree<Record>( false );
 			}

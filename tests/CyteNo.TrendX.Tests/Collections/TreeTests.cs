@@ -190,6 +190,24 @@ namespace CyteNo.TrendX.Tests.Collections
 		}
 
 		[Fact]
+		public void ANewManagerStartsWithAnEmptyHistory()
+		{
+			var tree = Build(true, out var a);
+			new Manager().AddEngine(tree.UndoEngine);
+			tree.BeginEdit("old");
+			a.Clone().Insert(new Item("old"), TreeItemRelationship.LastChild);
+			tree.EndEdit();
+
+			var manager = new Manager();
+			manager.AddEngine(tree.UndoEngine);
+			tree.BeginEdit("new");
+			tree.Add(new Item("new"));
+			tree.EndEdit();
+			manager.Undo();
+			Assert.Equal("a,-b,--c,-d,-old,e", Show(tree));
+		}
+
+		[Fact]
 		public void DiscardAndANewEditAfterUndoDropTheirRecords()
 		{
 			var tree = Build(true, out var a);
