@@ -186,7 +186,7 @@ namespace CyteNo.TrendX.DataConverter
                         keyMap[index] = value;
                         if (overwrite)
                         {
-                            current.Overwrite(keyIndex[key]);
+                            current.Overwrite(value);
                         }
                     }
                     index++;

@@ -176,6 +176,30 @@ namespace CyteNo.TrendX.Tests.DataConverter
 		}
 
 		[Fact]
+		public void OverloadedLayersTakeTheTargetsKeysInOrder()
+		{
+			dcModel source = ConverterTestModel.NewModel();
+			source.LayerMap.Add(1u, new dcLayerItem { Name = "ground" });
+			source.LayerMap.Add(2u, new dcLayerItem { Name = "upper" });
+			string path = ConverterTestModel.TempPath(".dwg");
+			using (ExportTools tools = Package(Dwg, "DwgExportCommand").ExecuteExport(ConverterTestModel.NewParameters(source, path)))
+			{
+				Assert.True(tools.Open());
+				tools.AddElement(new dcCircle2DElement { Header = new dcElementHeader { Layer = 2 }, Circle = new dcCircle2D { Center = V(0, 0), Radius = 1 } });
+				Assert.True(tools.Close());
+			}
+
+			// The target's keys are not positions, so the second layer must land on key 9.
+			dcModel target = ConverterTestModel.NewModel();
+			target.LayerMap.Add(5u, new dcLayerItem { Name = "five" });
+			target.LayerMap.Add(9u, new dcLayerItem { Name = "nine" });
+			var parameters = ConverterTestModel.NewParameters(target, path);
+			parameters.LayerConversion = ConverterParameters.ConversionType.Overload;
+			var read = Import(Dwg, "DwgImportCommand", parameters);
+			Assert.Equal(9u, read[0].Header.Layer);
+		}
+
+		[Fact]
 		public void MetaElementsAreLeftOutWhenTheParametersIgnoreThem()
 		{
 			string path = ConverterTestModel.TempPath(".jww");
