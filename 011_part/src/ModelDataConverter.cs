@@ -1066,7 +1066,8 @@ static class ModelDataConverter
     {
         return new VisualModel.Elements.Standard2D.Dot2DElement() { Header = source.Header.ToW(),
                                                                   Point = source.Point.ToW(),
-                                                                  PenColor = source.PenColor };
+                                                                  PenColor = source.PenColor,
+                                                                  MarkerType = (VisualModel.Base2D.MarkerType)source.MarkerType };
     }
 
     static VisualModel.Element ToW(DataConverter.dcMarker2DElement source)

@@ -40,6 +40,10 @@ namespace CyteNo.TrendX.Tests.DataConverter
 			Assert.Equal(new Vector2(3, 4), lineBack.Line.Vector);
 			Assert.Equal(new object[] { 3u, 7u, 40u, 5u }, new object[] { lineBack.PenColor, lineBack.PenDashStyle, lineBack.PenThickness, lineBack.Header.Layer });
 
+			var dot = new Dot2DElement { Point = new Vector2(1, 2), PenColor = 4, MarkerType = CyteNo.TrendX.VisualModel.Base2D.MarkerType.Box };
+			Assert.Equal(CyteNo.TrendX.VisualModel.Base2D.MarkerType.Box, RoundTrip<Dot2DElement>(dot, out data).MarkerType);
+			Assert.Equal(dcMarkerType.Box, ((dcDot2DElement)data).MarkerType);
+
 			var arc = new Arc2DElement { Arc = new Arc2D(new Vector2(5, 6), 7, new AngleRange(0.5, 1.5)), PenColor = 2 };
 			var arcBack = RoundTrip<Arc2DElement>(arc, out data);
 			Assert.Equal(7, ((dcArc2DElement)data).Arc.Radius);
