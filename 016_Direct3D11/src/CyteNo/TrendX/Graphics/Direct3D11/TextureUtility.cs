@@ -237,9 +237,9 @@ namespace CyteNo.TrendX.Graphics.Direct3D11
 
                 texture2dDesc.Width = (uint)pixelWidth;
                 texture2dDesc.Height = (uint)pixelHeight;
-                // Only one initial-data entry is passed, so any extra mip levels get no initial
-                // contents from this array.
-                texture2dDesc.MipLevels = mipLevels;
+                // Only one initial-data entry is passed, so the texture holds a single mip level
+                // filled from this array.
+                texture2dDesc.MipLevels = 1;
                 texture2dDesc.ArraySize = 1;
                 texture2dDesc.Format = selectedFormat.DxgiFormat;
                 texture2dDesc.BindingOptions = BindingOptions.ShaderResource;
