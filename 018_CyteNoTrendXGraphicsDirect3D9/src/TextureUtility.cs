@@ -184,9 +184,16 @@ namespace CyteNo.TrendX.Graphics.Direct3D9
                 var locked = offscreen.LockRect(LockFlags.Discard);
                 try
                 {
-                    // Copies the whole padded buffer, so the locked surface pitch is assumed to
-                    // equal stride.
-                    Marshal.Copy(pixels, 0, locked.Bits, pixels.Length);
+                    // Copies row by row, since the locked surface pitch may differ from stride.
+                    var rowBytes = (int)((bitmap.Format.BitsPerPixel * originalWidth + 7u) / 8u);
+                    for(var row = 0; row < originalHeight; row++)
+                    {
+                        Marshal.Copy(
+                            pixels,
+                            row * (int)stride,
+                            new IntPtr(locked.Bits.ToInt64() + (long)row * (long)locked.Pitch),
+                            rowBytes);
+                    }
                 }
                 finally
                 {

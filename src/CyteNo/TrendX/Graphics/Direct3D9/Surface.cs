@@ -42,7 +42,7 @@ namespace CyteNo.TrendX.Graphics.Direct3D9
         {
             D3DLOCKED_RECT locked;
             Direct3DException.Check(this.Native->LockRect(out locked, null, (uint)flags));
-            return new LockedRect(locked.Bits);
+            return new LockedRect(locked.Bits, locked.Pitch);
         }
 
         public void UnlockRect()
