@@ -22,16 +22,17 @@ namespace CyteNo.TrendX.Graphics.Gdi
             if (_convertTable != null)
                 return;
 
-            // Maps formats GDI+ cannot hold directly to a nearby one it can: indexed, CMYK and
-            // wide formats go to Bgr24, grays to Gray16, and alpha formats to Bgra32 or Pbgra32.
+            // Maps formats GDI+ cannot hold directly to a nearby one it can: indexed, CMYK, gray and
+            // wide formats go to Bgr24, and alpha formats to Bgra32 or Pbgra32.
             var cTable = new Dictionary<PixelFormat, PixelFormat>();
             cTable.Add(PixelFormats.Bgr101010, PixelFormats.Bgr24);
-            cTable.Add(PixelFormats.BlackWhite, PixelFormats.Gray16);
+            cTable.Add(PixelFormats.BlackWhite, PixelFormats.Bgr24);
             cTable.Add(PixelFormats.Cmyk32, PixelFormats.Bgr24);
-            cTable.Add(PixelFormats.Gray2, PixelFormats.Gray16);
-            cTable.Add(PixelFormats.Gray32Float, PixelFormats.Gray16);
-            cTable.Add(PixelFormats.Gray4, PixelFormats.Gray16);
-            cTable.Add(PixelFormats.Gray8, PixelFormats.Gray16);
+            cTable.Add(PixelFormats.Gray16, PixelFormats.Bgr24);
+            cTable.Add(PixelFormats.Gray2, PixelFormats.Bgr24);
+            cTable.Add(PixelFormats.Gray32Float, PixelFormats.Bgr24);
+            cTable.Add(PixelFormats.Gray4, PixelFormats.Bgr24);
+            cTable.Add(PixelFormats.Gray8, PixelFormats.Bgr24);
             cTable.Add(PixelFormats.Indexed1, PixelFormats.Bgr24);
             cTable.Add(PixelFormats.Indexed2, PixelFormats.Bgr24);
             cTable.Add(PixelFormats.Indexed4, PixelFormats.Bgr24);
