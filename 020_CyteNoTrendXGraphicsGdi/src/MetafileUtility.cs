@@ -13,6 +13,9 @@ namespace CyteNo.TrendX.Graphics.Gdi
         [DllImport("gdi32")]
         private static extern UInt32 GetEnhMetaFileBits(IntPtr hemf, UInt32 cbBuffer, byte[] lpbBuffer);
 
+        [DllImport("gdi32")]
+        private static extern bool DeleteEnhMetaFile(IntPtr hemf);
+
         /// <summary>
         /// Saves this metafile to the specified stream.
         /// </summary>
@@ -22,12 +25,19 @@ namespace CyteNo.TrendX.Graphics.Gdi
         {
             // After GetHenhmetafile the Metafile object is no longer valid for drawing or saving.
             var header = metafile.GetHenhmetafile();
-            // Called with a null buffer first to get the size in bytes, then called again to fill
-            // the buffer.
-            var length = GetEnhMetaFileBits(header, 0, null);
-            var pixels = new byte[length];
-            GetEnhMetaFileBits(header, length, pixels);
-            stream.Write(pixels, 0, (int)length);
+            try
+            {
+                // Called with a null buffer first to get the size in bytes, then called again to fill
+                // the buffer.
+                var length = GetEnhMetaFileBits(header, 0, null);
+                var pixels = new byte[length];
+                GetEnhMetaFileBits(header, length, pixels);
+                stream.Write(pixels, 0, (int)length);
+            }
+            finally
+            {
+                DeleteEnhMetaFile(header);
+            }
         }
 
         /// <summary>
