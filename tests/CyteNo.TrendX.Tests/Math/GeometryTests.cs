@@ -86,6 +86,7 @@ namespace CyteNo.TrendX.Tests.Geometry
 			Assert.False(notch.IsConvex());
 			Assert.False(notch.Contains(new Vector2(2, 3)));
 			Assert.False(new Polygon2D().Contains(Vector2.Zero));
+			Assert.True(new Polygon2D().IsConvex());
 		}
 
 		[Fact]
@@ -97,6 +98,7 @@ namespace CyteNo.TrendX.Tests.Geometry
 			Polygon2D empty;
 			Assert.False(Polygon2D.TryParse("1 x", out empty));
 			Assert.True(empty.IsEmpty);
+			Assert.False(Polygon2D.TryParse("1 2 3", out empty));
 
 			var moved = Polygon2D.Transform(square, Matrix2D.Translation(1, 2));
 			Assert.Equal(new Vector2(0, 0), square.Points[0]);

@@ -288,7 +288,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
         {
             var pts = Points;
             // Three or fewer vertices are always reported as convex without calling the sign test.
-            return pts.Length <= 3 ? true : IsConvex(pts);
+            return pts == null || pts.Length <= 3 ? true : IsConvex(pts);
         }
 
         /// <summary>
@@ -492,8 +492,8 @@ namespace CyteNo.TrendX.Math.Geometry2D
         {
             double[] nums;
             // On failure value is still assigned, because out parameters must be set before
-            // returning.
-            if (!DoubleCollectionType.TryParse(source, provider, out nums))
+            // returning. An odd count of numbers also fails, since they are read as x,y pairs.
+            if (!DoubleCollectionType.TryParse(source, provider, out nums) || nums.Length % 2 != 0)
             {
                 value = new Polygon2D();
                 return false;
