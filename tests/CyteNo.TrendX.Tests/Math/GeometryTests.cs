@@ -123,6 +123,8 @@ namespace CyteNo.TrendX.Tests.Geometry
 			Assert.Throws<ArgumentException>(() => new Polyline2D(1d, 2d, 3d));
 			Assert.Equal(0, new Polyline2D().EdgesCount);
 			Assert.True(new Polyline2D().Bounds.IsEmpty);
+			Polyline2D parsed;
+			Assert.False(Polyline2D.TryParse("1 2 3", out parsed));
 		}
 	}
 

@@ -506,9 +506,8 @@ namespace CyteNo.TrendX.Math.Geometry2D
         {
             //実数の配列に変換
             double[] points;
-            // An odd count of numbers passes this check but then throws ArgumentException from the
-            // constructor below, instead of returning false.
-            if (!DoubleCollectionType.TryParse(source, provider, out points))
+            // An odd count of numbers also fails, since the numbers are read as x,y pairs.
+            if (!DoubleCollectionType.TryParse(source, provider, out points) || (points != null && points.Length % 2 != 0))
             {
                 //失敗
                 value = new Polyline2D();
@@ -545,8 +544,7 @@ namespace CyteNo.TrendX.Math.Geometry2D
         public static Polyline2D Parse(string source, IFormatProvider provider)
         {
             Polyline2D value;
-            // Failure gives FormatException. An odd count of numbers throws ArgumentException
-            // through TryParse instead.
+            // Failure gives FormatException, including an odd count of numbers.
             if (!TryParse(source, provider, out value))
             {
                 //例外
