@@ -26,9 +26,10 @@ namespace CyteNo.TrendX.VisualModel.Base2D {
 				t;
 		}
 		public double GetPenThickness(ElementStates states, uint? thickness) {
-			// Fit mode reads thickness.Value without a null check, so a null thickness throws
-			// here.
+			// Fit mode maps the thickness through the root scale; a missing thickness draws
+			// thin.
 			if (Method == ElementDrawMethod.Fit) {
+				if (thickness == null) return View.ThinPenThickness;
 				var f = Model.PenThicknessMap.GetThickness(thickness.Value, (states & ElementStates.OnLayerPen) != 0);
 				return f == 0 ? f : f / Model.FigureMap.RootScale;
 			}
