@@ -435,9 +435,9 @@ namespace CyteNo.TrendX.VisualModel.Base2D
             if(DrawsDumbly) return new SafePolyline(points,closes,null);
             if(IsSafeSize(size,safeSize)) return new SafePolyline(points,closes,null);
             var viewportClipRect=GetViewportClipRect(penThickness);
-            // Edges whose own bounds are still too large are dropped entirely, not clipped. Only
-            // edges that are safe on their own go on to clipping against the viewport.
-            var safeEdges=from edge in edges where IsSafeSize(edge.Bounds.Size,safeSize) select GetSafeLine(edge,viewportClipRect);
+            // Every edge, including one whose own bounds are still too large, is clipped against
+            // the viewport.
+            var safeEdges=from edge in edges select GetSafeLine(edge,viewportClipRect);
             var filteredSafeEdges=from edge in safeEdges where edge!=null select edge.Value;
             var safeArea=filteredSafeEdges.ToArray();
             // Returns null when no edge survives, and the caller then has nothing to draw. A
