@@ -496,12 +496,12 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 		static bool
 		IsCoveredByFollowingArea( ObservableList<GridArea> areas, int index )
 		{
-			// Any later area with an empty polygon stands for the whole viewport and hides this
-			// area completely.
+			// Any later active area with an empty polygon stands for the whole viewport and hides
+			// this area completely.
 			for ( int i = index + 1 ; i < areas.Count ; i++ ) {
 				Polygon2D polygon = areas[i].Area;
 
-				if ( polygon.IsEmpty ) {
+				if ( areas[i].IsActive && polygon.IsEmpty ) {
 					return true;
 				}
 			}
