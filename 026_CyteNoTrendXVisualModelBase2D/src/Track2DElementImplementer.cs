@@ -297,11 +297,11 @@ namespace CyteNo.TrendX.VisualModel.Base2D
                             // original right edge. That way the collapsed frame stays where the
                             // opposite edge was.
                             if(alignmentRect.Size.X<0){
-                                alignmentRect.Origin=origin+u;
+                                alignmentRect.Origin=origin+u+heightDelta;
                                 alignmentRect.Size.X=0;
                             }
                             if(alignmentRect.Size.Y<0){
-                                alignmentRect.Origin=origin+vDir;
+                                alignmentRect.Origin=origin+vDir+widthDelta;
                                 alignmentRect.Size.Y=0;
                             }
                             return true;
