@@ -222,16 +222,16 @@ namespace CyteNo.TrendX.VisualModel.Base3D
             var factor = OperationParameter.GetZoomRatio(operation);
             var result = 1d;
 
-            // Negative steps enlarge by factor times the step count, positive steps shrink by it,
-            // and zero leaves 1. With factor 1.25 and ratio -2 the result is 2.5, and ScreenSize
-            // is divided by it.
+            // Negative steps enlarge by factor raised to the step count, positive steps shrink by
+            // it, and zero leaves 1. With factor 1.25 and ratio -2 the result is 1.5625, and
+            // ScreenSize is divided by it.
             if (ratio < 0)
             {
-                result *= factor * -ratio;
+                result *= System.Math.Pow(factor, -ratio);
             }
             else if (ratio > 0)
             {
-                result /= factor * ratio;
+                result /= System.Math.Pow(factor, ratio);
             }
 
             return result;

@@ -62,6 +62,27 @@ namespace CyteNo.TrendX.Tests.VisualModel
 		}
 
 		[Fact]
+		public void WheelZoomsByTheZoomRatioRaisedToTheStepCount()
+		{
+			var model = new Model();
+			var view3D = new View3D();
+			view3D.DeviceSize = new Vector2(100, 100);
+			view3D.Camera = new OrthogonalCamera3D(new Vector3(0, 0, 10), 0, -System.Math.PI / 2, new Vector2(40000, 40000));
+			model.Views.Add(view3D);
+
+			// Half a notch forward zooms in by the square root of the ratio (1.25), two notches back
+			// zoom out by its square.
+			foreach (var camera in new Camera[] { view3D.Camera })
+			{
+				var size = camera.ScreenSize.X;
+				Assert.True(camera.Operate(CameraOperation.Wheel, new Point(50, 50), new Vector(), -0.5));
+				Assert.Equal(size / System.Math.Sqrt(1.25), camera.ScreenSize.X, 6);
+				Assert.True(camera.Operate(CameraOperation.Wheel, new Point(50, 50), new Vector(), 2));
+				Assert.Equal(size * System.Math.Pow(1.25, 1.5), camera.ScreenSize.X, 6);
+			}
+		}
+
+		[Fact]
 		public void Camera3DMapsDevicePixelsToRaysAndWorldPointsToPixels()
 		{
 			var view = new View3D();
