@@ -137,8 +137,10 @@ internal sealed class CompositeShape
 
     public static CompositeShape Union(CompositeShape first, CompositeShape second)
     {
-        if (first == null || second == null)
-            return null;
+        if (first == null)
+            return second;
+        if (second == null)
+            return first;
         if (ReferenceEquals(first, second))
             return first;
         var sllObj = first.RectangleSet;
