@@ -20,6 +20,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 		private BitmapSource eWpfImage;
 		private Byte[] eWpfBits;
 		private D2DBitmap eD2DBitmap;
+		private readonly Object eConvertLock = new Object();
 
 		public DeviceImageDirect2D1( D2DBitmap bitmap )
 		{
@@ -56,31 +57,39 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 			{
 				return d2dBitmap;
 			}
-			if( this.eWpfImage == null )
+			lock( this.eConvertLock )
 			{
-				return null;
-			}
+				d2dBitmap = this.eD2DBitmap;
+				if( d2dBitmap != null )
+				{
+					return d2dBitmap;
+				}
+				if( this.eWpfImage == null )
+				{
+					return null;
+				}
 
-			d2dBitmap = this.CreateD2DBitmapCore( renderTarget, imagingFactory );
-			this.eWpfImage = null;
-			this.eWpfBits = null;
-			if( d2dBitmap == null )
-			{
-				return null;
-			}
+				d2dBitmap = this.CreateD2DBitmapCore( renderTarget, imagingFactory );
+				this.eWpfImage = null;
+				this.eWpfBits = null;
+				if( d2dBitmap == null )
+				{
+					return null;
+				}
 
-			// If another thread stored a bitmap first, the new one is disposed and the stored one
-			// is returned, so only one bitmap survives.
-			originalD2DBitmap =
-				Interlocked.CompareExchange( ref this.eD2DBitmap, d2dBitmap, null );
-			if( originalD2DBitmap != null )
-			{
-				d2dBitmap.Dispose();
-				return this.eD2DBitmap;
-			}
-			else
-			{
-				return this.eD2DBitmap;
+				// If another thread stored a bitmap first, the new one is disposed and the stored one
+				// is returned, so only one bitmap survives.
+				originalD2DBitmap =
+					Interlocked.CompareExchange( ref this.eD2DBitmap, d2dBitmap, null );
+				if( originalD2DBitmap != null )
+				{
+					d2dBitmap.Dispose();
+					return this.eD2DBitmap;
+				}
+				else
+				{
+					return this.eD2DBitmap;
+				}
 			}
 		}
 
