@@ -116,6 +116,10 @@ namespace CyteNo.TrendX.Tests.Devices
 					Assert.Equal(sectionToDevice.M31, target.Transform.M31);
 					Assert.Equal(sectionToDevice.M32, target.Transform.M32);
 				}
+				// A brush whose colour and state colour are both transparent draws nothing, and doesn't throw.
+				using (var clear = new ElementBrushDirect2D1(new RedBrushFragment(), 0u))
+				using (D2DGeometry geometry = context.D2dFactory.CreateRectangleGeometry(new RectF(0, 0, 10, 10)))
+					clear.Draw(context, geometry);
 				context.EndDraw();
 
 				// At scale 2, section (x, y) lies at device pixel (2x, 2y).

@@ -220,11 +220,12 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
           // Layer order is bottom to top: background, main colour, state overlay.
           uint[] input = new uint[] { BackgroundColor, ((SolidBrushItem)brushType).Color, StateColor };
 
-          // Colours with zero alpha are dropped before blending; if all three are zero, Aggregate
-          // has no element and throws.
+          // Colours with zero alpha are dropped before blending; if all three are zero, the result
+          // is fully transparent.
           Color result = input
             .Where(col => (col & 0xFF000000) != 0)
             .Select(col => new Color(col))
+            .DefaultIfEmpty(new Color(0u))
             .Aggregate(
               (result2, col) =>
               {
