@@ -75,13 +75,13 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D11 {
             // Shrink by the part left of the surface, e.g. X = -10 and Width = 30 give X = 0 and
             // Width = 20.
             if (Area.X < 0) {
+                if (Area.Width + Area.X <= 0) return null;
                 Area.Width += Area.X;
-                if (Area.Width < 0) return null;
                 Area.X = 0;
             }
             if (Area.Y < 0) {
+                if (Area.Height + Area.Y <= 0) return null;
                 Area.Height += Area.Y;
-                if (Area.Height < 0) return null;
                 Area.Y = 0;
             }
             // Regions starting at or past the right or bottom edge lie fully outside.
