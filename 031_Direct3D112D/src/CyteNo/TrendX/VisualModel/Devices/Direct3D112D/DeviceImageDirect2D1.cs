@@ -31,6 +31,11 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
         D2DBitmap _dxBitmap;
 
         /// <summary>
+        /// 비트맵 생성 동기화 객체를 나타냅니다.
+        /// </summary>
+        readonly object _sync = new object();
+
+        /// <summary>
         /// Direct2D 비트맵으로 장치 리소스를 초기화합니다.
         /// </summary>
         /// <param name="bitmap">Direct2D 비트맵</param>
@@ -74,26 +79,32 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             // later calls return it regardless of the target passed.
             if (_dxBitmap == null)
             {
-                // With neither a bitmap nor source data, there is nothing to create and the result
-                // is null.
-                if (_source == null)
-                    return null;
+                lock (_sync)
+                {
+                    if (_dxBitmap != null)
+                        return _dxBitmap;
 
-                D2DBitmap bitmap = CreateBitmap(renderTarget, imagingFactory);
-                // Source data is dropped after the first attempt, even a failed one, so a null
-                // bitmap is never retried.
-                _source = null;
-                _bits = null;
+                    // With neither a bitmap nor source data, there is nothing to create and the result
+                    // is null.
+                    if (_source == null)
+                        return null;
 
-                if (bitmap == null)
-                    return null;
+                    D2DBitmap bitmap = CreateBitmap(renderTarget, imagingFactory);
+                    // Source data is dropped after the first attempt, even a failed one, so a null
+                    // bitmap is never retried.
+                    _source = null;
+                    _bits = null;
 
-                // If another thread stored a bitmap first, that one is kept and this copy is
-                // disposed, so all callers share one instance.
-                D2DBitmap result = Interlocked.CompareExchange<D2DBitmap>(ref _dxBitmap, bitmap, null);
+                    if (bitmap == null)
+                        return null;
 
-                if (result != null)
-                    bitmap.Dispose();
+                    // If another thread stored a bitmap first, that one is kept and this copy is
+                    // disposed, so all callers share one instance.
+                    D2DBitmap result = Interlocked.CompareExchange<D2DBitmap>(ref _dxBitmap, bitmap, null);
+
+                    if (result != null)
+                        bitmap.Dispose();
+                }
             }
 
             return _dxBitmap;
