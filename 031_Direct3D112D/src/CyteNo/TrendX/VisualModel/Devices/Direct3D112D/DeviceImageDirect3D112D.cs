@@ -29,8 +29,13 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 
         private ShaderResourceView LoadTexture(D3DDevice device)
         {
-            var loadInformation = TextureUtility.GetSupportedImageLoadInformation(device, this.bits, 1);
-            return ShaderResourceViewFactory.CreateFromMemory(device, this.bits, loadInformation);
+            var bits = this.bits;
+            if (bits == null) {
+                return null;
+            }
+
+            var loadInformation = TextureUtility.GetSupportedImageLoadInformation(device, bits, 1);
+            return ShaderResourceViewFactory.CreateFromMemory(device, bits, loadInformation);
         }
 
         /// <summary>
@@ -43,8 +48,8 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
                 return this.texture;
             }
 
-            // Only the source is checked here; the bytes are assumed to be present whenever the
-            // source is.
+            // Only the source is checked here; bytes that another thread has dropped meanwhile
+            // give no texture from LoadTexture.
             if (source == null) {
                 return null;
             }
@@ -55,7 +60,7 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             this.bits = null;
 
             if (makeTexture == null) {
-                return null;
+                return this.texture;
             }
 
             // If two threads build the texture at the same time, only the first one stored is
