@@ -494,6 +494,10 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
             MicrosoftWinAPI_Direct2D1.Point2F[] positions = (from point in points
                                                              select GeometryConverter.ToDirect2D(point.Position)).ToArray();
             sink.AddLines(positions);
+            if (loop)
+            {
+                sink.AddLine(positions[0]);
+            }
         }
 
         private void HandlePolyCurveEdges(PolyCurvePoint2D[] points, bool loop, MicrosoftWinAPI_Direct2D1.GeometrySink sink)
