@@ -323,6 +323,9 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
 					buffer.Dispose();
 
 				this.commonVertexBuffers = null;
+				this.commonVertexIndex = 0;
+				this.commonVertexOffset = 0;
+				this.commonVertexActivates = true;
 			}
 		}
 
