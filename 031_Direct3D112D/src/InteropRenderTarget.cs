@@ -204,13 +204,13 @@ sealed class InteropRenderTarget : DeviceRenderTargetContext
         D3DResource destinationResource = destination.D3d11Texture2D;
         RenderTargetView destinationView = destination.D3d11RenderTarget;
 
-        // Read coordinates are relative to the shifted rectangle and write coordinates to the
-        // original; in the example sourceX is 0 and destinationX is 30, shifting content right by
-        // 30.
-        int sourceX = left - movedLeft;
-        int sourceY = top - movedTop;
-        int destinationX = left - sourceLeft;
-        int destinationY = top - sourceTop;
+        // Read and write coordinates are absolute texture coordinates; the read position is the
+        // write position moved back by the offset. With the rectangle at the origin and an offset
+        // of 30, sourceX is 0 and destinationX is 30, shifting content right by 30.
+        int sourceX = left - offsetX;
+        int sourceY = top - offsetY;
+        int destinationX = left;
+        int destinationY = top;
 
         // Copying a texture onto itself with overlapping regions is not allowed, so the region is
         // first staged in the scratch texture at the same coordinates.
