@@ -95,7 +95,7 @@ internal sealed class RotatedRectGroup {
             return transformed_rect;
         }
 
-        var matrix = Matrix2D.Rotation(-rect.Angle);
+        var matrix = Matrix2D.Rotation(-original_angle);
         var transformed_bounds = rect.GetTransformedBounds(matrix);
         return transformed_bounds;
     }
