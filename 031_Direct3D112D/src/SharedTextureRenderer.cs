@@ -373,7 +373,7 @@ internal abstract class SharedTextureRenderer : GeometryDrawerBase2, GlyphRunGeo
 					matrix = Camera; matrix.M31 = matrix.M32 = 0;
 					var angle = FragmentContext.ViewportRect.Angle;
 					
-					var inverseOrigin = new GeometryVector2(-viewportRect.Origin.X, viewportRect.Origin.Y);
+					var inverseOrigin = new GeometryVector2(-viewportRect.Origin.X, -viewportRect.Origin.Y);
 					var targetOrigin = new GeometryVector2(startX, startY);
 					
 					if (angle != 0)
