@@ -72,9 +72,8 @@ sealed partial class DibRenderTarget : DeviceRenderTargetContext
 			BitmapInfoHeader bmi = new BitmapInfoHeader();
 			bmi.biSize = unchecked((uint)Marshal.SizeOf(bmi.GetType()));
 			bmi.biWidth = Width;
-			// A positive height makes the DIB bottom-up, which is why the blit row index is Height
-			// minus top.
-			bmi.biHeight = Height;
+			// A negative height makes the DIB top-down, matching the row order the WPF bitmap reads.
+			bmi.biHeight = -Height;
 			bmi.biPlanes = 1;
 			bmi.biBitCount = (short)bpp;
 			bmi.biCompression = bitmapCompression;
@@ -245,8 +244,8 @@ sealed partial class DibRenderTarget : DeviceRenderTargetContext
 			return false;
 
 		BitBlt(
-			this.memoryDc.Handle, x, y, w, h,
-			this.memoryDc.Handle, x + dstOffsetX, y + dstOffsetY, copyRasterOp);
+			this.memoryDc.Handle, x + dstOffsetX, y + dstOffsetY, w, h,
+			this.memoryDc.Handle, x, y, copyRasterOp);
 		return true;
 	}
 
