@@ -72,6 +72,15 @@ namespace CyteNo.TrendX.Tests.Materials
 		}
 
 		[Fact]
+		public void ColonialTileIsTheUnitSizeWithRowsOneBasePitchApart()
+		{
+			var colonial = new Pattern2DMaterial(true, Pattern2DMaterialTypes.Colonial, 0.0, MaterialUnits.Relative, Vector2.Zero);
+			// The strokes lie in a space one wide and two rows high: the 400 by 200 unit scales a row to 100.
+			Assert.Equal(new Vector2(400, 100), Pattern2DMaterialTypes.Colonial.GetBrushScale(colonial));
+			Assert.Equal(100, Pattern2DMaterialTypes.Colonial.GetBasePitch(colonial));
+		}
+
+		[Fact]
 		public void PatternMaterialComesBackFromTheDocument()
 		{
 			var material = new Pattern2DMaterial(true, Pattern2DMaterialTypes.Textile, 3, 1, 2, 4, 5, 6, 8, 12, 0, 0, 0.25, MaterialUnits.World, new Vector2(1, -2));

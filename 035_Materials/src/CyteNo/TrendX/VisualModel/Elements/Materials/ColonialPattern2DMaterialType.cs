@@ -161,10 +161,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 
         internal override Vector2 GetBrushScale(Pattern2DMaterial material)
         {
-            // The scale comes straight from width and height. A 400 by 200 unit maps the one by
-            // two source space to those sizes on each axis.
+            // The scale comes from width and half the height, as the source space is two high. A
+            // 400 by 200 unit maps the one by two source space to those sizes on each axis.
             double x = GetWidth(material);
-            double y = GetHeight(material);
+            double y = GetHeight(material) / 2;
             return new Vector2(x, y);
         }
 
