@@ -106,7 +106,7 @@ sealed class LineBrush : ElementBrushFragmentDirect3D112D
 			brt = renderTarget.CreateCompatibleRenderTarget(CompatibleRenderTargetOptions.None, bitmapSize);
 			// The pen width is rescaled to bitmap pixels, since the tile may have been clamped
 			// away from the exact device size.
-			strokeWidth = (float)(strokeWidth * bitmapSize.Width / diff.X);
+			strokeWidth = (float)(strokeWidth * bitmapSize.Height / diff.Y);
 			Point2F fillFrom = new Point2F(), fillTo = new Point2F();
 			fillFrom.X = 0;
 			// The single line runs through the vertical middle of the tile; the brush origin below
