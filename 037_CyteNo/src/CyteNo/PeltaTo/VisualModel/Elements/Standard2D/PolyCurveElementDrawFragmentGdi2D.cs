@@ -526,7 +526,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 					return;
 			}
 
-			var clone = polyCurve;
+			var clone = polyCurve.Clone();
 			switch (this.matrix)
 			{
 				case Matrix2D matrixValue:
