@@ -16,9 +16,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         protected Clothoid2DElementFactory()
             :base()
         {
-            // Unlike the other curves, a clothoid takes its handling from its child elements
-            // rather than from Movable or Apperance.
-            this.Behavior = ElementBehavior.ByChildIntrinsic;
+            // Like the other curves, a clothoid takes its handling
+            // from Movable and Apperance.
+            this.Behavior = ElementBehavior.Movable | ElementBehavior.Apperance;
         }
 
         #endregion
