@@ -74,5 +74,21 @@ namespace CyteNo.TrendX.Tests.Elements2D
 				Assert.Equal(White, turned.GetPixel(35, 15).ToArgb());
 			}
 		}
+
+		[Fact]
+		public void AreasWithAMatrixLandInTheSamePlaceOnEveryDraw()
+		{
+			var brush = new BlueBrushFragment();
+			// A 15 by 15 square of straight Bézier edges, moved down by its matrix.
+			var bezierArea = new PolyBezierAreaElementDrawFragmentGdi2D(brush, null, Matrix2D.Translation(0, 15), new PolyBezierArea2D(
+				new Vector2(5, 0), new Vector2(10, 0), new Vector2(15, 0), new Vector2(20, 0), new Vector2(20, 5), new Vector2(20, 10),
+				new Vector2(20, 15), new Vector2(15, 15), new Vector2(10, 15), new Vector2(5, 15), new Vector2(5, 10), new Vector2(5, 5)));
+			Draw(bezierArea).Dispose();
+			using (var again = Draw(bezierArea))
+			{
+				Assert.Equal(Blue, again.GetPixel(12, 22).ToArgb());
+				Assert.Equal(White, again.GetPixel(12, 37).ToArgb());
+			}
+		}
 	}
 }

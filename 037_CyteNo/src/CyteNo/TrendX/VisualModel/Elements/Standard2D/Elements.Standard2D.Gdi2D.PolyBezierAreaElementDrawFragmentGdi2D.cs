@@ -179,6 +179,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				{
 					if (m_Matrix != null)
 					{
+						PolyBezierArea = PolyBezierArea.Clone();
 						PolyBezierArea.Transform(m_Matrix.Value);
 					}
 
