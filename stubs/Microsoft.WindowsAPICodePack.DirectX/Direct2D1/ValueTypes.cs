@@ -74,6 +74,15 @@ namespace Microsoft.WindowsAPICodePack.DirectX.Direct2D1
 				center.Y - center.X * sin - center.Y * cos);
 		}
 
+		/// <summary>The transform of first followed by second.</summary>
+		public static Matrix3x2F operator *(Matrix3x2F first, Matrix3x2F second)
+		{
+			return new Matrix3x2F(
+				first.M11 * second.M11 + first.M12 * second.M21, first.M11 * second.M12 + first.M12 * second.M22,
+				first.M21 * second.M11 + first.M22 * second.M21, first.M21 * second.M12 + first.M22 * second.M22,
+				first.M31 * second.M11 + first.M32 * second.M21 + second.M31, first.M31 * second.M12 + first.M32 * second.M22 + second.M32);
+		}
+
 		internal Point2F TransformPoint(Point2F point)
 		{
 			return new Point2F(point.X * this.M11 + point.Y * this.M21 + this.M31, point.X * this.M12 + point.Y * this.M22 + this.M32);

@@ -21,8 +21,18 @@ public sealed class EllipticalArcElementDrawFragmentDirect2D1 : ElementDrawFragm
         Point2F center;
         Point2F radius;
         var ellipse = new Ellipse(center = GeometryConverter.ToDirect2D(arc.Center), (radius = GeometryConverter.ToDirect2D(arc.Radius)).X, radius.Y);
+        Direct2DGeometryExtensions.GetStartAndArc(arc, out Point2F start, out ArcSegment arcSegment);
         var renderTarget = context.D2dRenderTarget;
-        pen.Draw(context, (brush, strokeWidth, strokeStyle) => renderTarget.DrawEllipse(ellipse, brush, strokeWidth, strokeStyle));
+        Matrix3x2F oldTransform = renderTarget.Transform;
+        renderTarget.Transform = Matrix3x2F.Rotation(arcSegment.RotationAngle, center) * oldTransform;
+        try
+        {
+            pen.Draw(context, (brush, strokeWidth, strokeStyle) => renderTarget.DrawEllipse(ellipse, brush, strokeWidth, strokeStyle));
+        }
+        finally
+        {
+            renderTarget.Transform = oldTransform;
+        }
     }
 
     internal static void DrawArcGeometry(ElementDrawFragmentContextDirect2D1 context, ElementPenDirect2D1 pen,
