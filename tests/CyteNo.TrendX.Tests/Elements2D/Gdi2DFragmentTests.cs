@@ -89,6 +89,25 @@ namespace CyteNo.TrendX.Tests.Elements2D
 				Assert.Equal(Blue, again.GetPixel(12, 22).ToArgb());
 				Assert.Equal(White, again.GetPixel(12, 37).ToArgb());
 			}
+
+			// A 20 by 15 frame with a 5 by 5 hole, moved down the same way.
+			var holedArea = new HoledPolyCurveAreaElementDrawFragmentGdi2D(brush, null, null, Matrix2D.Translation(0, 15), new HoledPolyCurveArea2D(
+				Loop(30, 0, 50, 0, 50, 15, 30, 15), Loop(35, 5, 40, 5, 40, 10, 35, 10)));
+			Draw(holedArea).Dispose();
+			using (var again = Draw(holedArea))
+			{
+				Assert.Equal(Blue, again.GetPixel(45, 22).ToArgb());
+				Assert.Equal(White, again.GetPixel(37, 22).ToArgb());
+				Assert.Equal(White, again.GetPixel(45, 37).ToArgb());
+			}
+		}
+
+		private static PolyCurveArea2D Loop(params double[] xy)
+		{
+			var points = new PolyCurvePoint2D[xy.Length / 2];
+			for (int i = 0; i < points.Length; i++)
+				points[i] = new PolyCurvePoint2D { Position = new Vector2(xy[2 * i], xy[2 * i + 1]), Type = PolyCurvePointType2D.Line };
+			return new PolyCurveArea2D(points);
 		}
 	}
 }

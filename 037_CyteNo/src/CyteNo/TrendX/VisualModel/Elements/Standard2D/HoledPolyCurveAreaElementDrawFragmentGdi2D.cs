@@ -330,12 +330,12 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                             if (curPen == null)
                                 continue;
 
-                            // Holes use the outer pen's fragment for the eraser flag and the dash
-                            // style, while the stroke itself comes from the hole's own pen.
-                            context.BeginEraser(pen.IsEraser);
+                            // Holes use their own pen's fragment for the eraser flag and the dash
+                            // style, and the stroke itself also comes from the hole's own pen.
+                            context.BeginEraser(this.holePens[iPre].IsEraser);
                             try
                             {
-                                DrawLoopPen(context, pen, curPen, curBound, safeSize, curPath, matrix);
+                                DrawLoopPen(context, this.holePens[iPre], curPen, curBound, safeSize, curPath, matrix);
                             }
                             finally { context.EndEraser(); }
                         }
@@ -379,7 +379,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 return;
             }
 
-            HoledPolyCurveArea2D areaToDraw = this.holedPolyCurveArea;
+            HoledPolyCurveArea2D areaToDraw = this.holedPolyCurveArea.Clone();
             if (matrix.HasValue)
             {
                 areaToDraw.Transform(matrix.Value);
