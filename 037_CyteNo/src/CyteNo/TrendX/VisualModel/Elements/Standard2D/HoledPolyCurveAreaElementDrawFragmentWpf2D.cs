@@ -85,8 +85,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             bool capsDashStyle = context.CapsDashStyle(this.pen);
             if (!capsDashStyle && this.holePens != null)
             {
-                capsDashStyle = this.holePens.Select(
-                    (pen) => context.CapsDashStyle(pen)).Any();
+                capsDashStyle = this.holePens.Any(
+                    (pen) => context.CapsDashStyle(pen));
             }
 
             bool isSafeSize = context.IsSafeSize(restrictionSize);
@@ -193,6 +193,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         {
             if (rateLimit != null)
             {
+                area = area.Clone();
                 foreach (PolyCurveArea2D curArea in area.Loops)
                 {
                     for (int iPoint = 0; iPoint < curArea.Points.Length; ++iPoint)
@@ -221,7 +222,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             // per loop.
             if (geos == null)
             {
-                if (brush.Pen == null)
+                if (brush.Pen == null || !isBack)
                 {
                     return;
                 }
@@ -251,7 +252,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                         }));
                 }
 
-                if (brush.Pen == null)
+                if (brush.Pen == null || !isBack)
                 {
                     return;
                 }
@@ -341,6 +342,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             // translation use the transformed area.
             if (areaMatrix.HasValue)
             {
+                area = area.Clone();
                 area.Transform(areaMatrix.Value);
             }
 
