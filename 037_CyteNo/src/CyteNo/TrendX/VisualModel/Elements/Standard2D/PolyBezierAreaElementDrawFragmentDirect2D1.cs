@@ -27,8 +27,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             this.brush = brush;
             this.pen = pen;
             this.matrix = matrix;
-            // A clone is kept because Draw transforms and translates the points in place, so the
-            // caller's area stays unchanged.
+            // A clone is kept so the caller's area stays unchanged; Draw transforms and translates
+            // the points of a further copy made for each call.
             this.polyBezierArea = polyBezierArea.Clone();
         }
 
@@ -189,7 +189,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
         public override void Draw(ElementDrawFragmentContextDirect2D1 context)
         {
-            var polyBezierArea = this.polyBezierArea;
+            var polyBezierArea = this.polyBezierArea.Clone();
             // Areas with no points or fewer than three points are not drawn.
             var points = polyBezierArea.Points;
             if (points == null)
@@ -203,8 +203,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             if (this.matrix != null)
             {
                 var matrix = this.matrix;
-                // The transform changes the stored clone in place, so each call to Draw applies
-                // the matrix again to points already transformed.
+                // The transform changes a per-draw copy in place, so the stored clone keeps its
+                // original points.
                 polyBezierArea.Transform(matrix.Value);
             }
             PolyBezierAreaElementDrawFragmentDirect2D1.DrawInternal(
