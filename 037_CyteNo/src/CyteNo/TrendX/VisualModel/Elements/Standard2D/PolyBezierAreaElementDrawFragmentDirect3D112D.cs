@@ -29,8 +29,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			mPen = pen;
 			mMatrix = matrix;
 
-			// The clone is owned here because drawing moves its points in place, so the caller's
-			// shape is never changed by a draw.
+			// The clone is owned here, so the caller's shape is never changed by a draw; each draw
+			// moves the points of a further copy.
 			mPolyBezierArea = polyBezierArea.Clone();
 		}
 
@@ -69,8 +69,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 					// area lands where it was; PopTransform in the finally block keeps the
 					// transform stack balanced even if drawing throws.
 					context.PushTransform(-translation_.Value);
-					// This moves the points of the owned clone, so a later Draw starts from
-					// shifted points.
+					// This moves the points of the copy made for this draw, so the stored shape
+					// keeps its points.
 					for (int i = 0; i < polyBezierArea.Points.Length; i++)
 						polyBezierArea.Points[i] += translation_.Value;
 				}
@@ -123,10 +123,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			if (points == null || points.Length < 3)
 				return;
 
-			var polyBezierArea = mPolyBezierArea;
+			var polyBezierArea = mPolyBezierArea.Clone();
 			var matrix = mMatrix;
-			// The matrix is applied to the stored clone in place, so each call to Draw applies it
-			// again on top of earlier calls.
+			// The matrix is applied to a copy made for this draw, so each call to Draw starts
+			// from the stored shape.
 			if (matrix.HasValue)
 				polyBezierArea.Transform(matrix.Value);
 
