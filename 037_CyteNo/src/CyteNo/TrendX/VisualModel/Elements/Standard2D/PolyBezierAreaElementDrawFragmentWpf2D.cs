@@ -106,7 +106,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 				//点が無いので、描画しない
 				return;
 			}
-			var polyBezierArea = this.polyBezierArea;
+			var polyBezierArea = (PolyBezierArea2D)this.polyBezierArea.Clone();
 
 			//変換を適用する
 			if(this.matrix.HasValue){
