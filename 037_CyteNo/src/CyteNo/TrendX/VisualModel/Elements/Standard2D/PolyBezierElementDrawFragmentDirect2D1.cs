@@ -49,12 +49,12 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 if (this._polyBezier.Points == null || this._polyBezier.Points.Length < 4)
                     return;
 
-                polyBezier = this._polyBezier;
+                polyBezier = this._polyBezier.Clone();
                 matrix = this._matrix;
             }
 
-            // The transform is applied to the stored clone itself, so the points it holds change
-            // on every Draw call that has a matrix.
+            // The transform is applied to a per-call copy, so the stored clone keeps its original
+            // points across Draw calls.
             if (matrix != null)
                 polyBezier.Transform(matrix.Value);
 
@@ -107,8 +107,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                     // transform that adds 100000 back.
                     context.PushTransform(-translation.Value);
 
-                    // The points are shifted in place, so the stored clone keeps this offset after
-                    // drawing.
+                    // The points are shifted in place on the per-call copy, so the stored clone
+                    // does not keep this offset after drawing.
                     for (int i = 0; i < polyBezier.Points.Length; ++i)
                     {
                         polyBezier.Points[i] += translation.Value;
