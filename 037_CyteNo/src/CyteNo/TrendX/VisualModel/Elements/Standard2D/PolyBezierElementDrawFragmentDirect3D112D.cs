@@ -27,8 +27,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			mPen = pen;
 			mMatrix = matrix;
 
-			// The clone is owned here because drawing shifts its points in place, so the caller's
-			// chain is never changed.
+			// The clone is owned here, so the caller's chain is never changed; each draw shifts the
+			// points of a further copy.
 			mPolyBezier = polyBezier.Clone();
 		}
 
@@ -120,9 +120,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			if (points == null || points.Length < 4)
 				return;
 
-			var polyBezier = mPolyBezier;
+			var polyBezier = mPolyBezier.Clone();
 			var matrix = mMatrix;
-			// Applied to the stored clone in place, so repeated Draw calls compound the matrix.
+			// Applied to a copy made for this call, so repeated Draw calls start from the stored chain.
 			if (matrix.HasValue)
 				polyBezier.Transform(matrix.Value);
 
