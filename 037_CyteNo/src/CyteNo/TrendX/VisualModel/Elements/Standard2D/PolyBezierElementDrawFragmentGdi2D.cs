@@ -90,8 +90,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 		}
 
 		public override void Draw(ElementDrawFragmentContextGdi2D context) {
-			// Transform is applied to this field's instance in place, so a matrix set on this
-			// fragment would be applied again on each call; the constructor's clone keeps the
+			// Transform is applied to a copy of this field's instance, so the stored curve keeps
+			// its untransformed coordinates across calls; the constructor's clone keeps the
 			// caller's curve unchanged.
 			PolyBezier2D bezier2D = this._polyBezier2D;
 			Vector2[] points = bezier2D.Points;
@@ -103,6 +103,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 
 			Matrix2D? transform = this._matrix;
 			if (transform.HasValue) {
+				bezier2D = bezier2D.Clone();
 				bezier2D.Transform(transform.Value);
 			}
 
