@@ -131,7 +131,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 				//点が無いので、描画しない
 				return;
 			}
-			var polyBezier = this.polyBezier;
+			var polyBezier = (PolyBezier2D)this.polyBezier.Clone();
 
 			//変換を適用する
 			if(this.matrix.HasValue){
