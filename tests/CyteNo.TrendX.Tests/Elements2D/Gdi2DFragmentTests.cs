@@ -100,6 +100,15 @@ namespace CyteNo.TrendX.Tests.Elements2D
 				Assert.Equal(White, again.GetPixel(37, 22).ToArgb());
 				Assert.Equal(White, again.GetPixel(45, 37).ToArgb());
 			}
+
+			// A 20 by 10 area of straight poly-curve edges, moved down the same way.
+			var curveArea = new PolyCurveAreaElementDrawFragmentGdi2D(brush, null, Matrix2D.Translation(0, 15), Loop(5, 0, 25, 0, 25, 10, 5, 10));
+			Draw(curveArea).Dispose();
+			using (var again = Draw(curveArea))
+			{
+				Assert.Equal(Blue, again.GetPixel(15, 20).ToArgb());
+				Assert.Equal(White, again.GetPixel(15, 35).ToArgb());
+			}
 		}
 
 		private static PolyCurveArea2D Loop(params double[] xy)

@@ -158,6 +158,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				if (this.transform.HasValue)
 				{
 					Matrix2D? matrix = this.transform;
+					polyCurveArea = polyCurveArea.Clone();
 					polyCurveArea.Transform(matrix.Value);
 				}
 				Vector2 size;
