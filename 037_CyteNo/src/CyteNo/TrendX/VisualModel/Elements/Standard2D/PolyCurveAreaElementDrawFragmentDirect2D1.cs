@@ -35,7 +35,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             this._pen = pen;
             this._matrix = matrix;
             // The area is cloned so the fragment owns its geometry. Transforms and translations
-            // below change only this copy.
+            // below work on further copies of it.
             this._polyCurveArea = polyCurveArea.Clone();
         }
 
@@ -71,12 +71,12 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 if (this._polyCurveArea.Points == null || this._polyCurveArea.Points.Length < 2)
                     return;
 
-                polyCurveArea = this._polyCurveArea;
+                polyCurveArea = this._polyCurveArea.Clone();
                 matrix = this._matrix;
             }
 
-            // The transform is applied to the stored clone, so it builds up across repeated Draw
-            // calls.
+            // The transform is applied to a fresh copy, so it does not build up across repeated
+            // Draw calls.
             if (matrix != null)
                 polyCurveArea.Transform(matrix.Value);
 
@@ -153,10 +153,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                         // coordinates.
                         context.PushTransform(-translation.Value);
 
+                        polyCurve = polyCurve.Clone();
                         for (int i = 0; i < polyCurve.Points.Length; ++i)
                         {
-                            // Only Position is shifted here. The stored clone keeps the offset
-                            // after this call.
+                            // Only Position is shifted here, on a copy, so the caller's area
+                            // keeps its original points after this call.
                             polyCurve.Points[i].Position += translation.Value;
                         }
                     }
