@@ -29,8 +29,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			mPen = pen;
 			mMatrix = matrix;
 
-			// The clone is owned here because drawing shifts its point positions in place, so the
-			// caller's area is never changed.
+			// The clone is owned here, so the caller's area is never changed; each draw shifts the
+			// point positions of a further copy.
 			mPolyCurveArea = polyCurveArea.Clone();
 		}
 
@@ -124,9 +124,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			if (points == null || points.Length < 2)
 				return;
 
-			var polyCurveArea = mPolyCurveArea;
+			var polyCurveArea = mPolyCurveArea.Clone();
 			var matrix = mMatrix;
-			// The matrix changes the stored clone in place, so it compounds on every Draw call.
+			// The matrix changes a fresh copy of the stored clone, so it applies once per Draw call.
 			if (matrix.HasValue)
 				polyCurveArea.Transform(matrix.Value);
 
