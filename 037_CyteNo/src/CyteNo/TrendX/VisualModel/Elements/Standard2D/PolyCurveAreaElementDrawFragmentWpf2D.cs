@@ -32,8 +32,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			this.brush = brush;
 			this.pen = pen;
 			this.matrix = matrix;
-			// The area is cloned because drawing transforms and shifts its points in place, which
-			// would otherwise change the caller's shape.
+			// The area is cloned so later changes to the caller's shape do not reach this
+			// fragment; drawing transforms and shifts a further copy made for each call.
 			this.polyCurveArea = polyCurveArea.Clone();
 		}
 
@@ -60,8 +60,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
 			var drawingContext = context.DrawingContext;
 
-			// The centre translation is added directly to the stored points, so the geometries
-			// built below use the re-centred coordinates.
+			// The centre translation is added directly to this draw's copy of the points, so the
+			// geometries built below use the re-centred coordinates.
 			if (translation.HasValue)
 			{
 				var points = polyCurveArea.Points;
@@ -149,7 +149,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			switch (points != null && points.Length >= 2)
 			{
 				case true:
-					var polyCurve2D = this.polyCurveArea;
+					var polyCurve2D = this.polyCurveArea.Clone();
 
 					var polyCurveMatrix = this.matrix;
 
