@@ -190,10 +190,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
           // from smaller coordinates near the origin.
           context.PushTransform(-origin.Value);
 
+          curve = curve.Clone();
           int index = 0;
           while (index < curve.Points.Length)
           {
-            // This changes the positions in the curve that was passed in, not in a copy.
+            // This changes the positions in a copy, not in the curve that was passed in.
             curve.Points[index].Position += origin.Value;
             index++;
           }
@@ -340,7 +341,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
       if (_matrix != null)
       {
-        // The transform is applied to the stored curve itself, not to a copy.
+        // The transform is applied to a copy, not to the stored curve itself.
+        curve = curve.Clone();
         curve.Transform(_matrix.Value);
       }
 
