@@ -17,8 +17,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
         public PolyCurveElementDrawFragmentWpf2D(ElementPenFragmentWpf2D pen, Matrix2D? matrix, PolyCurve2D polyCurve)
         {
-            // The curve is cloned because Draw transforms it and shifts its points in place, so
-            // the caller's instance must not be the one changed.
+            // The curve is cloned so later changes to the caller's instance do not reach this
+            // fragment; Draw transforms and shifts a further copy made for each call.
             this.penFragment = pen; this.matrix = matrix; this.polyCurve = polyCurve.Clone(); 
         }
 
@@ -200,7 +200,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             // nothing.
             if (points.Length < 2) {
                 return;}
-            var curve = this.polyCurve;
+            var curve = this.polyCurve.Clone();
             // The element matrix is applied before bounds are taken, so culling, the safe-size
             // test and the shift all use transformed coordinates.
             if (this.matrix.HasValue) {
