@@ -241,6 +241,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             Matrix2D? matrix = this.matrix;
             if (matrix != null)
             {
+                newPoints = this.polygon.Clone();
                 newPoints.Transform(matrix.Value);
             }
 
