@@ -20,8 +20,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             _brush = brush;
             _pen = pen;
             _matrix = matrix;
-            // The polygon is cloned so the caller's instance is not changed by the in-place
-            // transform in Draw.
+            // The polygon is cloned so that later changes to the caller's instance do not reach
+            // this fragment.
             _polygon = polygon.Clone();
         }
 
@@ -117,8 +117,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             Polygon2D polygon2D = _polygon;
             if (_matrix.HasValue)
             {
-                // Transform changes the stored copy, so repeated calls to Draw build on the
-                // transform already applied.
+                // Transform changes the polygon in place, so each call to Draw works on a
+                // fresh copy of the stored polygon.
+                polygon2D = _polygon.Clone();
                 polygon2D.Transform(_matrix.Value);
             }
             DrawPolygonBrushAndPen(context, _brush, _pen, polygon2D);
