@@ -109,6 +109,14 @@ namespace CyteNo.TrendX.Tests.Elements2D
 				Assert.Equal(Blue, again.GetPixel(15, 20).ToArgb());
 				Assert.Equal(White, again.GetPixel(15, 35).ToArgb());
 			}
+
+			// A triangle, moved down the same way.
+			var polygon = new PolygonElementDrawFragmentGdi2D(brush, null, Matrix2D.Translation(0, 15), new Polygon2D(5, 0, 25, 0, 25, 20));
+			Draw(polygon).Dispose();
+			using (var again = Draw(polygon))
+			{
+				Assert.Equal(Blue, again.GetPixel(20, 25).ToArgb());
+			}
 		}
 
 		private static PolyCurveArea2D Loop(params double[] xy)

@@ -56,7 +56,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             PolygonElementDrawFragmentGdi2D.PolygonFillState fillState = new PolygonElementDrawFragmentGdi2D.PolygonFillState();
             fillState.points = points;
 
-            if (fillState.points.Length >= 3)
+            if (fillState.points != null && fillState.points.Length >= 3)
             {
                 fillState.graphics = context.Graphics;
 
@@ -205,8 +205,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
         public override void Draw(ElementDrawFragmentContextGdi2D context)
         {
-            // The matrix is applied at draw time to the stored polygon.
-            Polygon2D shape = polygon;
+            // The matrix is applied at draw time to a copy of the stored polygon.
+            Polygon2D shape = matrix.HasValue ? polygon.Clone() : polygon;
 
             if (matrix.HasValue)
             {
