@@ -42,8 +42,7 @@ public PolygonElementDrawFragmentWpf2D(ElementBrushFragmentWpf2D brush, ElementP
 this._brush = brush;
 this._pen = pen;
 this._matrix = matrix;
-// Cloned because Draw transforms the stored polygon in place, and the caller's instance should
-// stay untouched.
+// Cloned so that later changes to the caller's instance do not affect this fragment.
 this._polygon = polygon.Clone();
 }
 
@@ -184,6 +183,7 @@ var matrix = this._matrix;
 //如有矩陣的情況
 if (matrix != null) {
 //形狀轉換
+polygon = polygon.Clone();
 polygon.Transform(this._matrix.Value);
 }
 
