@@ -208,6 +208,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             // transformed coordinates.
             if (matrix != null)
             {
+                newPoints = this.polyline.Clone();
                 newPoints.Transform(matrix.Value);
             }
 
