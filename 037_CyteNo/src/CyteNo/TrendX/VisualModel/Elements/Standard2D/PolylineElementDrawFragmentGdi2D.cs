@@ -20,8 +20,8 @@ public sealed class PolylineElementDrawFragmentGdi2D : ElementDrawFragmentGdi2D
     {
         _pen = pen;
         _matrix = matrix;
-        // The stored polyline is a clone, so transforming it during drawing leaves the caller's
-        // instance untouched.
+        // The stored polyline is a clone, so later changes to the caller's instance do not reach
+        // this fragment.
         _polyline = polyline.Clone();
     }
 
@@ -76,7 +76,7 @@ public sealed class PolylineElementDrawFragmentGdi2D : ElementDrawFragmentGdi2D
 
     public override void Draw(ElementDrawFragmentContextGdi2D context)
     {
-        Polyline2D polyline = _polyline;
+        Polyline2D polyline = _matrix != null ? _polyline.Clone() : _polyline;
         if (_matrix != null)
             polyline.Transform(_matrix.Value);
 
