@@ -57,8 +57,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
         public override void Draw(ElementDrawFragmentContextWpf2D context)
         {
-            // The matrix is applied at draw time to the stored polyline.
-            Polyline2D shape = polyline;
+            // The matrix is applied at draw time to a copy of the stored polyline.
+            Polyline2D shape = matrix.HasValue ? polyline.Clone() : polyline;
 
             if (matrix.HasValue)
             {
