@@ -6,12 +6,29 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
     public sealed class Table2DElementDrawFragmentResourceWpf2D
     {
         /// <summary>
-        /// Caching rule: the drawing is rebuilt only when the colour differs from the one last
-        /// seen, so changes to font, sizes, cells, transform or location alone leave the old
-        /// drawing in place.
+        /// Caching rule: the drawing is rebuilt only when the colour, font, sizes, cells,
+        /// transform, scale or location differ from the ones last seen.
         /// </summary>
         private bool isInitialized;
         private uint keyColor;
+        private CyteNo.TrendX.VisualModel.Base2D.Font keyFont;
+        private double keyCellMargin;
+        private double[] keyColumnWidths;
+        private double[] keyRowHeights;
+        private object[] keyCells;
+        private System.Nullable<CyteNo.TrendX.Math.Geometry.Matrix2D> keyTransform;
+        private double keyScale;
+        private CyteNo.TrendX.Math.Geometry.Vector2 keyLocation;
+
+        private static bool SameValues(double[] a, double[] b)
+        {
+            return a == null ? b == null : b != null && a.SequenceEqual(b);
+        }
+
+        private static object[] GetCellKeys(Table2DCell[,] cells)
+        {
+            return cells == null ? new object[0] : Enumerable.SelectMany(cells.Cast<Table2DCell>(), c => new object[] { c?.Text, c?.Alignment }).ToArray();
+        }
 
         /// <summary>初期化します。</summary>
         public Table2DElementDrawFragmentResourceWpf2D()
@@ -23,7 +40,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         internal void UpdateDrawing(uint color, CyteNo.TrendX.VisualModel.Base2D.Font font, double cellMargin, double[] columnWidths, double[] rowHeights, Table2DCell[,] cells, System.Nullable<CyteNo.TrendX.Math.Geometry.Matrix2D> transform, double scale, CyteNo.TrendX.Math.Geometry.Vector2 location)
         {
             // キー情報が更新されていない場合、描画フラグメントを更新しない
-            if (this.isInitialized && this.keyColor == color)
+            var cellKeys = GetCellKeys(cells);
+            if (this.isInitialized && this.keyColor == color && object.Equals(this.keyFont, font) && this.keyCellMargin == cellMargin
+                && SameValues(this.keyColumnWidths, columnWidths) && SameValues(this.keyRowHeights, rowHeights) && this.keyCells.SequenceEqual(cellKeys)
+                && object.Equals(this.keyTransform, transform) && this.keyScale == scale && object.Equals(this.keyLocation, location))
             {
                 return;
             }
@@ -31,6 +51,14 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             // キー情報を保持し、描画フラグメントを破棄する
             this.isInitialized = true;
             this.keyColor = color;
+            this.keyFont = font;
+            this.keyCellMargin = cellMargin;
+            this.keyColumnWidths = columnWidths?.ToArray();
+            this.keyRowHeights = rowHeights?.ToArray();
+            this.keyCells = cellKeys;
+            this.keyTransform = transform;
+            this.keyScale = scale;
+            this.keyLocation = location;
             // The old drawing is dropped before any early return, so a transparent colour or empty
             // cells leave Drawing null rather than stale.
             this.Drawing = null;
@@ -71,7 +99,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             }
 
             // Freezing makes the drawing immutable, so it can be shared and reused until the
-            // colour changes.
+            // key information changes.
             drawingGroup.Freeze();
 
             this.Drawing = drawingGroup;
