@@ -52,6 +52,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			{
 				rect = RectUtility.TransformOrthogonally(rect, this.matrix.Value, this.alignment);
 			}
+			if (translation != null)
+			{
+				rect.Origin += translation.Value;
+			}
 			// Per-axis scale from nominal table size to the fitted rectangle; e.g. a 100-wide
 			// table fitted into 200 gives 2. A near-zero dimension uses 1 to avoid dividing by it.
 			Vector2 vector = new Vector2((RealType.IsTiny(size.X) ? 1 : (rect.Size.X / size.X)), (RealType.IsTiny(size.Y) ? 1 : (rect.Size.Y / size.Y)));
