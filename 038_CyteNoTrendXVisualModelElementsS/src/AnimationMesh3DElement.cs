@@ -49,6 +49,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 		public AnimationMesh3DElement()
 			: this(AnimationMesh3DElementFactory.Instance)
 		{
+			this.SourceMeshes = new AnimationMesh3DNode();
 		}
 
 		#endregion Constructors

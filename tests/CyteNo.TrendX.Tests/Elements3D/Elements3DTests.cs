@@ -235,6 +235,16 @@ namespace CyteNo.TrendX.Tests.Elements3D
 		}
 
 		[Fact]
+		public void AnimationMeshMadeByItsFactoryClonesAndSavesBeforeItHasASource()
+		{
+			var model = new Model();
+			var animation = (AnimationMesh3DElement)AnimationMesh3DElementFactory.Instance.CreateElement();
+			Assert.NotNull(((AnimationMesh3DElement)animation.Clone()).SourceMeshes);
+			Add(model, animation);
+			Assert.Contains("SourceMeshes", Save(model));
+		}
+
+		[Fact]
 		public void CoordinateSystemMovesItselfAndCarriesItsChildren()
 		{
 			var model = new Model();
