@@ -31,7 +31,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
             this.color = color.ToArgb();
             // The plane list is copied so later changes to the caller's array cannot alter what
             // this fragment draws.
-            this.planeDescriptions = (ClipAreaElement.PlaneDescription[])planeDescriptions.Clone();
+            this.planeDescriptions = planeDescriptions != null ? (ClipAreaElement.PlaneDescription[])planeDescriptions.Clone() : new ClipAreaElement.PlaneDescription[0];
         }
         #region implementation
 
@@ -215,11 +215,12 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
             var bytes = new byte[rowBytes * height];
             source.CopyPixels(bytes, rowBytes, 0);
             // A dynamic texture in the default pool is locked with Discard so the whole image can
-            // be written in one copy.
+            // be written.
             this.texture = Texture.Create(device, (uint)width, (uint)height, 1, Usage.Dynamic, Format.A8B8G8R8, Pool.Default);
             var lres = this.texture.LockRect(0, LockFlags.Discard);
-            // One straight copy assumes the locked pitch equals rowBytes.
-            System.Runtime.InteropServices.Marshal.Copy(bytes, 0, lres.Bits, bytes.Length);
+            // Copied row by row, since the locked pitch may differ from rowBytes.
+            for (int row = 0; row < height; row++)
+                System.Runtime.InteropServices.Marshal.Copy(bytes, row * rowBytes, new System.IntPtr(lres.Bits.ToInt64() + (long)row * lres.Pitch), rowBytes);
             this.texture.UnlockRect(0);
         }
 
