@@ -115,8 +115,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D {
 				textureEffectParam.SetValue(texBrush.Texture);
 				texUnitUEffectParam.SetValue(texBrush.UnitU);
 				texUnitVEffectParam.SetValue(texBrush.UnitV);
-				texAddressUEffectParam.SetValue((int)texBrush.AddressV);
-				texAddressVEffectParam.SetValue((int)texBrush.AddressU);
+				texAddressUEffectParam.SetValue((int)texBrush.AddressU);
+				texAddressVEffectParam.SetValue((int)texBrush.AddressV);
 			}
 			else {
 				// 異常なブラシ型
