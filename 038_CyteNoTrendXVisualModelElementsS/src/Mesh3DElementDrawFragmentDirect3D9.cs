@@ -214,9 +214,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
                 // Three indices per triangle, so 36 indices make 12 triangles.
                 uint pc = ic / 3;
                 
-                // The vertex offset is passed as both the base vertex and the minimum index, so
+                // The vertex offset is passed as the base vertex and the minimum index is zero, so
                 // the mesh's indices count from the start of its own vertex range.
-                device.DrawIndexedPrimitives(PrimitiveType.TriangleList, (int)vi, vi, vc, ii, pc);
+                device.DrawIndexedPrimitives(PrimitiveType.TriangleList, (int)vi, 0u, vc, ii, pc);
                 pass.End();
             }
 
