@@ -302,6 +302,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D {
 			var device = context.D3d11Device;
 
 			// remove empty meshes
+			materials = materials.Where (
+				delegate(Material mtl, int idx) {
+					return idx >= meshes.Length || !meshes [idx].IsEmpty;
+				}
+			).ToArray ();
 			meshes = meshes.Where (
 				delegate(Mesh3D msh) {
 					return !msh.IsEmpty;
