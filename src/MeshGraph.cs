@@ -44,16 +44,16 @@ internal static class MeshGraph
 		/// <summary>The children; null for a leaf.</summary>
 		public MeshNode[] Children { get; private set; }
 
-		/// <summary>The node and its descendants, each before its children.</summary>
+		/// <summary>The node and its descendants level by level (each before its children, siblings adjacent), as the
+		/// exporter lists the nodes of a model.</summary>
 		public IEnumerable<MeshNode> Descendants()
 		{
-			yield return this;
-			if (this.Children == null)
-				yield break;
-			foreach (MeshNode child in this.Children) {
-				foreach (MeshNode node in child.Descendants())
-					yield return node;
+			var nodes = new List<MeshNode> { this };
+			for (int index = 0; index < nodes.Count; index++) {
+				if (nodes[index].Children != null)
+					nodes.AddRange(nodes[index].Children);
 			}
+			return nodes;
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
         #region Private Methods
         #region CollectNodes(MeshNode,List<MeshNode>)
         /// <summary>
-        /// Depth-first pre-order: every node is added before its children, and the root always
+        /// Breadth-first order: every node is added before its children, siblings are adjacent, and the root always
         /// lands at index 0. A null Children array makes the node a leaf.
         /// </summary>
         private static void CollectNodes(MeshGraph.MeshNode A_0, List<MeshGraph.MeshNode> A_1)
@@ -22,14 +22,18 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             int intC;
 			MeshGraph.MeshNode loChild;
             A_1.Add(A_0);
-            if (A_0.Children != null)
+            for (int intn = A_1.Count - 1; intn < A_1.Count; intn++)
             {
-                aoChildren = A_0.Children;
-                intC = aoChildren.Length;
-                for (int inti = 0; inti < intC; inti++)
+                A_0 = A_1[intn];
+                if (A_0.Children != null)
                 {
-                    loChild = aoChildren[inti];
-                    CollectNodes(loChild, A_1);
+                    aoChildren = A_0.Children;
+                    intC = aoChildren.Length;
+                    for (int inti = 0; inti < intC; inti++)
+                    {
+                        loChild = aoChildren[inti];
+                        A_1.Add(loChild);
+                    }
                 }
             }
         }
