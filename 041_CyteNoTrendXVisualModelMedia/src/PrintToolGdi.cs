@@ -193,9 +193,10 @@ model.Views.Remove(view);
 /// </summary>
 void document_QueryPageSettings(object sender, QueryPageSettingsEventArgs e)
 {
-m_Helper.PageSettings = e.PageSettings;
 var sheet = m_Helper.NextSheet();
 ApplySheetToProperties(sheet);
+e.PageSettings = (PageSettings) Properties.PageSettings.Clone();
+m_Helper.PageSettings = e.PageSettings;
 }
 
 void document_PrintPage(object sender, PrintPageEventArgs e)
