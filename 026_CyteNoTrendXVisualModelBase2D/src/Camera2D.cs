@@ -298,13 +298,13 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 			{
 				zoomRatio = this.OperationParameter.GetZoomRatio(operation);
 
-				result = 1.0 / (zoomRatio * ratio);
+				result = 1.0 / System.Math.Pow(zoomRatio, ratio);
 			}
 			else if (0 > ratio)
 			{
 				zoomRatio = this.OperationParameter.GetZoomRatio(operation);
 
-				result = zoomRatio * -ratio;
+				result = System.Math.Pow(zoomRatio, -ratio);
 			}
 			else
 				result = 1.0;

@@ -65,6 +65,12 @@ namespace CyteNo.TrendX.Tests.VisualModel
 		public void WheelZoomsByTheZoomRatioRaisedToTheStepCount()
 		{
 			var model = new Model();
+			model.SectionMap[0u] = new Section();
+			var view = new View2D();
+			view.DeviceSize = new Vector2(100, 100);
+			view.Camera = new Camera2D(new Vector2(0, 0), 0, new Vector2(4000, 4000));
+			model.Views.Add(view);
+			view.SectionKey = 0;
 			var view3D = new View3D();
 			view3D.DeviceSize = new Vector2(100, 100);
 			view3D.Camera = new OrthogonalCamera3D(new Vector3(0, 0, 10), 0, -System.Math.PI / 2, new Vector2(40000, 40000));
@@ -72,7 +78,7 @@ namespace CyteNo.TrendX.Tests.VisualModel
 
 			// Half a notch forward zooms in by the square root of the ratio (1.25), two notches back
 			// zoom out by its square.
-			foreach (var camera in new Camera[] { view3D.Camera })
+			foreach (var camera in new Camera[] { view.Camera, view3D.Camera })
 			{
 				var size = camera.ScreenSize.X;
 				Assert.True(camera.Operate(CameraOperation.Wheel, new Point(50, 50), new Vector(), -0.5));
