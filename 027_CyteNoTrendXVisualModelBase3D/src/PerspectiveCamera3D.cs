@@ -483,12 +483,12 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 
 			if (delta < 0D)
 			{
-				scale *= zoomRatio * -delta;
+				scale *= System.Math.Pow(zoomRatio, -delta);
 			}
 
 			if (delta > 0D)
 			{
-				scale /= zoomRatio * delta;
+				scale /= System.Math.Pow(zoomRatio, delta);
 			}
 
 			return scale;
