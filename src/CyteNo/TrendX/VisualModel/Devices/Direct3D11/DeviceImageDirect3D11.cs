@@ -31,8 +31,13 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D11
 			if (this.source == null)
 				return null;
 
-			var loadInformation = TextureUtility.GetSupportedImageLoadInformation(device, this.bits, 1);
-			var created = ShaderResourceViewFactory.CreateFromMemory(device, this.bits, loadInformation);
+			// Another thread may have dropped the bytes after the source check.
+			var bits = this.bits;
+			if (bits == null)
+				return this.texture;
+
+			var loadInformation = TextureUtility.GetSupportedImageLoadInformation(device, bits, 1);
+			var created = ShaderResourceViewFactory.CreateFromMemory(device, bits, loadInformation);
 			this.source = null;
 			this.bits = null;
 			if (created == null)
