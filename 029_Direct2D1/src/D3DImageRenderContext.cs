@@ -98,9 +98,9 @@ sealed class D3DImageRenderContext : DeviceRenderTargetContext
 	}//Copy
 
 	/// <summary>
-	/// Clips rect against itself shifted by the offset, then copies the overlap from the shifted
-	/// position back to the unshifted one. Example: X=10, Width=100, offsetX=20 gives overlap x
-	/// 30..110, width 80, srcX 0, dstX 20.
+	/// Clips rect against itself shifted by the offset, then copies the overlap, read from its
+	/// position moved back by the offset. Example: X=10, Width=100, offsetX=20 gives overlap x
+	/// 30..110, width 80, srcX 10, dstX 30.
 	/// </summary>
 	public void CopyDirtyRect(CyteNo.TrendX.VisualModel.Devices.Direct2D1.RenderTargetHolder source, CyteNo.TrendX.VisualModel.Devices.Direct2D1.RenderTargetHolder destination, Int32Rect rect, int offsetX, int offsetY, bool clear)
 	{
@@ -142,10 +142,10 @@ sealed class D3DImageRenderContext : DeviceRenderTargetContext
 
 		var rtv = destination.RenderTargetView;
 
-		var srcX = chewX - left;
-		var srcY = chewY - top;
-		var dstX = chewX - originalLeft;
-		var dstY = chewY - originalTop;
+		var srcX = chewX - offsetX;
+		var srcY = chewY - offsetY;
+		var dstX = chewX;
+		var dstY = chewY;
 
 		// When source and destination are one resource, the region is first copied to the staging
 		// texture at the same coordinates, so the final copy does not read from the area it
