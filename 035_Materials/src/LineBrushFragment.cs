@@ -247,11 +247,10 @@ internal sealed class LineBrushFragment : ElementBrushFragmentDirect2D1
                 bitmapSize);
             quality.ApplyTo(bitmapRenderTarget);
 
-            // Converts the stroke width from pattern units to bitmap pixels using the horizontal
-            // ratio. For example, a period of 5 units in 100 pixels turns a 0.5 width into 10
-            // pixels. Only X is used, so a clamped or non-square tile scales the stroke by its
-            // width alone.
-            strokeWidth = (float)(strokeWidth * (float)bitmapSize.Width / size.X);
+            // Converts the stroke width from pattern units to bitmap pixels using the vertical
+            // ratio, across which the horizontal line is thick. For example, a period of 5 units
+            // in 100 pixels turns a 0.5 width into 10 pixels.
+            strokeWidth = (float)(strokeWidth * (float)bitmapSize.Height / size.Y);
 
             startPoint = default(Point2F);
             endPoint = default(Point2F);
