@@ -48,7 +48,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       // fragment. The pens themselves are shared.
       this.holePens = holePens != null ? ((ElementPenFragmentDirect2D1[])holePens.Clone()) : null;
       this.matrix = matrix;
-      // Takes a copy of the area, because Draw transforms it and DrawByLine moves its points.
+      // Takes a copy of the area, so later changes by the caller do not reach this fragment.
       this.holedPolyCurveArea = holedPolyCurveArea.Clone();
     }
 
@@ -134,14 +134,15 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         // The pushed offset is the negation of the one added to the points below, so the two
         // cancel and the drawn position stays the same.
         context.PushTransform(-translation.Value);
+        figure = figure.Clone();
 
         foreach (PolyCurveArea2D area in figure.Loops)
         {
           for (int i = 0; i < area.Points.Length; i++)
           {
-            // Shifts every point of the frame and the holes in place, so the geometry sits near
+            // Shifts every point of a copy of the frame and the holes, so the geometry sits near
             // the origin before Direct2D sees it, and the pushed transform moves it back on
-            // screen. This changes the area the caller passed in.
+            // screen. The area the caller passed in keeps its points.
             area.Points[i].Position += translation.Value;
           }
         }
@@ -357,8 +358,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
       if (matrix != null)
       {
-        // Transforms the stored copy itself, not a fresh copy, so the matrix is applied again on
-        // every call to Draw.
+        // Transforms a fresh copy, so the stored area keeps its points across calls to Draw.
+        earea = earea.Clone();
         earea.Transform(matrix.Value);
       }
 
