@@ -115,7 +115,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			Matrix2D? matrix = this.matrix;
 			if (matrix != null)
 			{
-				// Transform is applied to the stored clone in place.
+				// Transform is applied to a fresh copy, so the stored clone keeps its points.
+				area = area.Clone();
 				area.Transform(matrix.Value);
 			}
 			DrawHoledPolyCurveArea(context, brush, pen, holePens, area);
