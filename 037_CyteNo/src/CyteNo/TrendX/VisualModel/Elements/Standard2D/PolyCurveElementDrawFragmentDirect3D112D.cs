@@ -19,7 +19,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             _pen = pen;
             _matrix = matrix;
             // The curve is cloned so later changes by the caller do not reach this fragment; Draw
-            // and DrawTranslated then change this copy in place.
+            // and DrawTranslated change a further copy made for each call.
             _polyCurve = polyCurve.Clone();
         }
 
@@ -143,11 +143,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             {
                 return;
             }
-            PolyCurve2D polyCurve2D = _polyCurve;
+            PolyCurve2D polyCurve2D = _polyCurve.Clone();
             if (_matrix.HasValue)
             {
-                // Transform changes the stored copy in place, so every call to Draw applies the
-                // matrix again on top of earlier results.
+                // Transform changes a copy made for this call, so every call to Draw starts from
+                // the stored curve.
                 polyCurve2D.Transform(_matrix.Value);
             }
             DrawPolyCurve(context, _pen, polyCurve2D);
