@@ -348,7 +348,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 			this.color = color.ToArgb();
 			// The array is copied so that later changes by the caller do not alter what this
 			// fragment draws.
-			this.planeDescriptions = (ClipAreaElement.PlaneDescription[])planeDescriptions.Clone();
+			this.planeDescriptions = planeDescriptions != null ? (ClipAreaElement.PlaneDescription[])planeDescriptions.Clone() : new ClipAreaElement.PlaneDescription[0];
 		}
 
 		public override void Draw(ElementDrawFragmentContextDirect3D11 context)
