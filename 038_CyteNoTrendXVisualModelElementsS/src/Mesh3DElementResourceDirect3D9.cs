@@ -93,6 +93,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 			// Empty meshes are skipped and get no description, so descriptions index the non-empty
 			// meshes only.
 			var buffMeshes = meshes.Where( msh => !msh.IsEmpty ).ToArray();
+			var buffMaterials = materials.Where( ( mtl, idx ) => idx >= meshes.Length || !meshes[idx].IsEmpty ).ToArray();
 			var buffMeshDescriptions = new MeshDescription[buffMeshes.Length];
 
 			var vertexType = 0;
@@ -101,9 +102,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 			for ( var index = 0; index < buffMeshes.Length; index++ )
 			{
 				var mesh = buffMeshes[index];
-				// Materials pair with meshes by position among the non-empty meshes only. A
-				// missing or null material counts as untextured.
-				var material = index < materials.Length ? materials[index] : null;
+				// Each mesh keeps its own material, the empty meshes' materials being dropped beside
+				// them. A missing or null material counts as untextured.
+				var material = index < buffMaterials.Length ? buffMaterials[index] : null;
 
 				if( ( material == null ) || ( !material.GetImageKeys().Any() ) )
 				{
