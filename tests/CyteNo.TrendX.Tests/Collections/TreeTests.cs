@@ -174,6 +174,40 @@ namespace CyteNo.TrendX.Tests.Collections
 		}
 
 		[Fact]
+		public void CopyingATreeWhoseItemsAreAllRemovedUnderRecordCopiesNothing()
+		{
+			var tree = Build(true, out _);
+			var manager = new Manager();
+			manager.AddEngine(tree.UndoEngine);
+			tree.BeginEdit("remove all");
+			tree.RemoveAll();
+			tree.EndEdit();
+
+			var other = new Tree<Item>(false);
+			tree.CopyAll(other, TreeItemRelationship.LastChild);
+			Assert.Equal("", Show(other));
+			Assert.Equal(0, other.ItemsCount);
+		}
+
+		[Fact]
+		public void ANewManagerStartsWithAnEmptyHistory()
+		{
+			var tree = Build(true, out var a);
+			new Manager().AddEngine(tree.UndoEngine);
+			tree.BeginEdit("old");
+			a.Clone().Insert(new Item("old"), TreeItemRelationship.LastChild);
+			tree.EndEdit();
+
+			var manager = new Manager();
+			manager.AddEngine(tree.UndoEngine);
+			tree.BeginEdit("new");
+			tree.Add(new Item("new"));
+			tree.EndEdit();
+			manager.Undo();
+			Assert.Equal("a,-b,--c,-d,-old,e", Show(tree));
+		}
+
+		[Fact]
 		public void DiscardAndANewEditAfterUndoDropTheirRecords()
 		{
 			var tree = Build(true, out var a);

@@ -74,5 +74,57 @@ namespace CyteNo.TrendX.Tests.Elements2D
 				Assert.Equal(White, turned.GetPixel(35, 15).ToArgb());
 			}
 		}
+
+		[Fact]
+		public void AreasWithAMatrixLandInTheSamePlaceOnEveryDraw()
+		{
+			var brush = new BlueBrushFragment();
+			// A 15 by 15 square of straight Bézier edges, moved down by its matrix.
+			var bezierArea = new PolyBezierAreaElementDrawFragmentGdi2D(brush, null, Matrix2D.Translation(0, 15), new PolyBezierArea2D(
+				new Vector2(5, 0), new Vector2(10, 0), new Vector2(15, 0), new Vector2(20, 0), new Vector2(20, 5), new Vector2(20, 10),
+				new Vector2(20, 15), new Vector2(15, 15), new Vector2(10, 15), new Vector2(5, 15), new Vector2(5, 10), new Vector2(5, 5)));
+			Draw(bezierArea).Dispose();
+			using (var again = Draw(bezierArea))
+			{
+				Assert.Equal(Blue, again.GetPixel(12, 22).ToArgb());
+				Assert.Equal(White, again.GetPixel(12, 37).ToArgb());
+			}
+
+			// A 20 by 15 frame with a 5 by 5 hole, moved down the same way.
+			var holedArea = new HoledPolyCurveAreaElementDrawFragmentGdi2D(brush, null, null, Matrix2D.Translation(0, 15), new HoledPolyCurveArea2D(
+				Loop(30, 0, 50, 0, 50, 15, 30, 15), Loop(35, 5, 40, 5, 40, 10, 35, 10)));
+			Draw(holedArea).Dispose();
+			using (var again = Draw(holedArea))
+			{
+				Assert.Equal(Blue, again.GetPixel(45, 22).ToArgb());
+				Assert.Equal(White, again.GetPixel(37, 22).ToArgb());
+				Assert.Equal(White, again.GetPixel(45, 37).ToArgb());
+			}
+
+			// A 20 by 10 area of straight poly-curve edges, moved down the same way.
+			var curveArea = new PolyCurveAreaElementDrawFragmentGdi2D(brush, null, Matrix2D.Translation(0, 15), Loop(5, 0, 25, 0, 25, 10, 5, 10));
+			Draw(curveArea).Dispose();
+			using (var again = Draw(curveArea))
+			{
+				Assert.Equal(Blue, again.GetPixel(15, 20).ToArgb());
+				Assert.Equal(White, again.GetPixel(15, 35).ToArgb());
+			}
+
+			// A triangle, moved down the same way.
+			var polygon = new PolygonElementDrawFragmentGdi2D(brush, null, Matrix2D.Translation(0, 15), new Polygon2D(5, 0, 25, 0, 25, 20));
+			Draw(polygon).Dispose();
+			using (var again = Draw(polygon))
+			{
+				Assert.Equal(Blue, again.GetPixel(20, 25).ToArgb());
+			}
+		}
+
+		private static PolyCurveArea2D Loop(params double[] xy)
+		{
+			var points = new PolyCurvePoint2D[xy.Length / 2];
+			for (int i = 0; i < points.Length; i++)
+				points[i] = new PolyCurvePoint2D { Position = new Vector2(xy[2 * i], xy[2 * i + 1]), Type = PolyCurvePointType2D.Line };
+			return new PolyCurveArea2D(points);
+		}
 	}
 }
