@@ -174,8 +174,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                         DrawArc(context, pen, ellipse, _arc0Trim, _arc1Trim, center);
                     }
                     finally {
-                        // Runs in finally so the clip pair is pushed even if the arc throws.
-                        TerminalElementDrawFragmentDirect3D112D.PushClipPair(context, rect, _term0Type, _term1Type);
+                        // Runs in finally so the clip pair is popped even if the arc throws.
+                        TerminalElementDrawFragmentDirect3D112D.PopClipPair(context, rect, _term0Type, _term1Type);
                     }
 
                     TerminalElementDrawFragmentDirect3D112D.DrawPenIfVisible(context, resource, pen, _term0Type, term0Point, _term0Size, _term0Angle);

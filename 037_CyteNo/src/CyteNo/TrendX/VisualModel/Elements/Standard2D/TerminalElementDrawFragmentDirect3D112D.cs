@@ -101,7 +101,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
 		/// <summary>
 		/// Pushes a clip only when a clip rectangle exists and the marker type allows it.
-		/// PushOptionalClip must be called with the same arguments so it pops only what was pushed
+		/// PopOptionalClip must be called with the same arguments so it pops only what was pushed
 		/// here.
 		/// </summary>
 		internal static void DrawWithOptionalClip (ElementDrawFragmentContextDirect3D112D dc, DrawFragmentResource resource, Rect2D? clipRect, TerminalType terminalType, Vector2 terminalPos, double angle, double visibleLength)
@@ -132,7 +132,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
 		/// <summary>
 		/// Clips the line against both of its end markers at once. The push happens under the same
-		/// conditions PushClipPair checks before popping, so the two calls stay paired.
+		/// conditions PopClipPair checks before popping, so the two calls stay paired.
 		/// </summary>
 		internal static void DrawClippedGeometry (ElementDrawFragmentContextDirect3D112D dc, DrawFragmentResource resource, Rect2D? clipRect, TerminalType terminalType, Vector2 terminalPos, double angle, double tVisibleLength, TerminalType followingTerminalType, Vector2 followingTerminalPos, double followingAngle, double followingVisibleLength)
         {
@@ -219,7 +219,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         /// Pops under exactly the conditions DrawWithOptionalClip used to push. The native and
         /// layer paths must match the ones used for the push.
         /// </summary>
-        internal static void PushOptionalClip(ElementDrawFragmentContextDirect3D112D dc, Rect2D? clipRect, TerminalType terminalType)
+        internal static void PopOptionalClip(ElementDrawFragmentContextDirect3D112D dc, Rect2D? clipRect, TerminalType terminalType)
         {
             if (!clipRect.HasValue)
             {
@@ -242,7 +242,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         /// <summary>
         /// Pops when either marker allows it, mirroring the push condition in DrawClippedGeometry.
         /// </summary>
-        internal static void PushClipPair(ElementDrawFragmentContextDirect3D112D dc, Rect2D? clipRect,
+        internal static void PopClipPair(ElementDrawFragmentContextDirect3D112D dc, Rect2D? clipRect,
             TerminalType terminalType, TerminalType followingTerminalType)
         {
             if (!clipRect.HasValue)

@@ -137,8 +137,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                         DrawLines(context, pen, (safeLine0 == null) ? (Line2D?)null : line0, (safeLine1 == null) ? (Line2D?)null : line1);
                     }
                     finally {
-                        // Runs in finally so the clip pair is pushed even if line drawing throws.
-                        TerminalElementDrawFragmentDirect3D112D.PushClipPair(context, rect, _term0Type, _term1Type);
+                        // Runs in finally so the clip pair is popped even if line drawing throws.
+                        TerminalElementDrawFragmentDirect3D112D.PopClipPair(context, rect, _term0Type, _term1Type);
                     }
 
                     TerminalElementDrawFragmentDirect3D112D.DrawPenIfVisible(context, resource, pen, _term0Type, term0Point, _term0Size, _term0Angle);

@@ -100,7 +100,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 }
                 try
                 {
-                    // The optional clip is set up before the edges are drawn, and PushOptionalClip
+                    // The optional clip is set up before the edges are drawn, and PopOptionalClip
                     // in the finally block follows the edges even when drawing fails. The marker
                     // is drawn only after that.
                     TerminalElementDrawFragmentDirect3D112D.DrawWithOptionalClip(context, resource, rect2D, terminalType, vector2, terminalSize, terminalAngle);
@@ -110,7 +110,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                     }
                     finally
                     {
-                        TerminalElementDrawFragmentDirect3D112D.PushOptionalClip(context, rect2D, terminalType);
+                        TerminalElementDrawFragmentDirect3D112D.PopOptionalClip(context, rect2D, terminalType);
                     }
                     //終端マーカー描画
                     TerminalElementDrawFragmentDirect3D112D.DrawPenIfVisible(context, resource, elementPen, terminalType, vector2, terminalSize, terminalAngle);
