@@ -129,15 +129,15 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         {
             var               resource = context.GetElementTypeResource<DrawFragmentResource>();
             var               ellipse = _ellipse;
-            var               outsideTerm0 = TerminalElementDrawFragmentDirect3D112D.IsOutsideViewport(context, _pen, _term0Type, _term0Point, _term0Size);
-            // The second terminal is tested only when the first is inside, so at most one terminal
-            // serves as the translation base.
-            var               outsideTerm1 = !outsideTerm0 && TerminalElementDrawFragmentDirect3D112D.IsOutsideViewport(context, _pen, _term1Type, _term1Point, _term1Size);
+            var               drawsTerm0 = TerminalElementDrawFragmentDirect3D112D.DrawsTerminal(context, _pen, _term0Type, _term0Point, _term0Size);
+            // The second terminal is tested only when the first is not drawn, so at most one
+            // terminal serves as the translation base.
+            var               drawsTerm1 = !drawsTerm0 && TerminalElementDrawFragmentDirect3D112D.DrawsTerminal(context, _pen, _term1Type, _term1Point, _term1Size);
             var               term0Point = _term0Point;
             var               term1Point = _term1Point;
-            // An outside terminal is preferred as the base so a far-off marker is brought near the
-            // origin.
-            var               basePoint = outsideTerm0 ? term0Point : (outsideTerm1 ? term1Point : ellipse.Center);
+            // A drawn terminal is preferred as the base so a far-off marker that is drawn is brought
+            // near the origin.
+            var               basePoint = drawsTerm0 ? term0Point : (drawsTerm1 ? term1Point : ellipse.Center);
             Rect2D?           rect = ellipse.RoughBounds;
             var               penFragment = _pen;
             var               restriction = context.GetDrawRestriction(penFragment);

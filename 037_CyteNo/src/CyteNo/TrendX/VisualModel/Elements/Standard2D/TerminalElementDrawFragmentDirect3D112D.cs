@@ -15,10 +15,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 	public abstract class TerminalElementDrawFragmentDirect3D112D : ElementDrawFragmentDirect3D112D
 	{
 		/// <summary>
+		/// Whether the marker is drawn: true when its extent meets the viewport clip rectangle.
 		/// Marker types without a shape entry give false. A pen with no viewport clip rectangle
 		/// gives true.
 		/// </summary>
-		internal static bool IsOutsideViewport (ElementDrawFragmentContextDirect3D112D dc, ElementPenFragmentDirect3D112D pen, TerminalType terminalType, Vector2 terminalPos, double extent)
+		internal static bool DrawsTerminal (ElementDrawFragmentContextDirect3D112D dc, ElementPenFragmentDirect3D112D pen, TerminalType terminalType, Vector2 terminalPos, double extent)
 		{
 			if (!TerminalShapes.HasEntry (terminalType)) {
 				return false;

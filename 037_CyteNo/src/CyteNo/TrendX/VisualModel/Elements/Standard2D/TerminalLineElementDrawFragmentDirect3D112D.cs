@@ -65,21 +65,21 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             // default line holds no real geometry.
             var               line0 = safeLine0.GetValueOrDefault();
             var               line1 = safeLine1.GetValueOrDefault();
-            var               outsideTerm0 = TerminalElementDrawFragmentDirect3D112D.IsOutsideViewport(context, _pen, _term0Type, _term0Point, _term0Size);
-            // The second terminal is tested only when the first is inside, so at most one terminal
-            // serves as the translation base.
-            var               outsideTerm1 = !outsideTerm0 && TerminalElementDrawFragmentDirect3D112D.IsOutsideViewport(context, _pen, _term1Type, _term1Point, _term1Size);
+            var               drawsTerm0 = TerminalElementDrawFragmentDirect3D112D.DrawsTerminal(context, _pen, _term0Type, _term0Point, _term0Size);
+            // The second terminal is tested only when the first is not drawn, so at most one
+            // terminal serves as the translation base.
+            var               drawsTerm1 = !drawsTerm0 && TerminalElementDrawFragmentDirect3D112D.DrawsTerminal(context, _pen, _term1Type, _term1Point, _term1Size);
             var               term0Point = _term0Point;
             var               term1Point = _term1Point;
             Vector2           basePoint;
             Rect2D?           rect = null;
 
-            // An outside terminal is preferred as the base; otherwise the center of the first safe
+            // A drawn terminal is preferred as the base; otherwise the center of the first safe
             // line is used.
-            if (outsideTerm0) {
+            if (drawsTerm0) {
                 basePoint = term0Point;
             }
-            else if (outsideTerm1) {
+            else if (drawsTerm1) {
                 basePoint = term1Point;
             }
             else if (safeLine0 != null) {
@@ -89,7 +89,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 basePoint = line1.Center;
             }
             else {
-                // With no outside terminal and no drawable line there is nothing to draw.
+                // With no drawn terminal and no drawable line there is nothing to draw.
                 return;
             }
 

@@ -71,11 +71,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             ElementDrawFragmentContext2D.SafePolyline safePolyline = context.GetSafePolyline(polyline, pen);
             if (safePolyline == null)
                 return;
-            // If the marker lies outside the viewport, the translation is centred on the marker
-            // point rather than the polyline bounds.
-            bool flag = TerminalElementDrawFragmentDirect3D112D.IsOutsideViewport(context, pen, terminalType, this.terminalPoint, terminalSize);
+            // If the marker is drawn, the translation is centred on the marker point rather than the
+            // polyline bounds.
+            bool drawsTerminal = TerminalElementDrawFragmentDirect3D112D.DrawsTerminal(context, pen, terminalType, this.terminalPoint, terminalSize);
             Vector2 vector2 = this.terminalPoint;
-            Vector2 center = flag ? vector2 : safePolyline.Bounds.Center;
+            Vector2 center = drawsTerminal ? vector2 : safePolyline.Bounds.Center;
             Rect2D? rect2D = new Rect2D?(safePolyline.Bounds);
             DrawRestrictionDirect3D112D restriction = context.GetDrawRestriction(pen);
             using (ELEMENT_PEN elementPen = context.CreatePen(pen, restriction))
