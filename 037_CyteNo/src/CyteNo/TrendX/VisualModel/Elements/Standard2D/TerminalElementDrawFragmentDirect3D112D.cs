@@ -174,7 +174,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
                     geoms = new Geometry[] { terminalGeom, followingTerminalGeom };
 
-                    // Nulls are dropped before grouping. The check at 118 guarantees at least one
+                    // Nulls are dropped before grouping. The early return above guarantees at least one
                     // marker geometry remains.
                     terminalOrFollowingTerminalGeoms = geoms.Where(curGeom => curGeom != null);
                     // Winding fill makes overlapping markers combine into a single excluded area
