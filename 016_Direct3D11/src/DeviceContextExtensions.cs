@@ -90,11 +90,9 @@ static internal class DeviceContextExtensions {
     /// <summary>
     /// Updates the resource in one operation. Not to be used to update the same resource multiple times per frame - memory is not discarded.
     /// </summary>
-    static public void UpdateResource<T>(this DeviceContext context, D3DResource resource, uint destStep, T source, bool writeDiscard) where T : struct {
+    static public void UpdateResource<T>(this DeviceContext context, D3DResource resource, uint destStep, T source, bool useNoOverwrite) where T : struct {
         {
-            // This parameter is named writeDiscard, but MapResource treats true as
-            // WriteNoOverwrite.
-            var destination = context.MapResource(resource, writeDiscard);
+            var destination = context.MapResource(resource, useNoOverwrite);
             try {
                 Copy(destination, destStep, source);
             }
@@ -110,8 +108,8 @@ static internal class DeviceContextExtensions {
     /// <summary>
     /// Updates the resource in one operation. Not to be used to update the same resource multiple times per frame - memory is not discarded.
     /// </summary>
-    static public void UpdateResource<T>(this DeviceContext context, D3DResource resource, uint destStep, T[] source, uint srcOffsetStep, uint srcPitch, bool writeDiscard) where T : struct {
-        var destination = context.MapResource(resource, writeDiscard);
+    static public void UpdateResource<T>(this DeviceContext context, D3DResource resource, uint destStep, T[] source, uint srcOffsetStep, uint srcPitch, bool useNoOverwrite) where T : struct {
+        var destination = context.MapResource(resource, useNoOverwrite);
         try {
             {
                 Copy(destination, destStep, source, srcOffsetStep, srcPitch);
@@ -125,35 +123,35 @@ static internal class DeviceContextExtensions {
     /// <summary>
     /// Updates the resource in one operation. Not to be used to update the same resource multiple times per frame - memory is not discarded.
     /// </summary>
-    static public void UpdateResource<T>(this DeviceContext context, D3DResource resource, T source, bool writeDiscard) where T : struct {
+    static public void UpdateResource<T>(this DeviceContext context, D3DResource resource, T source, bool useNoOverwrite) where T : struct {
         {
-            UpdateResource(context, resource, 0, source, writeDiscard);
+            UpdateResource(context, resource, 0, source, useNoOverwrite);
         }
     }
 
     /// <summary>
     /// Updates the resource in one operation. Not to be used to update the same resource multiple times per frame - memory is not discarded.
     /// </summary>
-    static public void UpdateResource<T>(this DeviceContext context, D3DResource resource, uint destStep, T[] source, bool writeDiscard) where T : struct {
+    static public void UpdateResource<T>(this DeviceContext context, D3DResource resource, uint destStep, T[] source, bool useNoOverwrite) where T : struct {
         {
             // Copies the whole array, starting at element destStep of the resource.
-            UpdateResource(context, resource, destStep, source, 0, (uint)source.Length, writeDiscard);
+            UpdateResource(context, resource, destStep, source, 0, (uint)source.Length, useNoOverwrite);
         }
     }
 
     /// <summary>
     /// Updates the resource in one operation. Not to be used to update the same resource multiple times per frame - memory is not discarded.
     /// </summary>
-    static public void UpdateResource<T>(this DeviceContext context, D3DResource resource, T[] source, uint srcOffsetStep, uint srcPitch, bool writeDiscard) where T : struct {
-        UpdateResource(context, resource, 0, source, srcOffsetStep, srcPitch, writeDiscard);
+    static public void UpdateResource<T>(this DeviceContext context, D3DResource resource, T[] source, uint srcOffsetStep, uint srcPitch, bool useNoOverwrite) where T : struct {
+        UpdateResource(context, resource, 0, source, srcOffsetStep, srcPitch, useNoOverwrite);
     }
 
     /// <summary>
     /// Updates the resource in one operation. Not to be used to update the same resource multiple times per frame - memory is not discarded.
     /// </summary>
-    static public void UpdateResource<T>(this DeviceContext context, D3DResource resource, T[] source, bool writeDiscard) where T : struct {
+    static public void UpdateResource<T>(this DeviceContext context, D3DResource resource, T[] source, bool useNoOverwrite) where T : struct {
         {
-            UpdateResource(context, resource, 0, source, 0, (uint)source.Length, writeDiscard);
+            UpdateResource(context, resource, 0, source, 0, (uint)source.Length, useNoOverwrite);
         }
     }
 }
