@@ -15,10 +15,10 @@ static internal class DeviceContextExtensions {
     /// <summary>
     /// Locks the resource.
     /// </summary>
-    static public IntPtr MapResource(this DeviceContext context, D3DResource resource, bool writeAccess) {
+    static public IntPtr MapResource(this DeviceContext context, D3DResource resource, bool useNoOverwrite) {
         // true maps with WriteNoOverwrite, which keeps the current contents; false maps with
         // WriteDiscard, which gives fresh memory.
-        var theMap = (writeAccess) ? Map.WriteNoOverwrite : Map.WriteDiscard;
+        var theMap = (useNoOverwrite) ? Map.WriteNoOverwrite : Map.WriteDiscard;
         var mapOptions = default(MapOptions);
 
         // Always maps subresource 0 and returns only the data pointer, so the row pitch is not
