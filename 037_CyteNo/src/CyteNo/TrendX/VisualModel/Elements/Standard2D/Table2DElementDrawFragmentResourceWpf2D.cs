@@ -7,18 +7,18 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
     {
         /// <summary>
         /// Caching rule: the drawing is rebuilt only when the colour, font, sizes, cells,
-        /// transform, scale or location differ from the ones last seen.
+        /// transform, angle or cell scale differ from the ones last seen.
         /// </summary>
         private bool isInitialized;
         private uint keyColor;
         private CyteNo.TrendX.VisualModel.Base2D.Font keyFont;
         private double keyCellMargin;
-        private double[] keyColumnWidths;
         private double[] keyRowHeights;
+        private double[] keyColumnWidths;
         private object[] keyCells;
         private System.Nullable<CyteNo.TrendX.Math.Geometry.Matrix2D> keyTransform;
-        private double keyScale;
-        private CyteNo.TrendX.Math.Geometry.Vector2 keyLocation;
+        private double keyAngle;
+        private CyteNo.TrendX.Math.Geometry.Vector2 keyCellScale;
 
         private static bool SameValues(double[] a, double[] b)
         {
@@ -37,13 +37,13 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
         internal System.Windows.Media.Drawing Drawing { get; private set; }
 
-        internal void UpdateDrawing(uint color, CyteNo.TrendX.VisualModel.Base2D.Font font, double cellMargin, double[] columnWidths, double[] rowHeights, Table2DCell[,] cells, System.Nullable<CyteNo.TrendX.Math.Geometry.Matrix2D> transform, double scale, CyteNo.TrendX.Math.Geometry.Vector2 location)
+        internal void UpdateDrawing(uint color, CyteNo.TrendX.VisualModel.Base2D.Font font, double cellMargin, double[] rowHeights, double[] columnWidths, Table2DCell[,] cells, System.Nullable<CyteNo.TrendX.Math.Geometry.Matrix2D> transform, double angle, CyteNo.TrendX.Math.Geometry.Vector2 cellScale)
         {
             // キー情報が更新されていない場合、描画フラグメントを更新しない
             var cellKeys = GetCellKeys(cells);
             if (this.isInitialized && this.keyColor == color && object.Equals(this.keyFont, font) && this.keyCellMargin == cellMargin
-                && SameValues(this.keyColumnWidths, columnWidths) && SameValues(this.keyRowHeights, rowHeights) && this.keyCells.SequenceEqual(cellKeys)
-                && object.Equals(this.keyTransform, transform) && this.keyScale == scale && object.Equals(this.keyLocation, location))
+                && SameValues(this.keyRowHeights, rowHeights) && SameValues(this.keyColumnWidths, columnWidths) && this.keyCells.SequenceEqual(cellKeys)
+                && object.Equals(this.keyTransform, transform) && this.keyAngle == angle && object.Equals(this.keyCellScale, cellScale))
             {
                 return;
             }
@@ -53,12 +53,12 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             this.keyColor = color;
             this.keyFont = font;
             this.keyCellMargin = cellMargin;
-            this.keyColumnWidths = columnWidths?.ToArray();
             this.keyRowHeights = rowHeights?.ToArray();
+            this.keyColumnWidths = columnWidths?.ToArray();
             this.keyCells = cellKeys;
             this.keyTransform = transform;
-            this.keyScale = scale;
-            this.keyLocation = location;
+            this.keyAngle = angle;
+            this.keyCellScale = cellScale;
             // The old drawing is dropped before any early return, so a transparent colour or empty
             // cells leave Drawing null rather than stale.
             this.Drawing = null;
@@ -71,7 +71,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             }
 
             // Cells with null or empty text are skipped; if none remain, Drawing stays null.
-            var cellItems = Enumerable.Where(Table2DElement.EnumerateCellItems(cellMargin, columnWidths, rowHeights, cells, location), ch => !string.IsNullOrEmpty(ch.Cell.Text)).ToArray();
+            var cellItems = Enumerable.Where(Table2DElement.EnumerateCellItems(cellMargin, rowHeights, columnWidths, cells, cellScale), ch => !string.IsNullOrEmpty(ch.Cell.Text)).ToArray();
             if (cellItems.Length == 0)
             {
                 return;
@@ -81,7 +81,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             var brush = new System.Windows.Media.SolidColorBrush(CyteNo.TrendX.Framework.ColorType.ArgbToColor(color));
             // The font is scaled and transformed once, before the loop, so every cell uses the
             // same adjusted font.
-            font = CyteNo.TrendX.VisualModel.Base2D.TextUtility.TransformFont(font, scale, transform);
+            font = CyteNo.TrendX.VisualModel.Base2D.TextUtility.TransformFont(font, angle, transform);
             for (int index = 0; index < cellItems.Length; index++)
             {
                 var cellItem = cellItems[index];
