@@ -108,8 +108,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 
 				if( ( material == null ) || ( !material.GetImageKeys().Any() ) )
 				{
-					// This nulls the coordinates on the caller's mesh object itself, so they stay
-					// cleared after this call returns.
+					// Mesh3D is a struct, so this clears only the local copy: the mesh's description
+					// gets no texture coordinates, while the caller's meshes and buffMeshes keep theirs.
 					mesh.TextureCoordinates = null;
 				}
 
