@@ -8,7 +8,7 @@ namespace CyteNo.TrendX.Tests.VisualModel
 {
 	/// <summary>
 	/// The model document saved to XML and loaded back through DocumentStorer, DocumentLoader and
-	/// ModelSerializer. Saving and loading elements needs concrete elements (the elements' issue).
+	/// ModelSerializer. Saving and loading elements needs concrete elements, so the element tests cover it.
 	/// </summary>
 	public class DocumentTests
 	{
