@@ -106,7 +106,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 				//点が無いので、描画しない
 				return;
 			}
-			var polyBezierArea = (PolyBezierArea2D)this.polyBezierArea.Clone();
+			var polyBezierArea = this.polyBezierArea.Clone();
 
 			//変換を適用する
 			if(this.matrix.HasValue){
@@ -147,7 +147,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 			this.pen            = pen;
 			this.matrix         = matrix;
 			// Cloned so that transforms and in-place point shifts never change the caller's area.
-			this.polyBezierArea = (PolyBezierArea2D)polyBezierArea.Clone();
+			this.polyBezierArea = polyBezierArea.Clone();
 		}
 	}
 }

@@ -131,7 +131,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 				//点が無いので、描画しない
 				return;
 			}
-			var polyBezier = (PolyBezier2D)this.polyBezier.Clone();
+			var polyBezier = this.polyBezier.Clone();
 
 			//変換を適用する
 			if(this.matrix.HasValue){
@@ -174,7 +174,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
 			this.matrix     = matrix;
 			// Cloned so that later transforms and in-place point shifts never touch the caller's
 			// object.
-			this.polyBezier = (PolyBezier2D)polyBezier.Clone();
+			this.polyBezier = polyBezier.Clone();
 		}
 	}
 }
