@@ -27,27 +27,27 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
     readonly Vector2 m_axis_y;
     readonly double m_rot;
 
-    internal PatternBrush(uint A_0, DrawingPattern2DMaterialType A_1, double A_2,
-        double[] A_3, System.Windows.Media.Color A_4, double A_5, double[] A_6,
-        System.Windows.Media.Color A_7, double A_8, double A_9, double A_10, double A_11, double A_12,
-        Vector2 A_13, Vector2 A_14, double A_15)
-        : base(A_0)
+    internal PatternBrush(uint stateColor, DrawingPattern2DMaterialType patternType, double penThickness0,
+        double[] penDashStyle0, System.Windows.Media.Color penColor0, double penThickness1, double[] penDashStyle1,
+        System.Windows.Media.Color penColor1, double dashStyleLength, double param0, double param1, double param2, double param3,
+        Vector2 origin, Vector2 scale, double angle)
+        : base(stateColor)
     {
-        m_dpme = A_1;
-        m_th0 = A_2;
-        m_th1 = A_5;
-        m_dot_sp0 = A_3;
-        m_dot_sp1 = A_6;
-        m_col0 = ColorType.ToArgb(A_4);
-        m_col1 = ColorType.ToArgb(A_7);
-        m_px = A_8;
-        m_py = A_9;
-        m_ox = A_10;
-        m_oy = A_11;
-        m_phi = A_12;
-        m_axis_x = A_13;
-        m_axis_y = A_14;
-        m_rot = A_15;
+        m_dpme = patternType;
+        m_th0 = penThickness0;
+        m_th1 = penThickness1;
+        m_dot_sp0 = penDashStyle0;
+        m_dot_sp1 = penDashStyle1;
+        m_col0 = ColorType.ToArgb(penColor0);
+        m_col1 = ColorType.ToArgb(penColor1);
+        m_px = dashStyleLength;
+        m_py = param0;
+        m_ox = param1;
+        m_oy = param2;
+        m_phi = param3;
+        m_axis_x = origin;
+        m_axis_y = scale;
+        m_rot = angle;
         // The dash arrays are copied so later changes by the caller do not change this brush.
         if (m_dot_sp0 != null && m_dot_sp0.Length > 0)
             m_dot_sp0 = (double[])m_dot_sp0.Clone();
@@ -59,24 +59,24 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
     /// Every segment is drawn once for each origin, using the cell axes.
     /// </summary>
     static void DrawMask
-        (ElementDrawFragmentContextDirect2D1 A_0, SolidColorBrush A_1, float A_2, StrokeStyle A_3,
-        IEnumerable<object> A_4, Vector2[] A_5, Vector2 A_6, Vector2 A_7)
+        (ElementDrawFragmentContextDirect2D1 context, SolidColorBrush brush, float strokeWidth, StrokeStyle strokeStyle,
+        IEnumerable<object> segments, Vector2[] tileOrigins, Vector2 cellAxisX, Vector2 cellAxisY)
     {
-        D2DFactory factory = A_0.D2dFactory;
-        RenderTarget renderTarget = A_0.D2dRenderTarget;
-        Vector2[] origins = A_5;
+        D2DFactory factory = context.D2dFactory;
+        RenderTarget renderTarget = context.D2dRenderTarget;
+        Vector2[] origins = tileOrigins;
         for (int origin_no = 0; origin_no < origins.Length; origin_no++)
         {
             Vector2 origin = origins[origin_no];
-            IEnumerator<object> e = A_4.GetEnumerator();
+            IEnumerator<object> e = segments.GetEnumerator();
             try
             {
                 while (e.MoveNext())
                 {
                     object f = e.Current;
                     ShowPrimitiveXY_Design_Stroke_Fill
-                        (factory, renderTarget, A_1, A_2, A_3,
-                        f, origin, A_6, A_7);
+                        (factory, renderTarget, brush, strokeWidth, strokeStyle,
+                        f, origin, cellAxisX, cellAxisY);
                 }
             }
             finally
@@ -87,12 +87,12 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
         }
     }
     static void DrawMask
-        (ElementDrawFragmentContextDirect2D1 A_0, SolidColorBrush A_1, float A_2, StrokeStyle A_3,
-        SolidColorBrush A_4, float A_5, StrokeStyle A_6, DrawingPattern2DMaterialType.BrushSource A_7,
-        Vector2[] A_8, Vector2 A_9, Vector2 A_10, Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry A_11)
+        (ElementDrawFragmentContextDirect2D1 context, SolidColorBrush firstBrush, float firstStrokeWidth, StrokeStyle firstStrokeStyle,
+        SolidColorBrush secondBrush, float secondStrokeWidth, StrokeStyle secondStrokeStyle, DrawingPattern2DMaterialType.BrushSource source,
+        Vector2[] tileOrigins, Vector2 cellAxisX, Vector2 cellAxisY, Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry elementGeometry)
     {
         // ジオメトリをマスクとしたレイヤー上に各タイルを描画する。
-        RenderTarget renderTarget = A_0.D2dRenderTarget;
+        RenderTarget renderTarget = context.D2dRenderTarget;
         Layer renderTargetLayer = null;
         try
         {
@@ -101,21 +101,21 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
             // shape.
             RectF box = new RectF(float.MinValue, float.MinValue, float.MaxValue, float.MaxValue);
             LayerParameters renderTargetLayerParam = new LayerParameters
-                (box, A_11, AntiAliasMode.Aliased, Matrix3x2F.Identity, 1f, null, LayerOptions.None);
+                (box, elementGeometry, AntiAliasMode.Aliased, Matrix3x2F.Identity, 1f, null, LayerOptions.None);
             renderTarget.PushLayer(renderTargetLayerParam, renderTargetLayer);
             // With false, the segments are drawn once per origin and each origin is passed in
             // directly; the bitmap path asks with true.
-            IEnumerable<object> first = A_7.GetFirstSegments(false);
-            IEnumerable<object> second = A_7.GetSecondSegments(false);
+            IEnumerable<object> first = source.GetFirstSegments(false);
+            IEnumerable<object> second = source.GetSecondSegments(false);
             if (first != null)
             {
                 DrawMask
-                    (A_0, A_1, A_2, A_3, first, A_8, A_9, A_10);
+                    (context, firstBrush, firstStrokeWidth, firstStrokeStyle, first, tileOrigins, cellAxisX, cellAxisY);
             }
             if (second != null)
             {
                 DrawMask
-                    (A_0, A_4, A_5, A_6, second, A_8, A_9, A_10);
+                    (context, secondBrush, secondStrokeWidth, secondStrokeStyle, second, tileOrigins, cellAxisX, cellAxisY);
             }
         }
         finally
@@ -129,34 +129,34 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
         }
     }
     static void DrawMask
-        (ElementDrawFragmentContextDirect2D1 A_0,
-        SolidColorBrush A_1, float A_2, StrokeStyle A_3,
-        Vector2 A_4, IEnumerable<object> A_5,
-        SizeU A_6, BitmapRenderTarget A_7, BitmapBrush A_8,
-        Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry A_9)
+        (ElementDrawFragmentContextDirect2D1 context,
+        SolidColorBrush brush, float strokeWidth, StrokeStyle strokeStyle,
+        Vector2 patternOffset, IEnumerable<object> segments,
+        SizeU bitmapSize, BitmapRenderTarget bitmap, BitmapBrush bitmapBrush,
+        Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry elementGeometry)
     {
-        D2DFactory factory = A_0.D2dFactory;
-        RenderTarget deviceRenderTarget = A_0.D2dRenderTarget;
+        D2DFactory factory = context.D2dFactory;
+        RenderTarget deviceRenderTarget = context.D2dRenderTarget;
         Vector2 origin = Vector2.Zero;
         // These axes map segment coordinates, given in pattern offset units, onto the pixels of
         // the bitmap.
-        Vector2 axisX = new Vector2(A_6.Width / A_4.X, 0);
-        Vector2 axisY = new Vector2(0, A_6.Height / A_4.Y);
+        Vector2 axisX = new Vector2(bitmapSize.Width / patternOffset.X, 0);
+        Vector2 axisY = new Vector2(0, bitmapSize.Height / patternOffset.Y);
         try
         {
-            A_7.BeginDraw();
+            bitmap.BeginDraw();
             // The bitmap is cleared on each call, so the first and the second segment sets are
             // each drawn and filled in a pass of their own.
-            A_7.Clear();
+            bitmap.Clear();
             {
-                IEnumerator<object> ie = A_5.GetEnumerator();
+                IEnumerator<object> ie = segments.GetEnumerator();
                 try
                 {
                     while (ie.MoveNext())
                     {
                         object item = ie.Current;
                         ShowPrimitiveXY_Design_Stroke_Fill
-                            (factory, A_7, A_1, A_2, A_3,
+                            (factory, bitmap, brush, strokeWidth, strokeStyle,
                             item, origin, axisX, axisY);
                     }
                 }
@@ -168,31 +168,31 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
         }
         finally
         {
-            A_7.EndDraw();
+            bitmap.EndDraw();
         }
         // The fill has to come after EndDraw, because the brush reads the finished bitmap; the
         // geometry limits the fill to the shape.
-        deviceRenderTarget.FillGeometry(A_9, A_8);
+        deviceRenderTarget.FillGeometry(elementGeometry, bitmapBrush);
         deviceRenderTarget.Flush();
     }
     static void DrawMask
-        (ElementDrawFragmentContextDirect2D1 A_0,
-        SolidColorBrush A_1, float A_2, StrokeStyle A_3,
-        SolidColorBrush A_4, float A_5, StrokeStyle A_6, DrawingPattern2DMaterialType.BrushSource A_7,
-        Vector2 A_8, Vector2 A_9, Vector2 A_10, Vector2 A_11, Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry A_12)
+        (ElementDrawFragmentContextDirect2D1 context,
+        SolidColorBrush firstBrush, float firstStrokeWidth, StrokeStyle firstStrokeStyle,
+        SolidColorBrush secondBrush, float secondStrokeWidth, StrokeStyle secondStrokeStyle, DrawingPattern2DMaterialType.BrushSource source,
+        Vector2 scale, Vector2 tileOrigin, Vector2 tileAxisX, Vector2 tileAxisY, Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry elementGeometry)
     {
         // 1タイル分をビットマップに描画し、繰り返しのBitmapBrushで塗りつぶす。
-        RenderTarget deviceRenderTarget = A_0.D2dRenderTarget;
+        RenderTarget deviceRenderTarget = context.D2dRenderTarget;
         BitmapRenderTarget bitmap = null;
-        D2DBitmap bitmap1 = null;
+        D2DBitmap tileBitmap = null;
         BitmapBrush brush = null;
         try
         {
-            RenderQualityDirect2D1 qual = A_0.Quality;
+            RenderQualityDirect2D1 qual = context.Quality;
             // The tile size is the pattern offset times the scale, in section units; it is then
             // scaled to device pixels.
-            Vector2 s = new Vector2(A_7.FirstOffset.X * A_8.X, A_7.FirstOffset.Y * A_8.Y);
-            Vector2 scaled = s * A_0.SectionToDeviceScaling;
+            Vector2 s = new Vector2(source.FirstOffset.X * scale.X, source.FirstOffset.Y * scale.Y);
+            Vector2 scaled = s * context.SectionToDeviceScaling;
             // Example: offset 10 with scale 3 gives 30 units; at device scaling 2 that is 60, so
             // the bitmap is 60 pixels wide. Each side is clamped to 1..1024 pixels.
             SizeU size = new SizeU((uint)System.Math.Ceiling(scaled.X), (uint)System.Math.Ceiling(scaled.Y));
@@ -203,50 +203,50 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
             bitmap = deviceRenderTarget.CreateCompatibleRenderTarget(CompatibleRenderTargetOptions.None, size);
             // Bitmapのアンチエイリアスモード設定。
             qual.ApplyTo(bitmap);
-            bitmap1 = bitmap.Bitmap;
+            tileBitmap = bitmap.Bitmap;
             // The bitmap's pixel space is first scaled to the unit square, then mapped onto the
             // tile origin and axes, so one bitmap repeat covers one tile.
             Matrix2D xf = Matrix2D.Scaling(1 / (double)size.Width, 1 / (double)size.Height) *
-                Matrix2D.FromOriginAxes(A_9, A_10, A_11);
+                Matrix2D.FromOriginAxes(tileOrigin, tileAxisX, tileAxisY);
             Matrix3x2F matrix = GeometryConverter.ToDirect2D(xf);
             BrushProperties properties = new BrushProperties(1.0f, matrix);
-            brush = deviceRenderTarget.CreateBitmapBrush(bitmap1, properties);
+            brush = deviceRenderTarget.CreateBitmapBrush(tileBitmap, properties);
             // Wrap in both directions repeats the single tile across the whole filled geometry.
             brush.ExtendModeX = brush.ExtendModeY = ExtendMode.Wrap;
             brush.InterpolationMode = qual.BitmapInterpolationMode;
             // Line widths are converted from pattern units to bitmap pixels, e.g. a 60-pixel
             // bitmap for 30 units doubles them. The width ratio is used for both widths.
-            A_2 = (float)(A_2 * (float)size.Width / s.X);
-            A_5 = (float)(A_5 * (float)size.Width / s.X);
+            firstStrokeWidth = (float)(firstStrokeWidth * (float)size.Width / s.X);
+            secondStrokeWidth = (float)(secondStrokeWidth * (float)size.Width / s.X);
             {
-                IEnumerable<object> first = A_7.GetFirstSegments(true);
-                IEnumerable<object> second = A_7.GetSecondSegments(true);
+                IEnumerable<object> first = source.GetFirstSegments(true);
+                IEnumerable<object> second = source.GetSecondSegments(true);
                 if (first != null)
                 {
                     DrawMask
-                        (A_0, A_1, A_2, A_3, A_7.FirstOffset, first,
-                        size, bitmap, brush, A_12);
+                        (context, firstBrush, firstStrokeWidth, firstStrokeStyle, source.FirstOffset, first,
+                        size, bitmap, brush, elementGeometry);
                 }
                 if (second != null)
                 {
                     DrawMask
-                        (A_0, A_4, A_5, A_6, A_7.FirstOffset, second,
-                        size, bitmap, brush, A_12);
+                        (context, secondBrush, secondStrokeWidth, secondStrokeStyle, source.FirstOffset, second,
+                        size, bitmap, brush, elementGeometry);
                 }
             }
         }
         finally
         {
             if (brush != null) brush.Dispose();
-            if (bitmap1 != null) bitmap1.Dispose();
+            if (tileBitmap != null) tileBitmap.Dispose();
             if (bitmap != null) bitmap.Dispose();
         }
     }
     #endregion
     #region DrawPattern
     void DrawPattern
-        (ElementDrawFragmentContextDirect2D1 A_0,
-        Vector2 A_1, Vector2? A_2, Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry A_3)
+        (ElementDrawFragmentContextDirect2D1 context,
+        Vector2 elementPosition, Vector2? translation, Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Geometry elementGeometry)
     {
         double th0 = m_th0;
         double th1 = m_th1;
@@ -257,8 +257,8 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
 
         // Pen width and dash list are adjusted for the context before the visibility test, so that
         // test uses the adjusted width.
-        A_0.AdjustPen(ref th0, ref dotSp0);
-        A_0.AdjustPen(ref th1, ref dotSp1);
+        context.AdjustPen(ref th0, ref dotSp0);
+        context.AdjustPen(ref th1, ref dotSp1);
 
         // 線幅が0か完全透明であれば描画しない。
         bool visible0 = th0 != 0 && (col0 & 0xFF000000u) != 0;
@@ -277,13 +277,13 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
             return;
 
         Vector2 p = m_axis_x;
-        if (A_2.HasValue)
-            p += A_2.Value;
+        if (translation.HasValue)
+            p += translation.Value;
         double deg = AngleType.Regulate(m_rot);
-        Vector2 p0 = A_1;
+        Vector2 p0 = elementPosition;
         Vector2 p1 = p;
-        if (A_2.HasValue)
-            p0 += A_2.Value;
+        if (translation.HasValue)
+            p0 += translation.Value;
         Vector2 delta = p1 - p0;
         // 基点が遠い場合は、描画位置の近くへ周期単位で寄せる。
         if (System.Math.Abs(delta.X) >= 10000 || System.Math.Abs(delta.Y) >= 10000)
@@ -311,8 +311,8 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
         GetElementBounds2D boundsM2Manage = matrix =>
             {
                 RectF r = matrix.HasValue
-                    ? A_3.GetBounds(GeometryConverter.ToDirect2D(matrix.Value))
-                    : A_3.GetBounds();
+                    ? elementGeometry.GetBounds(GeometryConverter.ToDirect2D(matrix.Value))
+                    : elementGeometry.GetBounds();
                 return new Rect2D(r.Left, r.Top, r.Width, r.Height);
             };
         Vector2 tileOrigin;
@@ -329,7 +329,7 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
         Rect2D bounds = new Rect2D(Vector2.Zero, tileAxisX + tileAxisY);
         bounds.Unite(tileAxisX);
         bounds.Unite(tileAxisY);
-        Rect2D? boundsViewport = A_0.GetViewportClipRect(System.Math.Max(th0, th1));
+        Rect2D? boundsViewport = context.GetViewportClipRect(System.Math.Max(th0, th1));
         if (boundsViewport.HasValue)
         {
             Rect2D clip = boundsViewport.Value;
@@ -338,8 +338,8 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
             clip.Inflate(bounds.Size / 2d);
             // The viewport rectangle is shifted by the same offset that was applied to the origin
             // points.
-            if (A_2.HasValue)
-                clip.Origin = clip.Origin + A_2.Value;
+            if (translation.HasValue)
+                clip.Origin = clip.Origin + translation.Value;
             boundsViewport = clip;
         }
         if (boundsViewport.HasValue)
@@ -359,8 +359,8 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
         // repeated with a wrapping brush.
         bool drawEachTile = lineTops.Length <= 1000;
 
-        DeviceRenderContext deviceContext = A_0.RenderContext;
-        DeviceRenderTargetContext deviceRenderTarget = A_0.RenderTargetContext;
+        DeviceRenderContext deviceContext = context.RenderContext;
+        DeviceRenderTargetContext deviceRenderTarget = context.RenderTargetContext;
         SolidColorBrushValue strokeColorBrush = null;
         SolidColorBrushValue fillColorBrush = null;
         StrokeStyleValue strokeStyle = null;
@@ -384,14 +384,14 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
             if (drawEachTile)
             {
                 DrawMask
-                    (A_0, strcolBrush, totalStrokeSize, strokeStyle0, fillBrush, totalFillSize, fillStyle0,
-                    m, lineTops, cellAxisX, cellAxisY, A_3);
+                    (context, strcolBrush, totalStrokeSize, strokeStyle0, fillBrush, totalFillSize, fillStyle0,
+                    m, lineTops, cellAxisX, cellAxisY, elementGeometry);
             }
             else
             {
                 DrawMask
-                    (A_0, strcolBrush, totalStrokeSize, strokeStyle0, fillBrush, totalFillSize, fillStyle0,
-                    m, m_axis_y, tileOrigin, tileAxisX, tileAxisY, A_3);
+                    (context, strcolBrush, totalStrokeSize, strokeStyle0, fillBrush, totalFillSize, fillStyle0,
+                    m, m_axis_y, tileOrigin, tileAxisX, tileAxisY, elementGeometry);
             }
         }
         finally
@@ -404,17 +404,17 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
     }
     #endregion
     public override ElementBrushDirect2D1 CreateBrush
-        (ElementDrawFragmentContextDirect2D1 A_0, Vector2 A_1, Vector2? A_2)
+        (ElementDrawFragmentContextDirect2D1 context, Vector2 elementPosition, Vector2? translation)
     {
         // Drawing is deferred: the callback receives the geometry to fill and draws the pattern
         // only then.
         ElementBrushDirect2D1.DrawContentCallback callback =
-            A_3 => DrawPattern(A_0, A_1, A_2, A_3);
+            elementGeometry => DrawPattern(context, elementPosition, translation, elementGeometry);
         return new ElementBrushDirect2D1(this, callback);
     }
-    static CapStyle d2dCap(System.Windows.Media.PenLineCap A_0)
+    static CapStyle d2dCap(System.Windows.Media.PenLineCap lineCap)
     {
-        switch (A_0)
+        switch (lineCap)
         {
             case System.Windows.Media.PenLineCap.Flat:
                 return CapStyle.Flat;
@@ -439,41 +439,41 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
         return result.ToArray();
     }
     static void ShowVertex
-                        (D2DFactory A_0, RenderTarget A_1, SolidColorBrush A_2, float A_3, StrokeStyle A_4, Line2D A_5, Vector2 A_6, Vector2 A_7, Vector2 A_8)
+                        (D2DFactory factory, RenderTarget renderTarget, SolidColorBrush brush, float strokeWidth, StrokeStyle strokeStyle, Line2D line, Vector2 origin, Vector2 axisX, Vector2 axisY)
     {
         // Segment coordinates are in cell units; origin plus the axes maps them to target
         // coordinates.
-        A_5.Origin = A_6 + A_7 * A_5.Origin.X + A_8 * A_5.Origin.Y;
-        A_5.Vector = A_7 * A_5.Vector.X + A_8 * A_5.Vector.Y;
-        Point2F pd2d0 = GeometryConverter.ToDirect2D(A_5.Start);
-        Point2F pd2d1 = GeometryConverter.ToDirect2D(A_5.End);
-        A_1.DrawLine(pd2d0, pd2d1, A_2, A_3, A_4);
+        line.Origin = origin + axisX * line.Origin.X + axisY * line.Origin.Y;
+        line.Vector = axisX * line.Vector.X + axisY * line.Vector.Y;
+        Point2F pd2d0 = GeometryConverter.ToDirect2D(line.Start);
+        Point2F pd2d1 = GeometryConverter.ToDirect2D(line.End);
+        renderTarget.DrawLine(pd2d0, pd2d1, brush, strokeWidth, strokeStyle);
     }
     static void ShowGeometry
-                        (D2DFactory A_0, RenderTarget A_1, SolidColorBrush A_2, float A_3, StrokeStyle A_4, EllipticalArc2D A_5, Vector2 A_6, Vector2 A_7, Vector2 A_8)
+                        (D2DFactory factory, RenderTarget renderTarget, SolidColorBrush brush, float strokeWidth, StrokeStyle strokeStyle, EllipticalArc2D arc, Vector2 origin, Vector2 axisX, Vector2 axisY)
     {
-        A_5.Center = A_6 + A_7 * A_5.Center.X + A_8 * A_5.Center.Y;
+        arc.Center = origin + axisX * arc.Center.X + axisY * arc.Center.Y;
         // Radii are scaled by the lengths of the axes, and the rotation is turned by the angle of
         // the X axis.
-        A_5.Radius.X *= A_7.Length;
-        A_5.Radius.Y *= A_8.Length;
-        A_5.Angle = A_5.Angle + A_7.Angle;
-        Point2F brsh_pd2d_0 = GeometryConverter.ToDirect2D(A_5.Start);
-        Point2F brsh_pd2d_1 = GeometryConverter.ToDirect2D(A_5.End);
-        SizeF sz = GeometryConverter.ToDirect2DSize(A_5.Radius);
-        float angle = (float)AngleType.ToDegree(A_5.Angle);
+        arc.Radius.X *= axisX.Length;
+        arc.Radius.Y *= axisY.Length;
+        arc.Angle = arc.Angle + axisX.Angle;
+        Point2F brsh_pd2d_0 = GeometryConverter.ToDirect2D(arc.Start);
+        Point2F brsh_pd2d_1 = GeometryConverter.ToDirect2D(arc.End);
+        SizeF sz = GeometryConverter.ToDirect2DSize(arc.Radius);
+        float angle = (float)AngleType.ToDegree(arc.Angle);
         bool isClosed = false;
         SweepDirection sweepDirecrion = SweepDirection.CounterClockwise;
         // A non-negative trim sweeps clockwise; a negative one sweeps counter-clockwise.
-        if (A_5.Trim.Size >= 0)
+        if (arc.Trim.Size >= 0)
             sweepDirecrion = SweepDirection.Clockwise;
-        double trim = System.Math.Abs(A_5.Trim.Size);
+        double trim = System.Math.Abs(arc.Trim.Size);
         // A sweep of pi or more needs the large-arc flag, because Direct2D picks one of two arcs
         // by their end points.
         if (!(trim < AngleType.Pi))
             isClosed = true;
         ArcSegment segment = new ArcSegment(brsh_pd2d_1, sz, angle, sweepDirecrion, isClosed ? ArcSize.Large : ArcSize.Small);
-        using (PathGeometry pdgi = A_0.CreatePathGeometry())
+        using (PathGeometry pdgi = factory.CreatePathGeometry())
         {
             // ジオメトリを編集して登録。
             using (GeometrySink sink = pdgi.Open())
@@ -484,21 +484,21 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
                 sink.EndFigure(FigureEnd.Open);
                 sink.Close();
             }
-            A_1.DrawGeometry(pdgi, A_2, A_3, A_4);
+            renderTarget.DrawGeometry(pdgi, brush, strokeWidth, strokeStyle);
         }
     }
 
 
     static void ShowGeometry
-                        (D2DFactory A_0, RenderTarget A_1, SolidColorBrush A_2, float A_3, StrokeStyle A_4, Ellipse2D A_5, Vector2 A_6, Vector2 A_7, Vector2 A_8)
+                        (D2DFactory factory, RenderTarget renderTarget, SolidColorBrush brush, float strokeWidth, StrokeStyle strokeStyle, Ellipse2D ellipse2D, Vector2 origin, Vector2 axisX, Vector2 axisY)
     {
-        A_5.Center = A_6 + A_7 * A_5.Center.X + A_8 * A_5.Center.Y;
-        A_5.Radius.X *= A_7.Length;
-        A_5.Radius.Y *= A_8.Length;
-        A_5.Angle = A_5.Angle + A_7.Angle;
-        Point2F brsh_pd2d_0 = GeometryConverter.ToDirect2D(A_5.Center);
-        Point2F sz = GeometryConverter.ToDirect2D(A_5.Radius);
-        float angle = (float)AngleType.ToDegree(A_5.Angle);
+        ellipse2D.Center = origin + axisX * ellipse2D.Center.X + axisY * ellipse2D.Center.Y;
+        ellipse2D.Radius.X *= axisX.Length;
+        ellipse2D.Radius.Y *= axisY.Length;
+        ellipse2D.Angle = ellipse2D.Angle + axisX.Angle;
+        Point2F brsh_pd2d_0 = GeometryConverter.ToDirect2D(ellipse2D.Center);
+        Point2F sz = GeometryConverter.ToDirect2D(ellipse2D.Radius);
+        float angle = (float)AngleType.ToDegree(ellipse2D.Angle);
         Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Ellipse ellipse = new
             Microsoft.WindowsAPICodePack.DirectX.Direct2D1.Ellipse(brsh_pd2d_0, sz.X, sz.Y);
         // Direct2D ellipses are axis aligned, so the rotation is applied through a transformed
@@ -508,9 +508,9 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
         TransformedGeometry gi2 = null;
         try
         {
-            gi = A_0.CreateEllipseGeometry(ellipse);
-            gi2 = A_0.CreateTransformedGeometry(gi, mat);
-            A_1.DrawGeometry(gi2, A_2, A_3, A_4);
+            gi = factory.CreateEllipseGeometry(ellipse);
+            gi2 = factory.CreateTransformedGeometry(gi, mat);
+            renderTarget.DrawGeometry(gi2, brush, strokeWidth, strokeStyle);
         }
         finally
         {
@@ -522,26 +522,26 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
     }
 
     static void ShowPrimitiveXY_Design_Stroke_Fill
-        (D2DFactory A_0, RenderTarget A_1, SolidColorBrush A_2, float A_3, StrokeStyle A_4,
-        object A_5, Vector2 A_6, Vector2 A_7, Vector2 A_8)
+        (D2DFactory factory, RenderTarget renderTarget, SolidColorBrush brush, float strokeWidth, StrokeStyle strokeStyle,
+        object segment, Vector2 origin, Vector2 axisX, Vector2 axisY)
     {
         // Segment types other than line, elliptical arc and ellipse are not drawn.
-        if (A_5 is Line2D)
+        if (segment is Line2D)
         {
-            Line2D e2d = (Line2D)A_5;
-            ShowVertex(A_0, A_1, A_2, A_3, A_4, e2d, A_6, A_7, A_8);
+            Line2D e2d = (Line2D)segment;
+            ShowVertex(factory, renderTarget, brush, strokeWidth, strokeStyle, e2d, origin, axisX, axisY);
             return;
         }
-        if (A_5 is EllipticalArc2D)
+        if (segment is EllipticalArc2D)
         {
-            EllipticalArc2D e2d = (EllipticalArc2D)A_5;
-            ShowGeometry(A_0, A_1, A_2, A_3, A_4, e2d, A_6, A_7, A_8);
+            EllipticalArc2D e2d = (EllipticalArc2D)segment;
+            ShowGeometry(factory, renderTarget, brush, strokeWidth, strokeStyle, e2d, origin, axisX, axisY);
             return;
         }
-        if (A_5 is Ellipse2D)
+        if (segment is Ellipse2D)
         {
-            Ellipse2D e2d = (Ellipse2D)A_5;
-            ShowGeometry(A_0, A_1, A_2, A_3, A_4, e2d, A_6, A_7, A_8);
+            Ellipse2D e2d = (Ellipse2D)segment;
+            ShowGeometry(factory, renderTarget, brush, strokeWidth, strokeStyle, e2d, origin, axisX, axisY);
             return;
         }
     }
