@@ -15,8 +15,8 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
     private EffectPass _passDash;
     private EffectPass _passLines;
 
-    public EffectGeometryDrawer(GeometryDrawers A_0)
-        : base(A_0)
+    public EffectGeometryDrawer(GeometryDrawers drawerSet)
+        : base(drawerSet)
     {
     }
 
@@ -204,14 +204,14 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
 #pragma warning restore 0169
 
     private unsafe void _DrawPolyline(
-        ElementPenDirect3D112D A_0,
-        Rect2D A_1, double A_2)
+        ElementPenDirect3D112D pen,
+        Rect2D rect, double angle)
     {
         _LoadInputLayout();
 
         var dc = FragmentContext.D3d11Context;
 
-        SetBlendMode(A_0);
+        SetBlendMode(pen);
 
         if (ChangeStage(RenderStage.RectStroke, true, null))
         {
@@ -223,7 +223,7 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
             _passLine.Apply(0, dc);
         }
 
-        var style = A_0.GetCachedStrokeStyle(FragmentContext);
+        var style = pen.GetCachedStrokeStyle(FragmentContext);
         var uv = style != null
             ? new Vector2(style.OriginX, style.OriginY)
             : Vector2.Zero;
@@ -233,19 +233,19 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
         var pvp = MapVertices<PenVertex>(count);
         vp = (PenVertex*)pvp.ToPointer();
 
-        vp->Origin = GeometryConverter.ToDirect3D(A_1.Origin);
-        vp->Size = GeometryConverter.ToDirect3D(A_1.Size);
-        vp->StrokeWidth = (float)A_2;
+        vp->Origin = GeometryConverter.ToDirect3D(rect.Origin);
+        vp->Size = GeometryConverter.ToDirect3D(rect.Size);
+        vp->StrokeWidth = (float)angle;
         vp->Offset = uv;
-        vp->BackgroundColor = A_0.BackgroundColor;
-        vp->ForegroundColor = A_0.ForegroundColor;
+        vp->BackgroundColor = pen.BackgroundColor;
+        vp->ForegroundColor = pen.ForegroundColor;
 
         uint start = UnmapVertices();
         dc.Draw(count, start);
     }
 
     private unsafe void _DrawPolylines(
-        Rect2D A_0, double A_1)
+        Rect2D rect, double angle)
     {
         _LoadInputLayoutInstance();
 
@@ -266,9 +266,9 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
         var pvp = MapVertices<BrushVertex>(count);
         vp = (BrushVertex*)pvp.ToPointer();
 
-        vp->Origin = GeometryConverter.ToDirect3D(A_0.Origin);
-        vp->Size = GeometryConverter.ToDirect3D(A_0.Size);
-        vp->Width = (float)A_1;
+        vp->Origin = GeometryConverter.ToDirect3D(rect.Origin);
+        vp->Size = GeometryConverter.ToDirect3D(rect.Size);
+        vp->Width = (float)angle;
         vp->Color = 0;
 
         uint start = UnmapVertices();
@@ -276,8 +276,8 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
     }
 
     private unsafe void _DrawDot(
-        ElementBrushDirect3D112D A_0,
-        Rect2D A_1, double A_2)
+        ElementBrushDirect3D112D brush,
+        Rect2D rect, double angle)
     {
         _LoadInputLayoutInstance();
 
@@ -295,10 +295,10 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
             _passDash.Apply(0, dc);
         }
 
-        var origin = GeometryConverter.ToDirect3D(A_1.Origin);
-        var size = GeometryConverter.ToDirect3D(A_1.Size);
-        var width = (float)A_2;
-        var colors = A_0.SolidColors.ToArray();
+        var origin = GeometryConverter.ToDirect3D(rect.Origin);
+        var size = GeometryConverter.ToDirect3D(rect.Size);
+        var width = (float)angle;
+        var colors = brush.SolidColors.ToArray();
         var count = (uint)colors.Length;
 
         BrushVertex* vp;
@@ -319,27 +319,27 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
     }
 
     private void _DrawPrimitive(
-        ElementPenDirect3D112D A_0,
-        Rect2D A_1, double A_2)
+        ElementPenDirect3D112D pen,
+        Rect2D rect, double angle)
     {
-        _DrawPolyline(A_0, A_1, A_2);
+        _DrawPolyline(pen, rect, angle);
     }
 
     private void _DrawPrimitive(
-        ElementBrushDirect3D112D A_0, Rect2D A_1, double A_2)
+        ElementBrushDirect3D112D brush, Rect2D rect, double angle)
     {
-        if (A_0.CanDrawWithSolid)
+        if (brush.CanDrawWithSolid)
         {
-            _DrawDot(A_0, A_1, A_2);
+            _DrawDot(brush, rect, angle);
             return;
         }
 
-        BeginStencil(() => _DrawPolylines(A_1, A_2), false);
+        BeginStencil(() => _DrawPolylines(rect, angle), false);
         try
         {
-            var rt = new RotatedRect2D(A_1, A_2);
+            var rt = new RotatedRect2D(rect, angle);
             var br = rt.Bounds;
-            FillBounds(A_0, br);
+            FillBounds(brush, br);
         }
         finally
         {
@@ -348,32 +348,32 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
     }
 
     void IGeometryDrawer3.Draw(
-        ElementBrushDirect3D112D A_0, Rect2D A_1)
+        ElementBrushDirect3D112D brush, Rect2D rect)
     {
-        _DrawDot(A_0, A_1, 0);
+        _DrawDot(brush, rect, 0);
     }
 
     void IGeometryDrawer3.Draw(
-        ElementPenDirect3D112D A_0, Rect2D A_1, double A_2)
+        ElementPenDirect3D112D pen, Rect2D rect, double angle)
     {
-        _DrawPrimitive(A_0, A_1, A_2);
+        _DrawPrimitive(pen, rect, angle);
     }
 
     void IGeometryDrawer3.Draw(
-        ElementBrushDirect3D112D A_0, Rect2D A_1, double A_2)
+        ElementBrushDirect3D112D brush, Rect2D rect, double angle)
     {
-        _DrawPrimitive(A_0, A_1, A_2);
+        _DrawPrimitive(brush, rect, angle);
     }
 
-    void IGeometryDrawer3.Draw(ElementBrushAndPenDirect3D112D A_0, Rect2D A_1, double A_2)
+    void IGeometryDrawer3.Draw(ElementBrushAndPenDirect3D112D brushAndPen, Rect2D rect, double angle)
     {
-        if (A_0.Brush != null)
+        if (brushAndPen.Brush != null)
         {
-            _DrawPrimitive(A_0.Brush, A_1, A_2);
+            _DrawPrimitive(brushAndPen.Brush, rect, angle);
         }
-        if (A_0.Pen != null)
+        if (brushAndPen.Pen != null)
         {
-            _DrawPrimitive(A_0.Pen, A_1, A_2);
+            _DrawPrimitive(brushAndPen.Pen, rect, angle);
         }
     }
 
