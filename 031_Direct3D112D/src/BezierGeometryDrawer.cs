@@ -8,56 +8,56 @@ internal sealed class BezierGeometryDrawer
     : GeometryDrawerBase2, IBezierGeometryDrawer, GeometryDrawerBase
 {
     public BezierGeometryDrawer(
-        GeometryDrawers A_0)
-        : base(A_0)
+        GeometryDrawers drawerSet)
+        : base(drawerSet)
     {
     }
 
     void IBezierGeometryDrawer.DrawOutline(
-        ElementPenDirect3D112D A_0, Vector2[] A_1, bool A_2)
+        ElementPenDirect3D112D pen, Vector2[] points, bool loops)
     {
         // Drawer の委譲
 
-        if (A_1.Length < 4)
+        if (points.Length < 4)
         {
             return;
         }
 
-        var edges = PolyBezier2D.GetEdges(A_1, A_2);
-        var l1 = DrawerSet.BezierDrawer;
+        var edges = PolyBezier2D.GetEdges(points, loops);
+        var bezierDrawer = DrawerSet.BezierDrawer;
 
         foreach (var edge in edges)
         {
-            l1.Draw(A_0, edge);
+            bezierDrawer.Draw(pen, edge);
         }
     }
 
-    private void _DrawPrimitive(PolyBezierArea2D A_0)
+    private void _DrawPrimitive(PolyBezierArea2D area)
     {
         var vs = new List<Vector2>();
-        var l1 = DrawerSet.BezierDrawer;
-        foreach (var p in A_0.Edges)
+        var bezierDrawer = DrawerSet.BezierDrawer;
+        foreach (var p in area.Edges)
         {
             vs.Add(p.Start);
-            l1.Draw(p, (ICollection<Vector2>)vs);
+            bezierDrawer.Draw(p, (ICollection<Vector2>)vs);
         }
         DrawerSet.PolylineDrawer.Draw(vs.ToArray());
     }
 
     void IBezierGeometryDrawer.DrawArea(
-        ElementBrushDirect3D112D A_0, PolyBezierArea2D A_1)
+        ElementBrushDirect3D112D brush, PolyBezierArea2D area)
     {
-        if (A_1.Points.Length < 3)
+        if (area.Points.Length < 3)
         {
             return;
         }
 
-        BeginStencil(() => _DrawPrimitive(A_1), false);
+        BeginStencil(() => _DrawPrimitive(area), false);
 
         try
         {
-            var rb = A_1.RoughBounds;
-            FillBounds(A_0, rb);
+            var rb = area.RoughBounds;
+            FillBounds(brush, rb);
         }
         finally
         {
