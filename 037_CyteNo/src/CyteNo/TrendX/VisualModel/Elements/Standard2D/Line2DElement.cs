@@ -44,15 +44,15 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 		/// </summary>
 		
 		public Line2D Line;
-		private void Draw(ElementDrawContextDirect3D11 A_0, OperationElementModifier A_1)
+		private void Draw(ElementDrawContextDirect3D11 context, OperationElementModifier modifier)
 		{
-			Color color = A_0.GetAssistantPenColor();
+			Color color = context.GetAssistantPenColor();
 			if (color.A == 0)
 				return;
 		
-			Matrix4? matrix3D = OperationElementModifier.GetElementToWorldMatrix3D(A_1);
+			Matrix4? matrix3D = OperationElementModifier.GetElementToWorldMatrix3D(modifier);
 			LineElementDrawFragmentDirect3D11 loc = new LineElementDrawFragmentDirect3D11(color, matrix3D, this.Line);
-			A_0.AddFragment(loc);
+			context.AddFragment(loc);
 		}
 		protected Line2DElement(ElementFactory factory)
 			: base(factory)
@@ -162,43 +162,43 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			}
 		}
 		
-		private void Draw(ElementDrawContextDirect3D112D A_0, OperationElementModifier A_1)
+		private void Draw(ElementDrawContextDirect3D112D context, OperationElementModifier modifier)
 		{
-			ElementPenFragmentDirect3D112D pen = A_0.CreatePen(this.States, this.PenThickness, this.PenDashStyle, this.PenColor);
+			ElementPenFragmentDirect3D112D pen = context.CreatePen(this.States, this.PenThickness, this.PenDashStyle, this.PenColor);
 			
 			if(pen==null)return;
 			
 			
-			Matrix2D? matrix2D = OperationElementModifier.GetElementToSectionMatrix2D(A_1);
+			Matrix2D? matrix2D = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
 			LineElementDrawFragmentDirect3D112D loc = new LineElementDrawFragmentDirect3D112D(pen, matrix2D, Line);
-			A_0.AddFragment(loc);
+			context.AddFragment(loc);
 		}
 		
 		
-		private void Draw(ElementDrawContextWpf2D A_0, OperationElementModifier A_1)
+		private void Draw(ElementDrawContextWpf2D context, OperationElementModifier modifier)
 		{
-			ElementPenFragmentWpf2D pen = A_0.CreatePen(States, PenThickness, PenDashStyle, PenColor);
+			ElementPenFragmentWpf2D pen = context.CreatePen(States, PenThickness, PenDashStyle, PenColor);
 			
 			if(pen == null){
 				return;
 			}
 			
 			
-			Matrix2D? matrix2D = OperationElementModifier.GetElementToSectionMatrix2D(A_1);
+			Matrix2D? matrix2D = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
 			LineElementDrawFragmentWpf2D loc = new LineElementDrawFragmentWpf2D(pen, matrix2D, Line);
-			A_0.AddFragment(loc);
+			context.AddFragment(loc);
 		}
 		
 		
-		private void Draw(ElementDrawContextGdi2D A_0, OperationElementModifier A_1)
+		private void Draw(ElementDrawContextGdi2D context, OperationElementModifier modifier)
 		{
-			ElementPenFragmentGdi2D pen = A_0.CreatePen(States, PenThickness, PenDashStyle, PenColor);
+			ElementPenFragmentGdi2D pen = context.CreatePen(States, PenThickness, PenDashStyle, PenColor);
 			if (pen == null)
 				return;
 		
-			Matrix2D? matrix2D = OperationElementModifier.GetElementToSectionMatrix2D(A_1);
+			Matrix2D? matrix2D = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
 			LineElementDrawFragmentGdi2D loc = new LineElementDrawFragmentGdi2D(pen, matrix2D, Line);
-			A_0.AddFragment(loc);
+			context.AddFragment(loc);
 		}
 		
 		protected bool OperateCore(GetBoundsElementOperation operation, OperationElementModifier modifier)
@@ -657,37 +657,37 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 			
 			return base.OperateCore(operation, modifier);
 		}
-		private void Draw(ElementDrawContextDirect2D1 A_0, OperationElementModifier A_1)
+		private void Draw(ElementDrawContextDirect2D1 context, OperationElementModifier modifier)
 		{
-			ElementPenFragmentDirect2D1 pen = A_0.CreatePen(this.States, this.PenThickness, this.PenDashStyle, this.PenColor);
+			ElementPenFragmentDirect2D1 pen = context.CreatePen(this.States, this.PenThickness, this.PenDashStyle, this.PenColor);
 			
 			if (pen == null){
 				return;
 			}
 			
 			
-			Matrix2D? matrix2D = OperationElementModifier.GetElementToSectionMatrix2D(A_1);
+			Matrix2D? matrix2D = OperationElementModifier.GetElementToSectionMatrix2D(modifier);
 			LineElementDrawFragmentDirect2D1 loc = new LineElementDrawFragmentDirect2D1(pen, matrix2D, this.Line);
-			A_0.AddFragment(loc);
+			context.AddFragment(loc);
 		}
 		
 		
-		private void Draw(ElementDrawContextDirect3D9 A_0, OperationElementModifier A_1)
+		private void Draw(ElementDrawContextDirect3D9 context, OperationElementModifier modifier)
 		{
-			Model model = A_0.Model;
+			Model model = context.Model;
 
-			Color color = A_0.GetAssistantPenColor();
+			Color color = context.GetAssistantPenColor();
 			
 			if (color.A == 0){
 				return;
 			}
 		
-			Matrix4? matrix3D = OperationElementModifier.GetElementToWorldMatrix3D(A_1);
+			Matrix4? matrix3D = OperationElementModifier.GetElementToWorldMatrix3D(modifier);
 			ElementTypeResourceCollection elementTypeResourceCollection = model.ElementTypeResources;
 			Common2DElementTypeResourceDirect3D9 common2DElementTypeResourceDirect3D = elementTypeResourceCollection.GetItem<Common2DElementTypeResourceDirect3D9>();
 			Line2DElementTypeResourceDirect3D9 line2DElementTypeResourceDirect3D = elementTypeResourceCollection.GetItem<Line2DElementTypeResourceDirect3D9>();
 			Line2DElementDrawFragmentDirect3D9 loc = new Line2DElementDrawFragmentDirect3D9(common2DElementTypeResourceDirect3D, line2DElementTypeResourceDirect3D, color, matrix3D, this.Line);
-			A_0.AddFragment(loc);
+			context.AddFragment(loc);
 		}
 	}
 }
