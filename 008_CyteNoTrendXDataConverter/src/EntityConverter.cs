@@ -57,20 +57,20 @@ namespace CyteNo.TrendX.DataConverter
             }
             uint IConverter.AppendWithOffset(uint offset)
             {
-                uint num;
+                uint key;
                 if (Target.LayerMap.Count > 0)
                 {
-                    uint num2 = Target.LayerMap.Max(p => p.Key);
+                    uint highestKey = Target.LayerMap.Max(p => p.Key);
                     // Keys above the current highest are never reused: an offset of 100 with a
                     // highest key of 40 gives 100, while an offset of 30 gives 41.
-                    num = ((offset > num2) ? offset : (num2 + 1u));
+                    key = ((offset > highestKey) ? offset : (highestKey + 1u));
                 }
                 else
                 {
-                    num = offset;
+                    key = offset;
                 }
-                Target.LayerMap.Add(num, Object.GetLayerItem());
-                return num;
+                Target.LayerMap.Add(key, Object.GetLayerItem());
+                return key;
             }
             void IConverter.Overwrite(uint key)
             {
@@ -213,11 +213,11 @@ namespace CyteNo.TrendX.DataConverter
         /// Deferred: converters are created as ConvertItems enumerates, so layIt is read only once
         /// the conversion runs.
         /// </summary>
-        private static IEnumerable<IConverter> CreateLayerConverters(IEnumerable<ILayerConverter> A_0, dcModel A_1)
+        private static IEnumerable<IConverter> CreateLayerConverters(IEnumerable<ILayerConverter> layerConverters, dcModel model)
         {
-            foreach (var item in A_0)
+            foreach (var item in layerConverters)
             {
-                yield return new ConverterLayer(item, A_1);
+                yield return new ConverterLayer(item, model);
             }
         }
 
@@ -265,45 +265,45 @@ namespace CyteNo.TrendX.DataConverter
         }
 
         /// <summary>
-        /// Sets A_2 and A_3 from the conversion method for source key A_1 and returns the flag;
+        /// Sets append and overwrite from the conversion method for sourceKey and returns the flag;
         /// both are reset to false first, so callers never see values from a previous call.
         /// </summary>
-        private static bool GetConversionFlags(ConversionSettings A_0, uint A_1, ref bool A_2, ref bool A_3)
+        private static bool GetConversionFlags(ConversionSettings settings, uint sourceKey, ref bool append, ref bool overwrite)
         {
             // This starting value survives only for Overload and for Choice with no info or an
             // unknown import type; the other branches overwrite it.
-            bool flag = A_0.ConversionKeyOffset > A_1;
-            A_2 = false;
-            A_3 = false;
-            switch (A_0.ConversionMethod)
+            bool flag = settings.ConversionKeyOffset > sourceKey;
+            append = false;
+            overwrite = false;
+            switch (settings.ConversionMethod)
             {
                 case ConverterParameters.ConversionType.DefaultOnly:
-                    A_2 = false;
+                    append = false;
                     flag = true;
                     break;
                 case ConverterParameters.ConversionType.AppendAll:
-                    A_2 = true;
+                    append = true;
                     flag = true;
                     break;
                 case ConverterParameters.ConversionType.AppendIfFewer:
-                    if (A_1 <= A_0.ConversionKeyOffset)
+                    if (sourceKey <= settings.ConversionKeyOffset)
                     {
-                        A_3 = true;
+                        overwrite = true;
                     }
                     else
                     {
-                        // Appends only when no choice entry exists at A_1 shifted by the offset.
-                        A_2 = !A_0.ChoiceKey.ContainsKey(A_1 + A_0.ConversionKeyOffset);
+                        // Appends only when no choice entry exists at sourceKey shifted by the offset.
+                        append = !settings.ChoiceKey.ContainsKey(sourceKey + settings.ConversionKeyOffset);
                     }
-                    flag = A_2 || A_3;
+                    flag = append || overwrite;
                     break;
                 case ConverterParameters.ConversionType.Overload:
-                    A_3 = true;
+                    overwrite = true;
                     break;
                 case ConverterParameters.ConversionType.Choice:
                     {
-                        // The indexer throws when A_1 has no entry in ChoiceInfo.
-                        ConvertInfoBase convertInfoBase = A_0.ChoiceInfo[A_1];
+                        // The indexer throws when sourceKey has no entry in ChoiceInfo.
+                        ConvertInfoBase convertInfoBase = settings.ChoiceInfo[sourceKey];
                         if (convertInfoBase != null)
                         {
                             switch (convertInfoBase.ImportType)
@@ -312,11 +312,11 @@ namespace CyteNo.TrendX.DataConverter
                                     flag = true;
                                     break;
                                 case ImportItemType.Overload:
-                                    A_3 = true;
+                                    overwrite = true;
                                     flag = true;
                                     break;
                                 case ImportItemType.Append:
-                                    A_2 = true;
+                                    append = true;
                                     flag = true;
                                     break;
                             }
@@ -324,7 +324,7 @@ namespace CyteNo.TrendX.DataConverter
                         break;
                     }
                 default:
-                    A_2 = true;
+                    append = true;
                     flag = true;
                     break;
             }
