@@ -44,10 +44,10 @@ internal static class MarkerShapes
     /// Returns null when the marker value is past the end of the table; negative values are not
     /// checked and would throw.
     /// </summary>
-    internal static LazyMarkerShape GetShape(MarkerType A_0)
+    internal static LazyMarkerShape GetShape(MarkerType markerType)
     {
         EnsureTriangleInitializer();
-        int index = (int)A_0;
+        int index = (int)markerType;
         if (index >= _rgShapes.Length)
         {
             return null;
@@ -96,15 +96,15 @@ internal static class MarkerShapes
     /// </summary>
     private static MarkerMesh CreatePlus()
     {
-        Vector2 a2 = new Vector2(0.5f, 0f);
-        Vector2 a3 = new Vector2(0f, 0.5f);
+        Vector2 horizontal = new Vector2(0.5f, 0f);
+        Vector2 vertical = new Vector2(0f, 0.5f);
         Vector2[] array;
         ushort[] rgIndices;
         Vector2[] array2 = new Vector2[4];
-        array2[0] = -a2;
-        array2[1] = a2;
-        array2[2] = -a3;
-        array2[3] = a3;
+        array2[0] = -horizontal;
+        array2[1] = horizontal;
+        array2[2] = -vertical;
+        array2[3] = vertical;
         array = array2;
         rgIndices = new ushort[4]
         {
@@ -119,15 +119,15 @@ internal static class MarkerShapes
     private static MarkerMesh CreateCross()
     {
         // 0.35355338 is half of HalfSqrt2, so each diagonal is one unit long, matching the plus.
-        Vector2 a2 = new Vector2(0.35355338f, 0.35355338f);
-        Vector2 a3 = new Vector2(-0.35355338f, 0.35355338f);
+        Vector2 diagonal = new Vector2(0.35355338f, 0.35355338f);
+        Vector2 antiDiagonal = new Vector2(-0.35355338f, 0.35355338f);
         Vector2[] array;
         ushort[] rgIndices;
         Vector2[] array2 = new Vector2[4];
-        array2[0] = -a2;
-        array2[1] = a2;
-        array2[2] = -a3;
-        array2[3] = a3;
+        array2[0] = -diagonal;
+        array2[1] = diagonal;
+        array2[2] = -antiDiagonal;
+        array2[3] = antiDiagonal;
         array = array2;
         rgIndices = new ushort[4]
         {
@@ -143,18 +143,18 @@ internal static class MarkerShapes
     {
         // Three unit-length segments 60 degrees apart: 0.4330127 is HalfSqrt3/2 and 0.25 is
         // Half/2.
-        Vector2 a2 = new Vector2(0f, 0.5f);
-        Vector2 a3 = new Vector2(-0.4330127f, 0.25f);
-        Vector2 a4 = new Vector2(0.4330127f, 0.25f);
+        Vector2 up = new Vector2(0f, 0.5f);
+        Vector2 upLeft = new Vector2(-0.4330127f, 0.25f);
+        Vector2 upRight = new Vector2(0.4330127f, 0.25f);
         Vector2[] array;
         ushort[] rgIndices;
         Vector2[] array2 = new Vector2[6];
-        array2[0] = -a2;
-        array2[1] = a2;
-        array2[2] = -a3;
-        array2[3] = a3;
-        array2[4] = -a4;
-        array2[5] = a4;
+        array2[0] = -up;
+        array2[1] = up;
+        array2[2] = -upLeft;
+        array2[3] = upLeft;
+        array2[4] = -upRight;
+        array2[5] = upRight;
         array = array2;
         rgIndices = new ushort[6]
         {
@@ -174,39 +174,39 @@ internal static class MarkerShapes
     private static MarkerMesh CreateCircle()
     {
         Vector2[] array = new Vector2[32];
-        Vector2 vector2 = new Vector2((float)Math.Cos(0.19634954631328583), (float)Math.Sin(0.19634954631328583));
-        Vector2 a3 = new Vector2(0.5f, 0f);
+        Vector2 step = new Vector2((float)Math.Cos(0.19634954631328583), (float)Math.Sin(0.19634954631328583));
+        Vector2 point = new Vector2(0.5f, 0f);
         // Vertex 0 is (-0.5, 0) and vertex 16 is its opposite; each loop pass fills point k and
         // point k+16 as a mirrored pair.
-        array[0] = -a3;
-        array[16] = a3;
-        for (int num3 = 1; num3 < 16; num3++)
+        array[0] = -point;
+        array[16] = point;
+        for (int k = 1; k < 16; k++)
         {
-            // Complex multiplication by (cos, sin) rotates a3 a further pi/16; rounding error
+            // Complex multiplication by (cos, sin) rotates point a further pi/16; rounding error
             // builds up over 15 steps.
-            a3 = new Vector2(a3.X * vector2.X - a3.Y * vector2.Y, a3.Y * vector2.X + a3.X * vector2.Y);
-            array[num3] = -a3;
-            array[num3 + 16] = a3;
+            point = new Vector2(point.X * step.X - point.Y * step.Y, point.Y * step.X + point.X * step.Y);
+            array[k] = -point;
+            array[k + 16] = point;
         }
-        ushort[] array2 = Enumerable.Range(0, 64).Select(idx => MarkerIndexFromTriangleIndex(idx)).ToArray();
+        ushort[] rgIndices = Enumerable.Range(0, 64).Select(idx => MarkerIndexFromTriangleIndex(idx)).ToArray();
         // The last index would be 32, past the end of the 32 vertex array, so it is set back to 0
         // to close the ring.
-        array2[array2.Length - 1] = array2[0];
-        return new MarkerMesh(array, array2);
+        rgIndices[rgIndices.Length - 1] = rgIndices[0];
+        return new MarkerMesh(array, rgIndices);
     }
 
     private static MarkerMesh CreateTriangle()
     {
         // Equilateral triangle with its centroid at the origin and side length 2*0.57735026, about
         // 1.1547.
-        Vector2 a2 = new Vector2(0f, 0.6666667f);
-        Vector2 a3 = new Vector2(-0.57735026f, -0.33333334f);
-        Vector2 a4 = new Vector2(0.57735026f, -0.33333334f);
+        Vector2 top = new Vector2(0f, 0.6666667f);
+        Vector2 bottomLeft = new Vector2(-0.57735026f, -0.33333334f);
+        Vector2 bottomRight = new Vector2(0.57735026f, -0.33333334f);
         Vector2[] array = new Vector2[3]
         {
-             a2,
-             a3,
-             a4
+             top,
+             bottomLeft,
+             bottomRight
          };
         // Segment pairs 0-1, 1-2, 2-0 close the outline.
         ushort[] rgIndices = new ushort[6]
@@ -224,15 +224,15 @@ internal static class MarkerShapes
     private static MarkerMesh CreateSquare()
     {
         // Unit square centred on the origin; vertices run counter-clockwise from (-0.5,-0.5).
-        Vector2 a5 = new Vector2(0.5f, 0.5f);
-        Vector2 a6 = new Vector2(-0.5f, 0.5f);
+        Vector2 topRight = new Vector2(0.5f, 0.5f);
+        Vector2 topLeft = new Vector2(-0.5f, 0.5f);
         Vector2[] array;
         ushort[] rgIndices;
         Vector2[] array2 = new Vector2[4];
-        array2[0] = -a5;
-        array2[1] = -a6;
-        array2[2] = a5;
-        array2[3] = a6;
+        array2[0] = -topRight;
+        array2[1] = -topLeft;
+        array2[2] = topRight;
+        array2[3] = topLeft;
         array = array2;
         rgIndices = new ushort[8]
         {
@@ -268,10 +268,10 @@ internal static class MarkerShapes
 
         public readonly ushort[] Indices;
 
-        internal MarkerMesh(Vector2[] A_0, ushort[] A_1)
+        internal MarkerMesh(Vector2[] vertices, ushort[] indices)
         {
-            Vertices = A_0;
-            Indices = A_1;
+            Vertices = vertices;
+            Indices = indices;
         }
     }
 
@@ -281,9 +281,9 @@ internal static class MarkerShapes
 
         private MarkerMesh m_Mesh;
 
-        public LazyMarkerShape(Func<MarkerMesh> A_0)
+        public LazyMarkerShape(Func<MarkerMesh> factory)
         {
-            m_Factory = A_0;
+            m_Factory = factory;
         }
 
         public MarkerMesh Mesh
