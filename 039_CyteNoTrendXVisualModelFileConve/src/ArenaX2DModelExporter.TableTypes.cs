@@ -16,15 +16,15 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
     {
       private readonly Dictionary<uint, ushort> valueMap;
 
-      public ColorIndexMap(Dictionary<uint, ushort> A_0) => this.valueMap = A_0;
+      public ColorIndexMap(Dictionary<uint, ushort> valueMap) => this.valueMap = valueMap;
 
       [IndexerName("Item")]
-      public ushort this[uint A_0]
+      public ushort this[uint key]
       {
         get
         {
           ushort num;
-          if (!this.valueMap.TryGetValue(A_0, out num))
+          if (!this.valueMap.TryGetValue(key, out num))
             return ushort.MaxValue;
           else
             return num;
@@ -39,10 +39,10 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
       private static Func<LayerSetItem, uint> selectLayerKey;
       private static Func<ushort, bool> hasIndex;
 
-      public static ItemSet CreateFromLayerSet(LayerSet layerSet, ColorIndexMap A_1)
+      public static ItemSet CreateFromLayerSet(LayerSet layerSet, ColorIndexMap layerIndices)
       {
         LayerIndexResolver resolver = new LayerIndexResolver();
-        resolver.lookup = A_1;
+        resolver.lookup = layerIndices;
         UndoableObjectList<LayerSetItem> items = layerSet.Items;
         if (((ObservableList<LayerSetItem>) items).Count == 0)
           return (ItemSet) null;
@@ -57,14 +57,14 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         return itemSet;
       }
 
-      public static ItemSet CreateFromIndices(string A_0, ushort[] A_1)
+      public static ItemSet CreateFromIndices(string name, ushort[] indices)
       {
-        if (A_1.Length == 0)
+        if (indices.Length == 0)
           return (ItemSet) null;
-        string str = ArenaX2DModelExporter.ToText(A_0, "Selection");
+        string str = ArenaX2DModelExporter.ToText(name, "Selection");
         ItemSet itemSet = new ItemSet();
         itemSet.name = str;
-        itemSet.indices = A_1;
+        itemSet.indices = indices;
         return itemSet;
       }
 
@@ -78,7 +78,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
       {
         public ColorIndexMap lookup;
 
-        public ushort ResolveIndex(LayerSetItem A_0) => this.lookup[A_0.Layer];
+        public ushort ResolveIndex(LayerSetItem item) => this.lookup[item.Layer];
       }
     }
 
@@ -88,16 +88,16 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
       public string label;
       public LayerFlags visibility;
 
-      public static LayerInfo Build(uint A_0, Model A_1)
+      public static LayerInfo Build(uint layerId, Model model)
       {
-        LayerItem layerItem1 = A_1.LayerMap[A_0];
+        LayerItem layerItem1 = model.LayerMap[layerId];
         if (layerItem1 == null)
           layerItem1 = new LayerItem();
-        string str = string.Format("{0:x2} {1}", (object) (1U + A_0), (object) layerItem1.Name);
+        string str = string.Format("{0:x2} {1}", (object) (1U + layerId), (object) layerItem1.Name);
         str = ArenaX2DModelExporter.ToText(str, "Layer");
         LayerFlags flags = layerItem1.IsVisible ? LayerFlags.Visible : LayerFlags.None;
         LayerInfo layerInfo = new LayerInfo();
-        layerInfo.layerId = A_0;
+        layerInfo.layerId = layerId;
         layerInfo.label = str;
         layerInfo.visibility = flags;
         return layerInfo;
@@ -113,14 +113,14 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
       public byte[] bits;
       private static Func<int, byte> bitSelector;
 
-      public static DashPattern FromDashStyle(Model A_0, uint A_1)
+      public static DashPattern FromDashStyle(Model model, uint penDashStyle)
       {
         DashPatternBuilder builder = new DashPatternBuilder();
-        PenDashStyleItem dashStyleItem = A_0.PenDashStyleMap[A_1];
+        PenDashStyleItem dashStyleItem = model.PenDashStyleMap[penDashStyle];
         if (dashStyleItem == null || dashStyleItem.DashStyle == null || dashStyleItem.DashStyle.Length == 0)
           return (DashPattern) null;
         builder.dashLengths = (double[]) dashStyleItem.DashStyle.Clone();
-        double num2 = 1.0 / A_0.FigureMap.RootScale;
+        double num2 = 1.0 / model.FigureMap.RootScale;
         for (int index1 = 0; index1 < builder.dashLengths.Length; ++index1)
           builder.dashLengths[index1] *= num2;
         int count = builder.dashLengths.Length;
@@ -165,9 +165,9 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         return num;
       }
 
-      public override bool Equals(object A_0)
+      public override bool Equals(object obj)
       {
-        DashPattern other = (DashPattern) A_0;
+        DashPattern other = (DashPattern) obj;
         if (this.thickness != other.thickness || this.patternLength != other.patternLength)
           return false;
         return Enumerable.SequenceEqual<byte>((IEnumerable<byte>) this.bits, (IEnumerable<byte>) other.bits);
@@ -181,15 +181,15 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         public double[] cumulativeLengths;
         public double unitScale;
 
-        public IEnumerable<double> GetDashes(int A_0) => this.dashLengths;
+        public IEnumerable<double> GetDashes(int repeat) => this.dashLengths;
 
-        public double GetOffset(int A_0) => (A_0 + 0.5f) * this.unitScale;
+        public double GetOffset(int sample) => (sample + 0.5f) * this.unitScale;
 
-        public int FindIndex(double A_0)
+        public int FindIndex(double offset)
         {
           ThresholdPredicate predicate = new ThresholdPredicate();
           predicate.owner = this;
-          predicate.threshold = A_0;
+          predicate.threshold = offset;
           return Array.FindIndex<double>(this.cumulativeLengths, new Predicate<double>(predicate.IsAboveThreshold));
         }
 
@@ -198,7 +198,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
           public DashPatternBuilder owner;
           public double threshold;
 
-          public bool IsAboveThreshold(double A_0) => A_0 > this.threshold;
+          public bool IsAboveThreshold(double length) => length > this.threshold;
         }
       }
     }
@@ -219,11 +219,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
       public int counter;
       public ArenaX2DModelExporter exporter;
 
-      public IndexedItem<uint, int> NextKey(uint A_0) => new IndexedItem<uint, int>(A_0, this.counter++);
+      public IndexedItem<uint, int> NextKey(uint key) => new IndexedItem<uint, int>(key, this.counter++);
 
-      public IndexedItem<int, int> NextImageKey(BitmapSource A_0, int A_1) => new IndexedItem<int, int>(A_1, this.counter++);
+      public IndexedItem<int, int> NextImageKey(BitmapSource image, int index) => new IndexedItem<int, int>(index, this.counter++);
 
-      public KeyValuePair<int, byte[]> EncodeImage(KeyValuePair<int, int> A_0) => new KeyValuePair<int, byte[]>(A_0.Value, ArenaX2DModelExporter.EncodeBitmap(this.images[A_0.Key], false));
+      public KeyValuePair<int, byte[]> EncodeImage(KeyValuePair<int, int> pair) => new KeyValuePair<int, byte[]>(pair.Value, ArenaX2DModelExporter.EncodeBitmap(this.images[pair.Key], false));
     }
 
     private sealed class ColorMapper
@@ -235,9 +235,9 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
       public Dictionary<uint, ushort> colorIndices;
       public ArenaX2DModelExporter exporter;
 
-      public bool TryApplyPenColor(Element A_0, ElementOperation A_1, OperationElementModifier A_2)
+      public bool TryApplyPenColor(Element element, ElementOperation operation, OperationElementModifier modifier)
       {
-        if (!A_0.Operate(this.penColorOperation, A_2))
+        if (!element.Operate(this.penColorOperation, modifier))
           return false;
         uint? nullable = this.penColorOperation.PenColor.Value;
         if (nullable.HasValue)
@@ -246,17 +246,17 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         return true;
       }
 
-      public uint GetPenColor(uint A_0)
+      public uint GetPenColor(uint penColor)
       {
-        PenColorItem penColorItem = this.exporter.Model.PenColorMap[A_0];
+        PenColorItem penColorItem = this.exporter.Model.PenColorMap[penColor];
         if (penColorItem == null)
           return this.defaultColor;
         return penColorItem.Color;
       }
 
-      public DualValue<uint, uint> SelectColor(uint A_0) => new DualValue<uint, uint>(A_0, this.colorSelector(A_0));
+      public DualValue<uint, uint> SelectColor(uint penColor) => new DualValue<uint, uint>(penColor, this.colorSelector(penColor));
 
-      public ushort GetColorIndex(KeyValuePair<uint, uint> A_0) => this.colorIndices[A_0.Value];
+      public ushort GetColorIndex(KeyValuePair<uint, uint> pair) => this.colorIndices[pair.Value];
     }
 
     private sealed class DashIndexMapper
@@ -264,7 +264,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
       public Dictionary<DashPattern, ushort> dashIndices;
       public ArenaX2DModelExporter exporter;
 
-      public ushort GetDashIndex(KeyValuePair<uint, DashPattern> A_0) => this.dashIndices[A_0.Value];
+      public ushort GetDashIndex(KeyValuePair<uint, DashPattern> pair) => this.dashIndices[pair.Value];
     }
 
     private sealed class ScaleIndexContext
@@ -274,9 +274,9 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
       public Dictionary<float, ushort> thicknessIndices;
       public ArenaX2DModelExporter exporter;
 
-      public float GetThickness(uint A_0)
+      public float GetThickness(uint penThickness)
       {
-        PenThicknessItem penThicknessItem = this.exporter.Model.PenThicknessMap[A_0];
+        PenThicknessItem penThicknessItem = this.exporter.Model.PenThicknessMap[penThickness];
         if (penThicknessItem == null)
           return 0.0f;
         float num1 = (float) (penThicknessItem.Thickness * this.scale);
@@ -285,9 +285,9 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
         return num1;
       }
 
-      public DualBox<uint, float> SelectThickness(uint A_0) => new DualBox<uint, float>(A_0, this.thicknessSelector(A_0));
+      public DualBox<uint, float> SelectThickness(uint penThickness) => new DualBox<uint, float>(penThickness, this.thicknessSelector(penThickness));
 
-      public ushort GetThicknessIndex(KeyValuePair<uint, float> A_0) => this.thicknessIndices[A_0.Value];
+      public ushort GetThicknessIndex(KeyValuePair<uint, float> pair) => this.thicknessIndices[pair.Value];
     }
 
     private sealed partial class CodePointReader
