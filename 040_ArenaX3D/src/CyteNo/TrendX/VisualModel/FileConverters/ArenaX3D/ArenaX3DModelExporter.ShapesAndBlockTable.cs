@@ -16,30 +16,30 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
         /// Breadth-first order: every node is added before its children, siblings are adjacent, and the root always
         /// lands at index 0. A null Children array makes the node a leaf.
         /// </summary>
-        private static void CollectNodes(MeshGraph.MeshNode A_0, List<MeshGraph.MeshNode> A_1)
+        private static void CollectNodes(MeshGraph.MeshNode node, List<MeshGraph.MeshNode> nodes)
         {
             MeshGraph.MeshNode[] aoChildren;
             int intC;
 			MeshGraph.MeshNode loChild;
-            A_1.Add(A_0);
-            for (int intn = A_1.Count - 1; intn < A_1.Count; intn++)
+            nodes.Add(node);
+            for (int intn = nodes.Count - 1; intn < nodes.Count; intn++)
             {
-                A_0 = A_1[intn];
-                if (A_0.Children != null)
+                node = nodes[intn];
+                if (node.Children != null)
                 {
-                    aoChildren = A_0.Children;
+                    aoChildren = node.Children;
                     intC = aoChildren.Length;
                     for (int inti = 0; inti < intC; inti++)
                     {
                         loChild = aoChildren[inti];
-                        A_1.Add(loChild);
+                        nodes.Add(loChild);
                     }
                 }
             }
         }
         #endregion
         #region BuildSubmesh(MeshNode,ref UInt32,ref UInt16)
-        private MaterialRef BuildSubmesh(MeshGraph.MeshNode A_0, ref uint A_1, ref ushort A_2)
+        private MaterialRef BuildSubmesh(MeshGraph.MeshNode node, ref uint vertexOffset, ref ushort nextChild)
         {
             ushort liMaterialIndex;
             uint liOffset;
@@ -49,24 +49,24 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             ushort liFirstChild;
             ushort liChildCount;
             // Holds UInt16.MaxValue when the node has no material name or the name is unknown.
-            liMaterialIndex = this.LookupNodeIndex(A_0.MaterialName);
-            liOffset = A_1;
-            liPositionCount = A_0.Positions != null ? A_0.Positions.Length : 0;
-            liNormalCount = A_0.Normals != null ? A_0.Normals.Length : 0;
+            liMaterialIndex = this.LookupNodeIndex(node.MaterialName);
+            liOffset = vertexOffset;
+            liPositionCount = node.Positions != null ? node.Positions.Length : 0;
+            liNormalCount = node.Normals != null ? node.Normals.Length : 0;
             // Only vertices that have both a position and a normal are counted. For example, 10
             // positions and 8 normals give a length of 8, and a missing array gives 0.
             liLength = (uint)System.Math.Min(liPositionCount, liNormalCount);
-            liFirstChild = A_2;
-            liChildCount = (ushort)(A_0.Children != null ? A_0.Children.Length : 0);
+            liFirstChild = nextChild;
+            liChildCount = (ushort)(node.Children != null ? node.Children.Length : 0);
             // Running vertex offset: each submesh starts where the previous one ended. For
             // example, lengths 8 and 5 give offsets 0 and 8, and the next offset is 13.
-            A_1 = A_1 + liLength;
+            vertexOffset = vertexOffset + liLength;
             // This advances the shared child counter by this node's child count. The addition
             // wraps if it passes the range of UInt16.
-            A_2 = (ushort)(A_2 + liChildCount);
+            nextChild = (ushort)(nextChild + liChildCount);
             return new MaterialRef()
                 {
-                    Transform = ToMatrix4F(A_0.Transform),
+                    Transform = ToMatrix4F(node.Transform),
                     Offset = liOffset,
                     Length = liLength,
                     Bone = liMaterialIndex,
@@ -76,10 +76,10 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
         }
         #endregion
         #region WriteModel(ModelPart)
-        private ChunkCode? WriteModel(ModelPart A_0)
+        private ChunkCode? WriteModel(ModelPart part)
         {
             AnimatedObject loModel;
-            loModel = A_0 as AnimatedObject;
+            loModel = part as AnimatedObject;
             if (loModel == null)
             {
                 // A null result means this part is not an AnimatedObject and no chunk was written.
@@ -126,11 +126,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		/// <summary>
 		/// Only Vertex0Index16 sets bit 1. Every other vertex type keeps None7.
 		/// </summary>
-		private static ImportOptions GetIndexFlags(VertexType A_0)
+		private static ImportOptions GetIndexFlags(VertexType vertexType)
 		{
 			ImportOptions loOptions =
 				ImportOptions.None7;
-			switch (A_0)
+			switch (vertexType)
 			{
 				case VertexType.Vertex0Index32:
 				{
@@ -151,7 +151,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		}
 		#endregion
 		#region WriteVertexBlock(ModelPart)
-		private ChunkCode? WriteVertexBlock(ModelPart A_0)
+		private ChunkCode? WriteVertexBlock(ModelPart part)
 		{
 			LinePart loLine;
 			VertexType loVertexType;
@@ -160,7 +160,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 			uint liEnd;
 			ImportOptions loOptions;
 			SkinRecord loRecord;
-			loLine = A_0 as LinePart;
+			loLine = part as LinePart;
 			if (loLine == null)
 			{
 				return null;
@@ -187,11 +187,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
         /// Values 0 to 3 name the vertex variant for 32-bit indices, and 4 is added for 16-bit
         /// indices. For example, Vertex2Index16 gives 4 | 2 = 6. Unlisted types keep None12.
         /// </summary>
-        private static VertexFlags GetVertexFlags(VertexType A_0)
+        private static VertexFlags GetVertexFlags(VertexType vertexType)
         {
             VertexFlags loVertexFlags =
                 VertexFlags.None12;
-            switch (A_0)
+            switch (vertexType)
             {
                 case VertexType.Vertex0Index32:
                 {
@@ -248,7 +248,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
         }
         #endregion
 		#region WriteIndexBlock(ModelPart)
-		private ChunkCode? WriteIndexBlock(ModelPart A_0)
+		private ChunkCode? WriteIndexBlock(ModelPart part)
 		{
 			MeshPart loMesh;
 			byte[] aoData;
@@ -258,7 +258,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 			uint liEnd;
 			VertexFlags loVertexFlags;
 			IndexBufferHeader loHeader;
-			loMesh = A_0 as MeshPart;
+			loMesh = part as MeshPart;
 			if (loMesh == null)
 			{
 				return null;
@@ -385,15 +385,15 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		}
 		#endregion
 		#region LookupNodeIndex(String)
-		private ushort LookupNodeIndex(string A_0)
+		private ushort LookupNodeIndex(string materialName)
 		{
 			ushort liIndex;
-			if (string.IsNullOrEmpty(A_0))
+			if (string.IsNullOrEmpty(materialName))
 			{
 				// UInt16.MaxValue marks "no material" for both an empty name and an unknown name.
 				return UInt16.MaxValue;
 			}
-			if (this.materialIndexByName.TryGetValue(A_0, out liIndex))
+			if (this.materialIndexByName.TryGetValue(materialName, out liIndex))
 			{
 				return liIndex;
 			}
@@ -401,20 +401,20 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		}
 		#endregion
 		#region AllocateItemRange(Animations3D,out UInt16,out UInt16)
-		private void AllocateItemRange(Animations3D A_0, out ushort A_1, out ushort A_2)
+		private void AllocateItemRange(Animations3D animations, out ushort firstItem, out ushort itemCount)
 		{
-			if (A_0 == null)
+			if (animations == null)
 			{
 				// A null animation set uses no item range and leaves the counter unchanged.
-				A_2 = 0;
-				A_1 = 0;
+				itemCount = 0;
+				firstItem = 0;
 				return;
 			}
-			A_2 = (ushort)A_0.Items.Length;
+			itemCount = (ushort)animations.Items.Length;
 			// Items are numbered sequentially across all models. This model's items run from the
 			// current index up to the current index plus the count, excluding the upper end.
-			A_1 = this.currentIndex;
-			this.currentIndex += A_2;
+			firstItem = this.currentIndex;
+			this.currentIndex += itemCount;
 			// The counter is advanced before this check, so it stays past the limit when the
 			// exception is thrown.
 			if (this.currentIndex > this.itemLimit)
@@ -424,12 +424,12 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		}
 		#endregion
 		#region GetAnimationOptions(Animation3D)
-		private AnimationOptions GetAnimationOptions(Animation3D A_0)
+		private AnimationOptions GetAnimationOptions(Animation3D animation)
 		{
 			AnimationOptions loOptions =
 				AnimationOptions.None;
 			// Only trigger 1 maps to TriggerAlways. Any other trigger value gives None.
-			switch (A_0.Trigger)
+			switch (animation.Trigger)
 			{
 				case (AnimationTrigger3D)0:
 				{
@@ -446,11 +446,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		}
 		#endregion
 		#region GetMotionOptions(Motion3D)
-		private static MotionOptions GetMotionOptions(Motion3D A_0)
+		private static MotionOptions GetMotionOptions(Motion3D motion)
 		{
 			MotionOptions loOptions = MotionOptions.None;
 			// A round-trip motion sets bit 1. Otherwise the options stay None.
-			if (A_0.IsRoundTrip)
+			if (motion.IsRoundTrip)
 			{
 				loOptions = loOptions | (MotionOptions)1;
 			}
@@ -458,13 +458,13 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		}
 		#endregion
 		#region GetMotionSequenceOptions(MotionSequence3D)
-		private static MotionSequenceOptions GetMotionSequenceOptions(MotionSequence3D A_0)
+		private static MotionSequenceOptions GetMotionSequenceOptions(MotionSequence3D sequence)
 		{
 			MotionSequenceOptions loOptions =
                 MotionSequenceOptions.None;
             // Sequence types 1 to 9 each map to one option. Any other type, including 0, gives
             // None.
-            switch (A_0.Type)
+            switch (sequence.Type)
             {
                 case (MotionSequenceType3D)1:
 				{
@@ -529,35 +529,35 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
 		/// Components that are missing stay 0. An array of length 0 or longer than 4 gives an
 		/// all-zero vector, and a null array throws when Length is read.
 		/// </summary>
-		private Vector4 ToVector4(Double[] A_0)
+		private Vector4 ToVector4(Double[] values)
 		{
 			Vector4 loPoint4 = default(Vector4);
-			switch (A_0.Length)
+			switch (values.Length)
 			{
                 case 1:
                 {
-					loPoint4.X = A_0[0];
+					loPoint4.X = values[0];
                     break;
                 }
 				case 2:
 				{
-					loPoint4.X = A_0[0];
-					loPoint4.Y = A_0[1];
+					loPoint4.X = values[0];
+					loPoint4.Y = values[1];
                     break;
 				}
 				case 3:
 				{
-					loPoint4.X = A_0[0];
-					loPoint4.Y = A_0[1];
-					loPoint4.Z = A_0[2];
+					loPoint4.X = values[0];
+					loPoint4.Y = values[1];
+					loPoint4.Z = values[2];
 					break;
 				}
 				case 4:
 				{
-					loPoint4.X = A_0[0];
-					loPoint4.Y = A_0[1];
-					loPoint4.Z = A_0[2];
-					loPoint4.W = A_0[3];
+					loPoint4.X = values[0];
+					loPoint4.Y = values[1];
+					loPoint4.Z = values[2];
+					loPoint4.W = values[3];
 					break;
 				}
 			}
