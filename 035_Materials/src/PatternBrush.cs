@@ -18,13 +18,13 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
     readonly double[] m_dot_sp1;
     readonly uint m_col0;
     readonly uint m_col1;
-    readonly double m_px;
-    readonly double m_py;
-    readonly double m_ox;
-    readonly double m_oy;
-    readonly double m_phi;
-    readonly Vector2 m_axis_x;
-    readonly Vector2 m_axis_y;
+    readonly double m_dash_style_length;
+    readonly double m_param0;
+    readonly double m_param1;
+    readonly double m_param2;
+    readonly double m_param3;
+    readonly Vector2 m_origin;
+    readonly Vector2 m_scale;
     readonly double m_rot;
 
     internal PatternBrush(uint stateColor, DrawingPattern2DMaterialType patternType, double penThickness0,
@@ -40,13 +40,13 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
         m_dot_sp1 = penDashStyle1;
         m_col0 = ColorType.ToArgb(penColor0);
         m_col1 = ColorType.ToArgb(penColor1);
-        m_px = dashStyleLength;
-        m_py = param0;
-        m_ox = param1;
-        m_oy = param2;
-        m_phi = param3;
-        m_axis_x = origin;
-        m_axis_y = scale;
+        m_dash_style_length = dashStyleLength;
+        m_param0 = param0;
+        m_param1 = param1;
+        m_param2 = param2;
+        m_param3 = param3;
+        m_origin = origin;
+        m_scale = scale;
         m_rot = angle;
         // The dash arrays are copied so later changes by the caller do not change this brush.
         if (m_dot_sp0 != null && m_dot_sp0.Length > 0)
@@ -266,17 +266,17 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
         if (!visible0 && !visible1)
             return;
 
-        DrawingPattern2DMaterialType.BrushSource m = m_dpme.CreateBrushSource(m_px, m_py, m_ox, m_oy, m_phi);
+        DrawingPattern2DMaterialType.BrushSource m = m_dpme.CreateBrushSource(m_dash_style_length, m_param0, m_param1, m_param2, m_param3);
         if (m == null)
             return;
         // Both scale components must be above the tiny value, because they multiply the periods
         // used in the modulo and in the tile size.
-        if (m_axis_y.X <= RealType.TinyValue)
+        if (m_scale.X <= RealType.TinyValue)
             return;
-        if (m_axis_y.Y <= RealType.TinyValue)
+        if (m_scale.Y <= RealType.TinyValue)
             return;
 
-        Vector2 p = m_axis_x;
+        Vector2 p = m_origin;
         if (translation.HasValue)
             p += translation.Value;
         double deg = AngleType.Regulate(m_rot);
@@ -298,8 +298,8 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
             }
             // The remainder keeps the pattern phase, e.g. delta.X = 25000 with a period of 300
             // gives 25000 % 300 = 100, so p.X = p0.X + 100.
-            p.X = p0.X + delta.X % (m.FirstOffset.X * m_axis_y.X);
-            p.Y = p0.Y + delta.Y % (m.FirstOffset.Y * m_axis_y.Y);
+            p.X = p0.X + delta.X % (m.FirstOffset.X * m_scale.X);
+            p.Y = p0.Y + delta.Y % (m.FirstOffset.Y * m_scale.Y);
             // The shifted point is rotated back into the drawing frame.
             if (deg != 0)
             {
@@ -321,7 +321,7 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
         Vector2 tileAxisY;
         Vector2 cellAxisX;
         Vector2 cellAxisY;
-        PatternTiling.ComputeTiling(m, p, deg, m_axis_y, boundsM2Manage, null,
+        PatternTiling.ComputeTiling(m, p, deg, m_scale, boundsM2Manage, null,
             out tileOrigin, out orig, out tileAxisX, out tileAxisY, out cellAxisX, out cellAxisY);
 
         // The box covers all four corners of the tile parallelogram spanned by the two axes,
@@ -391,7 +391,7 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
             {
                 DrawMask
                     (context, strcolBrush, totalStrokeSize, strokeStyle0, fillBrush, totalFillSize, fillStyle0,
-                    m, m_axis_y, tileOrigin, tileAxisX, tileAxisY, elementGeometry);
+                    m, m_scale, tileOrigin, tileAxisX, tileAxisY, elementGeometry);
             }
         }
         finally
