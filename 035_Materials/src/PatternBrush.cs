@@ -64,10 +64,9 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
     {
         D2DFactory factory = context.D2dFactory;
         RenderTarget renderTarget = context.D2dRenderTarget;
-        Vector2[] origins = tileOrigins;
-        for (int origin_no = 0; origin_no < origins.Length; origin_no++)
+        for (int origin_no = 0; origin_no < tileOrigins.Length; origin_no++)
         {
-            Vector2 origin = origins[origin_no];
+            Vector2 origin = tileOrigins[origin_no];
             IEnumerator<object> e = segments.GetEnumerator();
             try
             {
