@@ -462,16 +462,16 @@ sealed class PatternBrush : ElementBrushFragmentDirect2D1
         SizeF sz = GeometryConverter.ToDirect2DSize(arc.Radius);
         float angle = (float)AngleType.ToDegree(arc.Angle);
         bool isClosed = false;
-        SweepDirection sweepDirecrion = SweepDirection.CounterClockwise;
+        SweepDirection sweepDirection = SweepDirection.CounterClockwise;
         // A non-negative trim sweeps clockwise; a negative one sweeps counter-clockwise.
         if (arc.Trim.Size >= 0)
-            sweepDirecrion = SweepDirection.Clockwise;
+            sweepDirection = SweepDirection.Clockwise;
         double trim = System.Math.Abs(arc.Trim.Size);
         // A sweep of pi or more needs the large-arc flag, because Direct2D picks one of two arcs
         // by their end points.
         if (!(trim < AngleType.Pi))
             isClosed = true;
-        ArcSegment segment = new ArcSegment(brsh_pd2d_1, sz, angle, sweepDirecrion, isClosed ? ArcSize.Large : ArcSize.Small);
+        ArcSegment segment = new ArcSegment(brsh_pd2d_1, sz, angle, sweepDirection, isClosed ? ArcSize.Large : ArcSize.Small);
         using (PathGeometry pdgi = factory.CreatePathGeometry())
         {
             // ジオメトリを編集して登録。
