@@ -26,40 +26,40 @@ internal sealed class DashedPatternBrush : ElementBrushFragmentGdi2D
     //--------------------------------------------------------------------------------
 
     internal DashedPatternBrush(
-        UInt32 refKey,
+        UInt32 stateColor,
         DrawingPattern2DMaterialType materialType,
-        Double sectionDashCycle,
-        Double[] sectionDashPattern,
-        System.Windows.Media.Color sectionDashStartColor,
-        Double secondarySectionDashCycle,
-        Double[] sectionDashEndPattern,
-        System.Windows.Media.Color sectionDashEndColor,
-        Double sectionDashStartLineWidth,
-        Double sectionDashEndLineWidth,
-        Double secondaryChipBrushThickness,
-        Double chipBrushThickness,
-        Double chipPadding,
-        Vector2 inclination,
-        Vector2 startPoint,
-        Double startGap)
-        : base(refKey)
+        Double penThickness0,
+        Double[] penDashStyle0,
+        System.Windows.Media.Color penColor0,
+        Double penThickness1,
+        Double[] penDashStyle1,
+        System.Windows.Media.Color penColor1,
+        Double dashStyleLength,
+        Double param0,
+        Double param1,
+        Double param2,
+        Double param3,
+        Vector2 origin,
+        Vector2 scale,
+        Double angle)
+        : base(stateColor)
     {
         this.materialType = materialType;
 
-        this.sectionDashCycle = sectionDashCycle;
-        this.secondarySectionDashCycle = secondarySectionDashCycle;
-        this.sectionDashPattern = sectionDashPattern;
-        this.secondarySectionDashPattern = sectionDashEndPattern;
-        this.sectionDashStartColor = sectionDashStartColor.ToArgb();
-        this.sectionDashEndColor = sectionDashEndColor.ToArgb();
-        this.sectionDashStartLineWidth = sectionDashStartLineWidth;
-        this.sectionDashEndLineWidth = sectionDashEndLineWidth;
-        this.secondaryChipBrushThickness = secondaryChipBrushThickness;
-        this.chipBrushThickness = chipBrushThickness;
-        this.chipPadding = chipPadding;
-        this.inclination = inclination;
-        this.startPoint = startPoint;
-        this.startGap = startGap;
+        this.sectionDashCycle = penThickness0;
+        this.secondarySectionDashCycle = penThickness1;
+        this.sectionDashPattern = penDashStyle0;
+        this.secondarySectionDashPattern = penDashStyle1;
+        this.sectionDashStartColor = penColor0.ToArgb();
+        this.sectionDashEndColor = penColor1.ToArgb();
+        this.sectionDashStartLineWidth = dashStyleLength;
+        this.sectionDashEndLineWidth = param0;
+        this.secondaryChipBrushThickness = param1;
+        this.chipBrushThickness = param2;
+        this.chipPadding = param3;
+        this.inclination = origin;
+        this.startPoint = scale;
+        this.startGap = angle;
 
         // Non-empty patterns are copied so that later changes to the caller's arrays cannot alter
         // this brush.
