@@ -100,12 +100,11 @@ internal static class MarkerShapes
         Vector2 vertical = new Vector2(0f, 0.5f);
         Vector2[] array;
         ushort[] rgIndices;
-        Vector2[] array2 = new Vector2[4];
-        array2[0] = -horizontal;
-        array2[1] = horizontal;
-        array2[2] = -vertical;
-        array2[3] = vertical;
-        array = array2;
+        array = new Vector2[4];
+        array[0] = -horizontal;
+        array[1] = horizontal;
+        array[2] = -vertical;
+        array[3] = vertical;
         rgIndices = new ushort[4]
         {
              0,
@@ -123,12 +122,11 @@ internal static class MarkerShapes
         Vector2 antiDiagonal = new Vector2(-0.35355338f, 0.35355338f);
         Vector2[] array;
         ushort[] rgIndices;
-        Vector2[] array2 = new Vector2[4];
-        array2[0] = -diagonal;
-        array2[1] = diagonal;
-        array2[2] = -antiDiagonal;
-        array2[3] = antiDiagonal;
-        array = array2;
+        array = new Vector2[4];
+        array[0] = -diagonal;
+        array[1] = diagonal;
+        array[2] = -antiDiagonal;
+        array[3] = antiDiagonal;
         rgIndices = new ushort[4]
         {
              0,
@@ -148,14 +146,13 @@ internal static class MarkerShapes
         Vector2 upRight = new Vector2(0.4330127f, 0.25f);
         Vector2[] array;
         ushort[] rgIndices;
-        Vector2[] array2 = new Vector2[6];
-        array2[0] = -up;
-        array2[1] = up;
-        array2[2] = -upLeft;
-        array2[3] = upLeft;
-        array2[4] = -upRight;
-        array2[5] = upRight;
-        array = array2;
+        array = new Vector2[6];
+        array[0] = -up;
+        array[1] = up;
+        array[2] = -upLeft;
+        array[3] = upLeft;
+        array[4] = -upRight;
+        array[5] = upRight;
         rgIndices = new ushort[6]
         {
              0,
@@ -228,12 +225,11 @@ internal static class MarkerShapes
         Vector2 topLeft = new Vector2(-0.5f, 0.5f);
         Vector2[] array;
         ushort[] rgIndices;
-        Vector2[] array2 = new Vector2[4];
-        array2[0] = -topRight;
-        array2[1] = -topLeft;
-        array2[2] = topRight;
-        array2[3] = topLeft;
-        array = array2;
+        array = new Vector2[4];
+        array[0] = -topRight;
+        array[1] = -topLeft;
+        array[2] = topRight;
+        array[3] = topLeft;
         rgIndices = new ushort[8]
         {
              0,
