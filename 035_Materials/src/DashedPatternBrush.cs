@@ -46,45 +46,45 @@ internal sealed class DashedPatternBrush : ElementBrushFragmentGdi2D
     {
         this.materialType = materialType;
 
-        this.sectionDashCycle = penThickness0;
-        this.secondarySectionDashCycle = penThickness1;
-        this.sectionDashPattern = penDashStyle0;
-        this.secondarySectionDashPattern = penDashStyle1;
-        this.sectionDashStartColor = penColor0.ToArgb();
-        this.sectionDashEndColor = penColor1.ToArgb();
-        this.sectionDashStartLineWidth = dashStyleLength;
-        this.sectionDashEndLineWidth = param0;
-        this.secondaryChipBrushThickness = param1;
-        this.chipBrushThickness = param2;
-        this.chipPadding = param3;
-        this.inclination = origin;
-        this.startPoint = scale;
-        this.startGap = angle;
+        this.penThickness0 = penThickness0;
+        this.penThickness1 = penThickness1;
+        this.penDashStyle0 = penDashStyle0;
+        this.penDashStyle1 = penDashStyle1;
+        this.penColor0 = penColor0.ToArgb();
+        this.penColor1 = penColor1.ToArgb();
+        this.dashStyleLength = dashStyleLength;
+        this.param0 = param0;
+        this.param1 = param1;
+        this.param2 = param2;
+        this.param3 = param3;
+        this.origin = origin;
+        this.scale = scale;
+        this.angle = angle;
 
         // Non-empty patterns are copied so that later changes to the caller's arrays cannot alter
         // this brush.
-        if (this.sectionDashPattern != null
-            && this.sectionDashPattern.Length != 0)
-            this.sectionDashPattern = (Double[])this.sectionDashPattern.Clone();
-        if (this.secondarySectionDashPattern != null
-            && this.secondarySectionDashPattern.Length != 0)
-            this.secondarySectionDashPattern = (Double[])this.secondarySectionDashPattern.Clone();
+        if (this.penDashStyle0 != null
+            && this.penDashStyle0.Length != 0)
+            this.penDashStyle0 = (Double[])this.penDashStyle0.Clone();
+        if (this.penDashStyle1 != null
+            && this.penDashStyle1.Length != 0)
+            this.penDashStyle1 = (Double[])this.penDashStyle1.Clone();
     }
     private readonly DrawingPattern2DMaterialType materialType;
-    private readonly Double sectionDashCycle;
-    private readonly Double secondarySectionDashCycle;
-    private readonly Double[] sectionDashPattern;
-    private readonly Double[] secondarySectionDashPattern;
-    private readonly UInt32 sectionDashStartColor;
-    private readonly UInt32 sectionDashEndColor;
-    private readonly Double sectionDashStartLineWidth;
-    private readonly Double sectionDashEndLineWidth;
-    private readonly Double secondaryChipBrushThickness;
-    private readonly Double chipBrushThickness;
-    private readonly Double chipPadding;
-    private readonly Vector2 inclination;
-    private readonly Vector2 startPoint;
-    private readonly Double startGap;
+    private readonly Double penThickness0;
+    private readonly Double penThickness1;
+    private readonly Double[] penDashStyle0;
+    private readonly Double[] penDashStyle1;
+    private readonly UInt32 penColor0;
+    private readonly UInt32 penColor1;
+    private readonly Double dashStyleLength;
+    private readonly Double param0;
+    private readonly Double param1;
+    private readonly Double param2;
+    private readonly Double param3;
+    private readonly Vector2 origin;
+    private readonly Vector2 scale;
+    private readonly Double angle;
 
     private readonly PatternCache patternCache = new PatternCache();
 
@@ -246,14 +246,14 @@ internal sealed class DashedPatternBrush : ElementBrushFragmentGdi2D
 
     private void DrawContent(ElementDrawFragmentContextGdi2D context, Vector2 rectOrigin, Vector2? rectMove, GraphicsPath path)
     {
-        var dashCycle = this.sectionDashCycle;
-        var secondaryDashCycle = this.secondarySectionDashCycle;
+        var dashCycle = this.penThickness0;
+        var secondaryDashCycle = this.penThickness1;
 
-        var dashPattern = this.sectionDashPattern;
-        var secondaryDashPattern = this.secondarySectionDashPattern;
+        var dashPattern = this.penDashStyle0;
+        var secondaryDashPattern = this.penDashStyle1;
 
-        var startColor = ColorConverter.ToGdiColor(this.sectionDashStartColor);
-        var endColor = ColorConverter.ToGdiColor(this.sectionDashEndColor);
+        var startColor = ColorConverter.ToGdiColor(this.penColor0);
+        var endColor = ColorConverter.ToGdiColor(this.penColor1);
 
         context.AdjustPen(ref dashCycle, ref dashPattern);
         context.AdjustPen(ref secondaryDashCycle, ref secondaryDashPattern);
@@ -265,26 +265,26 @@ internal sealed class DashedPatternBrush : ElementBrushFragmentGdi2D
             return;
 
         var brushSource = this.materialType.CreateBrushSource(
-            this.sectionDashStartLineWidth,
-            this.sectionDashEndLineWidth,
-            this.secondaryChipBrushThickness,
-            this.chipBrushThickness,
-            this.chipPadding);
+            this.dashStyleLength,
+            this.param0,
+            this.param1,
+            this.param2,
+            this.param3);
         if (brushSource == null)
             return;
 
         // A scale of zero or less on either axis would give no repeats or divide by zero later on.
-        if (this.startPoint.X <= RealType.TinyValue
-            || this.startPoint.Y <= RealType.TinyValue)
+        if (this.scale.X <= RealType.TinyValue
+            || this.scale.Y <= RealType.TinyValue)
             return;
 
         //--------------------------------------------------------------------------------
 
-        var origin = this.inclination;
+        var origin = this.origin;
         if (rectMove.HasValue)
             origin += rectMove.Value;
 
-        var angle = AngleType.Regulate(this.startGap);
+        var angle = AngleType.Regulate(this.angle);
 
         var rectPosition = rectOrigin;
         if (rectMove.HasValue)
@@ -309,8 +309,8 @@ internal sealed class DashedPatternBrush : ElementBrushFragmentGdi2D
             // The remainder keeps the phase within one scaled cell. For example, a move of 25003
             // with a cell of 5 and a scale of 1 leaves 3. The sign follows the move, because C# %
             // keeps the sign of the dividend.
-            origin.X = rectPosition.X + move.X % (brushSource.FirstOffset.X * this.startPoint.X);
-            origin.Y = rectPosition.Y + move.Y % (brushSource.FirstOffset.Y * this.startPoint.Y);
+            origin.X = rectPosition.X + move.X % (brushSource.FirstOffset.X * this.scale.X);
+            origin.Y = rectPosition.Y + move.Y % (brushSource.FirstOffset.Y * this.scale.Y);
 
             if (angle != (Double)0)
             {
@@ -345,7 +345,7 @@ internal sealed class DashedPatternBrush : ElementBrushFragmentGdi2D
             brushSource,
             origin,
             angle,
-            this.startPoint,
+            this.scale,
             getBounds,
             (Matrix2D?)null,
             out textureOrigin,
@@ -441,7 +441,7 @@ internal sealed class DashedPatternBrush : ElementBrushFragmentGdi2D
             if (singleton)
                 DrawLine(context, sectionDashPen, secondarySectionDashPen, cache, total, lineXAxis, lineYAxis, path);
             else
-                TextureFill2(context, sectionDashPen, secondarySectionDashPen, cache, this.startPoint, textureOrigin, textureXAxis, textureYAxis, path);
+                TextureFill2(context, sectionDashPen, secondarySectionDashPen, cache, this.scale, textureOrigin, textureXAxis, textureYAxis, path);
         }
         finally
         {
