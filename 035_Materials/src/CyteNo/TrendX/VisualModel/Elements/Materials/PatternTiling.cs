@@ -10,7 +10,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 	static class PatternTiling
 	{
 		static public void ComputeTiling(
-			DrawingPattern2DMaterialType.BrushSource pattern, Vector2 leftBottom, double angle, Vector2 size, 
+			DrawingPattern2DMaterialType.BrushSource pattern, Vector2 patternOrigin, double angle, Vector2 scale, 
 			Material.GetElementBounds2D getBounds, Matrix2D? matrix,
 			out Vector2 topLeft,
 			out IEnumerable<Vector2> bitmapPositions,
@@ -21,9 +21,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 		{
 			// Maps world points into the tile frame: shift the anchor to the origin, then undo the
 			// rotation, so bounds come back in unrotated tile units.
-			var matrixToBitmap = Matrix2D.Translation(-leftBottom) * Matrix2D.Rotation(-angle);
+			var matrixToBitmap = Matrix2D.Translation(-patternOrigin) * Matrix2D.Rotation(-angle);
 			var bounds = getBounds(matrixToBitmap);
-			var bitmapSize = new Vector2(pattern.FirstOffset.X * size.X, pattern.FirstOffset.Y * size.Y);
+			var bitmapSize = new Vector2(pattern.FirstOffset.X * scale.X, pattern.FirstOffset.Y * scale.Y);
 			// Floor and Ceiling widen the range so partial tiles at the shape's edges are still
 			// covered; both ends are included, giving one extra row and column.
 			var intX0 = (int)System.Math.Floor(bounds.Left / bitmapSize.X);
@@ -33,11 +33,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
 
 			baseTransformX = Vector2.PolarVector(1.0, angle);
 			baseTransformY = new Vector2(-baseTransformX.Y, baseTransformX.X);
-			baseTransformX = baseTransformX * size.X;
-			baseTransformY = baseTransformY * size.Y;
+			baseTransformX = baseTransformX * scale.X;
+			baseTransformY = baseTransformY * scale.Y;
 			// The first tile is centred on the anchor, shifted by SecondOffset; half of
 			// FirstOffset moves from centre to corner.
-			topLeft = leftBottom - baseTransformX * (pattern.SecondOffset.X + pattern.FirstOffset.X / 2.0) - baseTransformY * (pattern.SecondOffset.Y + pattern.FirstOffset.Y / 2.0);
+			topLeft = patternOrigin - baseTransformX * (pattern.SecondOffset.X + pattern.FirstOffset.X / 2.0) - baseTransformY * (pattern.SecondOffset.Y + pattern.FirstOffset.Y / 2.0);
 			dx = baseTransformX * pattern.FirstOffset.X;
 			dy = baseTransformY * pattern.FirstOffset.Y;
 
