@@ -34,15 +34,15 @@ internal sealed class DrawingPattern2DBrush : ElementBrushFragmentDirect3D112D
 
 	private readonly uint secondColor;
 
-	private readonly double sourceParameter1;
+	private readonly double dashStyleLength;
 
-	private readonly double sourceParameter2;
+	private readonly double param0;
 
-	private readonly double sourceParameter3;
+	private readonly double param1;
 
-	private readonly double sourceParameter4;
+	private readonly double param2;
 
-	private readonly double sourceParameter5;
+	private readonly double param3;
 
 	private readonly Vector2 origin;
 
@@ -50,7 +50,7 @@ internal sealed class DrawingPattern2DBrush : ElementBrushFragmentDirect3D112D
 
 	private readonly double angle;
 
-	internal DrawingPattern2DBrush(uint id, DrawingPattern2DMaterialType patternType, double firstThickness, double[] firstDashes, System.Windows.Media.Color firstColor, double secondThickness, double[] secondDashes, System.Windows.Media.Color secondColor, double sourceParameter1, double sourceParameter2, double sourceParameter3, double sourceParameter4, double sourceParameter5, Vector2 origin, Vector2 scale, double angle)
+	internal DrawingPattern2DBrush(uint id, DrawingPattern2DMaterialType patternType, double firstThickness, double[] firstDashes, System.Windows.Media.Color firstColor, double secondThickness, double[] secondDashes, System.Windows.Media.Color secondColor, double dashStyleLength, double param0, double param1, double param2, double param3, Vector2 origin, Vector2 scale, double angle)
 		: base(id)
 	{
 		this.patternType = patternType;
@@ -60,11 +60,11 @@ internal sealed class DrawingPattern2DBrush : ElementBrushFragmentDirect3D112D
 		this.secondDashes = secondDashes;
 		this.firstColor = ColorType.ToArgb(firstColor);
 		this.secondColor = ColorType.ToArgb(secondColor);
-		this.sourceParameter1 = sourceParameter1;
-		this.sourceParameter2 = sourceParameter2;
-		this.sourceParameter3 = sourceParameter3;
-		this.sourceParameter4 = sourceParameter4;
-		this.sourceParameter5 = sourceParameter5;
+		this.dashStyleLength = dashStyleLength;
+		this.param0 = param0;
+		this.param1 = param1;
+		this.param2 = param2;
+		this.param3 = param3;
 		this.origin = origin;
 		this.scale = scale;
 		this.angle = angle;
@@ -265,7 +265,7 @@ internal sealed class DrawingPattern2DBrush : ElementBrushFragmentDirect3D112D
 		{
 			return;
 		}
-		DrawingPattern2DMaterialType.BrushSource source = this.patternType.CreateBrushSource(this.sourceParameter1, this.sourceParameter2, this.sourceParameter3, this.sourceParameter4, this.sourceParameter5);
+		DrawingPattern2DMaterialType.BrushSource source = this.patternType.CreateBrushSource(this.dashStyleLength, this.param0, this.param1, this.param2, this.param3);
 		if (source == null)
 		{
 			return;
