@@ -14,28 +14,12 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
         #region CollectNodes(MeshNode,List<MeshNode>)
         /// <summary>
         /// Breadth-first order: every node is added before its children, siblings are adjacent, and the root always
-        /// lands at index 0. A null Children array makes the node a leaf.
+        /// lands at index 0. A null Children array makes the node a leaf. This is the order of MeshNode.Descendants,
+        /// which the model's faces and materials follow.
         /// </summary>
         private static void CollectNodes(MeshGraph.MeshNode node, List<MeshGraph.MeshNode> nodes)
         {
-            MeshGraph.MeshNode[] aoChildren;
-            int intC;
-			MeshGraph.MeshNode loChild;
-            nodes.Add(node);
-            for (int intn = nodes.Count - 1; intn < nodes.Count; intn++)
-            {
-                node = nodes[intn];
-                if (node.Children != null)
-                {
-                    aoChildren = node.Children;
-                    intC = aoChildren.Length;
-                    for (int inti = 0; inti < intC; inti++)
-                    {
-                        loChild = aoChildren[inti];
-                        nodes.Add(loChild);
-                    }
-                }
-            }
+            nodes.AddRange(node.Descendants());
         }
         #endregion
         #region BuildSubmesh(MeshNode,ref UInt32,ref UInt16)
