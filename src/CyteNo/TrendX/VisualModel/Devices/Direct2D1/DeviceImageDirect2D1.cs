@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using CyteNo.TrendX.VisualModel.Devices.Direct2D1;
 using Microsoft.WindowsAPICodePack.DirectX.Direct2D1;
 using Microsoft.WindowsAPICodePack.DirectX.WindowsImagingComponent;
@@ -50,7 +49,6 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 			ImagingFactory imagingFactory )
 		{
 			D2DBitmap d2dBitmap;
-			D2DBitmap originalD2DBitmap;
 
 			d2dBitmap = this.eD2DBitmap;
 			if( d2dBitmap != null )
@@ -77,19 +75,9 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct2D1
 					return null;
 				}
 
-				// If another thread stored a bitmap first, the new one is disposed and the stored one
-				// is returned, so only one bitmap survives.
-				originalD2DBitmap =
-					Interlocked.CompareExchange( ref this.eD2DBitmap, d2dBitmap, null );
-				if( originalD2DBitmap != null )
-				{
-					d2dBitmap.Dispose();
-					return this.eD2DBitmap;
-				}
-				else
-				{
-					return this.eD2DBitmap;
-				}
+				// Only the thread holding the lock converts, so no other bitmap can have been stored.
+				this.eD2DBitmap = d2dBitmap;
+				return d2dBitmap;
 			}
 		}
 

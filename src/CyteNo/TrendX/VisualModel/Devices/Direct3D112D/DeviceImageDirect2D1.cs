@@ -1,5 +1,4 @@
 using System.IO;
-using System.Threading;
 using System.Windows.Media.Imaging;
 using BitmapSource = System.Windows.Media.Imaging.BitmapSource;
 
@@ -98,12 +97,9 @@ namespace CyteNo.TrendX.VisualModel.Devices.Direct3D112D
                     if (bitmap == null)
                         return null;
 
-                    // If another thread stored a bitmap first, that one is kept and this copy is
-                    // disposed, so all callers share one instance.
-                    D2DBitmap result = Interlocked.CompareExchange<D2DBitmap>(ref _dxBitmap, bitmap, null);
-
-                    if (result != null)
-                        bitmap.Dispose();
+                    // Only the thread holding the lock converts, so no other bitmap can have been
+                    // stored and all callers share this one.
+                    _dxBitmap = bitmap;
                 }
             }
 
