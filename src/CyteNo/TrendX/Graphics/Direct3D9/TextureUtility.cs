@@ -186,14 +186,7 @@ namespace CyteNo.TrendX.Graphics.Direct3D9
                 {
                     // Copies row by row, since the locked surface pitch may differ from stride.
                     var rowBytes = (int)((bitmap.Format.BitsPerPixel * originalWidth + 7u) / 8u);
-                    for(var row = 0; row < originalHeight; row++)
-                    {
-                        Marshal.Copy(
-                            pixels,
-                            row * (int)stride,
-                            new IntPtr(locked.Bits.ToInt64() + (long)row * (long)locked.Pitch),
-                            rowBytes);
-                    }
+                    locked.CopyRows(pixels, (int)stride, rowBytes, (int)originalHeight);
                 }
                 finally
                 {

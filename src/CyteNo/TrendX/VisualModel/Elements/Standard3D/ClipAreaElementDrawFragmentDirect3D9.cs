@@ -219,8 +219,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
             this.texture = Texture.Create(device, (uint)width, (uint)height, 1, Usage.Dynamic, Format.A8B8G8R8, Pool.Default);
             var lres = this.texture.LockRect(0, LockFlags.Discard);
             // Copied row by row, since the locked pitch may differ from rowBytes.
-            for (int row = 0; row < height; row++)
-                System.Runtime.InteropServices.Marshal.Copy(bytes, row * rowBytes, new System.IntPtr(lres.Bits.ToInt64() + (long)row * lres.Pitch), rowBytes);
+            lres.CopyRows(bytes, rowBytes, rowBytes, height);
             this.texture.UnlockRect(0);
         }
 
