@@ -296,8 +296,17 @@ namespace CyteNo.TrendX.Data.NotationManager.UI
             
             if(InputedValue == null)
             {
-                Text = DynamicValueText;
-                SelectAll();
+                _isTextChanging = true;
+
+                try
+                {
+                    Text = DynamicValueText;
+                    SelectAll();
+                }
+                finally
+                {
+                    _isTextChanging = false;
+                }
             }
         }
 
