@@ -1,3 +1,4 @@
+using System.IO;
 using CyteNo.TrendX.DataConverter;
 using Xunit;
 
@@ -41,6 +42,14 @@ namespace CyteNo.TrendX.Tests.DataConverter
 			parameters.PlaceInTheLayerRelationships(6u, 0x1F3);
 			Assert.Equal((ushort)11, parameters.LayerGroups[2].LayerAlign[5u]);
 			Assert.Equal((ushort)3, parameters.LayerGroups[15].LayerAlign[6u]);
+		}
+
+		[Fact]
+		public void ImageFileNameResolvesInTheFolderOfTheBasePath()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "drawings");
+			var image = new ConverterImageInfo { Path = "photo.bmp" };
+			Assert.Equal(Path.Combine(folder, "photo.bmp"), image.AbsolutePath(Path.Combine(folder, "plan.jww")));
 		}
 	}
 }

@@ -187,7 +187,7 @@ namespace CyteNo.TrendX.DataConverter {
                     dir = System.IO.Path.GetDirectoryName(basePath);
                 }
 
-                string separator = "";
+                string separator = System.IO.Path.DirectorySeparatorChar.ToString();
                 bp = new Uri(dir + (dir.EndsWith(separator) ? "" : separator));
 
                 if (System.IO.Path.GetFileName(p) == p) {
