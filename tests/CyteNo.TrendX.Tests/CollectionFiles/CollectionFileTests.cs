@@ -111,6 +111,8 @@ namespace CyteNo.TrendX.Tests.CollectionFiles
 			string path = this.PathOf("mapped.sdf");
 			CreateMappedPartFile(path);
 			var file = new PartCollectionFile(path);
+			// creating over the existing file fails and leaves the file as it was
+			Assert.Throws<SqlCeException>(() => file.Create());
 			Assert.True(file.CheckDatabase());
 
 			file.Open();

@@ -52,6 +52,8 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 		
 		public void Create()
 		{
+			bool exists = File.Exists( path );
+			
 			try
 			{
 				// create database
@@ -77,7 +79,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 			}
 			catch
 			{
-				if ( File.Exists( path ) )
+				if ( !exists && File.Exists( path ) )
 					File.Delete( path );
 				throw;
 			}
