@@ -8,8 +8,8 @@ using Xunit;
 namespace CyteNo.TrendX.Tests.CollectionFiles
 {
 	// Collection files are SQL Server Compact databases on disk (the stand-in keeps them as SQLite
-	// files). The tables each file type's given SQL makes don't match its LINQ to SQL classes, so each
-	// type stops where its SQL stops. Items stop under Mono in any case: CollectionFile.ItemInformation
+	// files). The tables the part and symbol files' given SQL makes don't match their LINQ to SQL
+	// classes, so each stops where its SQL stops. Items stop under Mono in any case: CollectionFile.ItemInformation
 	// holds a WPF BitmapSource, so the class doesn't load without PresentationCore.
 	public class CollectionFileTests : IDisposable
 	{
@@ -82,10 +82,9 @@ namespace CyteNo.TrendX.Tests.CollectionFiles
 			Assert.False(File.Exists(this.PathOf("symbols.sdf")));
 		}
 
-		// The material file's SQL makes [group] without a name and [material] with material_id and
-		// group_id, while its classes map Name, MaterialId, GroupId and Thumbnail.
+		// The material file's SQL makes [group] and [material] as its classes map them.
 		[Fact]
-		public void AMaterialFileIsCreatedAndReopenedButStopsAtAddingAGroup()
+		public void AMaterialFileIsCreatedReopenedAndAddsAndDeletesGroups()
 		{
 			string path = this.PathOf("materials.sdf");
 			var file = new MaterialCollectionFile(path);
@@ -96,10 +95,16 @@ namespace CyteNo.TrendX.Tests.CollectionFiles
 			using (var reopened = new MaterialCollectionFile(path)) {
 				Assert.True(reopened.CheckDatabase());
 				reopened.Open(true);
-				var e = Assert.Throws<SqlCeException>(() => reopened.AddGroup(new CollectionFile.GroupInformation("Floors")));
-				Assert.Contains("Name", e.Message);
-				Assert.ThrowsAny<Exception>(() => reopened.GetGroups());
+				reopened.AddGroup(new CollectionFile.GroupInformation("Floors"));
+				int walls = reopened.AddGroup(new CollectionFile.GroupInformation("Walls"));
+				reopened.Close();
+				Execute(path, "INSERT INTO [material] ([GroupId],[name]) VALUES (" + walls + ",'Brick')");
+
+				reopened.Open(true);
+				reopened.DeleteGroups(new[] { walls });
+				Assert.Equal(new[] { "Floors" }, reopened.GetGroups().Select(g => g.Name));
 			}
+			Assert.Equal(0, Count(path, "[material]"));
 		}
 
 		// In a file laid out as its classes map, the part file's group jobs run through LINQ to SQL.

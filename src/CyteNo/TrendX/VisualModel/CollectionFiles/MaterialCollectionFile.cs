@@ -37,14 +37,17 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 			{
 				// group
 				// group id
+				// name
 				@"
 				CREATE TABLE [group]
 				(
-					group_id INT NOT NULL
+					GroupId INT NOT NULL
 					IDENTITY (1, 1),
 
+					Name NVARCHAR (50) NOT NULL,
+
 					constraint group_pk
-					PRIMARY KEY(group_id)
+					PRIMARY KEY(GroupId)
 				)
 				",
 
@@ -53,23 +56,26 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 				// group id
 				// name
 				// description
+				// thumbnail
 				// data
 				@"
 				CREATE TABLE material
 				(
-					material_id INT NOT NULL
+					MaterialId INT NOT NULL
 					IDENTITY (1, 1),
 
-					group_id INT NOT NULL,
+					GroupId INT NOT NULL,
 
 					name NVARCHAR (100) NOT NULL,
 
 					description NTEXT,
 
+					Thumbnail IMAGE,
+
 					data IMAGE,
-				CONSTRAINT material_pk PRIMARY KEY (material_id),
-				CONSTRAINT material_fk FOREIGN KEY (group_id)
-				REFERENCES [group] (group_id)
+				CONSTRAINT material_pk PRIMARY KEY (MaterialId),
+				CONSTRAINT material_fk FOREIGN KEY (GroupId)
+				REFERENCES [group] (GroupId)
 				)
 				",
 			};
