@@ -311,7 +311,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 					items =
 						(from m in collection.Material
 						 where m.GroupId == groupId
-						 select new ItemInformation(m.MaterialId, m.Name, m.Description, m.Thumbnail.ToArray())
+						 select new ItemInformation(m.MaterialId, m.Name, m.Description, (m.Thumbnail == null ? null : m.Thumbnail.ToArray()))
 						).ToArray();
 				}
 			}
@@ -330,7 +330,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 					items =
 						(from m in collection.Materials
 						 where m.GroupId == groupId
-						 select new ItemInformation(m.MaterialId, m.Name, m.Description, m.Thumbnail.ToArray())
+						 select new ItemInformation(m.MaterialId, m.Name, m.Description, (m.Thumbnail == null ? null : m.Thumbnail.ToArray()))
 						).ToArray();
 				}
 			}
@@ -374,7 +374,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 						 where t.MaterialId == id
 						 select t).FirstOrDefault();
 					if (m == null) throw new ApplicationException("");
-					item = new ItemInformation(m.MaterialId, m.Name, m.Description, m.Thumbnail.ToArray());
+					item = new ItemInformation(m.MaterialId, m.Name, m.Description, (m.Thumbnail == null ? null : m.Thumbnail.ToArray()));
 				}
 			}
 			catch { throw; }
@@ -394,7 +394,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 						 where t.MaterialId == id
 						 select t).FirstOrDefault();
 					if (m == null) throw new ApplicationException("");
-					item = new ItemInformation(m.MaterialId, m.Name, m.Description, m.Thumbnail.ToArray());
+					item = new ItemInformation(m.MaterialId, m.Name, m.Description, (m.Thumbnail == null ? null : m.Thumbnail.ToArray()));
 				}
 			}
 			catch { throw; }

@@ -388,7 +388,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
             using (var database = new PartCollection(Connection))
             {
                 return database.Part.Where(x => x.GroupId == groupId).Select(x =>
-                    new ItemInformation(x.PartId, x.Name, x.Description, x.Thumbnail.ToArray())).ToArray();
+                    new ItemInformation(x.PartId, x.Name, x.Description, (x.Thumbnail == null ? null : x.Thumbnail.ToArray()))).ToArray();
             }
         }
 
@@ -399,7 +399,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
             using (var database = new PartCollection01(Connection))
             {
                 return database.Parts.Where(x => x.GroupId == groupId).Select(x =>
-                    new ItemInformation(x.PartId, x.Name, x.Description, x.Thumbnail.ToArray())).ToArray();
+                    new ItemInformation(x.PartId, x.Name, x.Description, (x.Thumbnail == null ? null : x.Thumbnail.ToArray()))).ToArray();
             }
         }
 
@@ -438,7 +438,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
                 // null ならエラーが存在します。
                 if (item == null)
                     throw new ApplicationException(@"データベースに存在しないアイテムを操作しようとしました。");
-                return new CollectionFile.ItemInformation(item.PartId, item.Name, item.Description, item.Thumbnail.ToArray());
+                return new CollectionFile.ItemInformation(item.PartId, item.Name, item.Description, (item.Thumbnail == null ? null : item.Thumbnail.ToArray()));
             }
         }
 
@@ -452,7 +452,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
                 // null ならエラーが存在します。
                 if (item == null)
                     throw new ApplicationException(@"データベースに存在しないアイテムを操作しようとしました。");
-                return new CollectionFile.ItemInformation(item.PartId, item.Name, item.Description, item.Thumbnail.ToArray());
+                return new CollectionFile.ItemInformation(item.PartId, item.Name, item.Description, (item.Thumbnail == null ? null : item.Thumbnail.ToArray()));
             }
         }
 

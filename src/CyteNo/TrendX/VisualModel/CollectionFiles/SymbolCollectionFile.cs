@@ -219,7 +219,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 			{
 				return ctx.Symbol
 					.Where(s => s.GroupId == groupId)
-					.Select(s => new ItemInformation(s.SymbolId, s.Name, s.Description, s.Thumbnail.ToArray()))
+					.Select(s => new ItemInformation(s.SymbolId, s.Name, s.Description, (s.Thumbnail == null ? null : s.Thumbnail.ToArray())))
 					.ToArray();
 			}
 		}
@@ -239,7 +239,7 @@ namespace CyteNo.TrendX.VisualModel.CollectionFiles
 					throw new ApplicationException(DecodeString("", 8));
 				}
 
-				return new CollectionFile.ItemInformation(symbol.SymbolId, symbol.Name, symbol.Description, symbol.Thumbnail.ToArray());
+				return new CollectionFile.ItemInformation(symbol.SymbolId, symbol.Name, symbol.Description, (symbol.Thumbnail == null ? null : symbol.Thumbnail.ToArray()));
 			}
 		}
 
