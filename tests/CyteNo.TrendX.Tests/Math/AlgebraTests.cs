@@ -101,6 +101,9 @@ namespace CyteNo.TrendX.Tests.Algebra
 			Assert.Equal(2d, a[0, 1]);
 			Assert.True((a * inverse).IsIdentity);
 			Assert.Equal(0.25, inverse[2, 2], 12);
+			var negative = -a;
+			Assert.Equal(-2d, negative[0, 1]);
+			Assert.Equal(2d, a[0, 1]);
 		}
 	}
 }

@@ -628,22 +628,23 @@ namespace CyteNo.TrendX.Math.Algebra
         /// <returns>음수 행렬(negative matrix)</returns>
         public static SquareMatrix operator -(SquareMatrix matrix)
         {
-            // The operand is negated in place, and the returned reference is that same instance.
             if (matrix.IsValid == false)
             {
                 return null;
             }
+
+            SquareMatrix negativeMatrix = Zero(matrix.Size);
 
             for (int rowValue = 0; rowValue < matrix.Size; rowValue++)
             {
                 for (
                     int columnValue = 0; columnValue < matrix.Size; columnValue++)
                 {
-                    matrix[rowValue, columnValue] = -matrix[rowValue, columnValue];
+                    negativeMatrix[rowValue, columnValue] = -matrix[rowValue, columnValue];
                 }
             }
 
-            return matrix;
+            return negativeMatrix;
         }
 
         /// <summary>
