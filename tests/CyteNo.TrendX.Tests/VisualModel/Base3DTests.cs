@@ -1,3 +1,7 @@
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using System.Xml;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.VisualModel;
 using CyteNo.TrendX.VisualModel.Base3D;
@@ -64,6 +68,39 @@ namespace CyteNo.TrendX.Tests.VisualModel
 			model.UndoManager.Redo();
 			Assert.True(extension.CameraMap.ContainsKey(5));
 			Assert.Equal(1.5, extension.CameraMap.InitialDirection);
+		}
+
+		[Fact]
+		public void CameraDirectionsLoadBackUnderACultureWithADecimalComma()
+		{
+			var model = new Model();
+			var extension = new ModelExtension3D();
+			model.AddExtension(extension);
+			extension.CameraMap.InitialDirection = 1.5;
+			extension.CameraMap.Add(5, new CameraItem { Yaw = 0.25, Pitch = -0.5 });
+			extension.PlanMap.Add(7, new PlanItem { Yaw = 0.75, Pitch = 2.5 });
+			var text = new StringWriter();
+			using (XmlWriter writer = XmlWriter.Create(text))
+				new DocumentStorer(new ModelSerializer(model)).Save(writer);
+
+			var loaded = new ModelExtension3D();
+			var loadedModel = new Model();
+			loadedModel.AddExtension(loaded);
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try {
+				using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString()))) {
+					reader.Read();
+					new DocumentLoader(new ModelSerializer(loadedModel)).Load(reader);
+				}
+			} finally {
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.Equal(1.5, loaded.CameraMap.InitialDirection);
+			Assert.Equal(0.25, loaded.CameraMap[5].Yaw);
+			Assert.Equal(-0.5, loaded.CameraMap[5].Pitch);
+			Assert.Equal(0.75, loaded.PlanMap[7].Yaw);
+			Assert.Equal(2.5, loaded.PlanMap[7].Pitch);
 		}
 	}
 }

@@ -317,7 +317,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 				else if (a == _yaw)
 				{
 					Double value;
-					if (Double.TryParse(v, out value))
+					if (DoubleType.TryParse(v, null, out value))
 					{
 						Yaw = value;
 					}
@@ -325,7 +325,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 				else if (a == _pitch)
 				{
 					Double value;
-					if (Double.TryParse(v, out value))
+					if (DoubleType.TryParse(v, null, out value))
 					{
 						Pitch = value;
 					}

@@ -107,7 +107,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 				if (a == _direction)
 				{
 					Double direction;
-					if (Double.TryParse(v, out direction))
+					if (DoubleType.TryParse(v, null, out direction))
 					{
 						InitialDirection = direction;
 					}

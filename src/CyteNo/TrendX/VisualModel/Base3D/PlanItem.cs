@@ -277,7 +277,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
                 {
                     double number2;
 
-                    if (!Double.TryParse(value, out number2)) { continue; }
+                    if (!DoubleType.TryParse(value, null, out number2)) { continue; }
 
                     this.Yaw = number2;
                 }
@@ -286,7 +286,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D
                 {
                     double number2;
 
-                    if (!Double.TryParse(value, out number2)) { continue; }
+                    if (!DoubleType.TryParse(value, null, out number2)) { continue; }
 
                     this.Pitch = number2;
                 }
