@@ -36,6 +36,13 @@ namespace CyteNo.TrendX.Tests.VisualModel
 			state = Slide(false).GetState(9);
 			Assert.False(state.Visibility);
 			Assert.Equal(9, state.Transform.Value.M41, 9);
+
+			// A sequence without keyframes changes nothing.
+			var empty = new Motion3D("door", false, 1, Slide(false).Sequences[0],
+				new MotionSequence3D(MotionSequenceType3D.Scaling), new MotionSequence3D(MotionSequenceType3D.Visibility, null));
+			state = empty.GetState(4);
+			Assert.True(state.Visibility);
+			Assert.Equal(4, state.Transform.Value.M41, 9);
 		}
 
 		[Fact]

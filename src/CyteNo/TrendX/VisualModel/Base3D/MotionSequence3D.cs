@@ -50,7 +50,7 @@ namespace CyteNo.TrendX.VisualModel.Base3D {
 		}
 
 		internal double GetEndTime() {
-			if (Keyframes == null) return 0;
+			if (Keyframes == null || Keyframes.Length == 0) return 0;
 
 			return Keyframes.Max(kfm=>kfm.GetEndTime());
 		}
@@ -88,6 +88,8 @@ namespace CyteNo.TrendX.VisualModel.Base3D {
 		}
 
 		internal void Apply(Entry data, double time) {
+			if (Keyframes == null || Keyframes.Length == 0) return;
+
 			int begin, end, previous, next;
 
 			this.DetermineStateFrame(time, out begin, out end, out previous, out next);
