@@ -116,5 +116,16 @@ namespace CyteNo.TrendX.Tests.VisualModel
 			Assert.Equal(150, pixel.X, 9);
 			Assert.Equal(50, pixel.Y, 9);
 		}
+
+		[Fact]
+		public void PerspectiveCameraCloneKeepsTheDefaultScreenSizeAfterAZoom()
+		{
+			var camera = new PerspectiveCamera3D(new Vector3(0, 0, 0), 0, 0, new Vector2(40, 20), 10);
+			camera.ScreenSize = new Vector2(20, 10);
+			var clone = (PerspectiveCamera3D)camera.Clone();
+			Assert.Equal(20, clone.ScreenSize.X);
+			Assert.Equal(40, clone.DefaultScreenSize.X);
+			Assert.Equal(20, clone.DefaultScreenSize.Y);
+		}
 	}
 }

@@ -66,12 +66,14 @@ namespace CyteNo.TrendX.VisualModel.Base3D
 
 		public override Camera Clone()
 		{
-			return new PerspectiveCamera3D(
+			var camera = new PerspectiveCamera3D(
 				this.Origin,
 				this.Yaw,
 				this.Pitch,
 				this.ScreenSize,
 				this.FocalLength);
+			camera._DefaultScreenSize = this._DefaultScreenSize;
+			return camera;
 		}
 
 		#endregion
