@@ -177,8 +177,6 @@ namespace CyteNo.TrendX.VisualModel.Base2D {
 			var angle = activeGrid.Angle;
 			var rate = 1d;
 			if(baseCoordinateSystem2D != null) {
-				origin = baseCoordinateSystem2D.Value.Origin;
-				angle = baseCoordinateSystem2D.Value.Angle;
 				var vector = Vector2.PolarVector(1d, angle);
 				vector.TransformVector(baseCoordinateSystem2D.Value.WorldToLocalMatrix);
 				rate = 1d / vector.Length;
