@@ -303,15 +303,15 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 
 			Font.Typefaces typeface = default(Font.Typefaces);
 			Font.Typefaces fbTypeface = default(Font.Typefaces);
-			TextUtility.Glyph[] glyphs = null;
+			TextUtility.Glyph[] glyphs = new TextUtility.Glyph[0];
 
 			if (fgBrush != null)
 			{
 				TextUtility.GetGlyphs(font, text, out typeface, out fbTypeface, out glyphs);
 			}
 
-			GlyphTypeface typface2D = typeface.GlyphTypeface;
-			GlyphTypeface fbTypface2D = fbTypeface.GlyphTypeface;
+			GlyphTypeface typface2D = typeface != null ? typeface.GlyphTypeface : null;
+			GlyphTypeface fbTypface2D = fbTypeface != null ? fbTypeface.GlyphTypeface : null;
 			IList<TextUtility.GlyphRange> textRanges = MultilineTextUtility.GetLines(font, glyphs, textRect.Size.X);
 
 
