@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using CyteNo.TrendX.VisualModel;
+using CyteNo.TrendX.VisualModel.Base2D;
 using Xunit;
 
 namespace CyteNo.TrendX.Tests.VisualModel
@@ -99,6 +100,18 @@ namespace CyteNo.TrendX.Tests.VisualModel
 
 			((XmlElement)root.FirstChild).SetAttribute("type", "CyteNo.TrendX.VisualModel.NoSuchMaterial");
 			Assert.Null(Material.Load(loader, (XmlElement)root.FirstChild));
+		}
+
+		[Fact]
+		public void TextParameterTakesTheLegacyMultilineInsertMethodAsItsMultilineInputMethod()
+		{
+			var loader = new DocumentLoader(new ModelSerializer(new Model()));
+			XmlElement element = loader.Document.CreateElement("text");
+			element.SetAttribute("MultilineInsertMethod", "Baseline");
+			var parameter = new Text2DCommandParameter();
+			parameter.Load(loader, element);
+			Assert.Equal(TextInputMethod.Baseline, parameter.MultilineInputMethod);
+			Assert.Equal("文字列を入力してください。", parameter.SingleLineText);
 		}
 
 		[Fact]

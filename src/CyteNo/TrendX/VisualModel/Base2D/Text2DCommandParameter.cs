@@ -425,8 +425,11 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 
                 if (name == multilineInsertMethodName)
                 {
-                    SingleLineText = value;
-                    continue;
+                    if (Enum.TryParse(value, out inputMethod))
+                    {
+                        MultilineInputMethod = inputMethod;
+                        continue;
+                    }
                 }
             }
 
