@@ -1,5 +1,6 @@
 using System.Windows;
 using CyteNo.TrendX.Math.Geometry;
+using CyteNo.TrendX.Math.Geometry3D;
 using CyteNo.TrendX.VisualModel;
 using CyteNo.TrendX.VisualModel.Base2D;
 using CyteNo.TrendX.VisualModel.Base3D;
@@ -59,6 +60,17 @@ namespace CyteNo.TrendX.Tests.VisualModel
 			Assert.Equal(1000, view.Camera.Origin.X, 9);
 			Assert.Equal(1000, view.Camera.Origin.Y, 9);
 			Assert.Equal(4000, view.Camera.ScreenSize.X, 9);
+		}
+
+		[Fact]
+		public void View2DLooksDownItsSectionWhereverTheSectionStands()
+		{
+			var model = new Model();
+			model.SectionMap[0u] = new Section { CoordinateSystem = new CoordinateSystem3D(new Vector3(3, 4, 5), Vector3.One) };
+			var view = new View2D();
+			model.Views.Add(view);
+			view.SectionKey = 0;
+			Assert.Equal(-Vector3.UnitZ, view.GetEyeVector(new Vector3(3, 4, 5)));
 		}
 
 		[Fact]

@@ -476,7 +476,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D
         public override Vector3 GetEyeVector(Vector3 position)
         {
             Vector3 localEye = -Vector3.UnitZ;
-            localEye.TransformPoint(Section.CoordinateSystem.LocalToWorldMatrix);
+            localEye.TransformVector(Section.CoordinateSystem.LocalToWorldMatrix);
             return localEye;
         }
 
