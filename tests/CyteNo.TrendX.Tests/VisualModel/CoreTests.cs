@@ -1,6 +1,7 @@
 using System;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.VisualModel;
+using CyteNo.TrendX.VisualModel.Base2D;
 using Xunit;
 
 namespace CyteNo.TrendX.Tests.VisualModel
@@ -40,6 +41,13 @@ namespace CyteNo.TrendX.Tests.VisualModel
 			documentator.EndSection();
 			Assert.Equal("[layer]\n\tKey: 3\n\tpens: 1, {2, 3}, (null)\n", documentator.ToString());
 			Assert.Throws<InvalidOperationException>(() => documentator.EndSection());
+
+			// A command parameter names the part its key stands for.
+			var model = new Model();
+			var parameter = new Part2DCommandParameter { PartKey = model.PartMap.Add(new PartItem { Name = "door" }) };
+			documentator = new DebuggeeDocumentator(model);
+			documentator.Add(parameter);
+			Assert.Contains("パーツ 識別子: " + parameter.PartKey + " (door)\n", documentator.ToString());
 		}
 
 		[Fact]

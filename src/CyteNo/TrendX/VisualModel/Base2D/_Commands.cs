@@ -163,7 +163,7 @@ namespace CyteNo.TrendX.VisualModel.Base2D
 			String keydisplay = this.PartKey.ToString();
 			if (part != null)
 			{
-				keydisplay += String.Format("{0} ({1})", part.Name);
+				keydisplay += String.Format(" ({0})", part.Name);
 			}
 
 			documentator.AddParagraph("パーツ 識別子", keydisplay);
