@@ -223,6 +223,7 @@ internal sealed class BackgroundRenderer : BackgroundDrawer
         }
 
         DisposeVertexAndIndexBuffers();
+        renderMode_ = RenderMode.Standard;
 
         base.ReleaseResources();
     }
