@@ -251,6 +251,7 @@ internal sealed class BackgroundRenderer3 : BackgroundRenderer2
             this.constantBuffer = null;
         }
         ReleaseBuffers();
+        this.lastRenderState = RenderState.None;
         base.ReleaseResources();
     }
 
