@@ -78,7 +78,7 @@ internal sealed class CursorOverlayRenderer : FragmentRenderer2
 
         // エフェクト変数を参照
         linePointVariable = effect.Variables["BasePoint"].AsVector;
-        markerPointVariable = effect.Variables["BaseColor"].AsVector;
+        markerPointVariable = effect.Variables["BasePoint"].AsVector;
         this.markerImageVariable = effect.Variables["CursorImage"].AsShaderResource;
 
         // エフェクトを最適化
