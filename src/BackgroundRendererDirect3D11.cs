@@ -64,8 +64,8 @@ internal sealed class BackgroundRendererDirect3D11 : BackgroundRenderer2
         this.backgroundTunnelTexturePass = this.backgroundEffect.Techniques[0].Passes[5];
         this.backgroundNormalTexturePass = this.backgroundEffect.Techniques[0].Passes[6];
 
-        var commonConstantBuffer = this.backgroundEffect.ConstantBuffers[""];
-        var constants = this.backgroundEffect.ConstantBuffers[""];
+        var commonConstantBuffer = this.backgroundEffect.ConstantBuffers["Common"];
+        var constants = this.backgroundEffect.ConstantBuffers["cbPerModel"];
         
         commonConstantBuffer.ConstantBuffer = ctx.CommonConstantBuffer;
         constants.ConstantBuffer = this.backgroundConstantBuffer.Buffer;

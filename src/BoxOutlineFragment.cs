@@ -44,8 +44,8 @@ sealed class BoxOutlineFragment : RectDrawer
         this.pass0 = this.effect.Techniques[0].Passes[0];
         this.pass1 = this.effect.Techniques[0].Passes[1];
 
-        EffectConstantBuffer effectCBuffer0 = this.effect.ConstantBuffers[typeName];
-        EffectConstantBuffer effectCBuffer1 = this.effect.ConstantBuffers[typeName];
+        EffectConstantBuffer effectCBuffer0 = this.effect.ConstantBuffers["Common"];
+        EffectConstantBuffer effectCBuffer1 = this.effect.ConstantBuffers["cbPerModel"];
 
         effectCBuffer0.ConstantBuffer = base.Context.CommonConstantBuffer;
         effectCBuffer1.ConstantBuffer = this.cbuffer.Buffer;

@@ -141,8 +141,8 @@ internal sealed class GridLineRenderer : GridRendererBase
         this.effect = ShaderUtility.CreateEffect(
             d3, t, t.Name + ".fx", EffectFlags.None);
         this.pass = this.effect.Techniques[0].Passes[0];
-        var constantBufferA = this.effect.ConstantBuffers[t.Name];
-        var constantBufferB = this.effect.ConstantBuffers[t.Name];
+        var constantBufferA = this.effect.ConstantBuffers["Common"];
+        var constantBufferB = this.effect.ConstantBuffers["cbPerModel"];
         constantBufferA.ConstantBuffer = context.CommonConstantBuffer;
         constantBufferB.ConstantBuffer = this.constantBuffer.Buffer;
         this.effect.Optimize();
