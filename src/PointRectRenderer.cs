@@ -11,6 +11,8 @@ sealed class PointRectRenderer : RectRendererBase
 {
     private const uint InputSlot = 10;
 
+    private const int VertexCount = 100;
+
     private VertexBuffer<PointVertex> vertexBuffer;
 
     private InputLayout inputLayout;
@@ -32,7 +34,7 @@ sealed class PointRectRenderer : RectRendererBase
             return;
 
         var device = base.Device;
-        this.vertexBuffer = new VertexBuffer<PointVertex>(device, 100, false, true);
+        this.vertexBuffer = new VertexBuffer<PointVertex>(device, VertexCount, false, true);
         var type = this.GetType();
         var name = ModelViewControlDirect3D11.b("", 8);
         this.effect = ShaderUtility.CreateEffect(device, type, name, EffectFlags.None);
@@ -109,17 +111,6 @@ sealed class PointRectRenderer : RectRendererBase
         this.EnsureResources();
         var context = base.ImmediateContext;
 
-        int count = 0;
-        var data = ((RawVertexBuffer)this.vertexBuffer).Map(context, false);
-        var vertex = (PointVertex*)data.ToPointer();
-        foreach (var rect in rects)
-        {
-            *vertex = new PointVertex(rect);
-            vertex++;
-            count++;
-        }
-        ((RawVertexBuffer)this.vertexBuffer).Unmap(context);
-
         EffectPass pass = alternate ? this.secondPass : this.firstPass;
 
         context.IA.SetVertexBuffers(InputSlot, new[] { ((RawVertexBuffer)this.vertexBuffer).Buffer });
@@ -127,6 +118,24 @@ sealed class PointRectRenderer : RectRendererBase
         context.IA.PrimitiveTopology = PrimitiveTopology.PointList;
 
         pass.Apply(0u, context);
+
+        int count = 0;
+        var data = ((RawVertexBuffer)this.vertexBuffer).Map(context, false);
+        var vertex = (PointVertex*)data.ToPointer();
+        foreach (var rect in rects)
+        {
+            if (count == VertexCount)
+            {
+                ((RawVertexBuffer)this.vertexBuffer).Unmap(context);
+                context.Draw((uint)count, 0u);
+                count = 0;
+                vertex = (PointVertex*)((RawVertexBuffer)this.vertexBuffer).Map(context, false).ToPointer();
+            }
+            *vertex = new PointVertex(rect);
+            vertex++;
+            count++;
+        }
+        ((RawVertexBuffer)this.vertexBuffer).Unmap(context);
 
         context.Draw((uint)count, 0u);
     }

@@ -12,6 +12,8 @@ sealed class StripRectRenderer : RectRendererBase
 {
     private const uint InputSlot = 10;
 
+    private const int VertexCount = 5 * 20 * 8;
+
     private static readonly sbyte[] CornerOffsets = new sbyte[]
         {
             0, 0, 0,
@@ -57,7 +59,7 @@ sealed class StripRectRenderer : RectRendererBase
             return;
 
         var device = base.Device;
-        this.vertexBuffer = new VertexBuffer<PositionVertex>(device, 5 * 20 * 8, false, true);
+        this.vertexBuffer = new VertexBuffer<PositionVertex>(device, VertexCount, false, true);
 
         // Copy data to index buffer
         var indices = StripIndices.Select(_ => (ushort)_).ToArray();
@@ -153,7 +155,6 @@ sealed class StripRectRenderer : RectRendererBase
         var context = base.ImmediateContext;
 
         var ss = rects.SelectMany(rect => CreateVertices(rect)).ToArray();
-        ((RawVertexBuffer)this.vertexBuffer).SetData(context, ss, false);
 
         EffectPass pass = alternate ? this.secondPass : this.firstPass;
 
@@ -164,9 +165,14 @@ sealed class StripRectRenderer : RectRendererBase
 
         pass.Apply(0u, context);
 
-        for (int count = 0; count < ss.Length; count += 8)
+        for (int start = 0; start < ss.Length; start += VertexCount)
         {
-            context.DrawIndexed((uint)StripIndices.Length, 0u, count);
+            int length = Math.Min(ss.Length - start, VertexCount);
+            ((RawVertexBuffer)this.vertexBuffer).SetData(context, ss, (uint)start, (uint)length, false);
+            for (int count = 0; count < length; count += 8)
+            {
+                context.DrawIndexed((uint)StripIndices.Length, 0u, count);
+            }
         }
     }
 }
