@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel;
@@ -35,6 +36,19 @@ namespace CyteNo.TrendX.Tests.FileConverters
 			Assert.IsType<ArgumentNullException>(error.InnerException);
 			Assert.False(File.Exists(path));
 			Assert.Empty(exporter.Warnings);
+		}
+
+		// A symbol fill's tiles sit at multiples of the pitch from the origin: over 0.5 to 9.5 with
+		// pitch 2 that is 2, 4, 6 and 8 on each axis, and over 0.5 to 1.5 across there is none.
+		[Fact]
+		public void CountTilesCountsTheTilesThatLandInTheArea()
+		{
+			var exporter = new ArenaX2DModelExporter("author", "organization");
+			MethodInfo countTiles = typeof(ArenaX2DModelExporter).GetMethod("CountTiles", BindingFlags.NonPublic | BindingFlags.Instance);
+			Func<Rect2D, int> count = area => (int)countTiles.Invoke(exporter, new object[] { area, Vector2.Zero, Vector2.Zero, 0d, new Vector2(2, 2) });
+
+			Assert.Equal(16, count(new Rect2D(0.5, 0.5, 9, 9)));
+			Assert.Equal(0, count(new Rect2D(0.5, 0.5, 1, 9)));
 		}
 	}
 }

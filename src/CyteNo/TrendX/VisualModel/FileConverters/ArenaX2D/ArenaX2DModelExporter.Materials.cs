@@ -254,7 +254,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			_endInd1 = (int)System.Math.Floor((_bounds.Top - center.Y) / step.Y);
 			int _countV, _countH;
 
-			_countV = _endInd0 - _countX + 1 + 1;
+			_countV = _endInd0 - _countX + 1;
 			_countH = _endInd1 - _countY + 1;
 			return _countV * _countH;
 		}
