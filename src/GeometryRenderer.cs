@@ -100,6 +100,7 @@ internal sealed class GeometryRenderer : MarkerDrawer
             this.indexBuffer.Dispose();
             this.indexBuffer = null;
         }
+        this.batches = null;
     }
 
     /// <summary>
