@@ -56,6 +56,7 @@ internal sealed class LegacyRotatedImageFragment : Image2DDrawFragment {
       },
       new D3D11.InputElementDescription {
         SemanticName = GeneratedResourceFileNames.Color,
+        SemanticIndex = 1,
         Format = DXGI.Format.R8G8B8A8UInt,
         AlignedByteOffset = Direct3DConstants.AppendAlignedElement,
       },
