@@ -190,7 +190,7 @@ protected override void DrawRect( uint fillColor, uint outlineColor, Rect2D rect
 	// 描画
 	fillPass.Apply( 0, context );
 	context.IA.IndexBuffer = fillIndexBuffer.Buffer;
-	context.IA.PrimitiveTopology = PrimitiveTopology.TriangleStrip;
+	context.IA.PrimitiveTopology = PrimitiveTopology.TriangleList;
 	context.DrawIndexed( (uint) FillIndices.Length, 0, 0 );
 
 	outlinePass.Apply( 0, context );
