@@ -4,8 +4,10 @@ using System.Runtime.InteropServices;
 using CyteNo.TrendX.Graphics.Direct3D;
 using CyteNo.TrendX.Graphics.Direct3D11;
 using CyteNo.TrendX.Math.Geometry;
+using CyteNo.TrendX.Math.Geometry3D;
 using CyteNo.TrendX.VisualModel;
 using CyteNo.TrendX.VisualModel.Devices.Direct3D11;
+using CyteNo.TrendX.VisualModel.Elements.Standard3D;
 using Microsoft.WindowsAPICodePack.DirectX.Direct3D11;
 using Xunit;
 
@@ -81,6 +83,32 @@ namespace CyteNo.TrendX.Tests.Devices
 			}
 		}
 
+		// A 3D render target and its draw context, so an element's resource finds the shared device.
+		sealed class Target : RenderTargetDirect3D11
+		{
+			protected override ElementDrawContext GetElementDrawContextCore(ElementDrawMethod method, ElementBlock referentialBlock)
+			{
+				return new DrawContext(this);
+			}
+
+			public override RenderTarget CreateInstance()
+			{
+				return new Target();
+			}
+		}
+
+		sealed class DrawContext : ElementDrawContextDirect3D11
+		{
+			public DrawContext(RenderTargetDirect3D11 target)
+				: base(target, ElementDrawMethod.Normal)
+			{
+			}
+
+			public override void AddFragment(ElementDrawFragmentDirect3D11 fragment)
+			{
+			}
+		}
+
 		static float[] Read(DeviceContext context, D3DBuffer buffer, int count)
 		{
 			var values = new float[count];
@@ -107,6 +135,20 @@ namespace CyteNo.TrendX.Tests.Devices
 			// The square's corners in triangle-strip order; corner i of the cube is (i % 2, i / 2 % 2, i / 4).
 			Assert.Equal(new float[] { 0, 0, 1, 0, 0, 1, 1, 1 }, Read(context, renderContext.UnitVertexBuffer2.Buffer.Buffer, 8));
 			Assert.Equal(new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0, 1, 1, 0, 0, 0, 1, 1, 0, 1, 0, 1, 1, 1, 1, 1 }, Read(context, renderContext.UnitVertexBuffer3.Buffer.Buffer, 24));
+		}
+
+		[Fact]
+		public void LinesOverMoreThan65536PointsKeepTheirIndicesWhole()
+		{
+			var context = (ElementDrawContextDirect3D11)new Target().GetElementDrawContext(ElementDrawMethod.Normal, null);
+			var points = new Vector3[70000];
+			using (var resource = new Lines3DElementResourceDirect3D11(context, new Lines3D(points, new uint[] { 1, 69999 })))
+			{
+				Assert.Equal(Microsoft.WindowsAPICodePack.DirectX.Graphics.Format.R32UInt, resource.IndexBuffer.Buffer.Format);
+				var indices = new int[2];
+				Marshal.Copy(context.D3d11Device.ImmediateContext.Map(resource.IndexBuffer.Buffer.Buffer, 0, Map.WriteNoOverwrite, MapOptions.None).Data, indices, 0, 2);
+				Assert.Equal(new[] { 1, 69999 }, indices);
+			}
 		}
 
 		[Fact]

@@ -34,7 +34,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 			private set;
 		}
 		
-		internal IndexBuffer<ushort> IndexBuffer
+		internal RawIndexBuffer IndexBuffer
 		{
 			get;
 			private set;
@@ -42,7 +42,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 		
 		/// <summary>
 		/// One vertex per point, and index counts are taken from the source arrays. Indices are
-		/// cast to ushort, so the index buffer holds 16-bit indices.
+		/// cast to ushort while every point fits in 16 bits, and kept as 32-bit indices beyond that.
 		/// </summary>
 		private void CreateResource(ElementDrawContextDirect3D11 context, Lines3D lines)
 		{
@@ -59,7 +59,14 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D
 				.ToArray();
 			
 			this.VertexBuffer = new VertexBuffer<Vector3>(d3d11Device, vertices);
-			this.IndexBuffer = new IndexBuffer<ushort>(d3d11Device, indices);
+			if (lines.Points.Length <= 0x10000)
+			{
+				this.IndexBuffer = new IndexBuffer<ushort>(d3d11Device, indices);
+			}
+			else
+			{
+				this.IndexBuffer = new IndexBuffer<uint>(d3d11Device, lines.Indices);
+			}
 		}
 		
 		/// <summary>
