@@ -76,8 +76,8 @@ sealed class Direct3DSceneRenderer : IDisposable
 		lineVertexCount = 2;
 
 
-	private uint
-		lastImageKey;
+	private BitmapSource
+		lastImage;
 
 	private Texture
 		imageTexture;
@@ -126,12 +126,12 @@ sealed class Direct3DSceneRenderer : IDisposable
 		Direct3DRenderContext context,
 		DrawRequest request)
 	{
-		if (this.lastImageKey != request.ArgbColor)
+		if (this.lastImage != request.Image)
 			this.ReleaseImageTexture();
 
 		if (this.imageTexture == null) {
 			Device device = context.ActiveDevice;
-			this.lastImageKey = request.ArgbColor;
+			this.lastImage = request.Image;
 
 			try {
 				this.imageTexture = TextureUtility.CreateTexture(
