@@ -268,16 +268,16 @@ internal sealed partial class GdiBlockRenderer : RenderTargetHolder, IDisposable
 
     private void Dispose(bool disposing)
     {
+        if (_workerThread != null)
+        {
+            StopWorker();
+        }
+
         lock (_gdiSyncObject)
         {
             ResetState();
             CancelDraw();
             AbortPendingOperations();
-
-            if (_workerThread != null)
-            {
-                StopWorker();
-            }
 
             if (GraphicsContext != null)
             {
