@@ -13,6 +13,7 @@ using Geometry = CyteNo.TrendX.Math.Geometry;
 internal abstract class FragmentRenderer2
 {
     private ShaderResourceView textureResourceView;
+    private BitmapSource textureSource;
 
     protected abstract void DrawFragment(ElementDrawFragmentContextDirect3D11 elementDrawFragmentContext);
 
@@ -41,11 +42,13 @@ internal abstract class FragmentRenderer2
 
     protected ShaderResourceView GetOrCreateView(ElementDrawFragmentContextDirect3D11 elementDrawFragmentContext, BitmapSource texture)
     {
-        if (textureResourceView != null)
+        if (textureResourceView != null && textureSource == texture)
         {
             return textureResourceView;
         }
 
+        ReleaseTextureResourceView();
+        textureSource = texture;
         D3DDevice d3dDevice = elementDrawFragmentContext.D3d11Device;
         using (Texture2D d3dTexture = TextureUtility.CreateTexture(d3dDevice, texture, 1))
         {
