@@ -10,7 +10,7 @@ using Rect3D = CyteNo.TrendX.Math.Geometry3D.Rect3D;
 sealed class BoxOutlineFragment : RectDrawer
 {
 
-    static readonly byte[] indices0 = new byte[] { };
+    static readonly byte[] indices0 = new byte[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
     static readonly byte[] indices1 = new byte[] { 0, 1, 1, 3, 3, 2, 2, 0, 0, 4, 1, 5, 3, 7, 2, 6, 4, 5, 5, 7, 7, 6, 6, 4 };
 
     IndexBuffer<ushort> buffer0, buffer1;
