@@ -234,10 +234,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
         }
 
         private void UpdateGeometricalCore(OperationElementModifier modifier) {
+            DisposeResource(null, false);
             if (!FitsAlignmentRect) {
                 return;
             }
-            DisposeResource(null, false);
             RotatedRect2D alignmentRect;
             RotatedRect2D textRect;
             GetRects(modifier, out alignmentRect, out textRect);
