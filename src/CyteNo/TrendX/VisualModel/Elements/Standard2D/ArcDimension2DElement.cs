@@ -754,7 +754,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             // 構成要素を検査する。
             if ((this.Component & DimensionComponents2D.Text) == 0)
                 return false;
-            return operation.Apply(ref this.Text.Font, modifier, this.Text.AlignmentRect.Angle, false);
+            if (!operation.Apply(ref this.Text.Font, modifier, this.Text.AlignmentRect.Angle, false))
+                return false;
+            this.Text.DisposeResource(null, false);
+            return true;
         }
 
         /// <summary>
@@ -776,7 +779,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             // 構成要素を検査する。
             if ((this.Component & DimensionComponents2D.Text) == 0)
                 return false;
-            return operation.Apply(ref this.Text.Text, ref this.Text.Alignment, false);
+            if (!operation.Apply(ref this.Text.Text, ref this.Text.Alignment, false))
+                return false;
+            this.Text.DisposeResource(null, false);
+            return true;
         }
 
         /// <summary>
@@ -803,6 +809,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
             TextItem text = operation.Texts[0];
             text.Apply(ref this.Text.Font, ref this.Text.Text, ref this.Text.Alignment, ref this.Text.AlignmentRect);
             operation.Texts.RemoveAt(0);
+            this.Text.DisposeResource(null, false);
             return true;
         }
 

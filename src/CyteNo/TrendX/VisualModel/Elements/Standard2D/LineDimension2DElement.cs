@@ -703,7 +703,12 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 return false;
             }
 
-            return operation.Apply(ref this.Text.Font, modifier, this.Text.AlignmentRect.Angle, false);
+            if (!operation.Apply(ref this.Text.Font, modifier, this.Text.AlignmentRect.Angle, false))
+            {
+                return false;
+            }
+            this.Text.DisposeResource(null, false);
+            return true;
         }
 
         protected bool OperateCore(CyteNo.TrendX.VisualModel.Base2D.GetTextElementOperation operation, OperationElementModifier modifier)
@@ -723,7 +728,12 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                 return false;
             }
 
-            return operation.Apply(ref this.Text.Text, ref this.Text.Alignment, false);
+            if (!operation.Apply(ref this.Text.Text, ref this.Text.Alignment, false))
+            {
+                return false;
+            }
+            this.Text.DisposeResource(null, false);
+            return true;
         }
 
         protected bool OperateCore(CyteNo.TrendX.VisualModel.Base2D.GetTextsElementOperation operation, OperationElementModifier modifier)
@@ -746,6 +756,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             TextItem item = operation.Texts[0];
             item.Apply(ref this.Text.Font, ref this.Text.Text, ref this.Text.Alignment, ref this.Text.AlignmentRect);
             operation.Texts.RemoveAt(0);
+            this.Text.DisposeResource(null, false);
             return true;
         }
 
