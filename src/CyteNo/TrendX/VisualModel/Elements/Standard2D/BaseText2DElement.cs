@@ -255,6 +255,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
                 UpdateGeometricalCore(modifier);
                 return;
             }
+            ClearTextSizeResource(false);
             if (IsMultiline) {
                 DisposeResource(null, false);
             }
