@@ -1,6 +1,7 @@
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel;
+using CyteNo.TrendX.VisualModel.Base2D;
 using CyteNo.TrendX.VisualModel.Elements.Standard2D;
 using Xunit;
 
@@ -42,6 +43,22 @@ namespace CyteNo.TrendX.Tests.Elements2D
 			Assert.Equal(new Vector2(0, 0), bench.Get<BaseText2DElement>().AlignmentRect.Origin);
 			Assert.Equal(1, bench.Get<BaseText2DElement>().Font.Size, 9);
 			Assert.Equal(10, bench.Trackers().Count);
+		}
+
+		[Fact]
+		public void TextComponentDrawnUpwardKeepsItsTextAtItsAnchor()
+		{
+			// Upside down, so it is turned half a turn and its alignment mirrored to read upward.
+			var rect = new RotatedRect2D(new Vector2(0, 0), new Vector2(4, 2), AngleType.Pi);
+			var component = new Text2DElementComponent { Alignment = TextAlignment.TopLeft, AlignmentRect = rect, DrawsForciblyUpward = true };
+			RotatedRect2D textRect = RotatedRect2D.Empty;
+			var operation = new EnumeratePrimitives2DElementOperation(null, EnumeratePrimitives2DPurpose.Select, EnumeratePrimitives2DKind.Stroke,
+				(o, m, primitive) => textRect = ((RotatedRectEnumeratedPrimitive2D)primitive).RotatedRect, null);
+
+			component.EnumeratePrimitives2D(operation, null);
+			var anchor = TextUtility.GetAlignmentOrigin(rect, TextAlignment.TopLeft);
+			Assert.Equal(anchor.X, textRect.Origin.X, 9);
+			Assert.Equal(anchor.Y, textRect.Origin.Y, 9);
 		}
 
 		[Fact]

@@ -223,7 +223,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				}
 			}
 
-			textRect = GetTextRect(modifier, alignmentRect);
+			textRect = GetTextRect(modifier, alignmentRect, alignment);
 		}
 
 		/// <summary>
