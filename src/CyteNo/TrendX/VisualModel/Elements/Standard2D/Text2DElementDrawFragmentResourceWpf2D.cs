@@ -9,11 +9,18 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
     public sealed class Text2DElementDrawFragmentResourceWpf2D
     {
         /// <summary>
-        /// Like the table resource, only the fill colour is the cache key; a change in outline
-        /// colour, glyphs or rectangles alone does not rebuild the drawing.
+        /// Like the table resource, the drawing is rebuilt only when the colours, glyphs, font,
+        /// alignment or rectangles differ from the ones last seen.
         /// </summary>
         private bool isInitialized;
         private uint keyColor;
+        private uint keyOutlineColor;
+        private GlyphsElementResource keyGlyphs;
+        private GlyphRangesElementResource keyGlyphRanges;
+        private CyteNo.TrendX.VisualModel.Base2D.Font keyFont;
+        private TextAlignment keyAlignment;
+        private CyteNo.TrendX.Math.Geometry2D.RotatedRect2D keyAlignmentRect;
+        private CyteNo.TrendX.Math.Geometry2D.RotatedRect2D keyTextRect;
 
         /// <summary>初期化します。</summary>
         public Text2DElementDrawFragmentResourceWpf2D()
@@ -33,7 +40,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         internal void UpdateDrawing(GlyphsElementResource glyphsResource, GlyphRangesElementResource glyphRangesResource, uint outlineColor, uint color, CyteNo.TrendX.VisualModel.Base2D.Font font, TextAlignment alignment, CyteNo.TrendX.Math.Geometry2D.RotatedRect2D alignmentRect, CyteNo.TrendX.Math.Geometry2D.RotatedRect2D textRect)
         {
             // キー情報が更新されていない場合、描画フラグメントを更新しない
-            if (this.isInitialized && this.keyColor == color)
+            if (this.isInitialized && this.keyColor == color && this.keyOutlineColor == outlineColor && this.keyGlyphs == glyphsResource
+                && this.keyGlyphRanges == glyphRangesResource && object.Equals(this.keyFont, font) && this.keyAlignment == alignment
+                && object.Equals(this.keyAlignmentRect, alignmentRect) && object.Equals(this.keyTextRect, textRect))
             {
                 return;
             }
@@ -41,7 +50,14 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             // キー情報を保持し、描画フラグメントを破棄する
             this.isInitialized = true;
             this.keyColor = color;
-            // The old drawing is cleared before rebuilding, so it never outlives a colour change.
+            this.keyOutlineColor = outlineColor;
+            this.keyGlyphs = glyphsResource;
+            this.keyGlyphRanges = glyphRangesResource;
+            this.keyFont = font;
+            this.keyAlignment = alignment;
+            this.keyAlignmentRect = alignmentRect;
+            this.keyTextRect = textRect;
+            // The old drawing is cleared before rebuilding, so it never outlives a key change.
             this.Drawing = null;
 
             // A brush stays null when its alpha is zero; the text utilities get null for a fill or
