@@ -67,6 +67,8 @@ namespace CyteNo.TrendX.Tests.Elements2D
 			var element = (Table2DElement)Table2DElementFactory.Instance.CreateElement();
 			element.RowHeights = new[] { 1.0, 1.0 };
 			element.ColumnWidths = new[] { 2.0, 2.0 };
+			// Sizes without cells, as a table loaded with no stored cells has them.
+			Assert.Empty(element.GetCellItems());
 			element.Cells = new Table2DCell[2, 2];
 			var bench = new ElementBench(element);
 

@@ -347,7 +347,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
 		internal static IEnumerable<CellItem> EnumerateCellItems( double padding, double[] rowHeights, double[] columnWidths, Table2DCell[,] cells, Vector2? scale )
 		{
-			if( rowHeights == null || columnWidths == null )
+			if( rowHeights == null || columnWidths == null || cells == null )
 			{
 				yield break;
 			}
