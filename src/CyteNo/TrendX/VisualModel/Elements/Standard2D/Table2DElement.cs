@@ -509,7 +509,12 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
 		protected bool OperateCore( SetFontElementOperation operation, OperationElementModifier modifier )
 		{
-			return operation.Apply( ref Font, modifier, Angle, false );
+			if( !operation.Apply( ref Font, modifier, Angle, false ) )
+			{
+				return false;
+			}
+			ResetLocalResource( false );
+			return true;
 		}
 
 		protected bool OperateCore( GetTextsElementOperation operation, OperationElementModifier modifier )
@@ -584,6 +589,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 				index++;
 			}
 			operation.Texts.RemoveRange( 0, index );
+			ResetLocalResource( false );
 			return result;
 		}
 
