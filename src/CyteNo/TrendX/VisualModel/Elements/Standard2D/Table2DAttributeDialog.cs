@@ -71,6 +71,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 					cells[x, y].Text = string.IsNullOrEmpty(text) ? null : text;
 				}
 			}
+			this.element.DisposeResource(null, false);
 			this.DialogResult = true;
 		}
 	}
