@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using CyteNo.TrendX.Data.NotationManager;
 using CyteNo.TrendX.Math.Geometry;
 using CyteNo.TrendX.Math.Geometry2D;
 using CyteNo.TrendX.VisualModel;
@@ -124,6 +126,11 @@ namespace CyteNo.TrendX.Tests.Elements2D
 			Assert.Equal(7, bench.Get<Circle2DElement>().Circle.Radius, 9);
 			Assert.True(bench.Track(trackers.Single(t => t.Type == TrackerType.FreeTranslate), 1, 1));
 			Assert.Equal(new Vector2(1, 1), bench.Get<Circle2DElement>().Circle.Center);
+
+			// The radius is a length, shown as one.
+			var information = new GetInformationElementOperation(bench.Model, NotationSituations.Normal);
+			bench.Iterator.Operate(information);
+			Assert.Contains(new KeyValuePair<string, string>("Radius", "7.000"), information.Informations);
 		}
 
 		[Fact]

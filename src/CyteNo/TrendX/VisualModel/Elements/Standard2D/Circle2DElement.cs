@@ -645,7 +645,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             OperationElementModifier modifier)
         {
             OutputNotation coordinateNotation = operation.GetNotation(NotationPurpose.LengthX);
-            OutputNotation sizeNotation = operation.GetNotation(NotationPurpose.Area);
+            OutputNotation sizeNotation = operation.GetNotation(NotationPurpose.Radius);
             string xText = coordinateNotation.ToString(this.Circle.Center.X);
             string yText = coordinateNotation.ToString(this.Circle.Center.Y);
             string rText = sizeNotation.ToString(this.Circle.Radius);
