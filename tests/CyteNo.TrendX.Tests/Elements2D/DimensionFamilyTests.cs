@@ -89,5 +89,16 @@ namespace CyteNo.TrendX.Tests.Elements2D
 			// One tracker a point, and one at the middle of each edge but the first (the leader to the point).
 			Assert.Equal(4, bench.Trackers().Count);
 		}
+
+		[Fact]
+		public void EditDimensionElementKeepsTheDimensionItIsMadeFrom()
+		{
+			var dimension = new LineEditDimension(DimensionPurpose.Length, "width", 4, false, false, 7,
+				new Line2D(new Vector2(0, 0), new Vector2(4, 0)), new Vector2(1, 0), 4, new Vector2(0, 1));
+			var element = EditDimension2DElement.CreateFromDimension(dimension);
+			var documentator = new DebuggeeDocumentator();
+			element.OutputDebugDocument(documentator);
+			Assert.Contains("label: width", documentator.ToString());
+		}
 	}
 }

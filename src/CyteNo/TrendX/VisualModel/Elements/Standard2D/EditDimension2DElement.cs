@@ -228,11 +228,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
         public static EditDimension2DElement CreateFromDimension(EditDimension dimension)
         {
             if (dimension is PointEditDimension)
-                return new PointEditDimension2DElement();
+                return new PointEditDimension2DElement { Dimension = dimension };
             if (dimension is LineEditDimension)
-                return new LineEditDimension2DElement();
+                return new LineEditDimension2DElement { Dimension = dimension };
             if (dimension is ArcEditDimension)
-                return new ArcEditDimension2DElement();
+                return new ArcEditDimension2DElement { Dimension = dimension };
             throw new InvalidOperationException();
         }
 
