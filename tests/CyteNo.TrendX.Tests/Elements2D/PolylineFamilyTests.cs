@@ -96,6 +96,28 @@ namespace CyteNo.TrendX.Tests.Elements2D
 			Assert.Equal(new[] { new Vector2(0, 3), new Vector2(12, 3), new Vector2(10, 5), new Vector2(12, 10) }, points);
 		}
 
+		[Fact]
+		public void PolyCurveBezierControlMirrorsOnlyIntoTheBezierBesideIt()
+		{
+			// Two Béziers, each from its vertex through two controls to the next vertex, the second one
+			// ending the (open) curve.
+			var element = (PolyCurve2DElement)PolyCurve2DElementFactory.Instance.CreateElement();
+			element.PolyCurve = new PolyCurve2D(
+				Point(0, 0, PolyCurvePointType2D.Bezier), Point(0, 5, PolyCurvePointType2D.Control), Point(10, 5, PolyCurvePointType2D.Control),
+				Point(10, 0, PolyCurvePointType2D.Bezier), Point(10, -5, PolyCurvePointType2D.Control), Point(20, -5, PolyCurvePointType2D.Control),
+				Point(20, 0, PolyCurvePointType2D.Line));
+			var bench = new ElementBench(element);
+			// Restricted, the first Bézier's second control turns the next one's first control about (10, 0).
+			Assert.True(bench.Track(bench.Trackers().Single(t => t.Tag == 2), 1, 0, true));
+			var points = bench.Get<PolyCurve2DElement>().PolyCurve.Points.Select(p => p.Position).ToArray();
+			Assert.Equal(new Vector2(11, 5), points[2]);
+			Assert.Equal(new Vector2(9, -5), points[4]);
+			// The last control has no Bézier after it: it moves alone.
+			Assert.True(bench.Track(bench.Trackers().Single(t => t.Tag == 5), 1, 1, true));
+			Assert.Equal(new Vector2(21, -4), bench.Get<PolyCurve2DElement>().PolyCurve.Points[5].Position);
+			Assert.Equal(new Vector2(20, 0), bench.Get<PolyCurve2DElement>().PolyCurve.Points[6].Position);
+		}
+
 		internal static PolyCurvePoint2D Point(double x, double y, PolyCurvePointType2D type)
 		{
 			return new PolyCurvePoint2D { Position = new Vector2(x, y), Type = type };

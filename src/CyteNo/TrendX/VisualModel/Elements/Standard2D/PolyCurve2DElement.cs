@@ -1021,6 +1021,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                             // 次のベジェの制御点を対称に合わせる
                             int next = SeekNextVertex(points, isClosed, vertex);
                             int control = NormalizeIndex(points, isClosed, next + 1);
+                            if (control == -1)
+                                break;
                             Vector2 center = points[next].Position;
                             Vector2 moved = points[index].Position;
                             Vector2 other = points[control].Position;
