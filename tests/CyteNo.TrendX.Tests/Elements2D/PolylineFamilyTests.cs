@@ -116,6 +116,21 @@ namespace CyteNo.TrendX.Tests.Elements2D
 			Assert.True(bench.Track(bench.Trackers().Single(t => t.Tag == 5), 1, 1, true));
 			Assert.Equal(new Vector2(21, -4), bench.Get<PolyCurve2DElement>().PolyCurve.Points[5].Position);
 			Assert.Equal(new Vector2(20, 0), bench.Get<PolyCurve2DElement>().PolyCurve.Points[6].Position);
+
+			// A Bézier on each side of an elliptical arc about (15, 0): their controls leave the arc as it is.
+			element = (PolyCurve2DElement)PolyCurve2DElementFactory.Instance.CreateElement();
+			element.PolyCurve = new PolyCurve2D(
+				Point(0, 0, PolyCurvePointType2D.Bezier), Point(0, 5, PolyCurvePointType2D.Control), Point(10, 5, PolyCurvePointType2D.Control),
+				Point(10, 0, PolyCurvePointType2D.EllipticalArc), Point(15, 0, PolyCurvePointType2D.Control), Point(15, 5, PolyCurvePointType2D.Control),
+				Point(20, 0, PolyCurvePointType2D.Bezier), Point(20, 5, PolyCurvePointType2D.Control), Point(30, 5, PolyCurvePointType2D.Control),
+				Point(30, 0, PolyCurvePointType2D.Line));
+			bench = new ElementBench(element);
+			var before = element.PolyCurve.Points.Select(p => p.Position).ToArray();
+			Assert.True(bench.Track(bench.Trackers().Single(t => t.Tag == 2), 1, 0, true));
+			Assert.True(bench.Track(bench.Trackers().Single(t => t.Tag == 7), 1, 0, true));
+			before[2] = new Vector2(11, 5);
+			before[7] = new Vector2(21, 5);
+			Assert.Equal(before, bench.Get<PolyCurve2DElement>().PolyCurve.Points.Select(p => p.Position));
 		}
 
 		internal static PolyCurvePoint2D Point(double x, double y, PolyCurvePointType2D type)

@@ -1008,6 +1008,8 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                         {
                             // 前のベジェの制御点を対称に合わせる
                             int previous = SeekPreviousVertex(points, isClosed, vertex);
+                            if (previous < 0 || points[previous].GeometryType != PolyCurvePointType2D.Bezier)
+                                break;
                             int control = NormalizeIndex(points, isClosed, previous + 2);
                             Vector2 center = points[vertex].Position;
                             Vector2 moved = points[index].Position;
@@ -1021,7 +1023,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
                             // 次のベジェの制御点を対称に合わせる
                             int next = SeekNextVertex(points, isClosed, vertex);
                             int control = NormalizeIndex(points, isClosed, next + 1);
-                            if (control == -1)
+                            if (control == -1 || points[next].GeometryType != PolyCurvePointType2D.Bezier)
                                 break;
                             Vector2 center = points[next].Position;
                             Vector2 moved = points[index].Position;
