@@ -50,6 +50,12 @@ namespace CyteNo.TrendX.Tests.Elements2D
 			Assert.True(bench.Track(trackers.Single(t => t.Tag == (3 | 0x80000000u)), -2, 0));
 			var points = bench.Get<PolyCurveArea2DElement>().PolyCurveArea.Points.Select(p => p.Position);
 			Assert.Equal(new[] { new Vector2(-2, 0), new Vector2(10, 0), new Vector2(10, 10), new Vector2(-2, 10) }, points);
+
+			// The edge count and the first point, each under its own name.
+			var information = new GetInformationElementOperation(bench.Model, NotationSituations.Normal);
+			bench.Iterator.Operate(information);
+			var values = information.Informations.ToDictionary(i => i.Key, i => i.Value);
+			Assert.Equal(new[] { "4", "-2.000", "0.000" }, new[] { values["EdgeCount"], values["StartX"], values["StartY"] });
 		}
 
 		[Fact]

@@ -458,9 +458,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
             operation.AddPenThicknessInformation(PenThickness);
             operation.AddPenDashStyleInformation(PenDashStyle);
               operation.AddPenColorInformation(PenColor);
-             operation.AddInformation("OperationElementType", countText);
-            operation.AddInformation("OperationElementType", xText);
-            operation.AddInformation("OperationElementType", yText);
+             operation.AddInformation("EdgeCount", countText);
+            operation.AddInformation("StartX", xText);
+            operation.AddInformation("StartY", yText);
               return true;
         }
         [EditorBrowsable(EditorBrowsableState.Never)]
