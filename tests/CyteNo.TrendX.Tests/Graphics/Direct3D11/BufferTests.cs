@@ -22,6 +22,12 @@ namespace CyteNo.TrendX.Tests.Graphics.Direct3D11
 			public float A, B, C, D;
 		}
 
+		[StructLayout(LayoutKind.Sequential, Size = 4112)]
+		struct LargeConstants
+		{
+			public float A;
+		}
+
 		static D3DDevice CreateDevice()
 		{
 			using (var factory = Factory1.Create())
@@ -72,6 +78,14 @@ namespace CyteNo.TrendX.Tests.Graphics.Direct3D11
 		{
 			using (var device = CreateDevice())
 				Assert.Throws<ArgumentException>(() => new ConstantBuffer<Vertex>(device, true));
+		}
+
+		[Fact]
+		public void ConstantBufferTakesAStructOverTheElementCountInBytes()
+		{
+			using (var device = CreateDevice())
+			using (var buffer = new ConstantBuffer<LargeConstants>(device, true))
+				Assert.NotNull(buffer.Buffer);
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace CyteNo.TrendX.Graphics.Direct3D11
 
             var dataSize = (uint)Marshal.SizeOf(typeof(T));
 
-            if (dataSize > Direct3DConstants.ReqConstantBufferElementCount || dataSize % 16 != 0)
+            if (dataSize > Direct3DConstants.ReqConstantBufferElementCount * 16 || dataSize % 16 != 0)
             {
                 throw new ArgumentException(ResourceUtility.GetText(@"ConstantBufferDataSizeLimit", 1));
             }
