@@ -55,7 +55,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             record.Align = stretch;
             record.Valign = orientation;
             record.Left = colorIndex;
-            record.Top = (ushort)rowIndices.Length;
+            record.Top = (ushort)(rowIndices == null ? 0 : rowIndices.Length);
             record.Flags = styleFlags;
             Write(writer, record);
             Write(writer, rowPoints);
