@@ -57,6 +57,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D {
 			var loops = encoder.Area.Loops.ToArray();
 			var pointLists = new List<ArenaPoint[]>();
 			var sideLists = new List<byte[]>();
+			var keptLoops = new List<int>(); //記録する輪郭の番号
 			for (int index = 0; index < loops.Length; ++index) {
 				//領域輪郭線
 				PolyCurveArea2D loop = loops[index];
@@ -65,6 +66,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D {
 				if (!this.ConvertCurvePoints(element, loop.Points, out points, out sides)) continue; //[禁]記録できないので無視して次へ
 				pointLists.Add(points);
 				sideLists.Add(sides);
+				keptLoops.Add(index);
 			}
 			var loopCount = pointLists.Count;
 			if (loopCount == 0)
@@ -80,6 +82,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D {
 			var thickness = this.GetPenIndex(encoder.Element.PenThickness, encoder.Element.Material);
 			var dashStyle = this.ResolveColorIndexFromCache(encoder.Element.PenDashStyle, encoder.Element.Material);
 			var color = ResolveColorIndex(encoder.Element.PenColor, encoder.Element.Material);
+			System.Func<ushort, int, bool> isKept = (code, loop) => keptLoops.Contains(loop); //無視した輪郭のペンを除く
 			IEnumerable<ushort> thicknesses;
 			if (encoder.Element.HolePens == null) {
 				thicknesses = Enumerable.Repeat(thickness, loopCount);
@@ -87,7 +90,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D {
 			else {
 				thicknesses = EnumerableUtility.Prepend(
 					encoder.Element.HolePens.Select<HoledPolyCurveArea2DElement.HolePen, ushort>(encoder.GetThicknessCode),
-					thickness);
+					thickness).Where(isKept);
 			}
 			IEnumerable<ushort> dashStyles;
 			if (encoder.Element.HolePens == null) {
@@ -96,7 +99,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D {
 			else {
 				dashStyles = EnumerableUtility.Prepend(
 					encoder.Element.HolePens.Select<HoledPolyCurveArea2DElement.HolePen, ushort>(encoder.GetDashCode),
-					dashStyle);
+					dashStyle).Where(isKept);
 			}
 			IEnumerable<ushort> colors;
 			if (encoder.Element.HolePens == null) {
@@ -105,7 +108,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D {
 			else {
 				colors = EnumerableUtility.Prepend(
 					encoder.Element.HolePens.Select<HoledPolyCurveArea2DElement.HolePen, ushort>(encoder.GetColorCode),
-					color);
+					color).Where(isKept);
 			}
 			var thicknessArray = thicknesses.ToArray(); //穴対応きめ細かペン太さ配列
 			var dashStyleArray = dashStyles.ToArray(); //穴対応きめ細かペン線種類配列
