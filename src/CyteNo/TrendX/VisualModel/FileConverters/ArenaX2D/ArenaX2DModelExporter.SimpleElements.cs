@@ -166,11 +166,11 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
 			int numberOfTexts = cellItems.Length;
 
 			if (numberOfRows > 65535)
-				ReportWarning("{0} has too many rows.", element);
+				ReportError("{0} has too many rows.", element);
 			if (layout.ColumnCount > 65535)
-				ReportWarning("{0} has too many columns.", element);
+				ReportError("{0} has too many columns.", element);
 			if (numberOfTexts > 65535)
-				ReportWarning("{0} contains too many texts.", element);
+				ReportError("{0} contains too many texts.", element);
 
 			ushort penThickness = GetPenIndex(layout.Table.PenThickness, null);
 			ushort penDashStyle = ResolveColorIndexFromCache(layout.Table.PenDashStyle, null);
