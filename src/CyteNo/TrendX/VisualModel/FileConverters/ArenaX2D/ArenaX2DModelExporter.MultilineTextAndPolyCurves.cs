@@ -35,7 +35,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                     if (rows.Length != 0)
                     {
                         if (rows.Length > 65535)
-                            ReportWarning("", element);
+                            ReportError("", element);
                         rowPoints = rows.Select(GetRowSize).ToArray();
                         rowIndices = rows.Select(rowIndexSource.GetRowIndex).ToArray();
                     }
