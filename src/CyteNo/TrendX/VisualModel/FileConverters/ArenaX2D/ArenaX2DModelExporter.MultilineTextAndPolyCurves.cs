@@ -95,7 +95,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (polyBezier.Points == null || polyBezier.Points.Length < 4)
                 return false;
             if (polyBezier.Points.Length > 65535)
-                ReportWarning("", element);
+                ReportError("", element);
             return true;
         }
 
