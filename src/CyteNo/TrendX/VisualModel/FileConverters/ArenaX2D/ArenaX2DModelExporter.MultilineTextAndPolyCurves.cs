@@ -148,7 +148,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
             if (polyBezierArea.Points == null || polyBezierArea.Points.Length < 3)
                 return false;
             if (polyBezierArea.Points.Length > 65535)
-                ReportWarning("", element);
+                ReportError("", element);
             return true;
         }
 
