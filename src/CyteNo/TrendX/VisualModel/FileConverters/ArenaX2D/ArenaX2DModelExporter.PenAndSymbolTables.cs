@@ -179,7 +179,7 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX2D
                 .ToDictionary(GetKeyEntryKey, GetKeyEntryIndex);
             if (symbolIndices.Count > 65535)
             {
-                ReportWarning(Module.DecryptString("", 5), null);
+                ReportError(Module.DecryptString("", 5), null);
             }
         }
     }
