@@ -50,6 +50,8 @@ namespace CyteNo.TrendX.Tests.DataConverter
 			string folder = Path.Combine(Path.GetTempPath(), "drawings");
 			var image = new ConverterImageInfo { Path = "photo.bmp" };
 			Assert.Equal(Path.Combine(folder, "photo.bmp"), image.AbsolutePath(Path.Combine(folder, "plan.jww")));
+			image.Path = Path.Combine("images", "photo.bmp");
+			Assert.Equal(Path.Combine(folder, "images", "photo.bmp"), image.AbsolutePath(Path.Combine(folder, "plan.jww")));
 		}
 	}
 }

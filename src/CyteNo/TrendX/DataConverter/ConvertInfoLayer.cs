@@ -194,8 +194,8 @@ namespace CyteNo.TrendX.DataConverter {
                     // ファイル名のみの場合は基点パスと結合
                     combine = true;
                 } else {
-                    Uri up = new Uri(p);
-                    if (up.IsUnc) {
+                    Uri up = new Uri(p, UriKind.RelativeOrAbsolute);
+                    if (up.IsAbsoluteUri && up.IsUnc) {
                         p = new Uri(bp, up).LocalPath;
                     } else {
                         combine = true;
