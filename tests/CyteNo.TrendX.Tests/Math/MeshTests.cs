@@ -65,6 +65,7 @@ namespace CyteNo.TrendX.Tests.Geometry
 			Assert.Empty(parsed.TextureCoordinates);
 			Assert.Equal(box.Indices, parsed.Indices);
 			Assert.False(Mesh3D.TryParse("0,0,0 1,1,1 0,1", out parsed));
+			Assert.False(Mesh3D.TryParse(null, out parsed));
 		}
 
 		[Fact]

@@ -378,8 +378,8 @@ namespace CyteNo.TrendX.Math.Geometry3D
             out Mesh3D value)
         {
             /* ~points~ ~normals~ ~textureCoordinates~ ~indices~ */
-            string[] parts = source.Split(new[] { " " }, StringSplitOptions.None);
-            if (parts.Length != 4)
+            string[] parts = source == null ? null : source.Split(new[] { " " }, StringSplitOptions.None);
+            if (parts == null || parts.Length != 4)
             {
                 value = default(Mesh3D);
                 return false;
