@@ -217,9 +217,9 @@ namespace CyteNo.TrendX.VisualModel.FileConverters.ArenaX3D
             FloorIdMatcher matcher = new FloorIdMatcher();
             ModelExtension3D extension = this.Model.GetExtension<ModelExtension3D>();
             this.CollectExportTables(out zeroKindPlans, out oneKindPlans, out floors, out cameras, out labels, out floorImages);
-            matcher.floorKey = extension.FloorMap.InitialKey;
+            matcher.floorKey = extension != null ? extension.FloorMap.InitialKey : 0u;
             int initialFloorIndex = Array.FindIndex<FloorRecord>(floors, new Predicate<FloorRecord>(matcher.MatchesKey));
-            double initialDirection = extension.CameraMap.InitialDirection;
+            double initialDirection = extension != null ? extension.CameraMap.InitialDirection : 0.0;
             if (initialFloorIndex == -1)
             {
                 initialFloorIndex = 0;
