@@ -44,7 +44,10 @@ namespace CyteNo.TrendX.VisualModel.UI
 				NotationUIService.SetNotationManager(this, command.Model.NotationManager);
 			}
 
-			this.Orientation = this.CommandManager.UIOwner.Orientation;
+			if( this.CommandManager != null )
+			{
+				this.Orientation = this.CommandManager.UIOwner.Orientation;
+			}
 			ItemsPanelTemplate itemsPanel = null;
 			Orientation ui_orientation = this.Orientation;
 			switch( ui_orientation )
@@ -150,7 +153,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 		/// </value>
 		protected CommandManager CommandManager
 		{
-			get { return this.Command.Manager; }
+			get { return this.Command != null ? this.Command.Manager : null; }
 		}
 
 		/// <summary>

@@ -26,8 +26,7 @@ namespace CyteNo.TrendX.VisualModel.UI2D
         {
             base.OnCreated();
             textTextBox.Visibility = IsMultiline == true ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible;
-            var ownerUi = CommandManager.UIOwner;
-            switch (ownerUi.Orientation)
+            switch (this.Orientation)
             {
                 case System.Windows.Controls.Orientation.Horizontal:
                     Panel.Orientation = IsMultiline == true ? System.Windows.Controls.Orientation.Vertical : System.Windows.Controls.Orientation.Horizontal;
