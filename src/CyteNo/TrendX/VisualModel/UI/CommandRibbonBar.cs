@@ -44,7 +44,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 				NotationUIService.SetNotationManager(this, command.Model.NotationManager);
 			}
 
-			if( this.CommandManager != null )
+			if( this.CommandManager != null && this.CommandManager.UIOwner != null )
 			{
 				this.Orientation = this.CommandManager.UIOwner.Orientation;
 			}
