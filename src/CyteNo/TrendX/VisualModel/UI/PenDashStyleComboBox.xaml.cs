@@ -16,7 +16,7 @@ namespace CyteNo.TrendX.VisualModel.UI {
         public static bool EnablesSettingMenu = true;
         public static readonly DependencyProperty SelectedValueProperty =
             DependencyProperty.Register(
-                nameof(SelectedValueProperty),
+                nameof(SelectedValue),
                 typeof(uint?),
                 typeof(PenDashStyleComboBox),
                 new FrameworkPropertyMetadata(
