@@ -73,13 +73,13 @@ namespace CyteNo.TrendX.VisualModel.UI
 		{
 			this.positionUIComboBox.SelectionChanged -= new SelectionChangedEventHandler(this.PositionUIComboBox_SelectionChanged);
 			this.positionUIComboBox.Items.Clear();
-			if (this.PositionUISource == null || this.PositionUISource.Count <= 1)
+			if (this.PositionUISource == null || this.PositionUISource.Count == 0)
 			{
 				this.IsEnabled = false;
 			}
 			else
 			{
-				this.IsEnabled = true;
+				this.IsEnabled = this.PositionUISource.Count > 1;
 				int num = 0;
 				foreach (CommandPositionUI current in this.PositionUISource)
 				{
