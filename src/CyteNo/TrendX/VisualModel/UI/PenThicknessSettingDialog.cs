@@ -98,7 +98,7 @@ namespace CyteNo.TrendX.VisualModel.UI
                 var f2 = new GetMaterial2DElementOperation(mats, false);
                 var f3 = new GetMaterial3DElementOperation(mats, false);
 
-                ElementIteratorFilter elemFilter = ElementIteratorFilter.Visible;
+                ElementIteratorFilter elemFilter = ElementIteratorFilter.DefaultIgnoreNothing;
                 this.model.ElementBlocks.Main.Operate(l2, elemFilter);
                 this.model.ElementBlocks.Part.Operate(l2, elemFilter);
                 this.model.ElementBlocks.Symbol.Operate(l2, elemFilter);
