@@ -128,7 +128,7 @@ namespace CyteNo.TrendX.VisualModel.UI
             // 原点入力の名称を設定
             NotationPurpose extentLengthNotationPurpose
                 = (this.material.OriginUnits == MaterialUnits.World) ?
-                NotationPurpose.None : NotationPurpose.Scale;
+                NotationPurpose.Length : NotationPurpose.Scale;
 
             this.originYTextBox.NotationPurpose
                 = this.originXTextBox.NotationPurpose
