@@ -430,7 +430,8 @@ namespace CyteNo.TrendX.VisualModel.UI2D
     {
       var frameIsVisible = this.checkBoxFrameIsVisible.IsChecked;
       var feel = this.material.Feel;
-      bool? isWorldScale = this.radioButtonScaleWorld.IsChecked == true;
+      bool? isWorldScale = (this.radioButtonScaleWorld.IsChecked == true) ? true :
+        (this.radioButtonScaleSheet.IsChecked == true) ? false : (bool?)null;
       Pattern2DMaterialType patternType;
       uint? pen0Thickness,
         pen0DashStyle,
