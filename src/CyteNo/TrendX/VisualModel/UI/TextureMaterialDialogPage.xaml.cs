@@ -381,7 +381,8 @@ namespace CyteNo.TrendX.VisualModel.UI
             MaterialFeel setsFeel = this.material.Feel;
 
             // スケールか
-            Nullable<bool> setsScale = this.scaleRadioButton.IsChecked == true;
+            Nullable<bool> setsScale = (this.scaleRadioButton.IsChecked == true) ? true
+                : (this.sheetRadioButton.IsChecked == true) ? false : (bool?)null;
 
             Nullable<uint> setsImageKey = this.imageKey;
 
