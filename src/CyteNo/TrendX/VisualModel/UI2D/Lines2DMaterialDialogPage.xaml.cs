@@ -212,7 +212,8 @@ namespace CyteNo.TrendX.VisualModel.UI2D
             bool? frameIsVisible = frameIsVisibleCheckBox.IsChecked;
             MaterialFeel feel = MaterialCore.Feel;
 
-            bool? isWorldScale = scaleRadioButton2.IsChecked == true;
+            bool? isWorldScale = (scaleRadioButton2.IsChecked == true) ? true
+                : (scaleRadioButton1.IsChecked == true) ? false : (bool?)null;
 
             double? direction = directionTextBox.Value;
 
