@@ -391,7 +391,8 @@ namespace CyteNo.TrendX.VisualModel.UI
 
 
 
-			var isWorldScale = this.worldScaleRadioButton.IsChecked == true;
+			var isWorldScale = (this.worldScaleRadioButton.IsChecked == true) ? true
+				: (this.paperScaleRadioButton.IsChecked == true) ? false : (bool?)null;
 
 
 
