@@ -114,6 +114,13 @@ internal sealed class GridLineRenderer : GridRendererBase
             this.Arrange(source, gridArea, grads, bounds, lines);
 
         var dc = context.D3d11Context;
+        if (lines.Count * 2 > MaxVertexCount)
+        {
+            // 線が入りきらなければ、全部が入る頂点バッファに作り直す。
+            this.vertexBuffer.Dispose();
+            this.vertexBuffer = new VertexBuffer<Vector2>(
+                context.D3d11Device, (uint)lines.Count * 2, false, true);
+        }
         var pDest = (Vector2*)this.vertexBuffer.Map(dc, false).ToPointer();
 
         foreach (var line in lines)
