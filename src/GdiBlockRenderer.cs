@@ -875,6 +875,7 @@ internal sealed partial class GdiBlockRenderer : RenderTargetHolder, IDisposable
         }
 
         lock (this)
+        lock (_gdiSyncObject)
         {
             if (GraphicsContext.Graphics == null) return;
 
