@@ -764,7 +764,10 @@ internal sealed partial class GdiBlockRenderer : RenderTargetHolder, IDisposable
                 _drawRegion = _viewDifferenceRegionBuilder.BuildRegion(matrix, scaling, viewport);
             }
 
-            graphics = GraphicsContext.AcquireGraphics(base.RenderContext, redrawRegion || clearAll);
+            lock (_gdiSyncObject)
+            {
+                graphics = GraphicsContext.AcquireGraphics(base.RenderContext, redrawRegion || clearAll);
+            }
 
             if (graphics == null) return;
 
