@@ -84,6 +84,7 @@ internal sealed class EffectGeometryDrawer : GeometryDrawerBase2, IGeometryDrawe
         desc[2] = new InputElementDescription
         {
             SemanticName = "POSITION",
+            SemanticIndex = 2,
             Format = Format.R32G32Float,
             AlignedByteOffset = Direct3DConstants.AppendAlignedElement
         };
