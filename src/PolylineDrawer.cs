@@ -117,7 +117,8 @@ internal sealed class PolylineDrawer : ElementDrawFragmentBase
     {
         DeviceContext context = this.Context.D3d11Context;
 
-        uint restBufferCount = (uint)vertices.Length;
+        // 閉じる場合は始点をもう一度加えて、終点から始点への線も描画する
+        uint restBufferCount = (uint)vertices.Length + (closure && vertices.Length > 2 ? 1u : 0u);
         uint bufferSize = Math.Min(restBufferCount, (uint)BufferCount);
         uint baseVertexIndex = 0;
 
@@ -132,7 +133,7 @@ internal sealed class PolylineDrawer : ElementDrawFragmentBase
             IntPtr p = this.vertexBuffer.Map(context, false);
             Vector2* buffer = (Vector2*)p.ToPointer();
             for (int idx = 0; idx < readBufferCount; ++idx) {
-                *buffer = GeometryConverter.ToDirect3D(vertices[baseVertexIndex + idx]);
+                *buffer = GeometryConverter.ToDirect3D(vertices[(baseVertexIndex + idx) % vertices.Length]);
                 ++buffer;
             }
             this.vertexBuffer.Unmap(context);
