@@ -84,6 +84,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
 
 		private Vector2 GetCachedTextSize(OperationElementModifier modifier)
 		{
+			if (OperationElementModifier.GetElementToSectionMatrix2D(modifier).HasValue) {
+				return ActuallyGetTextSize(modifier);
+			}
+
 			if (this.isPreviousAlignmentRectAvailable) {
 				return this.previousAlignmentRectSize;
 			}
