@@ -182,6 +182,9 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D {
         }
 
         private Vector2 CalcTextSize(OperationElementModifier modifier) {
+            if ((OperationElementModifier.GetElementToSectionMatrix2D(modifier) != null)) {
+                return CalcTextSizeCore(modifier);
+            }
             if ((TextSizeResource.X != double.NegativeInfinity)) {
                 return TextSizeResource;
             }
