@@ -104,14 +104,14 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard2D
       {
         using (var geometrySink = geometries.Open())
         {
-          // A hollow figure with an open end is for outlining only. Closure depends on the true
-          // flag passed to AddSegments.
+          // A hollow figure is for outlining only. Its closed end draws the segment from the last
+          // point back to the first, which AddSegments leaves out when every edge is a line.
           geometrySink.BeginFigure(start, FigureBegin.Hollow);
 
           PolyCurveElementDrawFragmentDirect2D1.AddSegments(
             context, figure.Points, true, geometrySink);
 
-          geometrySink.EndFigure(FigureEnd.Open);
+          geometrySink.EndFigure(FigureEnd.Closed);
           geometrySink.Close();
         }
 
