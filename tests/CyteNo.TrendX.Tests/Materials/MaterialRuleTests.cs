@@ -128,6 +128,18 @@ namespace CyteNo.TrendX.Tests.Materials
 		}
 
 		[Fact]
+		public void LinesMaterialUndoBringsBackTheLinesBeforeACoordinateChange()
+		{
+			var material = new Lines2DMaterial(false, new[] { new Lines2DMaterial.Line(1, 0, 0, Vector2.Zero, 0, 5) }, 0, MaterialUnits.Relative, Vector2.Zero);
+			var data = new System.Collections.Generic.List<object>();
+			((Data.UndoManager.ISimpleUndoItem)material).Backup(null, false, data);
+			material.ChangeCoordinateSystem2D(null, new CoordinateSystem2D(Vector2.Zero, 0, 2));
+			int index = 0;
+			((Data.UndoManager.ISimpleUndoItem)material).Restore(null, false, data.ToArray(), ref index);
+			Assert.Equal(5, material.Lines[0].Pitch);
+		}
+
+		[Fact]
 		public void TextureTileTakesItsSizeAndOriginFromTheBoundsAndTheImage()
 		{
 			var bounds = new Rect2D(0, 0, 40, 20);

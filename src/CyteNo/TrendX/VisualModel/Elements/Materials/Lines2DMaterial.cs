@@ -570,7 +570,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Materials
       if (id == null)
       {
         data.Add(this.IsWorldScale);
-        data.Add(this.Lines);
+        data.Add(this.Lines == null ? null : (Line[])this.Lines.Clone());
         data.Add(this.Direction);
         data.Add(this.OriginUnits);
         data.Add(this.Origin);
