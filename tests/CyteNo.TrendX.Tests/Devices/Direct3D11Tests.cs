@@ -152,6 +152,17 @@ namespace CyteNo.TrendX.Tests.Devices
 		}
 
 		[Fact]
+		public void MeshesWhoseMaterialHasNoImageLeaveTheirTextureCoordinatesOut()
+		{
+			var context = (ElementDrawContextDirect3D11)new Target().GetElementDrawContext(ElementDrawMethod.Normal, null);
+			var points = new Vector3[3];
+			var lit = new Mesh3D(points, new Vector3[3], null, new uint[] { 0, 1, 2 });
+			var mapped = new Mesh3D(points, null, new Vector2[3], new uint[] { 0, 1, 2 });
+			using (var resource = new Mesh3DElementResourceDirect3D11(context, new[] { lit, mapped }, new Material[2]))
+				Assert.Equal(new[] { 1, 0 }, resource.MeshDescriptions.Select(d => d.VertexType));
+		}
+
+		[Fact]
 		public void FragmentsOfALineARectangleAndACircleDrawTheirVerticesUnderTheirMatricesAndShareTheirTypeResource()
 		{
 			var circle = Enumerable.Range(0, 8).Select(i => new Vector3(System.Math.Cos(i * System.Math.PI / 4) * 2, System.Math.Sin(i * System.Math.PI / 4) * 2, 0)).ToArray();

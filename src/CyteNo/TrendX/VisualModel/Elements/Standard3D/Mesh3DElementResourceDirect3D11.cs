@@ -323,8 +323,11 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D {
 				var mtrl = i < materials.Length ? materials [i] : null;
 				// Texture coordinates are kept only when the mesh's material has image keys.
 				// Otherwise the mesh counts as untextured and adds no texcoord channel.
+				// The vertex buffers are filled from meshes, the filtered copy, so the copy
+				// drops them too; the caller's meshes keep theirs.
 				if ((mtrl == null) || !mtrl.GetImageKeys ().Any ()) {
 					mesh.TextureCoordinates = null;
+					meshes [i] = mesh;
 				}
 				var vt   = GetVertexType (mesh);
 				var vc   = (uint)mesh.Points.Length;
