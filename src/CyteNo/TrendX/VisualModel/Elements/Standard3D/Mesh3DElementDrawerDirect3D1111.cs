@@ -198,7 +198,7 @@ const EffectFlags compilationFlags = EffectFlags.None;
         transPass = this.imaged2TransPass;
         tiledOpaqPass = this.tiled2OpaqPass;
         tiledTransPass = this.tiled2TransPass;
-        layout = this.layout2;
+        layout = (resource.VertexType == 3 ? this.layout3 : this.layout2);
         break;
 
       case 3:

@@ -19,6 +19,10 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D {
 			CreateResource (context, new Mesh3D[1] {mesh}, new Material[1] {material});
 		}
 		internal MeshDescription[] MeshDescriptions {get; private set;}
+		/// <summary>
+		/// The vertex type of the shared vertex buffer: the union of the meshes' vertex types.
+		/// </summary>
+		internal int VertexType {get; private set;}
 		internal RawVertexBuffer VertexBuffer {get; private set;}
 		internal RawIndexBuffer IndexBuffer {get; private set;}
 		/// <summary>
@@ -345,6 +349,7 @@ namespace CyteNo.TrendX.VisualModel.Elements.Standard3D {
 			}
 
 			MeshDescriptions = msheds;
+			VertexType = vtype;
 
 			// create vertices
 			switch (vtype) {
