@@ -393,6 +393,7 @@ namespace CyteNo.TrendX.VisualModel.UI
 				{
 					var image = BitmapImage.CreateFromFile( itemName, path );
 					var itemView = this.view.Add( image );
+					this.changed = true;
 
 					if( selectFirstItem )
 					{
@@ -424,8 +425,6 @@ namespace CyteNo.TrendX.VisualModel.UI
 			}
 
 			ItemsControlUtility.DelayScrollIntoViewAndFocus( this.imageListBox, this.imageListBox.SelectedItem );
-
-			this.changed = true;
 		}
 
 		/// <summary>
